@@ -1,0 +1,9 @@
+namespace DorlaVia.Saving.Inspector
+{
+	using UnityEngine;
+	
+	[System.Serializable]
+	public class DataStorageDisplay:MonoBehaviour
+	{	
+	}
+}

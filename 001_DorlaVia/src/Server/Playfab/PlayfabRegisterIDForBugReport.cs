@@ -1,0 +1,10 @@
+using PlayFab;
+using PlayFab.ClientModels;
+using UnityEngine;
+
+namespace DorlaVia.Server.Playfab
+{
+	public class PlayfabRegisterIDForBugReport : MonoBehaviour
+	{
+	}
+}

@@ -1,0 +1,23 @@
+using DorlaVia.Unlockables;
+using DorlaVia.Unlockables.Requirements;
+using UnityEngine;
+
+namespace Assets.Scripts.Data.Achievements
+{
+    /// <summary>
+    /// Progress comes from GlobalData.StatsData.LabExperiments and is read fresh on every
+    /// SourceValue access rather than kept in this asset.
+    /// </summary>
+    [CreateAssetMenu(fileName = "LabExperimentsReq", 
+        menuName = "DorlaVia/Requirements/Lab Experiments")]
+    public class LabExperimentsReq : AIntRequirement
+    {
+        //===============================================================
+        public LabExperimentsReq(NumberActivationRule activationRule, int activationVal = 0, int startVal = 0) : base(activationRule, activationVal, startVal)
+        {
+        }
+
+        //===============================================================
+        public override int SourceValue { get { return GlobalData.StatsData.LabExperiments; } }
+    }
+}

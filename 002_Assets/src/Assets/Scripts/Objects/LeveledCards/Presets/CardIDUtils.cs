@@ -1,0 +1,46 @@
+using System;
+using UnityEngine;
+
+namespace Assets.Scripts.Objects.LeveledCards.Presets
+{
+	public class CardIDUtils
+	{
+		public static string Default = "Priest_0";
+		public static string DefaultSecond = "Berserker_0";
+		public static string DefaultTutorial = "Priest_0";
+
+
+		public static string ToStringID(CardID cardEnumId)
+		{
+			return cardEnumId.ToString();
+		}
+
+		/// <summary>
+		/// Tries current names first, then the CardIDOld names. An old name is converted by its
+		/// numeric value, so CardIDOld values must line up with CardID. Returns Undefined if
+		/// neither parses.
+		/// </summary>
+		public static CardID ToEnum(string playerStringID)
+		{
+
+			try
+			{
+				return (CardID)Enum.Parse(typeof(CardID), playerStringID);
+			}
+			catch (ArgumentException) { }
+
+			//Попытка перевести старый формат карт в новый
+			try
+			{
+				CardIDOld temp = (CardIDOld)Enum.Parse(typeof(CardIDOld), playerStringID);
+				Debug.LogError("Use convert from old ID " + playerStringID, null);
+				return (CardID)temp;
+			}
+			catch (ArgumentException)
+			{
+				Debug.LogError("Not found card ID " + playerStringID, null);
+			}
+			return CardID.Undefined;
+		}
+	}
+}

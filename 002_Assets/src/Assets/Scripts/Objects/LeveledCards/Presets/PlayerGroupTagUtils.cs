@@ -1,0 +1,29 @@
+namespace Assets.Scripts.Objects.LeveledCards.Presets
+{
+	public class PlayerGroupTagUtils
+	{
+		public static string TagToString(PlayerRarityTag tag)
+		{
+			switch (tag)
+			{
+				case PlayerRarityTag.Common:
+					return "common";
+
+				case PlayerRarityTag.Rare:
+					return "rare";
+
+				case PlayerRarityTag.Epic:
+					return "epic";
+
+				case PlayerRarityTag.Legendary:
+					return "legendary";
+
+				// Covers any value outside the four named tiers, such as an integer cast to the
+				// enum.
+				default:
+					return "undefined";
+
+			}
+		}
+	}
+}
