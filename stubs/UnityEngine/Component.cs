@@ -1,0 +1,150 @@
+// Stand-in for UnityEngine.Component, Behaviour, MonoBehaviour and ScriptableObject (Unity engine):
+// components live on a GameObject; MonoBehaviours get their messages, coroutines and invokes from
+// the stand-in's frame loop (StandIn).
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Anything attached to a GameObject.
+    /// </summary>
+    public class Component : Object
+    {
+        private GameObject _gameObject;
+
+        internal void Attach(GameObject go) { _gameObject = go; }
+
+        internal override string NameOf() { return _gameObject != null ? _gameObject.name : null; }
+        internal override void SetName(string value) { if (_gameObject != null) _gameObject.name = value; }
+
+        public GameObject gameObject { get { return _gameObject; } }
+
+        public Transform transform { get { return _gameObject != null ? _gameObject.transform : null; } }
+
+        public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
+
+        public bool CompareTag(string t) { return _gameObject.CompareTag(t); }
+
+        public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
+        public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
+        public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
+        public bool TryGetComponent<T>(out T component) { return _gameObject.TryGetComponent(out component); }
+        public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
+        public void GetComponents<T>(List<T> results) { _gameObject.GetComponents(results); }
+        public Component[] GetComponents(Type type) { return _gameObject.GetComponents(type); }
+        public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
+        public T GetComponentInChildren<T>(bool includeInactive) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
+        public Component GetComponentInChildren(Type type) { return _gameObject.GetComponentInChildren(type); }
+        public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(); }
+        public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
+        public void GetComponentsInChildren<T>(List<T> result) { _gameObject.GetComponentsInChildren(result); }
+        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { _gameObject.GetComponentsInChildren(includeInactive, result); }
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return _gameObject.GetComponentsInChildren(type, includeInactive); }
+        public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
+        public T GetComponentInParent<T>(bool includeInactive) { return _gameObject.GetComponentInParent<T>(includeInactive); }
+        public Component GetComponentInParent(Type type) { return _gameObject.GetComponentInParent(type); }
+        public T[] GetComponentsInParent<T>() { return _gameObject.GetComponentsInParent<T>(); }
+        public T[] GetComponentsInParent<T>(bool includeInactive) { return _gameObject.GetComponentsInParent<T>(includeInactive); }
+        public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
+        public void SendMessage(string methodName, object value) { _gameObject.SendMessage(methodName, value); }
+        public void BroadcastMessage(string methodName, object value = null) { _gameObject.BroadcastMessage(methodName, value); }
+    }
+
+    /// <summary>
+    /// A component that can be enabled or disabled.
+    /// </summary>
+    public class Behaviour : Component
+    {
+        private bool _enabled = true;
+
+        public bool enabled
+        {
+            get { return _enabled; }
+            set
+            {
+                if (_enabled == value) return;
+                var was = isActiveAndEnabled;
+                _enabled = value;
+                StandIn.OnEnabledChanged(this, was);
+            }
+        }
+
+        internal void SetEnabledSilently(bool value) { _enabled = value; }
+
+        public bool isActiveAndEnabled { get { return _enabled && gameObject != null && gameObject.activeInHierarchy && !IsDestroyed; } }
+    }
+
+    /// <summary>
+    /// The base of every script: Unity calls its messages (Awake, OnEnable, Start, Update…) by name.
+    /// </summary>
+    public class MonoBehaviour : Behaviour
+    {
+        internal bool Awoken;
+        internal bool Started;
+        internal bool EnableCalled;
+
+        public bool useGUILayout { get; set; }
+
+        public Coroutine StartCoroutine(IEnumerator routine) { return StandIn.StartCoroutine(this, routine); }
+
+        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+
+        public Coroutine StartCoroutine(string methodName, object value)
+        {
+            var result = StandIn.InvokeMessage(this, methodName, value) as IEnumerator;
+            return result == null ? null : StartCoroutine(result);
+        }
+
+        public void StopCoroutine(Coroutine routine) { StandIn.StopCoroutine(this, routine); }
+
+        public void StopCoroutine(IEnumerator routine) { StandIn.StopCoroutine(this, routine); }
+
+        public void StopCoroutine(string methodName) { StandIn.StopCoroutine(this, methodName); }
+
+        public void StopAllCoroutines() { StandIn.StopAllCoroutines(this); }
+
+        public void Invoke(string methodName, float time) { StandIn.AddInvoke(this, methodName, time, -1f); }
+
+        public void InvokeRepeating(string methodName, float time, float repeatRate) { StandIn.AddInvoke(this, methodName, time, repeatRate); }
+
+        public void CancelInvoke() { StandIn.CancelInvoke(this, null); }
+
+        public void CancelInvoke(string methodName) { StandIn.CancelInvoke(this, methodName); }
+
+        public bool IsInvoking() { return StandIn.IsInvoking(this, null); }
+
+        public bool IsInvoking(string methodName) { return StandIn.IsInvoking(this, methodName); }
+
+        public static void print(object message) { Debug.Log(message); }
+    }
+
+    /// <summary>
+    /// A data asset; CreateInstance runs its Awake and OnEnable.
+    /// </summary>
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            so.name = "";
+            StandIn.InvokeMessage(so, "Awake", null);
+            StandIn.InvokeMessage(so, "OnEnable", null);
+            return so;
+        }
+
+        public static ScriptableObject CreateInstance(string className)
+        {
+            foreach (var type in typeof(ScriptableObject).Assembly.GetTypes())
+            {
+                if (type.Name == className && typeof(ScriptableObject).IsAssignableFrom(type)) return CreateInstance(type);
+            }
+            return null;
+        }
+
+        public void SetDirty() { }
+    }
+}

@@ -1,0 +1,135 @@
+// Stand-in for Unity's coroutine yield instructions and AsyncOperation (Unity engine); the
+// stand-in's frame loop (StandIn) resumes the coroutines that wait on them.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    /// <summary>Base of the engine's yield instructions.</summary>
+    public class YieldInstruction
+    {
+    }
+
+    /// <summary>A running coroutine; another coroutine can yield it to wait for its end.</summary>
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal readonly MonoBehaviour Owner;
+        internal readonly IEnumerator Routine;
+        internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
+        internal Func<bool> Ready;
+        internal bool EndOfFrame;
+        internal bool Finished;
+
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
+        {
+            Owner = owner;
+            Routine = routine;
+            Stack.Push(routine);
+        }
+    }
+
+    /// <summary>Waits the given seconds of game time (scaled by Time.timeScale).</summary>
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float Seconds;
+
+        public WaitForSeconds(float seconds) { Seconds = seconds; }
+    }
+
+    /// <summary>Waits until the end of the current frame.</summary>
+    public sealed class WaitForEndOfFrame : YieldInstruction
+    {
+    }
+
+    /// <summary>Waits for the next fixed step (the next frame here).</summary>
+    public sealed class WaitForFixedUpdate : YieldInstruction
+    {
+    }
+
+    /// <summary>A yield instruction that waits while keepWaiting is true.</summary>
+    public abstract class CustomYieldInstruction : IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+
+        public object Current { get { return null; } }
+
+        public bool MoveNext() { return keepWaiting; }
+
+        public virtual void Reset() { }
+    }
+
+    /// <summary>Waits the given seconds of unscaled time.</summary>
+    public class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        private float _waitUntil = -1f;
+
+        public WaitForSecondsRealtime(float time) { waitTime = time; }
+
+        public float waitTime { get; set; }
+
+        public override bool keepWaiting
+        {
+            get
+            {
+                if (_waitUntil < 0f) _waitUntil = Time.realtimeSinceStartup + waitTime;
+                if (Time.realtimeSinceStartup < _waitUntil - 1e-5f) return true;
+                _waitUntil = -1f;
+                return false;
+            }
+        }
+    }
+
+    /// <summary>Waits until the predicate is true.</summary>
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        private readonly Func<bool> _predicate;
+
+        public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
+
+        public override bool keepWaiting { get { return !_predicate(); } }
+    }
+
+    /// <summary>Waits while the predicate is true.</summary>
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        private readonly Func<bool> _predicate;
+
+        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
+
+        public override bool keepWaiting { get { return _predicate(); } }
+    }
+
+    /// <summary>An operation (scene load or unload, asset unload) that finishes over frames.</summary>
+    public class AsyncOperation : YieldInstruction
+    {
+        private Action<AsyncOperation> _completed;
+
+        public bool isDone { get; internal set; }
+
+        public float progress { get; internal set; }
+
+        public int priority { get; set; }
+
+        public bool allowSceneActivation { get; set; } = true;
+
+        public event Action<AsyncOperation> completed
+        {
+            add
+            {
+                if (isDone) value(this);
+                else _completed += value;
+            }
+            remove { _completed -= value; }
+        }
+
+        internal void Complete()
+        {
+            progress = 1f;
+            isDone = true;
+            var c = _completed;
+            _completed = null;
+            if (c != null) c(this);
+        }
+    }
+}

@@ -1,0 +1,538 @@
+// The engine stand-in's own entry (not part of Unity's API): it plays the player loop. The host
+// and the tests call RunFrame to run one frame: time advances by a fixed step, then Start, Update,
+// invokes, coroutines, LateUpdate, end-of-frame coroutines and the queued destroys run, as in Unity.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    /// <summary>
+    /// Runs the stand-in engine's frames and keeps its objects, coroutines and invokes.
+    /// </summary>
+    public static class StandIn
+    {
+        /// <summary>Seconds of game time that one frame advances.</summary>
+        public static float FrameStep = 1f / 30f;
+
+        /// <summary>The exceptions that the game's code threw into the engine (logged as Unity does).</summary>
+        public static readonly List<Exception> Exceptions = new List<Exception>();
+
+        private static readonly List<GameObject> _gameObjects = new List<GameObject>();
+        private static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
+        private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
+        private static readonly List<InvokeEntry> _invokes = new List<InvokeEntry>();
+        private static readonly List<KeyValuePair<Object, float>> _destroyQueue = new List<KeyValuePair<Object, float>>();
+        private static readonly Dictionary<string, MethodInfo> _messageCache = new Dictionary<string, MethodInfo>();
+        private static int _suspend;
+        private static readonly List<Component> _pending = new List<Component>();
+
+        private class InvokeEntry
+        {
+            public MonoBehaviour Owner;
+            public string Method;
+            public float Due;
+            public float Repeat;
+        }
+
+        #region Frames
+
+        /// <summary>Runs one frame of the player loop.</summary>
+        public static void RunFrame()
+        {
+            Time.Advance(FrameStep);
+            Input.BeginFrame();
+            SceneManager.Tick();
+
+            foreach (var mb in _behaviours.ToList())
+            {
+                if (mb.IsDestroyed || mb.Started || !mb.EnableCalled || !mb.isActiveAndEnabled) continue;
+                mb.Started = true;
+                var routine = InvokeMessage(mb, "Start", null) as IEnumerator;
+                if (routine != null) StartCoroutine(mb, routine);
+            }
+
+            SendToActive("Update");
+            RunInvokes();
+            RunCoroutines(false);
+            SendToActive("LateUpdate");
+            RunCoroutines(true);
+            RunDestroyQueue();
+        }
+
+        /// <summary>Runs the given number of frames.</summary>
+        public static void RunFrames(int count)
+        {
+            for (var i = 0; i < count; i++) RunFrame();
+        }
+
+        /// <summary>Runs frames until the condition holds; false if it did not within maxFrames.</summary>
+        public static bool RunUntil(Func<bool> condition, int maxFrames = 10000)
+        {
+            for (var i = 0; i < maxFrames; i++)
+            {
+                if (condition()) return true;
+                RunFrame();
+            }
+            return condition();
+        }
+
+        /// <summary>Runs frames until the given game time has passed.</summary>
+        public static void RunFor(float seconds)
+        {
+            var end = Time.time + seconds;
+            while (Time.time < end) RunFrame();
+        }
+
+        /// <summary>Sends OnApplicationPause to every active script, as the OS does on pause and resume.</summary>
+        public static void ApplicationPause(bool paused) { SendToActive("OnApplicationPause", paused); }
+
+        /// <summary>Sends OnApplicationFocus to every active script.</summary>
+        public static void ApplicationFocus(bool focus) { SendToActive("OnApplicationFocus", focus); }
+
+        /// <summary>Sends OnApplicationQuit to every active script.</summary>
+        public static void ApplicationQuit() { SendToActive("OnApplicationQuit"); }
+
+        /// <summary>
+        /// Ends every object, scene, registration and timer of the stand-in and points its data folder
+        /// (PlayerPrefs, persistentDataPath) at dataDir (a fresh temporary folder when null).
+        /// </summary>
+        public static void Reset(string dataDir = null)
+        {
+            foreach (var go in _gameObjects.ToList())
+            {
+                if (go.transform.parent == null) Silently(() => DestroyNow(go));
+            }
+            _gameObjects.Clear();
+            _behaviours.Clear();
+            _coroutines.Clear();
+            _invokes.Clear();
+            _destroyQueue.Clear();
+            _pending.Clear();
+            _suspend = 0;
+            Exceptions.Clear();
+            SceneManager.ResetAll();
+            Resources.Clear();
+            Time.ResetAll();
+            Input.ResetAll();
+            Random.InitState(0);
+            Application.DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "GameData-" + Guid.NewGuid().ToString("N"));
+            PlayerPrefs.Reload();
+        }
+
+        private static void Silently(Action a)
+        {
+            try { a(); }
+            catch (Exception) { }
+        }
+
+        #endregion
+
+        #region Objects and messages
+
+        internal static void Register(GameObject go) { _gameObjects.Add(go); }
+
+        internal static IEnumerable<GameObject> AllGameObjects() { return _gameObjects.Where(g => !g.IsDestroyed).ToList(); }
+
+        internal static SceneData SceneForNewObjects() { return SceneManager.SceneForNewObjects(); }
+
+        /// <summary>Holds Awake and OnEnable of new components until EndSuspend, as a scene load does.</summary>
+        internal static void BeginSuspend() { _suspend++; }
+
+        internal static void EndSuspend()
+        {
+            if (--_suspend > 0) return;
+            var pending = _pending.ToList();
+            _pending.Clear();
+            foreach (var c in pending) Refresh(c);
+        }
+
+        internal static void OnComponentAdded(Component c)
+        {
+            var mb = c as MonoBehaviour;
+            if (mb != null) _behaviours.Add(mb);
+            if (_suspend > 0)
+            {
+                _pending.Add(c);
+                return;
+            }
+            Refresh(c);
+        }
+
+        private static void Refresh(Component c)
+        {
+            if (_suspend > 0 || c.IsDestroyed || c.gameObject == null) return;
+            var mb = c as MonoBehaviour;
+            if (mb == null)
+            {
+                var b = c as Behaviour;
+                if (b != null) OnEngineComponentActivity(b);
+                return;
+            }
+            var active = mb.gameObject.activeInHierarchy;
+            if (!mb.Awoken && active)
+            {
+                mb.Awoken = true;
+                InvokeMessage(mb, "Awake", null);
+                if (mb.IsDestroyed) return;
+            }
+            var shouldBeEnabled = mb.Awoken && mb.isActiveAndEnabled;
+            if (shouldBeEnabled && !mb.EnableCalled)
+            {
+                mb.EnableCalled = true;
+                InvokeMessage(mb, "OnEnable", null);
+            }
+            else if (!shouldBeEnabled && mb.EnableCalled)
+            {
+                mb.EnableCalled = false;
+                InvokeMessage(mb, "OnDisable", null);
+            }
+            if (!mb.gameObject.activeInHierarchy) StopAllCoroutines(mb);
+        }
+
+        // Engine components (UI graphics and the like) that want to know when they become active.
+        private static void OnEngineComponentActivity(Behaviour b)
+        {
+            var h = b as IActivityListener;
+            if (h != null) h.OnActivityChanged();
+        }
+
+        internal static List<Component> CollectActivity(GameObject go)
+        {
+            var list = new List<Component>();
+            Collect(go, list);
+            return list;
+        }
+
+        private static void Collect(GameObject go, List<Component> list)
+        {
+            list.AddRange(go.ComponentList.Where(c => c is Behaviour));
+            foreach (var child in go.transform.Children) Collect(child.gameObject, list);
+        }
+
+        internal static void ApplyActivityChange(List<Component> components)
+        {
+            foreach (var c in components) Refresh(c);
+        }
+
+        internal static void OnEnabledChanged(Behaviour b, bool wasActiveAndEnabled) { Refresh(b); }
+
+        internal static object InvokeMessage(object target, string name, object arg)
+        {
+            var method = FindMessage(target.GetType(), name, arg != null);
+            if (method == null) return null;
+            try
+            {
+                return method.Invoke(target, method.GetParameters().Length == 0 ? null : new[] { arg });
+            }
+            catch (TargetInvocationException e)
+            {
+                Debug.LogException(e.InnerException ?? e);
+                return null;
+            }
+        }
+
+        private static MethodInfo FindMessage(Type type, string name, bool withArg)
+        {
+            var key = type.FullName + "|" + name + "|" + withArg;
+            MethodInfo found;
+            if (_messageCache.TryGetValue(key, out found)) return found;
+            for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
+            {
+                found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == (withArg ? 1 : 0) && !m.IsGenericMethodDefinition);
+                if (found == null && withArg)
+                {
+                    found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                        .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == 0 && !m.IsGenericMethodDefinition);
+                }
+                if (found != null) break;
+            }
+            _messageCache[key] = found;
+            return found;
+        }
+
+        private static void SendToActive(string message, object arg = null)
+        {
+            foreach (var mb in _behaviours.ToList())
+            {
+                if (mb.IsDestroyed || !mb.isActiveAndEnabled) continue;
+                if (message != "OnApplicationPause" && message != "OnApplicationFocus" && message != "OnApplicationQuit" && !mb.Started) continue;
+                InvokeMessage(mb, message, arg);
+            }
+        }
+
+        internal static void QueueDestroy(Object obj, float delay)
+        {
+            _destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
+        }
+
+        private static void RunDestroyQueue()
+        {
+            var due = _destroyQueue.Where(p => p.Value <= Time.time + 1e-5f).ToList();
+            foreach (var p in due)
+            {
+                _destroyQueue.Remove(p);
+                DestroyNow(p.Key);
+            }
+        }
+
+        internal static void DestroyNow(Object obj)
+        {
+            if (obj == null) return;
+            var go = obj as GameObject;
+            if (go != null)
+            {
+                foreach (var child in go.transform.Children.ToList()) DestroyNow(child.gameObject);
+                foreach (var c in go.ComponentList.ToList())
+                {
+                    if (!(c is Transform)) DestroyComponent(c);
+                }
+                if (go.transform.parent != null) go.transform.parent.Children.Remove(go.transform);
+                if (go.OwnScene != null) go.OwnScene.Roots.Remove(go);
+                go.transform.IsDestroyed = true;
+                go.IsDestroyed = true;
+                _gameObjects.Remove(go);
+                return;
+            }
+            var comp = obj as Component;
+            if (comp != null)
+            {
+                if (comp is Transform)
+                {
+                    DestroyNow(comp.gameObject);
+                    return;
+                }
+                DestroyComponent(comp);
+                comp.gameObject.ComponentList.Remove(comp);
+                return;
+            }
+            if (obj is ScriptableObject)
+            {
+                InvokeMessage(obj, "OnDisable", null);
+                InvokeMessage(obj, "OnDestroy", null);
+            }
+            obj.IsDestroyed = true;
+        }
+
+        private static void DestroyComponent(Component c)
+        {
+            if (c.IsDestroyed) return;
+            var mb = c as MonoBehaviour;
+            if (mb != null)
+            {
+                if (mb.EnableCalled)
+                {
+                    mb.EnableCalled = false;
+                    InvokeMessage(mb, "OnDisable", null);
+                }
+                if (mb.Awoken) InvokeMessage(mb, "OnDestroy", null);
+                StopAllCoroutines(mb);
+                CancelInvoke(mb, null);
+                _behaviours.Remove(mb);
+            }
+            c.IsDestroyed = true;
+        }
+
+        #endregion
+
+        #region Coroutines
+
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
+        {
+            if (routine == null) return null;
+            if (!owner.gameObject.activeInHierarchy || owner.IsDestroyed)
+            {
+                Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+                return null;
+            }
+            var co = new Coroutine(owner, routine);
+            _coroutines.Add(co);
+            Step(co);
+            return co;
+        }
+
+        private static void Step(Coroutine co)
+        {
+            while (!co.Finished)
+            {
+                var top = co.Stack.Peek();
+                bool moved;
+                try
+                {
+                    moved = top.MoveNext();
+                }
+                catch (Exception e)
+                {
+                    Debug.LogException(e);
+                    Finish(co);
+                    return;
+                }
+                if (co.Finished) return;
+                if (!moved)
+                {
+                    co.Stack.Pop();
+                    if (co.Stack.Count == 0)
+                    {
+                        Finish(co);
+                        return;
+                    }
+                    continue;
+                }
+                var y = top.Current;
+                co.EndOfFrame = false;
+                if (y == null)
+                {
+                    var frame = Time.frameCount;
+                    co.Ready = () => Time.frameCount > frame;
+                    return;
+                }
+                if (y is WaitForEndOfFrame)
+                {
+                    co.EndOfFrame = true;
+                    co.Ready = () => true;
+                    return;
+                }
+                var seconds = y as WaitForSeconds;
+                if (seconds != null)
+                {
+                    var until = Time.time + seconds.Seconds;
+                    co.Ready = () => Time.time >= until - 1e-5f;
+                    return;
+                }
+                var other = y as Coroutine;
+                if (other != null)
+                {
+                    co.Ready = () => other.Finished;
+                    if (!other.Finished) return;
+                    continue;
+                }
+                var op = y as AsyncOperation;
+                if (op != null)
+                {
+                    co.Ready = () => op.isDone;
+                    if (!op.isDone) return;
+                    var f = Time.frameCount;
+                    co.Ready = () => Time.frameCount > f;
+                    return;
+                }
+                var nested = y as IEnumerator;
+                if (nested != null)
+                {
+                    co.Stack.Push(nested);
+                    continue;
+                }
+                var next = Time.frameCount;
+                co.Ready = () => Time.frameCount > next;
+                return;
+            }
+        }
+
+        private static void Finish(Coroutine co)
+        {
+            if (co.Finished) return;
+            co.Finished = true;
+            _coroutines.Remove(co);
+            foreach (var waiting in _coroutines.ToList())
+            {
+                if (!waiting.Finished && !waiting.EndOfFrame && waiting.Ready != null && waiting.Ready() && WaitsOn(waiting, co))
+                {
+                    Step(waiting);
+                }
+            }
+        }
+
+        private static bool WaitsOn(Coroutine waiting, Coroutine finished)
+        {
+            var top = waiting.Stack.Count > 0 ? waiting.Stack.Peek() : null;
+            return top != null && ReferenceEquals(top.Current, finished);
+        }
+
+        private static void RunCoroutines(bool endOfFrame)
+        {
+            foreach (var co in _coroutines.ToList())
+            {
+                if (co.Finished || co.EndOfFrame != endOfFrame) continue;
+                if (co.Owner.IsDestroyed || !co.Owner.gameObject.activeInHierarchy)
+                {
+                    Finish(co);
+                    continue;
+                }
+                if (co.Ready == null || co.Ready()) Step(co);
+            }
+        }
+
+        internal static void StopCoroutine(MonoBehaviour owner, Coroutine routine)
+        {
+            if (routine != null && routine.Owner == owner) Stop(routine);
+        }
+
+        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
+        {
+            foreach (var co in _coroutines.Where(c => c.Owner == owner && c.Routine == routine).ToList()) Stop(co);
+        }
+
+        internal static void StopCoroutine(MonoBehaviour owner, string methodName)
+        {
+            foreach (var co in _coroutines.Where(c => c.Owner == owner && c.Routine.GetType().Name.Contains("<" + methodName + ">")).ToList()) Stop(co);
+        }
+
+        internal static void StopAllCoroutines(MonoBehaviour owner)
+        {
+            foreach (var co in _coroutines.Where(c => c.Owner == owner).ToList()) Stop(co);
+        }
+
+        private static void Stop(Coroutine co)
+        {
+            co.Finished = true;
+            _coroutines.Remove(co);
+        }
+
+        #endregion
+
+        #region Invokes
+
+        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
+        {
+            _invokes.Add(new InvokeEntry { Owner = owner, Method = method, Due = Time.time + delay, Repeat = repeat });
+        }
+
+        internal static void CancelInvoke(MonoBehaviour owner, string method)
+        {
+            _invokes.RemoveAll(i => i.Owner == owner && (method == null || i.Method == method));
+        }
+
+        internal static bool IsInvoking(MonoBehaviour owner, string method)
+        {
+            return _invokes.Any(i => i.Owner == owner && (method == null || i.Method == method));
+        }
+
+        private static void RunInvokes()
+        {
+            foreach (var entry in _invokes.ToList())
+            {
+                if (!_invokes.Contains(entry) || entry.Due > Time.time + 1e-5f) continue;
+                if (entry.Owner.IsDestroyed)
+                {
+                    _invokes.Remove(entry);
+                    continue;
+                }
+                if (entry.Repeat > 0f) entry.Due += entry.Repeat;
+                else _invokes.Remove(entry);
+                InvokeMessage(entry.Owner, entry.Method, null);
+            }
+        }
+
+        #endregion
+    }
+
+    /// <summary>Engine components that react when their object becomes active or inactive.</summary>
+    internal interface IActivityListener
+    {
+        void OnActivityChanged();
+    }
+}
