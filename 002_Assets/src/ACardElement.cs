@@ -1,6 +1,6 @@
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Data;
-using Assets.Scripts.Data.GlobalData;
+using static Assets.Scripts.Data.GlobalData;
 using Assets.Scripts.Graphic;
 using Assets.Scripts.Graphic.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards;

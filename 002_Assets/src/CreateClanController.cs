@@ -1,5 +1,5 @@
 using Assets.Scripts.Core.Dough;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Data.Cards;
 using Assets.Scripts.Data.Multiplayer;
 using Assets.Scripts.Objects.LeveledCards;

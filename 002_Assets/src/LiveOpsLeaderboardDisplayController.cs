@@ -1,8 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Core.Game;
-using Assets.Scripts.Data.GlobalData;
+using static Assets.Scripts.Core.Game;
+using static Assets.Scripts.Data.GlobalData;
 using Assets.Scripts.Data.LiveOps;
 using Assets.Scripts.Playfab;
 using Assets.Scripts.Playfab.Data;

@@ -1,7 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.Core.Game;
-using Assets.Scripts.Data.GlobalData;
+using static Assets.Scripts.Core.Game;
+using static Assets.Scripts.Data.GlobalData;
 using Assets.Scripts.Data.LiveOps;
 using Assets.Scripts.Playfab.Data;
 using Assets.Scripts.Screens.LiveOps;

@@ -1,5 +1,5 @@
-using Assets.Scripts.Core.Game;
-using Assets.Scripts.Data.GlobalData;
+using static Assets.Scripts.Core.Game;
+using static Assets.Scripts.Data.GlobalData;
 using Assets.Scripts.Data.Tutorial;
 using Assets.Scripts.Specials.Common;
 using Assets.Scripts.Windows.Extensions;

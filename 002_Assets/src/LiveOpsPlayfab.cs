@@ -11,7 +11,7 @@ using PlayFab.Json;
 using strange.extensions.signal.impl;
 using UnityEngine;
 using Assets.Scripts.Core.Dough;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Data.LiveOps;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Playfab;

@@ -1,5 +1,5 @@
 using System.Collections;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Data.LiveOps;
 using Assets.Scripts.Objects;
 using Assets.Scripts.Screens.LiveOps;

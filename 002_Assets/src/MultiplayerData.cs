@@ -1,5 +1,5 @@
 using Assets.Scripts.Data.Cards;
-using Assets.Scripts.Data.GlobalData;
+using static Assets.Scripts.Data.GlobalData;
 using Assets.Scripts.Data.Multiplayer;
 using Assets.Scripts.Data.Multiplayer.Playfab.SaveDataObjects;
 using Assets.Scripts.Objects.LeveledCards;

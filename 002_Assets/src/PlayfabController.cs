@@ -35,7 +35,7 @@ public class PlayfabController : UnityEngine.MonoBehaviour
   }
   if(!hadError) 
   {
-  object FunctionRS = null;
+  object FunctionRS = this;
   this.HandleResult<object>(FunctionRS, result);
   
   return;

@@ -1,5 +1,6 @@
 // Stand-in for Unity's art assets (Unity engine): Sprite, Texture, Texture2D, AudioClip, Material
-// and Shader are blank placeholders with the values that the game reads.
+// and Shader are blank placeholders with the values that the game reads; a Texture2D keeps the
+// pixels that are set on it.
 using System;
 
 namespace UnityEngine
@@ -17,12 +18,18 @@ namespace UnityEngine
         Alpha8 = 1,
         RGB24 = 3,
         RGBA32 = 4,
-        ARGB32 = 5
+        ARGB32 = 5,
+        DXT1 = 10
     }
 
-    /// <summary>A blank texture.</summary>
+    /// <summary>
+    /// A texture with pixels (rows from the bottom up, black until set). Reading pixels from the
+    /// screen or a render target reads black: the stand-in draws nothing.
+    /// </summary>
     public class Texture2D : Texture
     {
+        private Color[] _pixels;
+
         public Texture2D(int width, int height)
         {
             this.width = width;
@@ -30,6 +37,40 @@ namespace UnityEngine
         }
 
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height) { }
+
+        public Color[] GetPixels()
+        {
+            var pixels = new Color[width * height];
+            if (_pixels != null && _pixels.Length == pixels.Length) Array.Copy(_pixels, pixels, pixels.Length);
+            else for (var i = 0; i < pixels.Length; i++) pixels[i] = Color.black;
+            return pixels;
+        }
+
+        public void SetPixels(Color[] colors)
+        {
+            if (colors.Length != width * height) throw new ArgumentException("Texture2D.SetPixels: size of data to be filled does not match the texture size");
+            _pixels = (Color[])colors.Clone();
+        }
+
+        /// <summary>Copies the source rectangle of the active render target (black) to destX, destY.</summary>
+        public void ReadPixels(Rect source, int destX, int destY) { ReadPixels(source, destX, destY, true); }
+
+        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
+        {
+            if (_pixels == null || _pixels.Length != width * height) return;
+            for (var y = Math.Max(0, destY); y < Math.Min(height, destY + (int)source.height); y++)
+            {
+                for (var x = Math.Max(0, destX); x < Math.Min(width, destX + (int)source.width); x++) _pixels[y * width + x] = Color.black;
+            }
+        }
+
+        public void Apply() { }
+
+        /// <summary>The texture as a PNG file.</summary>
+        public byte[] EncodeToPNG() { return ImageEncoder.Png(width, height, _pixels); }
+
+        /// <summary>The texture as a JPEG file (grey-scale, each 8x8 block at its mean brightness).</summary>
+        public byte[] EncodeToJPG() { return ImageEncoder.Jpg(width, height, _pixels); }
     }
 
     /// <summary>A blank sprite.</summary>
@@ -39,14 +80,35 @@ namespace UnityEngine
 
         public Rect rect { get; private set; }
 
+        public Rect textureRect { get { return rect; } }
+
+        public Vector2 pivot { get; private set; }
+
+        public float pixelsPerUnit { get; private set; } = 100f;
+
+        /// <summary>Whether the sprite sits in an atlas; a made sprite never does.</summary>
+        public bool packed { get { return false; } }
+
+        /// <summary>The sprite's extent in world units around its pivot.</summary>
+        public Bounds bounds
+        {
+            get
+            {
+                var size = rect.size / pixelsPerUnit;
+                var center = Vector2.Scale(new Vector2(0.5f, 0.5f) - new Vector2(pivot.x / rect.width, pivot.y / rect.height), size);
+                return new Bounds(center, size);
+            }
+        }
+
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect };
+            return Create(texture, rect, pivot, 100f);
         }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
-            return Create(texture, rect, pivot);
+            // Unity takes the pivot as a fraction of the rect and keeps it in pixels.
+            return new Sprite { texture = texture, rect = rect, pivot = Vector2.Scale(pivot, rect.size), pixelsPerUnit = pixelsPerUnit };
         }
     }
 
@@ -67,6 +129,9 @@ namespace UnityEngine
     public class Shader : Object
     {
         public static Shader Find(string name) { return new Shader { name = name }; }
+
+        /// <summary>Unity's id of a shader property name.</summary>
+        public static int PropertyToID(string name) { return Animator.StringToHash(name); }
     }
 
     /// <summary>A material that keeps its values.</summary>
@@ -88,6 +153,8 @@ namespace UnityEngine
         public Texture mainTexture { get; set; }
 
         public void SetFloat(string name, float value) { }
+
+        public void SetInt(string name, int value) { }
 
         public void SetTexture(string name, Texture value) { }
 

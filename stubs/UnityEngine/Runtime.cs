@@ -428,6 +428,8 @@ namespace UnityEngine
         Space = 32,
         A = 97,
         D = 100,
+        J = 106,
+        K = 107,
         S = 115,
         W = 119,
         Mouse0 = 323

@@ -86,7 +86,11 @@ namespace DorlaVia.Saving
                     using (var cs = new CryptoStream(memoryStream, _cipher.CreateDecryptor(_keyBytes, _vectorBytes), CryptoStreamMode.Read))
                     {
                         bytes = new byte[encryptedBytes.Length];
-                        numDecryptedBytes = cs.Read(bytes, 0, bytes.Length);
+                        int read;
+                        while ((read = cs.Read(bytes, numDecryptedBytes, bytes.Length - numDecryptedBytes)) > 0)
+                        {
+                            numDecryptedBytes += read;
+                        }
                     }
                 }
             }

@@ -7,8 +7,6 @@ using UnityEngine.UI;
 namespace DorlaVia.Saving{
 	
 	using Inspector;
-	using Managers;
-	using Enums;
 	
 	[System.Serializable]
 	public class JSDataStorage<T> : ADataStorage where T : ASaveObject, new()

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Belnovan;
 
 namespace Mobile
 {

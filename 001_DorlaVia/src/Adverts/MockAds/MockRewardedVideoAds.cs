@@ -2,7 +2,6 @@ using UnityEngine;
 using DorlaVia.DataStructures.MinMax;
 using System.Collections;
 using System;
-using NN;
 using TMPro;
 using strange.extensions.signal.impl;
 

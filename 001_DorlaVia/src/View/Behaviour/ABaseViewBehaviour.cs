@@ -7,7 +7,7 @@ namespace DorlaVia.View.Behaviour
     /// <summary>
     /// Dynamic links are made automatically; Manual links go through LinkViewBehavior.
     /// </summary>
-    public enum ViewBehaviourLinkType { Dynamic, Manual }
+    public enum ViewBehaviourLinkType { Dynamic, Manual, AUTO = Dynamic }
     public enum ViewBehaviourParentType { Immediate, Root }
 
     /// <summary>
@@ -34,5 +34,45 @@ namespace DorlaVia.View.Behaviour
 
         // Useful for testing
         bool IsViewBehaviorLinked(ABaseViewBehaviour viewBehaviour);
+    }
+
+    /// <summary>
+    /// Base of every part of a view that is shown and hidden together with its parent view. It
+    /// keeps its show state and the parent it is linked to, and leaves that parent when destroyed.
+    /// </summary>
+    public abstract class ABaseViewBehaviour : EventBehaviour
+    {
+        /// <summary>
+        /// Undefined until the first show or hide reaches this behaviour.
+        /// </summary>
+        internal ShowState CurrentShowState = ShowState.Undefined;
+
+        /// <summary>
+        /// The parent that linked this behaviour; set and cleared by the parent.
+        /// </summary>
+        internal BaseParentViewBehaviour ParentViewBehaviour;
+
+        public virtual void OnShowView(BaseParentViewBehaviour parentView)
+        {
+            CurrentShowState = ShowState.Shown;
+        }
+
+        public virtual void OnHideView(BaseParentViewBehaviour parentView)
+        {
+            CurrentShowState = ShowState.Hidden;
+        }
+
+        /// <summary>
+        /// Leaves the parent first, so a destroyed behaviour never gets another show or hide.
+        /// </summary>
+        protected override void OnDestroy()
+        {
+            if (ParentViewBehaviour != null)
+            {
+                ParentViewBehaviour.UnlinkViewBehavior(this);
+            }
+
+            base.OnDestroy();
+        }
     }
 }

@@ -9,7 +9,7 @@ namespace DorlaVia.View.Screen
     /// <summary>
     /// When screens marked Preload are loaded; Manual leaves the timing to the caller.
     /// </summary>
-    public enum ScreensPreloadTime { Disabled, OnAwake, OnStart, OnFirstScreenChange, Manual, InLoadingCoroutine }
+    public enum ScreensPreloadTime { Disabled, OnAwake, OnStart, OnFirstScreenChange, Manual, InLoadingCoroutine, Never = Disabled }
 
     public enum ScreenOcclusionMode { NoAction, Hide }
 }

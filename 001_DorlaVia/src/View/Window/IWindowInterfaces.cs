@@ -22,7 +22,8 @@ namespace DorlaVia.View.Window {
     public enum WindowOccludingView {
         Never,
         SinceOpening,
-        SinceOpened
+        SinceOpened,
+        Off = Never
     }
 
     /// <summary>

@@ -22,7 +22,8 @@ namespace DorlaVia.View.Window
             Opening,
             Opened,
             Closing,
-            Pooled
+            Pooled,
+            OPEN = Opened
         }
 
         /// <summary>

@@ -27,7 +27,7 @@ namespace DorlaVia.View.Screen.ScreenTransition
         public strange.extensions.signal.impl.Signal OnTransitionComplete
         {
             // Created on first access, so listeners can subscribe before Initialize runs.
-            get { return _onTransitionCompleteSignal ??= new strange.extensions.signal.impl.Signal(); }
+            get { return _onTransitionCompleteSignal ?? (_onTransitionCompleteSignal = new strange.extensions.signal.impl.Signal()); }
         }
 
         /// <summary>

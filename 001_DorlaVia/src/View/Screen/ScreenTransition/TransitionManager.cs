@@ -236,8 +236,8 @@ namespace DorlaVia.View.Screen.ScreenTransition
 
         private Texture2D getScreenshotTexture(Camera screenCamera)
         {
-            int resWidth = Screen.width; 
-            int resHeight = Screen.height;
+            int resWidth = UnityEngine.Screen.width; 
+            int resHeight = UnityEngine.Screen.height;
             // Each call allocates a new full-screen Texture2D; the caller owns it, and it is never
             // destroyed here.
             RenderTexture rt = new RenderTexture(resWidth, resHeight, 24);

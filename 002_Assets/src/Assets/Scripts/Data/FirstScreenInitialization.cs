@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.MultiplayerSystem;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Core.View.Screen;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Screens.LevelScreen;

@@ -1,11 +1,9 @@
 using System.Reflection;
-using Assets.ExternalAssets.DorlaVia.CampaignSystem.MultiplayerSystem.Utils;
 using Assets.Scripts.Data.AppData;
 using Assets.Scripts.Data.Cards;
 using Assets.Scripts.Data.Hints;
 using Assets.Scripts.Data.Multiplayer;
 using Assets.Scripts.Data.Multiplayer.Clan;
-using Assets.Scripts.Managers;
 using Assets.Scripts.Objects.Chests;
 using DorlaVia.Saving;
 using DorlaVia.Server.Playfab;

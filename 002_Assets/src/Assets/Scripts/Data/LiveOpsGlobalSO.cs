@@ -1,13 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using DorlaVia.Saving;
 using PlayFab.Json;
 using UnityEngine;
-using DorlaVia.Extensions;
 
 namespace Assets.Scripts.Data
 {

@@ -1,12 +1,7 @@
 using System.Collections.Generic;
 using Assets.Scripts.Core.Dough;
-using Assets.Scripts.Core.Singals_Changed_Messages;
-using Assets.Scripts.Core.Signals;
 using Assets.Scripts.Data;
-using Assets.Scripts.Objects.Buttons;
-using Assets.Scripts.Screens.ShopScreen;
 using Assets.Scripts.Utils.Firebase;
-using DorlaVia.Data;
 using DorlaVia.Saving;
 using DorlaVia.Server.Playfab;
 using DorlaVia.Utils;

@@ -37,7 +37,7 @@ namespace Assets.Scripts.Objects
             StartPosition = transform.localPosition;
         }
 
-        [DorlaVia.EditorUtils.EditorAttributes.ShowAsButton]
+        [global::DorlaVia.EditorUtils.EditorAttributes.ShowAsButton]
         public void SetArrow()
         {
             // Reparenting happens only once; afterwards the stored StartPosition is the local

@@ -1,10 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Objects;
 using Assets.Scripts.Windows;
-using DorlaVia.Extensions;
 using DorlaVia.Server.Playfab;
 using DorlaVia.Utils;
 using DorlaVia.View.Window;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.Match;
 using Assets.Scripts.Data.Cards;
-using Assets.Scripts.Data.GlobalData;
+using static Assets.Scripts.Data.GlobalData;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using DorlaVia.Utils;
 using DorlaVia.Server.Playfab;

@@ -14,6 +14,8 @@ namespace Assets.Scripts.Playfab
         TournamentWeekly = 5,
         TournamentMonthly = 6,
 
-        CampaignStars = 7
+        CampaignStars = 7,
+
+        LiveOpsEvent = 8
     }
 }

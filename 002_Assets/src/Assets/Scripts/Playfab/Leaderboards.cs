@@ -29,6 +29,7 @@ namespace Assets.Scripts.Playfab
 			this.TournamentDaily = new Leaderboard("tournament_daily_score", false, 100);
 			this.TournamentWeekly = new Leaderboard("tournament_weekly_score", false, 100);
 			this.TournamentMonthly = new Leaderboard("tournament_monthly_score", false, 100);
+			this.LiveOpsEvent = new LiveOpsLeaderboard();
 			// Only the around-the-player board sets the player's own position and points.
 			this.Player.SignalOnLoaded.AddListener(new Action(this.OnPlayerLeaderboardLoaded));
 			this.LeaderboardByType = new Dictionary<LeaderboardType, Leaderboard>
@@ -60,6 +61,10 @@ namespace Assets.Scripts.Playfab
 				{
 					LeaderboardType.TournamentMonthly,
 					this.TournamentMonthly
+				},
+				{
+					LeaderboardType.LiveOpsEvent,
+					this.LiveOpsEvent
 				},
 				{
 					LeaderboardType.none,
@@ -106,6 +111,8 @@ namespace Assets.Scripts.Playfab
 		public Leaderboard TournamentWeekly;
 
 		public Leaderboard TournamentMonthly;
+
+		public Leaderboard LiveOpsEvent;
 
 		private Dictionary<LeaderboardType, Leaderboard> LeaderboardByType;
 	}

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Assets.Scripts.Playfab.Data;
 using Assets.Scripts.Screens.LiveOps;
-using DorlaVia.Extensions;
 using DorlaVia.Server;
 using DorlaVia.Server.Playfab;
 using DorlaVia.Utils;

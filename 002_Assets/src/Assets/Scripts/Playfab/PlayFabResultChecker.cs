@@ -7,10 +7,7 @@ using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Playfab;
 using Assets.Scripts.Playfab.Data;
 using Assets.Scripts.Utils.Firebase;
-using Assets.Scripts.BossMatchManager;
-using DorlaVia.CampaignSystem;
 using DorlaVia.Server.Playfab;
-using DorlaVia.Server.Playfab.Data;
 using DorlaVia.Utils;
 using DorlaVia.View.Window;
 using DorlaVia.Saving;
@@ -18,23 +15,20 @@ using Assets.Scripts.Core.Dough;
 using UnityEngine;
 using PlayFab.Json;
 using Assets.Scripts.Windows;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Core.View.Screen;
 using Assets.Scripts.Screens.TournamentScreen;
 using Assets.Scripts.Objects;
 using System.Linq;
 using Assets.Scripts.Data.Multiplayer;
-using Assets.Scripts.Utils.Localization;
 using DorlaVia.View;
-using Assets.Scripts.GameUI;
 using Assets.Scripts.Utils;
-using Assets.Scripts.Misc;
 using JO = PlayFab.Json.JsonObject;
 using Assets.Scripts.Objects.Chests;
 
 namespace Assets.Scripts.Playfab
 {
-	public class PlayFabResultChecker : MonoBehaviour
+	public class PlayFabResultChecker : PlayfabController
 	{
 		public object SubscriptionManager { get; private set; }
 

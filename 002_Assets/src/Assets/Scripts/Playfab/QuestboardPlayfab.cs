@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Code.FTUE;
 using DorlaVia.Server.Playfab;
 using DorlaVia.Utils;
 using PlayFab;

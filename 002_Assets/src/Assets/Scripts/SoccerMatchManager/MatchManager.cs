@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.MultiplayerSystem;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Core.Graphic;
 using Assets.Scripts.Data;
 using Assets.Scripts.Graphic.LeveledCards;

@@ -8,7 +8,7 @@ using Assets.ExternalAssets.DorlaVia.CampaignSystem.SoccerSystem;
 using Assets.Scripts.Data.Campaign;
 using Assets.Scripts.Data.Cards;
 using Assets.Scripts.Data.ConditionalReward;
-using Assets.Scripts.Data.GlobalData;
+using static Assets.Scripts.Data.GlobalData;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Screens.LevelScreen;

@@ -1,6 +1,4 @@
 using System;
-using Assets.Scripts.Book.Data;
-using Assets.Scripts.Core.Data;
 using Assets.Scripts.Core.Utils;
 using Assets.Scripts.Data;
 using Assets.Scripts.Graphic;
@@ -8,7 +6,6 @@ using Assets.Scripts.Objects.Chests;
 using Assets.Scripts.Playfab.Data;
 using Assets.Scripts.Utils.Firebase;
 using Assets.Scripts.Windows;
-using DorlaVia.Analytics.Firebase;
 using DorlaVia.Server.Playfab;
 using DorlaVia.Timer;
 using DorlaVia.Utils;

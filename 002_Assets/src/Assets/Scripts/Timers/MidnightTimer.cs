@@ -27,7 +27,7 @@ namespace Assets.Scripts.Timers
 
 		public override void UpdateTime()
 		{
-			RemainingTimeText.text = DorlaVia.Utils.Singleton<TimerManager>.Instance.tm.GetTimerExpirationDurationFormat(CurrentTimerInfo);
+			RemainingTimeText.text = global::DorlaVia.Utils.Singleton<TimerManager>.Instance.tm.GetTimerExpirationDurationFormat(CurrentTimerInfo);
 		}
 	}
 }

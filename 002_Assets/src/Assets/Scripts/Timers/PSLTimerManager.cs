@@ -11,6 +11,6 @@ namespace Assets.Scripts.Timers
 		/// Null when no TimerManager singleton exists; casts it to PSLTimerManager, so the
 		/// registered manager must be of that type.
 		/// </summary>
-		public static ServerSpecialOfferTimers ServerSpecialOfferTimersRef => (!(DorlaVia.Utils.Singleton<TimerManager>.Instance != null)) ? null : ((PSLTimerManager)DorlaVia.Utils.Singleton<TimerManager>.Instance).ServerSpecialOfferTimers;
+		public static ServerSpecialOfferTimers ServerSpecialOfferTimersRef => (!(global::DorlaVia.Utils.Singleton<TimerManager>.Instance != null)) ? null : ((PSLTimerManager)global::DorlaVia.Utils.Singleton<TimerManager>.Instance).ServerSpecialOfferTimers;
 	}
 }

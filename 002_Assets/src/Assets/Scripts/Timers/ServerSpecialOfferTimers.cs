@@ -108,7 +108,7 @@ namespace Assets.Scripts.Timers
 			{
 				// The offer is removed by the ID the timer was started with, then the slot is
 				// freed for the next offer.
-				DorlaVia.Utils.Singleton<ServerSpecialOfferManager>.Instance.RemoveSpecialOfferFromList(Timer1.TimerParam);
+				global::DorlaVia.Utils.Singleton<ServerSpecialOfferManager>.Instance.RemoveSpecialOfferFromList(Timer1.TimerParam);
 				Timer1.SignalOnTimerStateChange.RemoveListener(OnTimer1StateChange);
 				_timer1Running = false;
 			}
@@ -118,7 +118,7 @@ namespace Assets.Scripts.Timers
 		{
 			if (newState == TimerController.TimerState.Expired && !_starting)
 			{
-				DorlaVia.Utils.Singleton<ServerSpecialOfferManager>.Instance.RemoveSpecialOfferFromList(Timer2.TimerParam);
+				global::DorlaVia.Utils.Singleton<ServerSpecialOfferManager>.Instance.RemoveSpecialOfferFromList(Timer2.TimerParam);
 				Timer2.SignalOnTimerStateChange.RemoveListener(OnTimer2StateChange);
 				_timer2Running = false;
 			}

@@ -1,6 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 
 namespace Assets.Scripts.Utils
 {

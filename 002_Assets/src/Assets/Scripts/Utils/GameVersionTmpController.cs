@@ -1,6 +1,6 @@
 using TMPro;
 using UnityEngine;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 
 namespace Assets.Scripts.Utils
 {

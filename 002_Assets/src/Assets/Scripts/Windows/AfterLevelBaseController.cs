@@ -1,4 +1,4 @@
-using Assets.Scripts.Data.GlobalData;
+using static Assets.Scripts.Data.GlobalData;
 using Assets.Scripts.SoccerMatchManager;
 using DorlaVia.Adverts;
 using DorlaVia.Utils;

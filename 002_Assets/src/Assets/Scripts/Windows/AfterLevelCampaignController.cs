@@ -6,7 +6,7 @@ using Assets.ExternalAssets.DorlaVia.CampaignSystem.Season;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.SoccerSystem;
 using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Core.Dough.Rewarding;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Core.Graphic;
 using Assets.Scripts.Core.View.Screen;
 using Assets.Scripts.Data;

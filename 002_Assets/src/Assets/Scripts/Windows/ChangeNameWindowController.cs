@@ -1,5 +1,5 @@
 using Assets.Scripts.Audio;
-using Assets.Scripts.Data.GlobalData;
+using static Assets.Scripts.Data.GlobalData;
 using Assets.Scripts.Utils.Firebase;
 using Assets.Scripts.Windows.Extensions;
 using DorlaVia.Server.Playfab;

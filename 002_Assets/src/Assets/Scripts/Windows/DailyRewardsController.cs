@@ -4,7 +4,7 @@ namespace Assets.Scripts.Windows
     using System.Collections.Generic;
     using UnityEngine;
     using DorlaVia.Utils;
-    using Assets.Scripts.Core.Game;
+    using static Assets.Scripts.Core.Game;
     using Assets.Scripts.Data;
     using DorlaVia.ExtensionMethods;
     using Assets.Scripts.Graphic.Rewards;

@@ -21,7 +21,7 @@ using Assets.ExternalAssets.DorlaVia.CampaignSystem.Season;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.MultiplayerSystem;
 using Assets.Scripts.Data.LeveledCards;
 using Assets.Scripts.Utils.Firebase;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using static Assets.Scripts.Utils.Firebase.FirebaseManager;
 using Assets.Scripts.Graphic.Navigation;
 using Assets.Scripts.Core.Dough.PurchaseDefinitions;

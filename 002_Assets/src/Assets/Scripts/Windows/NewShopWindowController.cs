@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Core.Dough.Rewarding;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Offers;
 using Assets.Scripts.Graphic.Buttons;

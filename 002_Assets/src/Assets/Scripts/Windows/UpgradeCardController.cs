@@ -1,7 +1,7 @@
 using System.Collections;
 using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Core.Dough.View;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Data;
 using Assets.Scripts.Graphic.LeveledCards;
 using Assets.Scripts.Objects;

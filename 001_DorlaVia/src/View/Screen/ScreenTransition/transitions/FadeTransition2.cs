@@ -101,7 +101,7 @@ namespace DorlaVia.View.Screen.ScreenTransition.transitions
         {
             var h = 5f;
             // At a 1080x1920 screen, h = 5 gives w of about 2.81.
-            var w = h * ((float)Screen.width / (float)Screen.height);
+            var w = h * ((float)UnityEngine.Screen.width / (float)UnityEngine.Screen.height);
 
             var m = new Mesh
             {

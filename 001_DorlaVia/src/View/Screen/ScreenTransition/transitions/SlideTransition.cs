@@ -48,7 +48,7 @@ namespace DorlaVia.View.Screen.ScreenTransition.transitions
             {
                 // The scale makes the sprite height fixed: with pixels-per-unit 100 the snapshot
                 // is 7.2 units tall, matching orthographic size 3.6.
-                float multiplier = 720f / Screen.height;
+                float multiplier = 720f / UnityEngine.Screen.height;
                 _slide1.transform.localScale = new Vector3(multiplier, multiplier);
                 base.ScreenShot1 = value;
             }
@@ -58,7 +58,7 @@ namespace DorlaVia.View.Screen.ScreenTransition.transitions
         {
             set
             {
-                float multiplier = 720f / Screen.height;
+                float multiplier = 720f / UnityEngine.Screen.height;
                 _slide2.transform.localScale = new Vector3(multiplier, multiplier);
                 base.ScreenShot2 = value;
             }

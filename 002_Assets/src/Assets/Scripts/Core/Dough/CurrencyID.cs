@@ -36,5 +36,15 @@ namespace Assets.Scripts.Core.Dough
 
         Brick = 21,
         Energy = 22,
+        EventTicket = 23,
+
+        None = Undefined,
+        NONE = Undefined,
+
+        // Names of the chest ranges in daily rewards: the player boxes and the briefcases.
+        E = PlayerBox1,
+        G = PlayerBox5,
+        ChestSilver = BrfCsBasic,
+        ChestDiamond = BrfCsLegendary,
     }
 }

@@ -73,6 +73,7 @@ namespace Assets.Scripts.Core.Dough
                 _enumToStringArray[20] = "Wing3";
                 _enumToStringArray[21] = "Brick";
                 _enumToStringArray[22] = "Energy";
+                _enumToStringArray[23] = "EventTicket";
             }
             return _enumToStringArray;
         }
@@ -83,7 +84,7 @@ namespace Assets.Scripts.Core.Dough
             {
                 _stringToEnumDictionary = new Dictionary<string, CurrencyID>();
                 string[] enumToStringArray = GetEnumToStringArray();
-                int[] array = Enum.GetValues(typeof(CurrencyID)).Cast<int>().ToArray();
+                int[] array = Enum.GetValues(typeof(CurrencyID)).Cast<int>().Distinct().ToArray();
                 foreach (int num in array)
                 {
                     // Add throws on duplicates, so two members must never share a code. Every code

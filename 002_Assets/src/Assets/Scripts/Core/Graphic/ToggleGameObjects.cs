@@ -3,7 +3,7 @@ using UnityEngine;
 
 namespace Assets.Scripts.Core.Graphic
 {
-  public class ToggleGameObjects : AToggleable
+  public class ToggleGameObject : AToggleable
   {
     public bool DefaultState = true;
     public bool SetOnStart = false;

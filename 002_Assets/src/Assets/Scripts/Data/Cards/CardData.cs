@@ -1,6 +1,5 @@
 using System.Linq;
 using Assets.Scripts.Mobile.PlayfabUtils;
-using Assets.Scripts.Objects.Cards.Promo;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using PlayFab.GroupsModels;
@@ -44,7 +43,10 @@ namespace Assets.Scripts.Data.Cards
 
 		public static CardData GetCachedCardData(CardID cardID)
 		{
-			_cachedCardData ??= new Dictionary<CardID, CardData>();
+			if (_cachedCardData == null)
+			{
+				_cachedCardData = new Dictionary<CardID, CardData>();
+			}
 			CardData outVal;
 			if (_cachedCardData.ContainsKey(cardID))
 			{

@@ -10,15 +10,6 @@ using Random = System.Random;
 
 namespace Assets.Scripts.Data.ConditionalReward
 {
-    /// <summary>
-    /// A reward node that may add currency or cards to shared result lists.
-    /// </summary>
-    public interface IConditionalReward
-    {
-        void GenerateRewards(ref List<CurrencyAmount> currencyAmounts, ref List<CardAmount> cardAmounts, bool useProbability = true);
-        float Probability { get; set; }
-    }
-
     [Serializable]
     public abstract class AConditionalReward : IConditionalReward
     {

@@ -1,7 +1,7 @@
 #region
 
 using Assets.Scripts.Core.Dough.View;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Data;
 using Assets.Scripts.Objects;
 using Assets.Scripts.Windows;

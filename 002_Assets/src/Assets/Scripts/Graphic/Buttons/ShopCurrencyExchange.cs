@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Core.Dough.View;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Data;
 using Assets.Scripts.Utils.Firebase;
 using DorlaVia.Server.Playfab;

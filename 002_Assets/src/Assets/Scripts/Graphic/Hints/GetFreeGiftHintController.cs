@@ -1,6 +1,6 @@
 using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Data.Cards;
-using Assets.Scripts.Data.GlobalData;
+using static Assets.Scripts.Data.GlobalData;
 using Assets.Scripts.Playfab;
 using Assets.Scripts.Windows;
 

@@ -1,5 +1,5 @@
 using Assets.Scripts.Core.Dough;
-using Assets.Scripts.Data.GlobalData;
+using static Assets.Scripts.Data.GlobalData;
 using UnityEngine;
 
 namespace Assets.Scripts.Graphic.Hints {

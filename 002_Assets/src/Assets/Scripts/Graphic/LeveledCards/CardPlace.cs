@@ -12,6 +12,9 @@ namespace Assets.Scripts.Graphic.LeveledCards
         /// <summary>
         /// Default is last at 5, so an unset field reads Album, not Default.
         /// </summary>
-        Default
+        Default,
+
+        None = Default,
+        Deck = Album
     }
 }

@@ -29,7 +29,8 @@ namespace Assets.Scripts.Graphic.LeveledCards
         Taunt,
         Poison,
         Stun,
-        Health
+        Health,
+        Attack
     }
 
 }

@@ -1,4 +1,4 @@
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Core.View.Screen;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Offers;

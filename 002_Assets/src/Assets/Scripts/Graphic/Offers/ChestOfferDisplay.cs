@@ -1,11 +1,11 @@
 using System;
 using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Core.Dough.View;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Offers;
 using Assets.Scripts.Objects.Chests;
-using Assets.Scripts.Playfab.ServerSpecialOfferManager;
+using static Assets.Scripts.Playfab.ServerSpecialOfferManager;
 using Assets.Scripts.Timers;
 using Assets.Scripts.Windows;
 using I2.Loc;

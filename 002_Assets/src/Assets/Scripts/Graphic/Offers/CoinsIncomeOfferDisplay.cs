@@ -1,6 +1,6 @@
 using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Core.Dough.View;
-using Assets.Scripts.Playfab.ServerSpecialOfferManager;
+using static Assets.Scripts.Playfab.ServerSpecialOfferManager;
 using I2.Loc;
 using DorlaVia.I2Utils;
 using UnityEngine;

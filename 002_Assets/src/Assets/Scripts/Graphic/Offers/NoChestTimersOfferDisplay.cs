@@ -3,7 +3,7 @@ using Assets.Scripts.Core.Dough.View;
 using DorlaVia.I2Utils;
 using DorlaVia.Utils;
 
-using Assets.Scripts.Playfab.ServerSpecialOfferManager;
+using static Assets.Scripts.Playfab.ServerSpecialOfferManager;
 using I2.Loc;
 
 using Assets.Scripts.Data;

@@ -1,7 +1,7 @@
 using System;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Offers;
-using Assets.Scripts.Playfab.ServerSpecialOfferManager;
+using static Assets.Scripts.Playfab.ServerSpecialOfferManager;
 using Assets.Scripts.Windows;
 using DorlaVia.Timer;
 using DorlaVia.Utils;

@@ -1,6 +1,6 @@
 using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Core.Dough.View;
-using Assets.Scripts.Data.GlobalData;
+using static Assets.Scripts.Data.GlobalData;
 using UnityEngine;
 
 namespace Assets.Scripts.Graphic.Rewards

@@ -1,8 +1,8 @@
 using System;
 using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Core.Dough.View;
-using Assets.Scripts.Core.Game;
-using Assets.Scripts.Data.GlobalData;
+using static Assets.Scripts.Core.Game;
+using static Assets.Scripts.Data.GlobalData;
 using Assets.Scripts.Data.User;
 using TMPro;
 using UnityEngine;

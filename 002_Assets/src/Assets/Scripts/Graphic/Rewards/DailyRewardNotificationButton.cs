@@ -1,5 +1,5 @@
 using DorlaVia.Utils;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using DorlaVia.View.Window;
 using TMPro;
 using UnityEngine;

@@ -2,7 +2,7 @@ using Facebook.Unity;
 using DorlaVia.EditorUtils.EditorAttributes;
 using UnityEngine;
 using UnityEngine.Events;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using strange.extensions.signal.impl;
 using System.Collections.Generic;
 using System;

@@ -1,6 +1,6 @@
 using Assets.Scripts.Data;
 using Assets.Scripts.Core.Dough;
-using Assets.Scripts.Data.GlobalData;
+using static Assets.Scripts.Data.GlobalData;
 
 using DorlaVia.Purchasing;
 using DorlaVia.Server.Playfab;

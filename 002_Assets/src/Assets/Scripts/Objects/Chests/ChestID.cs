@@ -18,6 +18,10 @@ namespace Assets.Scripts.Objects.Chests
         PlayerBoxRare,
         PlayerBoxEpic,
         Legendary,
-        Epic
+        Epic,
+        FortunateDrawBox,
+
+        None = Undefined,
+        UndefinedID = Undefined
     }
 }

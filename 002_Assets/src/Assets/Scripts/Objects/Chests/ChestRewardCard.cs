@@ -1,4 +1,3 @@
-using Assets.DorlaVia_TranslationSystem.Scripts;
 using I2.Loc;
 using DorlaVia.I2Utils;
 using TMPro;

@@ -1,6 +1,5 @@
 using System;
 using Assets.Scripts.Playfab.Data;
-using delegates;
 using Newtonsoft.Json;
 using strange.extensions.signal.impl;
 using UnityEngine;

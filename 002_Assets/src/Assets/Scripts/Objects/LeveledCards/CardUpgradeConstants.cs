@@ -8,9 +8,9 @@ namespace Assets.Scripts.Objects.LeveledCards
     using System.Collections.Generic;
     using Assets.Scripts.Objects.LeveledCards.Presets;
     using Data.Cards;
-    using DorlaVia.Server;
-    using DorlaVia.Server.Playfab;
-    using DorlaVia.Utils;
+    using global::DorlaVia.Server;
+    using global::DorlaVia.Server.Playfab;
+    using global::DorlaVia.Utils;
     using UnityEngine;
 
     /// <summary>

@@ -5,8 +5,8 @@ namespace Assets.Scripts.Objects.LeveledCards
     using Assets.Scripts.Data.Cards;
     using Assets.Scripts.Objects.LeveledCards.Presets;
     using Assets.Scripts.Playfab;
-    using DorlaVia.Server.Playfab;
-    using DorlaVia.Utils;
+    using global::DorlaVia.Server.Playfab;
+    using global::DorlaVia.Utils;
     using UnityEngine;
 
     /// <summary>

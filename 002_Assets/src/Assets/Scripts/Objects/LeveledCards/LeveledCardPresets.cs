@@ -6,8 +6,6 @@ using System.Text;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Cards;
 using Assets.Scripts.Graphic.LeveledCards;
-using Assets.Scripts.Graphic.SpecialAbility;
-using Assets.Scripts.Managers;
 using Assets.Scripts.Objects.Ability;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Objects.SpecialAbility;
@@ -354,7 +352,7 @@ namespace Assets.Scripts.Objects.LeveledCards
 			var ability = card.GetSpecialAbility(0);
 			if (ability != null && level >= ability.AviableFromlevel)
 			{
-				var spabil = new SpecialAbility(card, level, ability);
+				var spabil = new SpecialAbility.SpecialAbility(card, level, ability);
 				if (spabil != null)
 				{
 					// The ability bonuses are added before the product, so they scale with the

@@ -31,7 +31,6 @@ using Assets.Scripts.Core.Utils.Strange.Platform.Services.WebServices;
 using strange.extensions.signal.impl;
 using Assets.Scripts.Core.View;
 using DorlaVia.ExtensionMethods;
-using Quests;
 using Assets.Scripts.Core.View.Window.Slots2;
 
 namespace Assets.Scripts.Objects.Player

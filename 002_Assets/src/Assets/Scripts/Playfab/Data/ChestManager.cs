@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Assets.Scripts.Data;
 using Assets.Scripts.Objects.Chests;
-using Assets.Scripts.Objects.Tournaments;
-using Assets.Scripts.Screens.Other;
 using DorlaVia.Timer;
 using DorlaVia.Utils;
 

@@ -38,7 +38,7 @@ namespace Assets.Scripts.Playfab.Data
             _bCountries = countries;
         }
 
-        public string StatisticName { get; private set; }
+        public string StatisticName { get; protected set; }
 
         public int MaxEntries { get; private set; }
 
@@ -57,9 +57,9 @@ namespace Assets.Scripts.Playfab.Data
             get { return Entries != null && Age < TimeSpan.FromMinutes(5); }
         }
 
-        public bool IsLoading { get; private set; }
+        public bool IsLoading { get; protected set; }
 
-        public bool IsLoadingOwnPosition { get; private set; }
+        public bool IsLoadingOwnPosition { get; protected set; }
 
         public DateTime? NextReset { get; private set; }
 
@@ -80,7 +80,7 @@ namespace Assets.Scripts.Playfab.Data
         public PlayerLeaderboardEntry OwnEntry
         {
             get { return _ownEntry; }
-            private set { _ownEntry = value; }
+            protected set { _ownEntry = value; }
         }
 
 
@@ -88,7 +88,7 @@ namespace Assets.Scripts.Playfab.Data
         /// <summary>
         /// Only the success handlers in this class clear IsLoading.
         /// </summary>
-        public void UpdateFromServer()
+        public virtual void UpdateFromServer()
         {
             IsLoading = true;
             if (_bCountries)
@@ -141,7 +141,7 @@ namespace Assets.Scripts.Playfab.Data
             }
         }
 
-        private void OnPlayerPositionLoaded(GetLeaderboardAroundPlayerResult result)
+        protected virtual void OnPlayerPositionLoaded(GetLeaderboardAroundPlayerResult result)
         {
             // An empty result returns early: IsLoadingOwnPosition stays true and the own-position
             // signal is not sent.
@@ -164,6 +164,14 @@ namespace Assets.Scripts.Playfab.Data
             _signalOnOwnPositionRefreshed.Dispatch();
         }
 
+        /// <summary>
+        /// The id of the timer that counts down to the board's reset.
+        /// </summary>
+        public virtual string GetResetTimerID()
+        {
+            return StatisticName;
+        }
+
         private void GetLeaderboard()
         {
             var request = new GetLeaderboardRequest
@@ -175,7 +183,7 @@ namespace Assets.Scripts.Playfab.Data
             PlayFabClientAPI.GetLeaderboard(request, OnGetLeaderboardSuccess, Singleton<PlayfabManager>.Instance.OnApiError);
         }
 
-        private void OnGetLeaderboardSuccess(GetLeaderboardResult result)
+        protected void OnGetLeaderboardSuccess(GetLeaderboardResult result)
         {
             OnLoaded(result.Leaderboard, result.NextReset, result.Version);
         }

@@ -13,6 +13,6 @@ namespace Assets.Scripts.Playfab.Data
     public StatsType StatID;
     public Sprite Image;
     public Sprite Background;
-    public DorlaVia.I2Utils.I2TermSelector RaceBonusTerm;
+    public global::DorlaVia.I2Utils.I2TermSelector RaceBonusTerm;
   }
 }

@@ -1,7 +1,7 @@
 #region
 
 using System;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Core.Models;
 using Assets.Scripts.Core.View.Screen;
 using Assets.Scripts.Data;

@@ -274,7 +274,7 @@ namespace Assets.Scripts.Screens.LevelScreen
 			}
 		}
 		
-		 private GameObject SetBubblePosition(GameObject bubbleParent, I2Utils.I2TermSelector term, float offsetMulti)
+		 private GameObject SetBubblePosition(GameObject bubbleParent, global::DorlaVia.I2Utils.I2TermSelector term, float offsetMulti)
 		{
 			GameObject hintBubble = Instantiate(HintBubblePrefab);
 			hintBubble.transform.SetParent(bubbleParent.transform);

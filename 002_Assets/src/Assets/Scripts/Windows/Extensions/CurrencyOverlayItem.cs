@@ -1,7 +1,7 @@
 using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Core.Dough.AdapterInterfaces;
 using Assets.Scripts.Core.Dough.View;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Screens.MainScreen;
 using Assets.Scripts.SoccerMatchManager;
 using DorlaVia.Utils;

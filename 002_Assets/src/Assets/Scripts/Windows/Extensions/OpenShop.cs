@@ -1,7 +1,7 @@
 using DorlaVia.Utils;
 using DorlaVia.Timer;
 using Assets.Scripts.Timers;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using DorlaVia.View.Window;
 using UnityEngine;
 using UnityEngine.UI;

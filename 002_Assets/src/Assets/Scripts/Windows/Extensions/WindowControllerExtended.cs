@@ -1,5 +1,5 @@
 using Assets.Scripts.Core.Dough;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using DorlaVia.View.Window;
 using UnityEngine;
 

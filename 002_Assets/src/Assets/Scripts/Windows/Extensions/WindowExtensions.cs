@@ -4,7 +4,7 @@ using Assets.Scripts.Graphic.Buttons;
 using Assets.Scripts.Graphic.Navigation;
 using DorlaVia.Utils;
 using System.Collections.Generic;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using DorlaVia.View.Window;
 using UnityEngine;
 

@@ -1,6 +1,6 @@
 using Assets.Scripts.Core.Dough.AdapterInterfaces;
 using Assets.Scripts.Core.Dough;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Core.View.Screen;
 using Assets.Scripts.Screens.MainScreen;
 using Assets.Scripts.SoccerMatchManager;

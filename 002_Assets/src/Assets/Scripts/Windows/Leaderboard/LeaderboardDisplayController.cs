@@ -3,7 +3,6 @@ using Assets.Scripts.Playfab.Data;
 using Assets.Scripts.UI;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.Data;
-using Framework.Helpers;
 using I2.Loc;
 using DorlaVia.I2Utils;
 using DorlaVia.Server.Playfab;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Data;
 using Assets.Scripts.Graphic.Navigation;
 using Assets.Scripts.Screens.AlbumScreen;

@@ -2,7 +2,7 @@ using System;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.ChangeType;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.IDs;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.UnlockRequirement;
-using Assets.Scripts.Data.GlobalData;
+using static Assets.Scripts.Data.GlobalData;
 using UnityEngine;
 using strange.extensions.signal.impl;
 

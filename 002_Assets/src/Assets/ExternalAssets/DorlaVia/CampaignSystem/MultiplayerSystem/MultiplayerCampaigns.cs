@@ -6,7 +6,7 @@ using System.Linq;
 using Assets.Scripts.Data;
 using Assets.Scripts.Objects.Powerups.Effects;
 using Assets.Scripts.Core.View.Screen;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Screens.LevelScreen;
 using Assets.Scripts.SoccerMatchManager;
 using Assets.Scripts.Objects.LevelObjects;

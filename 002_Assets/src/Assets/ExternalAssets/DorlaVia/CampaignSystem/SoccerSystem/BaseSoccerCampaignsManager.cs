@@ -1,7 +1,7 @@
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.Season;
 using UnityEngine;
 using DorlaVia.Server.Playfab;
-using Assets.Scripts.Core.Game;
+using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Data;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.SoccerMatchManager;

@@ -5,7 +5,7 @@ using Assets.ExternalAssets.DorlaVia.CampaignSystem.IDs;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.Season;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.ChangeType;
 using DorlaVia.Utils;
-using Assets.Scripts.Data.GlobalData;
+using static Assets.Scripts.Data.GlobalData;
 
 namespace Assets.ExternalAssets.DorlaVia.CampaignSystem.UnlockRequirement
 {

@@ -1,5 +1,5 @@
 using Assets.Scripts.Core.View.Screen;
-using Assets.Scripts.Data.GlobalData;
+using static Assets.Scripts.Data.GlobalData;
 using Assets.Scripts.Mobile;
 using DorlaVia.I2Utils;
 using TMPro;

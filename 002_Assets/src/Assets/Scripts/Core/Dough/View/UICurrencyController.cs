@@ -1,8 +1,7 @@
 using UnityEngine;
 using TMPro;
-using DorlaVia.Interfaces;
 using DorlaVia.View.Window;
-using Assets.Scripts.Data.GlobalData;
+using static Assets.Scripts.Data.GlobalData;
 using Assets.Scripts.Mobile;
 
 namespace Assets.Scripts.Core.Dough.View

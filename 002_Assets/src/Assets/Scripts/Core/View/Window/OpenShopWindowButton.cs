@@ -1,5 +1,5 @@
 using Assets.Scripts.Windows;
-using Game;
+using static Assets.Scripts.Core.Game;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -41,7 +41,7 @@ namespace Assets.Scripts.Core.View.Window
             // anew.
             if (InShop && _shopWindow != null)
             {
-                _shopWindow.SelectTab(TabToOpen);
+                _shopWindow.SelectTab(TabToOpen, true);
             }
             else
             {

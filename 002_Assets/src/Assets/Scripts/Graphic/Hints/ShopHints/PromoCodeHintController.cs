@@ -1,4 +1,4 @@
-using Assets.Scripts.Data.GlobalData;
+using static Assets.Scripts.Data.GlobalData;
 using DorlaVia.View.Window;
 using UnityEngine;
 

@@ -1,5 +1,5 @@
 namespace Assets.Scripts.Graphic.Hints.ShopHints {
-    using Assets.Scripts.Data.GlobalData;
+    using static Assets.Scripts.Data.GlobalData;
     using Assets.Scripts.Data.Offers;
     using DorlaVia.Utils;
     using UnityEngine;

@@ -165,6 +165,10 @@ namespace Assets.Scripts.Objects.LeveledCards.Presets
         /// <summary>
         /// This is the last ID, 100; adding new cards after it keeps existing values unchanged.
         /// </summary>
-        Cavalery_4
+        Cavalery_4,
+
+        None = Undefined,
+        NONE = Undefined,
+        kNone = Undefined
     }
 }

@@ -3,14 +3,14 @@ using UnityEngine;
 
 namespace Assets.Scripts.Objects.LeveledCards.Presets
 {
-	public class CardIDUtils
+	public static class CardIDUtils
 	{
 		public static string Default = "Priest_0";
 		public static string DefaultSecond = "Berserker_0";
 		public static string DefaultTutorial = "Priest_0";
 
 
-		public static string ToStringID(CardID cardEnumId)
+		public static string ToStringID(this CardID cardEnumId)
 		{
 			return cardEnumId.ToString();
 		}

@@ -1,4 +1,4 @@
-using Assets.Scripts.Data.GlobalData;
+using static Assets.Scripts.Data.GlobalData;
 using Assets.Scripts.Data.Multiplayer;
 using DorlaVia.Server.Playfab;
 using DorlaVia.Utils;

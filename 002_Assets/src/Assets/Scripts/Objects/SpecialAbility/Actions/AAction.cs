@@ -1,4 +1,3 @@
-using Assets.Scripts.Core.Graphic.Effect;
 using Assets.Scripts.Graphic.LeveledCards;
 using Assets.Scripts.Graphic.Player;
 using Assets.Scripts.Objects.LeveledCards;

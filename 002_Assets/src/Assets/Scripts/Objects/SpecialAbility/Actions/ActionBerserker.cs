@@ -4,7 +4,6 @@ using Assets.Scripts.Objects.SpecialAbility.Actions;
 using PlayFab.Json;
 using Assets.Scripts.Graphic;
 using System;
-using Assets.Scripts.Managers;
 using UnityEngine;
 
 namespace Assets.Scripts.Objects.SpecialAbility.Actions

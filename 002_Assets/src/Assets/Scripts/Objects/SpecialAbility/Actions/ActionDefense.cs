@@ -3,6 +3,7 @@ using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.SpecialAbility.Actions;
 using PlayFab.Json;
 using Assets.Scripts.Graphic;
+using UnityEngine;
 
 namespace Assets.Scripts.Objects.SpecialAbility.Actions
 {

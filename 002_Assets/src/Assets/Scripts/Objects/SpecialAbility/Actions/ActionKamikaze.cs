@@ -47,7 +47,7 @@ namespace Assets.Scripts.Objects.SpecialAbility.Actions
             if (parentAbility == null)
                 return false;
 
-            _targets = parentAbility.PlayerTeam.GetAllAffected();
+            _targets = parentAbility.PlayerTeam.GetAllAffected(null);
 
             // A null list logs an error and returns false, so no damage is dealt.
             if (_targets != null)

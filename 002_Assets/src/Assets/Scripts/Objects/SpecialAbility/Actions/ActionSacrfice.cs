@@ -37,7 +37,7 @@ namespace Assets.Scripts.Objects.SpecialAbility.Actions
 			if (_targetEnemy == null || _targetFriend == null) return false;
 			
 			UseCastEnemyEffect(_targetEnemy, AbilityEffectType.StatDecrease);
-			UseCastFriendlyEffect(_targetFriend, AbilityEffectType.Heal, friendlyAbilities: false);
+			UseCastFriendlyEffect(_targetFriend, AbilityEffectType.Heal, false);
 					
 			return base.Apply();
 

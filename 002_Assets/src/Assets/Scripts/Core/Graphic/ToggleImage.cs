@@ -1,0 +1,39 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Assets.Scripts.Core.Graphic
+{
+  /// <summary>
+  /// An image that shows OnSprite when on and OffSprite when off.
+  /// </summary>
+  public class ToggleImage : AToggleable
+  {
+    public Image Image;
+    public Sprite OnSprite;
+    public Sprite OffSprite;
+
+    bool _state = false;
+    public bool State
+    {
+      get { return _state; }
+      set { SetState(value); }
+    }
+
+    /// <summary>
+    /// Without an assigned Image the one on this object is used.
+    /// </summary>
+    protected virtual void Awake()
+    {
+      if (Image == null)
+        Image = GetComponent<Image>();
+    }
+
+    public override void SetState(bool state)
+    {
+      if (Image != null)
+        Image.sprite = state ? OnSprite : OffSprite;
+
+      _state = state;
+    }
+  }
+}

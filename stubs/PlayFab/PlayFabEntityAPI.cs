@@ -1,0 +1,283 @@
+// Stand-in for PlayFab.PlayFabEntityAPI (PlayFab SDK, the generation with groups, objects, files
+// and profiles in one entity API): the entity calls that the game makes, answered by the stand-in
+// server (PlayFabServer) on a later frame.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using PlayFab.EntityModels;
+
+namespace PlayFab
+{
+    /// <summary>
+    /// The entity API: group memberships, applications and invitations, entity objects, profiles
+    /// and policies, and entity files.
+    /// </summary>
+    public static class PlayFabEntityAPI
+    {
+        #region Groups
+
+        public static void ListMembership(ListMembershipRequest request, Action<ListMembershipResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        {
+            PlayFabServer.Call("ListMembership", request, resultCallback, errorCallback, customData, () =>
+            {
+                var entityId = PlayerEntity(request.Entity).EntityId;
+                return new ListMembershipResponse
+                {
+                    Groups = PlayFabServer.Groups
+                        .Where(g => g.Members.Any(m => m.Key == entityId))
+                        .Select(g => new GroupWithRoles
+                        {
+                            Group = PlayFabServer.GroupKey(g.Id),
+                            GroupName = g.Name,
+                            ProfileVersion = g.ProfileVersion,
+                            Roles = g.Roles.Where(r => g.Members.Any(m => m.Key == entityId && m.Value == r.RoleId))
+                                .Select(r => new GroupRole { RoleId = r.RoleId, RoleName = r.RoleName }).ToList()
+                        }).ToList()
+                };
+            });
+        }
+
+        public static void ListMembershipOpportunities(ListMembershipOpportunitiesRequest request, Action<ListMembershipOpportunitiesResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        {
+            PlayFabServer.Call("ListMembershipOpportunities", request, resultCallback, errorCallback, customData, () =>
+            {
+                var entityId = PlayerEntity(request.Entity).EntityId;
+                return new ListMembershipOpportunitiesResponse
+                {
+                    Applications = PlayFabServer.Groups.SelectMany(g => g.Applications).Where(a => a.Entity.Key.Id == entityId).Select(PlayFabServer.Copy).ToList(),
+                    Invitations = PlayFabServer.Groups.SelectMany(g => g.Invitations).Where(i => i.InvitedEntity.Key.Id == entityId).Select(PlayFabServer.Copy).ToList()
+                };
+            });
+        }
+
+        public static void ListGroupMembers(ListGroupMembersRequest request, Action<ListGroupMembersResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        {
+            PlayFabServer.Call("ListGroupMembers", request, resultCallback, errorCallback, customData, () =>
+                PlayFabServer.ListGroupMembers(Group(request.Group).Id));
+        }
+
+        public static void ListGroupApplications(ListGroupApplicationsRequest request, Action<ListGroupApplicationsResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        {
+            PlayFabServer.Call("ListGroupApplications", request, resultCallback, errorCallback, customData, () =>
+                new ListGroupApplicationsResponse { Applications = Group(request.Group).Applications.Select(PlayFabServer.Copy).ToList() });
+        }
+
+        public static void ListGroupInvitations(ListGroupInvitationsRequest request, Action<ListGroupInvitationsResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        {
+            PlayFabServer.Call("ListGroupInvitations", request, resultCallback, errorCallback, customData, () =>
+                new ListGroupInvitationsResponse { Invitations = Group(request.Group).Invitations.Select(PlayFabServer.Copy).ToList() });
+        }
+
+        public static void RemoveGroupApplication(RemoveGroupApplicationRequest request, Action<EmptyResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        {
+            PlayFabServer.Call("RemoveGroupApplication", request, resultCallback, errorCallback, customData, () =>
+            {
+                var group = Group(request.Group);
+                if (request.Entity == null || group.Applications.RemoveAll(a => a.Entity.Key.Id == request.Entity.Id) == 0)
+                {
+                    throw new PlayFabServer.Refusal(PlayFabErrorCode.GroupApplicationNotFound, "Group application not found");
+                }
+                return new EmptyResult();
+            });
+        }
+
+        private static ServerGroup Group(EntityKey key)
+        {
+            var group = key == null ? null : PlayFabServer.FindGroup(key.Id);
+            if (group == null)
+            {
+                throw new PlayFabServer.Refusal(PlayFabErrorCode.GroupNotFound, "Group not found");
+            }
+            return group;
+        }
+
+        private static ServerPlayer PlayerEntity(EntityKey key)
+        {
+            var player = key == null ? null : PlayFabServer.PlayerByEntity(key.Id);
+            if (player == null)
+            {
+                throw new PlayFabServer.Refusal(PlayFabErrorCode.ProfileDoesNotExist, "The entity does not exist");
+            }
+            return player;
+        }
+
+        #endregion
+
+        #region Objects, profiles and policies
+
+        public static void GetObjects(GetObjectsRequest request, Action<GetObjectsResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        {
+            PlayFabServer.Call("GetObjects", request, resultCallback, errorCallback, customData, () =>
+            {
+                var profile = PlayFabServer.Profile(request.Entity);
+                return new GetObjectsResponse
+                {
+                    Entity = PlayFabServer.Copy(profile.Key),
+                    ProfileVersion = profile.Version,
+                    Objects = profile.Objects.ToDictionary(o => o.Key, o => new ObjectResult
+                    {
+                        ObjectName = o.Key,
+                        DataObject = request.EscapeObject == true ? null : PlayFabServer.ToJsonValue(o.Value),
+                        EscapedDataObject = request.EscapeObject == true ? Json.JsonWrapper.SerializeObject(o.Value) : null
+                    })
+                };
+            });
+        }
+
+        public static void GetProfile(GetEntityProfileRequest request, Action<GetEntityProfileResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        {
+            PlayFabServer.Call("GetProfile", request, resultCallback, errorCallback, customData, () =>
+            {
+                var profile = PlayFabServer.Profile(request.Entity);
+                return new GetEntityProfileResponse
+                {
+                    Profile = new EntityProfileBody
+                    {
+                        Entity = PlayFabServer.Copy(profile.Key),
+                        EntityChain = PlayFabServer.ProfileId(profile.Key),
+                        VersionNumber = profile.Version,
+                        Permissions = profile.Policy.Select(PlayFabServer.Copy).ToList(),
+                        Files = profile.Files.ToDictionary(f => f.Key, f => new EntityProfileFileMetadata
+                        {
+                            Checksum = f.Value.Checksum,
+                            FileName = f.Key,
+                            LastModified = f.Value.LastModified,
+                            Size = f.Value.Size
+                        })
+                    }
+                };
+            });
+        }
+
+        /// <summary>
+        /// Replaces an entity's access policy with the given statements.
+        /// </summary>
+        public static void SetProfilePolicy(SetEntityProfilePolicyRequest request, Action<SetEntityProfilePolicyResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        {
+            PlayFabServer.Call("SetProfilePolicy", request, resultCallback, errorCallback, customData, () =>
+            {
+                var profile = PlayFabServer.Profile(request.Entity);
+                profile.Policy = (request.Statements ?? new List<EntityPermissionStatement>()).Select(PlayFabServer.Copy).ToList();
+                profile.Version++;
+                return new SetEntityProfilePolicyResponse { Permissions = profile.Policy.Select(PlayFabServer.Copy).ToList() };
+            });
+        }
+
+        public static void GetGlobalPolicy(GetGlobalPolicyRequest request, Action<GetGlobalPolicyResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        {
+            PlayFabServer.Call("GetGlobalPolicy", request, resultCallback, errorCallback, customData, () =>
+                new GetGlobalPolicyResponse { Permissions = PlayFabServer.GlobalPolicy.Select(PlayFabServer.Copy).ToList() });
+        }
+
+        #endregion
+
+        #region Files
+
+        /// <summary>
+        /// An entity's files, each with the URL that serves its current version.
+        /// </summary>
+        public static void GetFiles(GetFilesRequest request, Action<GetFilesResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        {
+            PlayFabServer.Call("GetFiles", request, resultCallback, errorCallback, customData, () =>
+            {
+                var profile = PlayFabServer.Profile(request.Entity);
+                return new GetFilesResponse
+                {
+                    Entity = PlayFabServer.Copy(profile.Key),
+                    ProfileVersion = profile.Version,
+                    Metadata = profile.Files.ToDictionary(f => f.Key, f => PlayFabServer.FileMetadata(f.Key, f.Value))
+                };
+            });
+        }
+
+        /// <summary>
+        /// Opens uploads: refused when the profile changed since the given version, or when one of
+        /// the files has an upload open already.
+        /// </summary>
+        public static void InitiateFileUploads(InitiateFileUploadsRequest request, Action<InitiateFileUploadsResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        {
+            PlayFabServer.Call("InitiateFileUploads", request, resultCallback, errorCallback, customData, () =>
+            {
+                var profile = PlayFabServer.Profile(request.Entity);
+                var fileNames = FileNames(request.FileNames);
+                if (request.ProfileVersion.HasValue && request.ProfileVersion.Value != profile.Version)
+                {
+                    throw new PlayFabServer.Refusal(PlayFabErrorCode.VersionMismatch, "Your file data is not up to date. Retry with the latest data and changelist.");
+                }
+                if (fileNames.Any(profile.PendingUploads.ContainsKey))
+                {
+                    throw new PlayFabServer.Refusal(PlayFabErrorCode.LockedPendingFileUpload, "The file has an upload pending");
+                }
+                return new InitiateFileUploadsResponse
+                {
+                    Entity = PlayFabServer.Copy(profile.Key),
+                    ProfileVersion = profile.Version,
+                    UploadDetails = fileNames.Select(name => new InitiateFileUploadMetadata { FileName = name, UploadUrl = PlayFabServer.OpenUpload(profile, name) }).ToList()
+                };
+            });
+        }
+
+        /// <summary>
+        /// Makes the uploaded files current; a file with no open upload is refused, one whose
+        /// content never arrived fails as the CDN does.
+        /// </summary>
+        public static void FinalizeFileUploads(FinalizeFileUploadsRequest request, Action<FinalizeFileUploadsResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        {
+            PlayFabServer.Call("FinalizeFileUploads", request, resultCallback, errorCallback, customData, () =>
+            {
+                var profile = PlayFabServer.Profile(request.Entity);
+                var fileNames = FileNames(request.FileNames);
+                if (!fileNames.All(profile.PendingUploads.ContainsKey))
+                {
+                    throw new PlayFabServer.Refusal(PlayFabErrorCode.FileNotFound, "No upload pending for the file");
+                }
+                foreach (var name in fileNames)
+                {
+                    if (!PlayFabServer.FinalizeUpload(profile, name))
+                    {
+                        throw new PlayFabServer.Refusal(PlayFabErrorCode.FileNotFoundOnCDN, "The file was not found on the CDN");
+                    }
+                }
+                profile.Version++;
+                return new FinalizeFileUploadsResponse
+                {
+                    Entity = PlayFabServer.Copy(profile.Key),
+                    ProfileVersion = profile.Version,
+                    Metadata = profile.Files.ToDictionary(f => f.Key, f => PlayFabServer.FileMetadata(f.Key, f.Value))
+                };
+            });
+        }
+
+        /// <summary>
+        /// Closes open uploads; a file with none open (finalized already) is refused.
+        /// </summary>
+        public static void AbortFileUploads(AbortFileUploadsRequest request, Action<AbortFileUploadsResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        {
+            PlayFabServer.Call("AbortFileUploads", request, resultCallback, errorCallback, customData, () =>
+            {
+                var profile = PlayFabServer.Profile(request.Entity);
+                var fileNames = FileNames(request.FileNames);
+                if (!fileNames.All(profile.PendingUploads.ContainsKey))
+                {
+                    throw new PlayFabServer.Refusal(PlayFabErrorCode.PendingFileUploadAbort, "Cannot abort the upload because the file upload has been finalized already. Please retry uploading.");
+                }
+                foreach (var name in fileNames)
+                {
+                    PlayFabServer.CloseUpload(profile, name);
+                }
+                return new AbortFileUploadsResponse { Entity = PlayFabServer.Copy(profile.Key), ProfileVersion = profile.Version };
+            });
+        }
+
+        private static List<string> FileNames(List<string> fileNames)
+        {
+            if (fileNames == null || fileNames.Count == 0 || fileNames.Any(string.IsNullOrEmpty))
+            {
+                throw new PlayFabServer.Refusal(PlayFabErrorCode.InvalidParams, "Invalid input parameters");
+            }
+            return fileNames;
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,140 @@
+// Stand-in for PlayFab.PlayFabError and PlayFab.PlayFabErrorCode (PlayFab SDK): the error that an
+// API call hands to its error callback, and the error codes that the game and the stand-in server
+// name.
+using System.Collections.Generic;
+using System.Text;
+
+namespace PlayFab
+{
+    /// <summary>
+    /// An API call's failure: HTTP status, error code and message.
+    /// </summary>
+    public class PlayFabError
+    {
+        public string ApiEndpoint;
+        public int HttpCode;
+        public string HttpStatus;
+        public PlayFabErrorCode Error;
+        public string ErrorMessage;
+        public Dictionary<string, List<string>> ErrorDetails;
+        public object CustomData;
+
+        public string GenerateErrorReport()
+        {
+            var report = new StringBuilder();
+            if (ApiEndpoint != null)
+            {
+                report.Append(ApiEndpoint).Append(": ");
+            }
+            report.Append(ErrorMessage);
+            if (ErrorDetails != null)
+            {
+                foreach (var detail in ErrorDetails)
+                {
+                    foreach (var message in detail.Value)
+                    {
+                        report.Append("\n").Append(detail.Key).Append(": ").Append(message);
+                    }
+                }
+            }
+            return report.ToString();
+        }
+
+        public override string ToString()
+        {
+            return Error + " (" + HttpCode + " " + HttpStatus + "): " + ErrorMessage;
+        }
+    }
+
+    /// <summary>
+    /// PlayFab's error codes, those that the game or the stand-in server names.
+    /// </summary>
+    public enum PlayFabErrorCode
+    {
+        Success = 0,
+        Unknown = 1,
+        ConnectionError = 2,
+        JsonParseError = 3,
+        ServiceUnavailable = 1123,
+        InvalidParams = 1000,
+        AccountNotFound = 1001,
+        FailedByPaymentProvider = 1015,
+        GameNotFound = 1024,
+        BuildNotFound = 1032,
+        InvalidDeveloper = 1035,
+        TitleNotActivated = 1042,
+        ItemNotFound = 1047,
+        ItemNotOwned = 1048,
+        InvalidVirtualCurrency = 1051,
+        NameNotAvailable = 1058,
+        InsufficientFunds = 1059,
+        NoRemainingUses = 1062,
+        BodyTooLarge = 1068,
+        NotAuthenticated = 1074,
+        BuildPackageDoesNotExist = 1085,
+        NotAuthorized = 1089,
+        JavascriptException = 1099,
+        UnableToConnectToDatabase = 1101,
+        InternalServerError = 1110,
+        LockedPendingFileUpload = 1350,
+        PendingFileUploadAbort = 1351,
+        VersionMismatch = 1352,
+
+        // Codes below without a fixed number in this stand-in.
+        AccountAlreadyLinked = 2000,
+        LinkedAccountAlreadyClaimed,
+        AccountNotLinked,
+        WrongVirtualCurrency,
+        WrongPrice,
+        ProfileDoesNotExist,
+        CloudScriptNotFound,
+        CloudScriptAPIRequestError,
+        CloudScriptAPIRequestCountExceeded,
+        CloudScriptExecutionTimeLimitExceeded,
+        CloudScriptFunctionArgumentSizeExceeded,
+        CloudScriptHTTPRequestError,
+        APIClientRequestRateLimitExceeded,
+        APIRequestLimitExceeded,
+        APIRequestsDisabledForTitle,
+        BuildNotAvailable,
+        CatalogNotConfigured,
+        ContainerKeyInvalid,
+        ContentQuotaExceeded,
+        DAULimitExceeded,
+        DatabaseThroughputExceeded,
+        DataLengthExceeded,
+        DataUpdateRateExceeded,
+        EventNotFound,
+        FileNotFoundOnCDN,
+        GameServerBuildCountLimitExceeded,
+        GameServerBuildSizeLimitExceeded,
+        GameServerHostCountLimitExceeded,
+        GuildNotFound,
+        InsufficientGuildRole,
+        InvalidDropTable,
+        InvalidEventField,
+        InvalidEventName,
+        InvalidJSONContent,
+        KeyLengthExceeded,
+        LimitNotAnUpgradeOption,
+        NoWritePermissionsForEvent,
+        OverLimit,
+        PlayerTagCountLimitExceeded,
+        StatisticCountLimitExceeded,
+        StatisticVersionAlreadyIncrementedForScheduledInterval,
+        StatisticVersionIncrementRateExceeded,
+        TitleNewsItemCountLimitExceeded,
+        TooManyKeys,
+        TotalDataSizeExceeded,
+        VersionNotFound,
+        VirtualCurrencyCountLimitExceeded,
+        GroupNotFound,
+        GroupNameNotAvailable,
+        EntityIsAlreadyMember,
+        EntityIsNotMember,
+        GroupApplicationNotFound,
+        GroupInvitationNotFound,
+        RoleDoesNotExist,
+        FileNotFound
+    }
+}
