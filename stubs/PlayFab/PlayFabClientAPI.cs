@@ -243,9 +243,7 @@ namespace PlayFab
             PlayFabServer.Call("GetPlayerStatisticVersions", request, resultCallback, errorCallback, customData, () =>
                 new GetPlayerStatisticVersionsResult
                 {
-                    StatisticVersions = request.StatisticName == null
-                        ? new List<PlayerStatisticVersion>()
-                        : PlayFabServer.StatisticVersions(request.StatisticName).Select(PlayFabServer.Copy).ToList()
+                    StatisticVersions = PlayFabServer.ExistingStatisticVersions(request.StatisticName).Select(PlayFabServer.Copy).ToList()
                 });
         }
 

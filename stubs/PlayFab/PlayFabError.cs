@@ -52,9 +52,7 @@ namespace PlayFab
     public enum PlayFabErrorCode
     {
         Success = 0,
-        Unknown = 1,
         ConnectionError = 2,
-        JsonParseError = 3,
         ServiceUnavailable = 1123,
         InvalidParams = 1000,
         AccountNotFound = 1001,
@@ -64,15 +62,11 @@ namespace PlayFab
         InvalidDeveloper = 1035,
         TitleNotActivated = 1042,
         ItemNotFound = 1047,
-        ItemNotOwned = 1048,
-        InvalidVirtualCurrency = 1051,
         NameNotAvailable = 1058,
         InsufficientFunds = 1059,
-        NoRemainingUses = 1062,
         BodyTooLarge = 1068,
         NotAuthenticated = 1074,
         BuildPackageDoesNotExist = 1085,
-        NotAuthorized = 1089,
         JavascriptException = 1099,
         UnableToConnectToDatabase = 1101,
         InternalServerError = 1110,
@@ -87,7 +81,6 @@ namespace PlayFab
         WrongVirtualCurrency,
         WrongPrice,
         ProfileDoesNotExist,
-        CloudScriptNotFound,
         CloudScriptAPIRequestError,
         CloudScriptAPIRequestCountExceeded,
         CloudScriptExecutionTimeLimitExceeded,
@@ -129,12 +122,7 @@ namespace PlayFab
         VersionNotFound,
         VirtualCurrencyCountLimitExceeded,
         GroupNotFound,
-        GroupNameNotAvailable,
-        EntityIsAlreadyMember,
-        EntityIsNotMember,
         GroupApplicationNotFound,
-        GroupInvitationNotFound,
-        RoleDoesNotExist,
         FileNotFound
     }
 }

@@ -128,13 +128,6 @@ namespace PlayFab
             }
         }
 
-        public static string GetTitleData(string key)
-        {
-            EnsureLoaded();
-            string value;
-            return _titleData.TryGetValue(key, out value) ? value : null;
-        }
-
         /// <summary>
         /// Adds a catalog item, or replaces the one with the same ItemId.
         /// </summary>
@@ -267,11 +260,6 @@ namespace PlayFab
             {
                 player.Inventory.Remove(instance);
             }
-        }
-
-        public static void SetDisplayName(string playFabId, string displayName)
-        {
-            Player(playFabId).DisplayName = displayName;
         }
 
         public static string GetDisplayName(string playFabId)
@@ -668,11 +656,6 @@ namespace PlayFab
             return _players.Find(p => p.EntityId == entityId);
         }
 
-        internal static IEnumerable<ServerPlayer> Players
-        {
-            get { return _players; }
-        }
-
         /// <summary>
         /// Makes a player with the title's starting currencies and items.
         /// </summary>
@@ -775,6 +758,15 @@ namespace PlayFab
                 _statisticVersions[statisticName] = versions;
             }
             return versions;
+        }
+
+        /// <summary>
+        /// A statistic's versions; none for a statistic never written.
+        /// </summary>
+        internal static List<PlayerStatisticVersion> ExistingStatisticVersions(string statisticName)
+        {
+            List<PlayerStatisticVersion> versions;
+            return statisticName != null && _statisticVersions.TryGetValue(statisticName, out versions) ? versions : new List<PlayerStatisticVersion>();
         }
 
         internal static uint CurrentStatisticVersion(string statisticName)
@@ -1012,11 +1004,6 @@ namespace PlayFab
                     }
                 }
             }
-        }
-
-        internal static bool IsCurrency(string currencyCode)
-        {
-            return _initialCurrencies.ContainsKey(currencyCode);
         }
 
         #endregion

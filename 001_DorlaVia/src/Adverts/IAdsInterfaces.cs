@@ -2,7 +2,13 @@ using strange.extensions.signal.impl;
 
 namespace DorlaVia.Adverts
 {
-    public enum BannerSize { Small, Normal, Large };
+    public enum BannerSize { Small, Normal, Large, Standart320X50 = Normal };
+
+    /// <summary>
+    /// Where a banner shows. None is no particular place (the provider's own); All stands for every
+    /// position, as when hiding all banners.
+    /// </summary>
+    public enum BannerPosition { None, All, Top, Bottom }
 
     // Separates ad markers for rewarded videos and interstitials while allowing App to have one video/interstitial manager
     public interface IAdAnalytics

@@ -31,6 +31,8 @@ namespace DorlaVia.Timer
         {
             if (refreshEvent == TimerRefreshEvent.Expired)
             {
+                // Seen now, so it is not handed over again at the next start.
+                timerInfo.Consumed = true;
                 OnConsume(timerInfo);
             }
         }

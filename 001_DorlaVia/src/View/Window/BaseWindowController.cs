@@ -30,6 +30,12 @@ namespace DorlaVia.View.Window
         public bool CloseWindowOnBackPress = true;
 
         /// <summary>
+        /// The window's own time scale: waits measured in window time (real time times this
+        /// scale) run slower with a smaller value and stop at 0.
+        /// </summary>
+        public float WindowTimeScale = 1f;
+
+        /// <summary>
         /// Params: close immediately, result, callback added to the window's closed callbacks. The
         /// window's WindowDetail listens to it and hands the request to the WindowManager.
         /// </summary>

@@ -1,7 +1,7 @@
 using DorlaVia.Adverts.Managers;
 
 namespace Assets.Scripts.Mobile {
-   public class AdsManager : PriorityAdsManager {
+   public class AdsManager : SingleAdsManager {
       private bool _wasMuted; // The variable that prevents from multiple trigers of this bool when many ads calls Mute/Unmute at once
 
       /// <summary>

@@ -29,6 +29,20 @@ namespace Assets.Scripts.Playfab
 
         public static ClanPlayFab Instance;
 
+        /// <summary>
+        /// The codes that the server answers a failed clan creation or join with; 0 is success.
+        /// </summary>
+        public static class ClanCreationError
+        {
+            public const int NoName = 1;
+            public const int UserAlreadyInClan = 2;
+            public const int NameTaken = 3;
+            public const int NoClan = 4;
+            public const int NoUserToJoin = 5;
+            public const int ClanIsFull = 6;
+            public const int InsufficientFunds = 7;
+        }
+
         private readonly Signal<int> _onTryClanCreated = new Signal<int>();
         private readonly Signal _onLoadedDonation = new Signal();
         private readonly Signal _onClanMemebershipLoaded = new Signal();

@@ -256,7 +256,7 @@ namespace Assets.Scripts.Playfab
         /// <summary>
         /// Builds a match with a three-star maximum and an unlock chain keyed on its IDs.
         /// </summary>
-        public static SoccerMatch FromMatchDefCondensed(MatchDefCondensed data, CampaignMatchPresetID matchID, SeasonPresetID seasonID, int totalStars)
+        public static SoccerMatch FromMatchDefCondensed(this MatchDefCondensed data, CampaignMatchPresetID matchID, SeasonPresetID seasonID, int totalStars)
         {
             var mObj = new SoccerMatch();
             mObj.UniqueID = matchID;

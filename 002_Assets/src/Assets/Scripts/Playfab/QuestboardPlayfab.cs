@@ -118,7 +118,7 @@ namespace Assets.Scripts.Playfab
         {
             // If the returned data fails the check against the expected keys, Qboard stays
             // unchanged.
-            if (!ReturnedDataTest(typeof(GetUserDataRequest), result, _playerIds))
+            if (!ReturnedDataTest(typeof(GetUserDataResult), result, _playerIds))
                 return;
 
             ParseQuestData(result.Data["DQuests"].Value);

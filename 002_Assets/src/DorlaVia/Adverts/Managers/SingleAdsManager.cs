@@ -2,8 +2,6 @@
 
 using System.Collections.Generic;
 using UnityEngine;
-using DorlaVia.Adverts.Views;
-using DorlaVia.Adverts.Models;
 
 #endregion
 

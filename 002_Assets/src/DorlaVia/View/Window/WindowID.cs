@@ -83,5 +83,6 @@ namespace DorlaVia.View.Window
         public static string LeaderboardCampaign = nameof(LeaderboardCampaign);
         public static string ClanChat = nameof(ClanChat);
         public static string PromotePlayer = nameof(PromotePlayer);
+        public static string LiveOpsProgress = nameof(LiveOpsProgress);
     }
 }

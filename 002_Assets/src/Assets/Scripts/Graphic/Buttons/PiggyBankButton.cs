@@ -171,7 +171,7 @@ namespace Assets.Scripts.Graphic.Buttons {
             SoundManager.PlaySFX(SoundModel.Instance.ButtonClick);
 
             Singleton<WindowManager>.Instance.OpenWindow(WindowID.PiggyBank,
-                WindowManager.GetParentWindowDetail(gameObject), windowCallback: OnWindowClosedCallback);
+                WindowManager.GetParentWindowDetail(gameObject), onClosedCallback: OnWindowClosedCallback);
             _buttonClicked = true;
 
             // halt countdown if active in AfterLevelWindow

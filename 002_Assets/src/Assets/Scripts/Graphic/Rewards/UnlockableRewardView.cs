@@ -5,7 +5,7 @@ namespace Assets.Scripts.Graphic.Rewards
     using UnityEngine;
     using UnityEngine.UI;
     using Assets.ExternalAssets.DorlaVia.CampaignSystem.Season;
-    using DorlaVia.View;
+    using global::DorlaVia.View;
     using Assets.ExternalAssets.DorlaVia.CampaignSystem.SoccerSystem;
 
     public class UnlockableRewardView : SingleButtonViewBehaviour

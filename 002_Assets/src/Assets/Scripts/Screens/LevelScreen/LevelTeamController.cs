@@ -5,7 +5,7 @@ namespace Assets.Scripts.Screens.LevelScreen {
 	using Assets.Scripts.Objects.LeveledCards;
 	using Assets.Scripts.Objects.LeveledCards.Presets;
 	using Assets.Scripts.SoccerMatchManager;
-	using DorlaVia.EditorUtils;
+	using global::DorlaVia.EditorUtils;
 	using DorlaVia.Server.Playfab;
 	using DorlaVia.Utils;
 	using strange.extensions.signal.impl;

@@ -149,7 +149,9 @@ namespace Assets.Scripts.Utils.Firebase
             RewardedChestGift,
             ChestRewardDouble,
             FreeRareCard_Instant,
-            ChestInstantSpeedUp
+            ChestInstantSpeedUp,
+            AfterLevelComplete,
+            AfterLevelFail
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace Assets.Scripts.Core.Dough.Rewarding
     [Serializable]
     public class Reward
     {
-        public RewardType.ID RewardType = Rewarding.RewardType.ID.Currency;
+        public RewardType.ID RewardType;
         public CurrencyAmount CurrencyAmount;
         public Sprite RewardSprite;
         public Color BackgroundColor = Color.white;
