@@ -24,9 +24,24 @@ public abstract class ACardElement : MonoBehaviour {
     public virtual void SetupBoolAttribute(bool value, StatsType id) { }
 }
 
-public class ProgressBar : ACardElement {
+/// <summary>
+/// Copies of a card owned against the copies its next upgrade needs, as a bar and a count.
+/// </summary>
+public class CardProgressBar : ACardElement {
+    public Image Fill;
+    public TMPro.TextMeshProUGUI Text;
 
     public override void Setup(ICard card, CardViewConfig config, Signal despawn, CardID cardid) {
+        SetupProgressBar(card.IData.NumOfCardsOwned, CardUpgradeConstants.GetNeededCardsForLevelUpgrade(card.IData.Level + 1));
+    }
+
+    public void SetupProgressBar(int owned, int price) {
+        Fill.fillAmount = price > 0 ? (float) owned / price : 1f;
+        SetText(owned, price);
+    }
+
+    public void SetText(int owned, int price) {
+        Text.text = owned + "/" + price;
     }
 }
 
@@ -137,7 +152,7 @@ public class BaseCardController : MonoBehaviour
     /// Click handling is attached only for player cards, and never on the Level or AfterLevel
     /// places.
     /// </summary>
-    public virtual void LinkCard(CardID cardID, CardPlace place) {
+    public virtual void LinkCard(CardID cardID, CardPlace place = CardPlace.Album) {
         Place = place;
         // LinkedCardID still holds the previous card here. It is overwritten only after the new
         // setup, so the old view is torn down only when a card was linked before.
@@ -285,6 +300,13 @@ public class BaseCardController : MonoBehaviour
     public void UseCard() {
         SignalOnCardClick.Dispatch(this);
         this.View.SelectCard();
+    }
+
+    /// <summary>
+    /// Asks the screen to take this card out of the team.
+    /// </summary>
+    public void RemoveCard() {
+        SignalOnCardAction.Dispatch(this, CardController.CardAction.Remove);
     }
 
     /// <summary>

@@ -3,8 +3,6 @@ using Assets.Scripts.Objects;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.SpecialAbility;
 using Assets.Scripts.Objects.SpecialAbility.Actions;
-using Assets.Scripts.PlayService;
-using Assets.Scripts.Sound;
 
 using I2.Loc;
 using TMPro;

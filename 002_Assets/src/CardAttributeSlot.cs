@@ -1,4 +1,3 @@
-using Assets.Scripts.Graphic.Effects;
 using Assets.Scripts.Graphic.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards;
 using UnityEngine;

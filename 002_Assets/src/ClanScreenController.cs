@@ -10,7 +10,6 @@ using Assets.Scripts.Data.Multiplayer.Clan;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Playfab;
-using Assets.Scripts.Utils.Extensions;
 using Assets.Scripts.Windows.Clan;
 using DorlaVia.Server.Playfab;
 using DorlaVia.Utils;
@@ -21,7 +20,6 @@ using UnityEngine;
 using UnityEngine.Purchasing.MiniJSON;
 using UnityEngine.SocialPlatforms.Impl;
 using UnityEngine.UI;
-using DorlaVia.Network.Response;
 
 /// <summary>
 /// Screen that shows one of three panels: locked (player level below the clan unlock level),

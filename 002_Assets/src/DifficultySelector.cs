@@ -1,6 +1,5 @@
 using static Assets.Scripts.Data.GlobalData;
 using Assets.Scripts.SoccerMatchManager;
-using Assets.Scripts.SoccerMatchManager.Manager;
 using DG.Tweening;
 using TMPro;
 using UnityEngine;

@@ -6,7 +6,6 @@ using static Assets.Scripts.Data.GlobalData;
 using Assets.Scripts.Data.LiveOps;
 using Assets.Scripts.Playfab;
 using Assets.Scripts.Playfab.Data;
-using Assets.Scripts.Playfab.Requests;
 using Assets.Scripts.Screens.LiveOps;
 using Assets.Scripts.Windows.Infos;
 using DG.Tweening;

@@ -6,7 +6,6 @@ using Assets.Scripts.Data.LiveOps;
 using Assets.Scripts.Playfab.Data;
 using Assets.Scripts.Screens.LiveOps;
 using Assets.Scripts.Windows.Leaderboard;
-using DorlaVia.Server.Game;
 using DorlaVia.Server.Playfab;
 using DorlaVia.Utils;
 using PlayFab.ClientModels;

@@ -1,7 +1,5 @@
 using static Assets.Scripts.Core.Game;
 using static Assets.Scripts.Data.GlobalData;
-using Assets.Scripts.Data.Tutorial;
-using Assets.Scripts.Specials.Common;
 using Assets.Scripts.Windows.Extensions;
 using DG.Tweening;
 using DorlaVia.Utils;

@@ -70,7 +70,8 @@ public class LiveOpsOverWindowController : WindowControllerExtended
         // The flag keeps repeated OnShow calls from adding the same listener twice.
         if (!_leaderboardListenersRegistered)
         {
-            if (Leaderboards.Instance.GetLeaderboard(_shownLeaderboard) is { } leaderboard)
+            var leaderboard = Leaderboards.Instance.GetLeaderboard(_shownLeaderboard);
+            if (leaderboard != null)
             {
                 leaderboard.SignalOnOwnPositionRefreshed.AddListener(RefreshRewardPosition);
             }
@@ -84,7 +85,8 @@ public class LiveOpsOverWindowController : WindowControllerExtended
     {
         if (_leaderboardListenersRegistered)
         {
-            if (Leaderboards.Instance.GetLeaderboard(_shownLeaderboard) is { } leaderboard)
+            var leaderboard = Leaderboards.Instance.GetLeaderboard(_shownLeaderboard);
+            if (leaderboard != null)
             {
                 leaderboard.SignalOnOwnPositionRefreshed.RemoveListener(RefreshRewardPosition);
             }
@@ -94,7 +96,8 @@ public class LiveOpsOverWindowController : WindowControllerExtended
 
     void RefreshRewardPosition()
     {
-        if (Leaderboards.Instance.GetLeaderboard(_shownLeaderboard) is { OwnEntry: { } } leaderboard)
+        var leaderboard = Leaderboards.Instance.GetLeaderboard(_shownLeaderboard);
+        if (leaderboard != null && leaderboard.OwnEntry != null)
         {
             // Leaderboard positions are zero-based and the shown rank is one-based, so Position 0
             // displays as "#1".

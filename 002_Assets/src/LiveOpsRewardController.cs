@@ -5,7 +5,6 @@ using Assets.Scripts.Data;
 using Assets.Scripts.Data.LiveOps;
 using Assets.Scripts.Objects.Chests;
 using Assets.Scripts.Screens.LiveOps;
-using Assets.Scripts.Screens.Soccer;
 using Assets.Scripts.Windows;
 using I2.Loc;
 using DorlaVia.Utils;

@@ -12,7 +12,7 @@ using UnityEngine.UI;
 /// Reusable panel that shows the prizes for one rank. Most optional objects are null-checked, so
 /// prefabs may leave them unassigned.
 /// </summary>
-public class LiveOpsRewardDisplay : MonoBehaviour
+public partial class LiveOpsRewardDisplay : MonoBehaviour
 {
     public GameObject Chest;
     public GameObject Trophy;
@@ -25,7 +25,6 @@ public class LiveOpsRewardDisplay : MonoBehaviour
     public CurrencyDisplay CurrencyDiamondsDisplay;
 
     private ChestID _chest;
-    private List<CurrencyAmount> _currencyRewards = new();
     private bool _noRews;
     
     /// <summary>
@@ -33,6 +32,9 @@ public class LiveOpsRewardDisplay : MonoBehaviour
     /// </summary>
     public void SetupRewards(List<LiveOpsReward> rewards, bool winner) 
     {
+        // Cleared first so a pooled instance reused for another tier does not keep old amounts.
+        _currencyRewards.Clear();
+
         if (rewards != null)
         {
             foreach (var reward in rewards)

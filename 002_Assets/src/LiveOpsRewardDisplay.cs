@@ -7,46 +7,12 @@ using Convert = System.Convert;
 using UnityEngine;
 
 /// <summary>
-/// Shows only coin and diamond amounts for a reward list; chests and other names are ignored.
+/// The first part of the rank prize panel: the currency amounts of the shown rewards and the
+/// older coin and diamond displays. SetupRewards and the display are in LiveOpsRewardDisplay.2.cs.
 /// </summary>
-public class LiveOpsRewardDisplay: MonoBehaviour
+public partial class LiveOpsRewardDisplay: MonoBehaviour
 {
     private List<CurrencyAmount> _currencyRewards = new List<CurrencyAmount>();
     public CurrencyDisplay coins;
     public CurrencyDisplay gems;
-
-    /// <summary>
-    /// rewards must not be null, because the loop enumerates it directly; isLastReward is passed on
-    /// but not used by the display.
-    /// </summary>
-    public void SetupRewards(List<LiveOpsReward> rewards, bool isLastReward)
-    {
-        // Cleared first so a pooled instance reused for another tier does not keep old amounts.
-        _currencyRewards.Clear();
-
-        foreach (LiveOpsReward r in rewards)
-        {
-            if (Currency.Instance.Abbreviations.TryGetValue(r.Name, out string currency))
-            {
-                _currencyRewards.Add(new CurrencyAmount(CurrencyUtils.SaveIDtoID(currency),Convert.ToInt64(r.Amount)));
-            }
-        }
-
-        DisplayRewards(isLastReward);
-    }
-    private void DisplayRewards(bool isLastReward)
-    {
-        foreach (CurrencyAmount c in _currencyRewards)
-        {
-            switch (c.ID)
-            {
-                case CurrencyID.Coins:
-                    coins.SetCurrencyActivated(c);
-                    break;
-                case CurrencyID.Diamonds:
-                    gems.SetCurrencyActivated(c);
-                    break;
-            }
-        }
-    }
 }

@@ -1,13 +1,7 @@
 using System;
-using Assets.Scripts.Data.Saves;
-using Assets.Scripts.Game.Animation;
-using Assets.Scripts.Game.Data;
-using Assets.Scripts.Game.Level;
-using Assets.Scripts.Game.Level.Features;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Objects.Player;
-using Assets.Scripts.Objects.Popup;
 using Assets.Scripts.Objects.SpecialAbility;
 using Assets.Scripts.Screens.LevelScreen;
 using DorlaVia.Utils;

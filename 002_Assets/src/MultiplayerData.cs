@@ -1,7 +1,6 @@
 using Assets.Scripts.Data.Cards;
 using static Assets.Scripts.Data.GlobalData;
 using Assets.Scripts.Data.Multiplayer;
-using Assets.Scripts.Data.Multiplayer.Playfab.SaveDataObjects;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Playfab;
@@ -144,7 +143,7 @@ public static class MultiplayerData
 	public static List<CardID> GetFullPlayerTeam()
 	{
 		// Undefined entries are dropped so empty team slots are not counted.
-		List<CardID> list = (from id in new List<CardID>(GlobalData.CampaignGlobalData.GetPlayerTeam())
+		List<CardID> list = (from id in new List<CardID>(CampaignGlobalData.GetPlayerTeam())
 			where id != CardID.Undefined
 			select id).ToList();
 		return list;

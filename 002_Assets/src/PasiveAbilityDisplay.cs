@@ -3,8 +3,6 @@ using Assets.Scripts.Objects;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.SpecialAbility;
 using Assets.Scripts.Objects.SpecialAbility.Actions;
-using Assets.Scripts.PlayService;
-using Assets.Scripts.Sound;
 
 using I2.Loc;
 using TMPro;
@@ -59,7 +57,7 @@ public class PasiveAbilityDisplay : AbilityDisplay
 
         if (Icon)
         {
-            Icon.sprite = DorlaVia.Utils.Singleton<LeveledCardPresets>.Instance.GetAbilitySprite(card.Definition);
+            Icon.sprite = DorlaVia.Utils.Singleton<LeveledCardPresets>.Instance.GetAbilitySprite(card.Definition, SelectedAbility);
         }
 
         if (paramsDesc)

@@ -126,6 +126,9 @@ namespace UnityEngine
     /// <summary>Base of the scripts that an animator state runs (the stand-in never enters a state).</summary>
     public abstract class StateMachineBehaviour : ScriptableObject
     {
+        public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+
+        public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
     }
 
     /// <summary>A key of an animation curve.</summary>

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.ParticleSystem (Unity engine): it keeps its settings and its playing
-// flag; no particle is made, so a system is alive only while it plays.
+// flag (Play and Stop reach the systems below it, as in Unity); no particle is made, so a system
+// is alive only while it or a system below it plays.
 using System;
 
 namespace UnityEngine
@@ -80,12 +81,30 @@ namespace UnityEngine
 
         public bool isPlaying { get { return _isPlaying; } }
 
-        public void Play() { _isPlaying = true; }
+        /// <summary>Starts this system and the systems below it.</summary>
+        public void Play()
+        {
+            foreach (var system in GetComponentsInChildren<ParticleSystem>(true)) system._isPlaying = true;
+        }
 
-        public void Stop() { _isPlaying = false; }
+        /// <summary>Stops this system and the systems below it.</summary>
+        public void Stop()
+        {
+            foreach (var system in GetComponentsInChildren<ParticleSystem>(true)) system._isPlaying = false;
+        }
 
-        /// <summary>Whether the system still emits or has live particles: here, while it plays.</summary>
-        public bool IsAlive() { return _isPlaying; }
+        /// <summary>Whether this system or one below it still plays (a system that plays nothing has no live particles).</summary>
+        public bool IsAlive() { return IsAlive(true); }
+
+        public bool IsAlive(bool withChildren)
+        {
+            if (!withChildren) return _isPlaying;
+            foreach (var system in GetComponentsInChildren<ParticleSystem>(true))
+            {
+                if (system._isPlaying) return true;
+            }
+            return false;
+        }
     }
 
     /// <summary>Draws a particle system (nothing here).</summary>

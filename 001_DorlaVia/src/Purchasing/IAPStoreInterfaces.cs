@@ -18,6 +18,10 @@ namespace DorlaVia.Purchasing
     /// </summary>
     public enum RewardingMethod {
         OnPurchased,
-        OnValidated
+        OnValidated,
+        AtUnityPurchased = OnPurchased,
+        AtDorlaViaValidated = OnValidated,
+        IMMEDIATELY = OnPurchased,
+        VALIDATION = OnValidated
     }
 }

@@ -1,5 +1,3 @@
-using Assets.Scripts.DorlaVia.Data;
-using Assets.Scripts.DorlaVia.Utils;
 using Assets.Scripts.Objects.LeveledCards;
 using System;
 using UnityEngine;

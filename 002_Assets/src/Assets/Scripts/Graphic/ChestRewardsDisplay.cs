@@ -10,7 +10,6 @@ using Assets.Scripts.Mobile;
 using Assets.Scripts.Objects;
 using Assets.Scripts.Objects.Chests;
 using Assets.Scripts.Objects.LeveledCards;
-using Assets.Scripts.Objects.Utils;
 using DorlaVia.View.Behaviour;
 using DorlaVia.View.Window.Behaviour;
 using strange.extensions.signal.impl;

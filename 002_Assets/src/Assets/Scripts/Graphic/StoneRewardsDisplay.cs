@@ -31,12 +31,12 @@ namespace Assets.Scripts.Graphic
         public GameObject ChestUnavailable;
 
         #region Behaviour
-        public override void OnShowView(DorlaVia.View.Behaviour.BaseParentViewBehaviour viewBehaviour)
+        public override void OnShowView(global::DorlaVia.View.Behaviour.BaseParentViewBehaviour viewBehaviour)
         {
             base.OnShowView(viewBehaviour);
         }
 
-        public override void OnHideView(DorlaVia.View.Behaviour.BaseParentViewBehaviour viewBehaviour)
+        public override void OnHideView(global::DorlaVia.View.Behaviour.BaseParentViewBehaviour viewBehaviour)
         {
             base.OnHideView(viewBehaviour);
         }

@@ -4,8 +4,6 @@ using Assets.Scripts.Core.View.Screen;
 using Assets.Scripts.Data;
 using Assets.Scripts.Managers;
 using Assets.Scripts.Utils.Firebase;
-using DorlaVia.EventsSystem;
-using DorlaVia.InputSystem;
 using DorlaVia.Server.Playfab;
 using DorlaVia.Timer;
 using DorlaVia.Utils;

@@ -3,7 +3,6 @@ using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Data;
 using Assets.Scripts.Managers;
 using Assets.Scripts.Utils;
-using DorlaVia.Sound;
 using DorlaVia.Utils;
 using DorlaVia.View.Window.Behaviour;
 using UnityEngine;
@@ -41,7 +40,7 @@ namespace Assets.Scripts.Mobile
             SoundManager.PlaySFX(SoundModel.Instance.Coins);
         }
 
-        public override void OnShowView(DorlaVia.View.Behaviour.BaseParentViewBehaviour viewBehaviour)
+        public override void OnShowView(global::DorlaVia.View.Behaviour.BaseParentViewBehaviour viewBehaviour)
         {
             base.OnShowView(viewBehaviour);
 

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Assets;
 using Assets.Scripts.Data;
 using Boomlagoon.JSON;
-using DorlaVia.ServerSystem;
 using UnityEngine;
 using UnityEngine.Purchasing;
 

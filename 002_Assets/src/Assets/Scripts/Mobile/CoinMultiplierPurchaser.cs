@@ -1,14 +1,11 @@
 using System.Collections;
 using System.Collections.Generic;
 using Assets.Scripts.Core.Dough;
-using Assets.Scripts.Core.Offer_Module.Mobile;
 using Boomlagoon.JSON;
 using Assets.Scripts.Data;
 using Assets.Scripts.Managers;
 using Assets.Scripts.Utils;
 using DorlaVia.Saving;
-using DorlaVia.ServerSystem;
-using DorlaVia.Sound;
 using DorlaVia.Utils;
 using strange.extensions.signal.impl;
 using UnityEngine;

@@ -3,7 +3,7 @@ using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Data;
 using Assets.Scripts.Managers;
 using Assets.Scripts.Utils.Firebase;
-using DorlaVia.ServerSystem;
+using DorlaVia.Server.Playfab;
 using DorlaVia.Timer;
 using DorlaVia.Utils;
 using PlayFab.ClientModels;
@@ -217,7 +217,7 @@ namespace Assets.Scripts.Mobile
 
         private void RestartTimer()
         {
-            DailyTimer.StartTimer(DorlaVia.Timer.TimerUtils.GetExpirationDurationForUtcHour(ResetHour));
+            DailyTimer.StartTimer(global::DorlaVia.Timer.TimerUtils.GetExpirationDurationForUtcHour(ResetHour));
         }
 
         public void RestartTimer(float seconds)

@@ -40,7 +40,7 @@ namespace Assets.Scripts.Timers
                         Placeholder.SetActive(true);
                     }
                     break;
-                case TimerState.RUNNING:
+                case TimerState.Running:
                     TimerDisplay.SetActive(true);
                     if (Placeholder != null)
                     {

@@ -8,7 +8,7 @@ namespace Assets.Scripts.Utils
         /// Copies the GPU contents of rt into a new CPU-readable texture; the caller owns the
         /// result and must destroy it.
         /// </summary>
-        public static Texture2D BakeToTexture2D(this RenderTexture rt, TextureFormat format, bool mipChain)
+        public static Texture2D BakeToTexture2D(this RenderTexture rt, TextureFormat format, bool mipChain = false)
         {
             // The active render texture is global state, so it is saved here and restored before
             // returning.

@@ -201,7 +201,7 @@ namespace Assets.Scripts.Windows
             {
                 // Currencies are granted only on victory, after the reward animation, so the coin
                 // counter animates after the rewards are shown.
-                Currency.Instance.AddCurrencies(_currencyRewards, animate: true, layerLock: false);
+                Currency.Instance.AddCurrencies(_currencyRewards, true, false);
                 StartCoroutine(ShowButtonsAfterVictory());
             }
             else
@@ -404,7 +404,7 @@ namespace Assets.Scripts.Windows
 
                 if (FirstStarRequirementDisplay != null)
                 {
-                    FirstStarRequirementDisplay.Setup(StarRequirement.Requirement.Win, null, isAchived: true);
+                    FirstStarRequirementDisplay.Setup(StarRequirement.Requirement.Win, null, true);
                 }
 
                 if (_lvlSettings.MatchStarsPreset != null)
@@ -526,7 +526,7 @@ namespace Assets.Scripts.Windows
                 if (FirstStarRequirementDisplay != null)
                 {
                     FirstStarRequirementDisplay.gameObject.SetActive(value: true);
-                    FirstStarRequirementDisplay.Setup(StarRequirement.Requirement.Win, null, isAchived: false);
+                    FirstStarRequirementDisplay.Setup(StarRequirement.Requirement.Win, null, false);
                 }
 
                 // The defeat path reads MatchStarsPreset without a null check, unlike the victory
@@ -535,13 +535,13 @@ namespace Assets.Scripts.Windows
                 if (SecondStarRequirementDisplay != null)
                 {
                     SecondStarRequirementDisplay.gameObject.SetActive(value: true);
-                    SecondStarRequirementDisplay.Setup(requirement2.RequirementType, requirement2.RequirementValue.ToString(), isAchived: false);
+                    SecondStarRequirementDisplay.Setup(requirement2.RequirementType, requirement2.RequirementValue.ToString(), false);
                 }
                 requirement2 = _lvlSettings.MatchStarsPreset.Requrement2;
                 if (ThirdStarRequirementDisplay != null)
                 {
                     ThirdStarRequirementDisplay.gameObject.SetActive(value: true);
-                    ThirdStarRequirementDisplay.Setup(requirement2.RequirementType, requirement2.RequirementValue.ToString(), isAchived: false);
+                    ThirdStarRequirementDisplay.Setup(requirement2.RequirementType, requirement2.RequirementValue.ToString(), false);
                 }
             }
         }

@@ -17,21 +17,15 @@ using Assets.Scripts.Utils.GameAnalyticsHandling;
 #endif
 using DorlaVia.Saving;
 using DorlaVia.EditorUtils.EditorAttributes;
-using DorlaVia.Localization.Localizers;
-using DorlaVia.Packaging.Assets;
 using DorlaVia.Utils;
 using DorlaVia.Server.Playfab;
-using DorlaVia.View.Popups;
 using DorlaVia.View.Window;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Offers;
 using Assets.Scripts.Playfab.Data;
 using Assets.Scripts.Mobile;
-using Assets.Scripts.Core.Dough.Storpe;
 using UnityEngine.UI;
-using Assets.Scripts.SALogic;
-using Assets.Scripts.Mobile.Ad;
 using Assets.Scripts.Data.Multiplayer;
 using Assets.Scripts.Graphic.UI;
 using DorlaVia.I2Utils;
@@ -519,7 +513,7 @@ namespace Assets.Scripts.Windows
 
                     if (_currencyRewards.Count > 0)
                     {
-                        List<CurrencyAmount> coins = _currencyRewards.FindAll(r => r.ID == (CurrencyID) ScCurrencyID.Coins);
+                        List<CurrencyAmount> coins = _currencyRewards.FindAll(r => r.ID == CurrencyID.Coins);
 
                         foreach (var crns in coins)
                         {

@@ -1,4 +1,3 @@
-using Assets.Scripts.Audio;
 using static Assets.Scripts.Data.GlobalData;
 using Assets.Scripts.Utils.Firebase;
 using Assets.Scripts.Windows.Extensions;

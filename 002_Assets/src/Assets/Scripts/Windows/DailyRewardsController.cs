@@ -1,17 +1,17 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using DorlaVia.Utils;
+using static Assets.Scripts.Core.Game;
+using Assets.Scripts.Data;
+using DorlaVia.ExtensionMethods;
+using Assets.Scripts.Graphic.Rewards;
+using UnityEngine.UI;
+using Assets.Scripts.Core.Dough.View;
+using Assets.Scripts.Core.Dough;
+
 namespace Assets.Scripts.Windows
 {
-    using System.Collections;
-    using System.Collections.Generic;
-    using UnityEngine;
-    using DorlaVia.Utils;
-    using static Assets.Scripts.Core.Game;
-    using Assets.Scripts.Data;
-    using DorlaVia.ExtensionMethods;
-    using Assets.Scripts.Graphic.Rewards;
-    using UnityEngine.UI;
-    using Assets.Scripts.Core.Dough.View;
-    using Assets.Scripts.Core.Dough;
-
     /// <summary>
     /// Daily login reward window: lays out a 30-day calendar, marks today, and claims the day's
     /// reward directly or doubled through a rewarded video.
@@ -46,7 +46,7 @@ namespace Assets.Scripts.Windows
         private void OnEnable()
         {
             VideoButton.onClick.AddListener(OnVideoClicked);
-            Utils.Singleton<DorlaVia.Adverts.AAdsManager>.Instance.OnRewardedVideoResultSignal.AddListener(OnVideoCompleted);
+            global::DorlaVia.Utils.Singleton<global::DorlaVia.Adverts.AAdsManager>.Instance.OnRewardedVideoResultSignal.AddListener(OnVideoCompleted);
             DailyRewardsMgr.OnClaimStateChangeSignal.AddListener(OnClaimableStateChanged);
             DailyRewardsMgr.DailyTimer.SignalOnTimeChange.AddListener(OnTimeChange);
             // A chest day's close button only closes the window. On a currency day, closing also
@@ -69,7 +69,7 @@ namespace Assets.Scripts.Windows
         private void OnDisable()
         {
             VideoButton.onClick.RemoveListener(OnVideoClicked);
-            Utils.Singleton<DorlaVia.Adverts.AAdsManager>.Instance.OnRewardedVideoResultSignal.RemoveListener(OnVideoCompleted);
+            global::DorlaVia.Utils.Singleton<global::DorlaVia.Adverts.AAdsManager>.Instance.OnRewardedVideoResultSignal.RemoveListener(OnVideoCompleted);
             if (DailyRewardsMgr != null)
             {
                 DailyRewardsMgr.OnClaimStateChangeSignal.RemoveListener(OnClaimableStateChanged);
@@ -265,7 +265,7 @@ namespace Assets.Scripts.Windows
         private void OnTimeChange(double remainingTime)
         {
             if (TimerText != null)
-                TimerText.text = Utils.DateTimeHelper.TimeToStringHighest2(remainingTime);
+                TimerText.text = DateTimeHelper.TimeToStringHighest2(remainingTime);
         }
 
         private void OnClaimClicked()
@@ -309,12 +309,12 @@ namespace Assets.Scripts.Windows
         private void OnVideoClicked()
         {
             SoundManager.PlaySFX(SoundModel.Instance.ButtonClick);
-			if(Utils.Singleton<DorlaVia.Adverts.AAdsManager>.Instance.IsRewardedVideoReady)
+			if(global::DorlaVia.Utils.Singleton<global::DorlaVia.Adverts.AAdsManager>.Instance.IsRewardedVideoReady)
 			{
 				// The resync on unpause is skipped so the pause caused by showing the ad does not
 				// trigger one.
-				Utils.Singleton<DorlaVia.Server.Playfab.PlayfabManager>.Instance.PreventNextResyncOnUnpause();
-				if (Utils.Singleton<DorlaVia.Adverts.AAdsManager>.Instance.ShowRewardedVideoIfReady(DailyRewardVideoID)) { }
+				global::DorlaVia.Utils.Singleton<global::DorlaVia.Server.Playfab.PlayfabManager>.Instance.PreventNextResyncOnUnpause();
+				if (global::DorlaVia.Utils.Singleton<global::DorlaVia.Adverts.AAdsManager>.Instance.ShowRewardedVideoIfReady(DailyRewardVideoID)) { }
 			}
         }
 
@@ -333,7 +333,7 @@ namespace Assets.Scripts.Windows
                     CloseWindow();
                 }
                 DailyRewardsMgr.ClaimReward(true);
-                Utils.Singleton<DorlaVia.Server.Playfab.PlayfabManager>.Instance.LogUseVideoReward();
+                global::DorlaVia.Utils.Singleton<global::DorlaVia.Server.Playfab.PlayfabManager>.Instance.LogUseVideoReward();
             }
         }
 

@@ -19,12 +19,10 @@ using Assets.Scripts.Core.Dough;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.Match;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.Season;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.MultiplayerSystem;
-using Assets.Scripts.Data.LeveledCards;
 using Assets.Scripts.Utils.Firebase;
 using static Assets.Scripts.Core.Game;
 using static Assets.Scripts.Utils.Firebase.FirebaseManager;
 using Assets.Scripts.Graphic.Navigation;
-using Assets.Scripts.Core.Dough.PurchaseDefinitions;
 
 namespace Assets.Scripts.Windows {
     /// <summary>

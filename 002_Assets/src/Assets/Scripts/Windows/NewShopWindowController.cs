@@ -253,7 +253,7 @@ namespace Assets.Scripts.Windows
 		public void OpenPlayerCardOffer(int index)
 		{
 		    // notification
-		    var wd = WindowMgr.Instance.OpenWindow(WindowID.OfferPlayer, GetOpenedWindowDetail(), index, ClosePlayerOffer);
+		    var wd = WindowMgr.OpenWindow(WindowID.OfferPlayer, GetOpenedWindowDetail(), index, ClosePlayerOffer);
             // Kept so UpdateOffer can close it when the offers run out.
             playerOfferwindow = wd.WindowController as OfferPlayerWindowController;
 		}
@@ -370,7 +370,7 @@ namespace Assets.Scripts.Windows
 					RewardPack rewardPack = OfferManager.Instance.GetNewActualOffer();
 					if (rewardPack != null)
 					{
-						WindowMgr.Instance.OpenWindow(WindowID.SpecialOffer, GetOpenedWindowDetail(), rewardPack, null);
+						WindowMgr.OpenWindow(WindowID.SpecialOffer, GetOpenedWindowDetail(), rewardPack, null);
 					}
 				}
 			}

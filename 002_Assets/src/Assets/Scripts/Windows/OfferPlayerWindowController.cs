@@ -5,7 +5,6 @@ using Assets.Scripts.Core.Dough.View;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Offers;
 using Assets.Scripts.Graphic.LeveledCards;
-using Assets.Scripts.Graphic.Transitions.Screens;
 using Assets.Scripts.Objects;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;

@@ -1,5 +1,4 @@
 using Assets.Scripts.Data;
-using Assets.Scripts.Data.Objects;
 using Assets.Scripts.Objects;
 using Assets.Scripts.Utils;
 using Assets.Scripts.Utils.Firebase;
@@ -18,8 +17,6 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Assets.Scripts.Core.Dough.View;
-using Assets.Scripts.Data.Rewards;
-using Assets.Scripts.Network;
 using DorlaVia;
 using DorlaVia.Utils;
 using UnityEngine.Events;

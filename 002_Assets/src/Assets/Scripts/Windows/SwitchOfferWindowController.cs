@@ -4,7 +4,6 @@ using Assets.Scripts.Core.Dough.View;
 using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Data;
 using Assets.Scripts.Utils.Firebase;
-using Assets.Scripts.Utils.LogBackend;
 using Assets.Scripts.Windows.Extensions;
 using I2.Loc;
 using DorlaVia.Adverts;
@@ -33,6 +32,8 @@ namespace Assets.Scripts.Windows
 		{
 			public Int32 BoughtSwitches;
 			public Int32 UsedVideoSwitches;
+			public Int32 CoinsAhead;
+			public Int32 WarMasteryAhead;
 		}
 		
 		#endregion
@@ -164,7 +165,7 @@ namespace Assets.Scripts.Windows
             // buying, and the window stays open.
             if (_currentPrice.Value > Currency.Instance.GetCurrency(_currentPrice.ID))
             {
-                GetOpenedWindowDetail().ShowShop(NewShopWindowController.Tab.Diamonds);
+                WindowExt.ShowShop(GetOpenedWindowDetail(), NewShopWindowController.Tab.Diamonds);
             }
             else
             {

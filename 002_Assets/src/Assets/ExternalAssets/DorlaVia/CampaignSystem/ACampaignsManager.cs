@@ -2,7 +2,6 @@ using Assets.ExternalAssets.DorlaVia.CampaignSystem.Match;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.Season;
 using System.Collections.Generic;
 using UnityEngine;
-using Assets.ExternalAssets.DorlaVia.CampaignSystem.Requirement;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.ChangeType;
 using System;
 

@@ -8,7 +8,7 @@ namespace Assets.Scripts.Core.Dough
     /// Two-way mapping between CurrencyID values and the string codes used in save data. Both
     /// tables are built lazily on first use and then cached.
     /// </summary>
-    public class CurrencyUtils
+    public static class CurrencyUtils
     {
         private static string[] _enumToStringArray;
 
@@ -18,7 +18,7 @@ namespace Assets.Scripts.Core.Dough
         /// Unknown codes map to CurrencyID.Undefined. A null saveID throws, because Dictionary keys
         /// cannot be null.
         /// </summary>
-        public static CurrencyID SaveIDtoID(string saveID)
+        public static CurrencyID SaveIDtoID(this string saveID)
         {
             Dictionary<string, CurrencyID> stringToEnumDictionary = GetStringToEnumDictionary();
             if (stringToEnumDictionary.TryGetValue(saveID, out var value))

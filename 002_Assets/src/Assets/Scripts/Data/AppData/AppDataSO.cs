@@ -183,6 +183,12 @@ namespace Assets.Scripts.Data.AppData
 
 		public int LastChampionshipPage;
 
+		/// <summary>
+		/// How far the live-ops event introduction has been shown (2 once the player went on to the
+		/// event from the info window).
+		/// </summary>
+		public int LiveOpsEventNumShown;
+
 		public bool PromoCodeInserted;
 
 		public int ChangeNameSkippedTimes;

@@ -1,11 +1,19 @@
 using System.Collections.Generic;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.MultiplayerSystem;
 using Assets.Scripts.Core.Dough;
+using Assets.Scripts.Playfab.Data;
 using strange.extensions.signal.impl;
 using UnityEngine;
 
 namespace Assets.Scripts.Data.Multiplayer {
     public class PlayerProfile {
+        /// <summary>
+        /// Player kinds by their older names; the values are those of OpponentType.
+        /// </summary>
+        public static class Types {
+            public const OpponentType BOSS = OpponentType.Boss;
+        }
+
         #region XPPerLevel
         /// <summary>
         /// XPOnLevel[i] is the minimum XP for level i + 1. It must be ascending, because CalcLevel

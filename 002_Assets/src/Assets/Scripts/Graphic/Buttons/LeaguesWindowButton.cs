@@ -1,10 +1,6 @@
 using Assets.Scripts.Core;
-using Assets.Scripts.Core.MonoBehaviours;
-using Assets.Scripts.Core.Services;
 using Assets.Scripts.Data;
-using DorlaVia.Utils.Tools.Debugging;
 using DorlaVia.View.Window;
-using DorlaVia.View.Window.Windows.Game;
 using UnityEngine;
 using UnityEngine.UI;
 

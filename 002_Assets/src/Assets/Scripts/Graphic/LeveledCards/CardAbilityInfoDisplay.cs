@@ -3,7 +3,6 @@ using Assets.Scripts.Data.Cards;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Objects.SpecialAbility;
-using Assets.Scripts.UI.Tutorial;
 using Beebyte.Obfuscator;
 using DorlaVia.Utils;
 using TMPro;

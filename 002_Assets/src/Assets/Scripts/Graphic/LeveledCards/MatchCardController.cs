@@ -4,9 +4,7 @@ using Assets.Scripts.Graphic.Player;
 using Assets.Scripts.Graphic.Team;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Screens.LevelScreen;
-using DorlaVia.Data;
 using DorlaVia.EditorUtils;
-using DorlaVia.PlayerSettings.BuildSettings;
 using DorlaVia.View.Behaviour;
 using UnityEngine;
 using UnityEngine.UI;
@@ -361,7 +359,7 @@ namespace Assets.Scripts.Graphic.LeveledCards
         /// Shield then caps each hit and is not used up. Example: 10 damage, Armor 3, minimum 1
         /// gives 7; with Shield 5 the hit is 5.
         /// </summary>
-        public void TakeDamage(int damage, MatchCardController author, bool pure = false)
+        public void TakeDamage(int damage, MatchCardController author = null, bool pure = false)
         {
             if (!pure)
             {
@@ -433,7 +431,7 @@ namespace Assets.Scripts.Graphic.LeveledCards
             if (RunningTurn)
                 RunningTurn = false;
             owner.SignalOnCardKilled.Dispatch(owner.SlotIndex, card);
-            owner.SetSlot(CardID.Undefined);
+            owner.SetSlot(CardID.Undefined, 0);
 
             owner.DespawnItemToPool();
         }
@@ -674,12 +672,12 @@ namespace Assets.Scripts.Graphic.LeveledCards
 
         protected override void StackUse()
         {
-            owner.SignalOnCardSelected.Dispatch(owner.SlotIndex);
+            owner.SignalOnCardSelected.Dispatch(owner.SlotIndex, MatchCard);
         }
 
         public void StackClicked()
         {
-            owner.SignalOnCardSelected.Dispatch(owner.SlotIndex);
+            owner.SignalOnCardSelected.Dispatch(owner.SlotIndex, MatchCard);
         }
 
         /// <summary>

@@ -32,7 +32,7 @@ namespace Assets.Scripts.Graphic.Offers
 
         private CardID _linkedCard = CardID.MechGolem_3;
 
-        public override void OnShowView(DorlaVia.View.Behaviour.BaseParentViewBehaviour viewBehaviour)
+        public override void OnShowView(global::DorlaVia.View.Behaviour.BaseParentViewBehaviour viewBehaviour)
         {
             base.OnShowView(viewBehaviour);
             // Listeners are added on show and removed on hide. Each show needs a matching hide, or
@@ -44,7 +44,7 @@ namespace Assets.Scripts.Graphic.Offers
             UpdateDisplay();
         }
 
-        public override void OnHideView(DorlaVia.View.Behaviour.BaseParentViewBehaviour viewBehaviour)
+        public override void OnHideView(global::DorlaVia.View.Behaviour.BaseParentViewBehaviour viewBehaviour)
         {
             base.OnHideView(viewBehaviour);
             if (BuyButton)

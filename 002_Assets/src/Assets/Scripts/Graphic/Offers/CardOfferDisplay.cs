@@ -10,8 +10,6 @@ using static Assets.Scripts.Playfab.ServerSpecialOfferManager;
 using Assets.Scripts.Timers;
 using Assets.Scripts.Windows;
 using DorlaVia.Utils;
-using DorlaVia.Views;
-using Sound;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -94,9 +92,9 @@ namespace Assets.Scripts.Graphic.Offers
 
             // The purchase event is dispatched first, then the server buy, then the local spend.
             // The last-shown time is saved after these.
-            Singleton<DorlaVia.Server.Playfab.PlayfabManager>.Instance.OnServerOfferBought.Dispatch(_offer.ID,
+            Singleton<global::DorlaVia.Server.Playfab.PlayfabManager>.Instance.OnServerOfferBought.Dispatch(_offer.ID,
                 _offer.Price.To);
-            Singleton<DorlaVia.Server.Playfab.PlayfabManager>.Instance.BuySpecialOffer(_offer.ID);
+            Singleton<global::DorlaVia.Server.Playfab.PlayfabManager>.Instance.BuySpecialOffer(_offer.ID);
             Core.Dough.Currency.Instance.SpendCurrencyLocal(
                 new CurrencyAmount(CurrencyID.Diamonds, _offer.Price.To));
             GlobalData.ApplicationData.ServerOfferLastShownTime = DateTime.Now;

@@ -11,8 +11,6 @@ using Assets.Scripts.Windows;
 using I2.Loc;
 using DorlaVia.I2Utils;
 using DorlaVia.Utils;
-using DorlaVia.Views;
-using Sound;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -97,9 +95,9 @@ namespace Assets.Scripts.Graphic.Offers
             }
 
 
-            Singleton<DorlaVia.Server.Playfab.PlayfabManager>.Instance.OnServerOfferBought.Dispatch(_offer.ID,
+            Singleton<global::DorlaVia.Server.Playfab.PlayfabManager>.Instance.OnServerOfferBought.Dispatch(_offer.ID,
                 _offer.Price.To);
-            Singleton<DorlaVia.Server.Playfab.PlayfabManager>.Instance.BuySpecialOffer(_offer.ID);
+            Singleton<global::DorlaVia.Server.Playfab.PlayfabManager>.Instance.BuySpecialOffer(_offer.ID);
             Core.Dough.Currency.Instance.SpendCurrencyLocal(
                 new CurrencyAmount(CurrencyID.Diamonds, _offer.Price.To));
             GlobalData.ApplicationData.ServerOfferLastShownTime = DateTime.Now;

@@ -1,6 +1,5 @@
 using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Core.Dough.Rewarding;
-using Assets.Scripts.Models;
 using TMPro;
 using UnityEngine;
 

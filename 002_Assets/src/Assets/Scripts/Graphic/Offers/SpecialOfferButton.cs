@@ -1,13 +1,12 @@
 using System;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Offers;
+using Assets.Scripts.Playfab;
 using static Assets.Scripts.Playfab.ServerSpecialOfferManager;
 using Assets.Scripts.Windows;
 using DorlaVia.Timer;
 using DorlaVia.Utils;
 using DorlaVia.View.Window;
-using DorlaVia.Views;
-using Sound;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -3,7 +3,6 @@ using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Core.Dough.View;
 using static Assets.Scripts.Core.Game;
 using static Assets.Scripts.Data.GlobalData;
-using Assets.Scripts.Data.User;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

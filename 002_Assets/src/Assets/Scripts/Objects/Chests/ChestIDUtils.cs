@@ -26,7 +26,7 @@ namespace Assets.Scripts.Objects.Chests
     /// Converts chest enums to and from the strings kept in save data, with "UNDEF" standing for
     /// Undefined.
     /// </summary>
-    public class ChestIDUtils
+    public static class ChestIDUtils
     {
         public static string Undefined = "UNDEF";
 
@@ -57,7 +57,7 @@ namespace Assets.Scripts.Objects.Chests
         /// throwing. Matching is case-sensitive, and a numeric string parses even when no member
         /// has that value.
         /// </summary>
-        public static ChestID ChestStringToID(string chest)
+        public static ChestID ChestStringToID(this string chest)
         {
             try
             {

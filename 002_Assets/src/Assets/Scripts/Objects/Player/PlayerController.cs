@@ -10,28 +10,20 @@ using Assets.Scripts.Objects.PowerUp;
 using Assets.Scripts.Graphic.LeveledCards.Player;
 using Assets.Scripts.Core.Graphic;
 using Assets.Scripts.Objects.Ability;
-using Assets.Scripts.Managers.OnMatch;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Managers;
 using Assets.Scripts.Utils;
-using Assets.Publisher;
 using Assets.Scripts.Objects.LeveledCards.Stats;
 using Assets.Scripts.Objects.SpecialAbility;
 using Assets.Scripts.Core.Utils;
 using Assets.Scripts.Screens.LevelScreen;
 using System;
 using Assets.Scripts.Core.Dough;
-using Assets.Scripts.Core.Utils.Strange.Utils;
-using Assets.Scripts.Core.Graphic.Effect;
-using Assets.Scripts.Core.Physics2D.Controller.Components.Collisions.Reactions;
 using Assets.Scripts.Core.View.Window;
-using Assets.Scripts.Core.Utils.Strange.Extensions.Signal.Impl;
-using Assets.Scripts.Core.Utils.Strange.Platform.Services.WebServices;
 using strange.extensions.signal.impl;
 using Assets.Scripts.Core.View;
 using DorlaVia.ExtensionMethods;
-using Assets.Scripts.Core.View.Window.Slots2;
 
 namespace Assets.Scripts.Objects.Player
 {

@@ -6,8 +6,6 @@ using DorlaVia.EditorUtils.EditorAttributes;
 using DorlaVia.I2Utils;
 using DorlaVia.Server.Playfab;
 using DorlaVia.Utils;
-using DorlaVia.Utils.Extensions;
-using DorlaVia.Utils.Logger;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Assertions;

@@ -4,13 +4,10 @@ using Assets.Scripts.Data.Cards;
 using Assets.Scripts.Graphic.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
-using Assets.Scripts.Screens.UpgradeScreen;
 using DG.Tweening;
 using DorlaVia.EditorUtils.EditorAttributes;
 using DorlaVia.I2Utils;
 using DorlaVia.Utils;
-using DorlaVia.Utils.Extensions;
-using DorlaVia.Utils.Logger;
 using UnityEngine;
 using UnityEngine.UI;
 

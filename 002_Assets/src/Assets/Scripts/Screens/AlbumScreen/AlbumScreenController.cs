@@ -1,14 +1,10 @@
 using System.Collections.Generic;
 using static Assets.Scripts.Core.Game;
-using Assets.Scripts.Core.Models;
 using Assets.Scripts.Core.View.Screen;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Cards;
-using Assets.Scripts.Data.Meta;
-using Assets.Scripts.Game.Utils;
 using Assets.Scripts.Graphic.LeveledCards;
 using Assets.Scripts.Graphic.Navigation;
-using Assets.Scripts.Graphic.Navigation.BasicButton;
 using Assets.Scripts.Graphic.Team;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
@@ -16,9 +12,7 @@ using Assets.Scripts.Playfab;
 using Assets.Scripts.Utils.Firebase;
 using Assets.Scripts.Windows;
 using Assets.Scripts.Windows.Tutorial;
-using Assets.Scripts.Windows.Upgrade;
 using DG.Tweening;
-using DorlaVia.Extensions;
 using DorlaVia.Server.Playfab;
 using DorlaVia.Utils;
 using DorlaVia.View.Window;
@@ -381,7 +375,7 @@ namespace Assets.Scripts.Screens.AlbumScreen
         {
             GlobalData.HintsData.TutorialCompleted(new List<string>()
             {
-                nameof(HintsData.AlbumTutorial4bPlayed)
+                nameof(GlobalData.HintsData.AlbumTutorial4bPlayed)
             }, true);
             FindObjectOfType<NavigationBarController>().TutorialOnHomeClicked();
         }

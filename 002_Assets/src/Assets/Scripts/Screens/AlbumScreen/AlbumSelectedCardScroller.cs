@@ -2,11 +2,8 @@
 
 using System.Collections;
 using System.Collections.Generic;
-using Assets.Scripts.Core.Models;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Cards;
-using Assets.Scripts.Data.Meta;
-using Assets.Scripts.Game.Utils;
 using Assets.Scripts.Graphic.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using DorlaVia.ExtensionMethods;

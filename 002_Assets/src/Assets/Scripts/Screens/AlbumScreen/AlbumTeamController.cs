@@ -2,19 +2,16 @@
 
 using System;
 using static Assets.Scripts.Core.Game;
-using Assets.Scripts.Core.Models;
 using Assets.Scripts.Core.View.Screen;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Cards;
-using Assets.Scripts.Data.Meta;
 using Assets.Scripts.Graphic.Team;
 using Assets.Scripts.Graphic.UI;
-using Assets.Scripts.Graphic.UI.IconButton;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Playfab;
-using Assets.Scripts.Utils.Cards;
 using Facebook.Unity.Settings;
+using DorlaVia.Server.Playfab;
 using DorlaVia.Utils;
 using DorlaVia.View.Behaviour;
 using strange.extensions.signal.impl;
@@ -22,7 +19,6 @@ using UnityEngine;
 using Card = Assets.Scripts.Objects.LeveledCards.Card;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
-using Screen = Assets.Scripts.Core.View.Screen.Screen;
 
 #endregion
 

@@ -39,7 +39,7 @@ namespace Assets.Scripts.Screens.AlbumScreen
         {
             get
             {
-                return CardUpgradeConstants.GetLevelToUnlockSlot(SlotIndex) > DorlaVia.Utils.Singleton<DorlaVia.Server.Playfab.PlayfabManager>.Instance.Player.Level;
+                return CardUpgradeConstants.GetLevelToUnlockSlot(SlotIndex) > global::DorlaVia.Utils.Singleton<global::DorlaVia.Server.Playfab.PlayfabManager>.Instance.Player.Level;
             }
         }
 
@@ -98,7 +98,7 @@ namespace Assets.Scripts.Screens.AlbumScreen
 
         private void SpawnSlotCard()
         {
-            var spawn = DorlaVia.Utils.Singleton<LeveledCardPresets>.Instance.SpawnCardBase<BaseCardController>(_teamController.Config, transform);
+            var spawn = global::DorlaVia.Utils.Singleton<LeveledCardPresets>.Instance.SpawnCardBase<BaseCardController>(_teamController.Config, transform);
             spawn.transform.localPosition = new Vector3(0, 0, 0);
             spawn.config = _teamController.Config;
             AttachedCard = spawn;
@@ -280,7 +280,7 @@ namespace Assets.Scripts.Screens.AlbumScreen
                 AttachedCard.View.canvas.enabled = false;
                 AttachedCard.UnLinkCard();
                 // The card is hidden and unlinked before DespawnCardBase takes it back.
-                DorlaVia.Utils.Singleton<LeveledCardPresets>.Instance.DespawnCardBase(AttachedCard.transform);
+                global::DorlaVia.Utils.Singleton<LeveledCardPresets>.Instance.DespawnCardBase(AttachedCard.transform);
             }
         }
 

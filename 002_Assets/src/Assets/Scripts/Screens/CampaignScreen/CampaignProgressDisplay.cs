@@ -1,7 +1,6 @@
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.Season;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.SoccerSystem;
 using Assets.Scripts.SoccerMatchManager;
-using Assets.Scripts.SoccerMatchManager.Manager;
 using UnityEngine;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.ChangeType;
 using TMPro;

@@ -1,12 +1,9 @@
-using Assets.ExternalAssets.MatchSystem;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.ChangeType;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.IDs;
-using Assets.ExternalAssets.DorlaVia.CampaignSystem.Interface;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.Match;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.Season;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.SoccerSystem;
-using Assets.Scripts.AdsAndMonetization;
 using Assets.Scripts.Data;
 using Assets.Scripts.Graphic;
 using Assets.Scripts.Graphic.Player;

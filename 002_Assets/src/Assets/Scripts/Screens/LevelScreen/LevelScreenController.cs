@@ -5,10 +5,8 @@ using DorlaVia.EditorUtils.EditorAttributes;
 using System.Collections;
 using Assets.Scripts.Data;
 using DorlaVia.View.Window;
-using Assets.Scripts.Data.Serializable;
 using Assets.Scripts.SoccerMatchManager;
 using Assets.Scripts.Utils;
-using DorlaVia.Variables.Definitions;
 using Assets.Scripts.Windows;
 
 namespace Assets.Scripts.Screens.LevelScreen

@@ -6,8 +6,8 @@ namespace Assets.Scripts.Screens.LevelScreen {
 	using Assets.Scripts.Objects.LeveledCards.Presets;
 	using Assets.Scripts.SoccerMatchManager;
 	using global::DorlaVia.EditorUtils;
-	using DorlaVia.Server.Playfab;
-	using DorlaVia.Utils;
+	using global::DorlaVia.Server.Playfab;
+	using global::DorlaVia.Utils;
 	using strange.extensions.signal.impl;
 	using System.Collections;
 	using System.Collections.Generic;

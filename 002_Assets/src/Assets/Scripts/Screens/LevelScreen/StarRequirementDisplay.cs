@@ -1,6 +1,6 @@
 using System;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.SoccerSystem;
-using Assets.ExternalAssets.DorlaVia.CampaignSystem.SoccerSystem.StarRequirement;
+using static Assets.ExternalAssets.DorlaVia.CampaignSystem.SoccerSystem.StarRequirement;
 using Assets.Scripts.Core.Graphic;
 using I2.Loc;
 using DorlaVia.I2Utils;

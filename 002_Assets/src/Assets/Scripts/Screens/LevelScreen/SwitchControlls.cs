@@ -11,9 +11,6 @@ using Assets.Scripts.Windows;
 using DorlaVia.EditorUtils;
 using DorlaVia.Utils;
 using DorlaVia.View.Window;
-using DorlaVia.View.Window.Common;
-using DorlaVia.View.Window.Prebuilt;
-using SoccerSystem.CardSystem.Prerequisites;
 using static Assets.Scripts.Windows.SwitchOfferWindowController;
 
 namespace Assets.Scripts.Screens.LevelScreen

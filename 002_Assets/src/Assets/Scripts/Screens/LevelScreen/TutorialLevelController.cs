@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Assets.Scripts.Data;
 using Assets.Scripts.Localization;
 using Assets.Scripts.SoccerMatchManager;
-using Assets.Scripts.Tournaments;
 using Assets.Scripts.Utils.Firebase;
 using Assets.Scripts.Windows.Tutorial;
 using DorlaVia.Utils;

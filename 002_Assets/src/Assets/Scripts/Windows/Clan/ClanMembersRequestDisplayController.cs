@@ -1,6 +1,5 @@
 using Assets.Scripts.Data.Multiplayer;
 using Assets.Scripts.Playfab;
-using Assets.Scripts.Windows.Error;
 using I2.Loc;
 using PlayFab.ClientModels;
 using PlayFab.EntityModels;

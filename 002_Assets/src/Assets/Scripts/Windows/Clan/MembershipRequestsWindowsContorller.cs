@@ -1,7 +1,6 @@
 using Assets.Scripts.Data.Multiplayer;
 using Assets.Scripts.Playfab;
 using Assets.Scripts.Windows.Extensions;
-using Assets.Scripts.Windows.Popups;
 using UnityEngine;
 using UnityEngine.UI;
 namespace Assets.Scripts.Windows.Clan

@@ -1,5 +1,4 @@
 using Assets.Scripts.Core.Dough;
-using Assets.Scripts.Core.Dough.AdapterInterfaces;
 using Assets.Scripts.Core.Dough.View;
 using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Screens.MainScreen;

@@ -1,4 +1,3 @@
-using Assets.Scripts.Core.Dough.AdapterInterfaces;
 using Assets.Scripts.Core.Dough;
 using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Core.View.Screen;

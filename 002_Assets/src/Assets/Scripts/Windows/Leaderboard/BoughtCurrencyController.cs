@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Assets.Scripts.Core;
 using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Utils;
-using DorlaVia.Controller.Events;
 using DorlaVia.View.Window;
 using Assets.Scripts.Windows.Extensions;
 using Assets.Scripts.Data;

@@ -2,7 +2,6 @@ using Assets.Scripts.Playfab;
 using Assets.Scripts.Playfab.Data;
 using Assets.Scripts.UI;
 using Assets.Scripts.Utils;
-using Assets.Scripts.Utils.Data;
 using I2.Loc;
 using DorlaVia.I2Utils;
 using DorlaVia.Server.Playfab;
@@ -376,9 +375,9 @@ namespace Assets.Scripts.Windows.Leaderboard
             if (data != null)
             {
                 int overridePosition = 0;
-                if (_shownLeaderboard == LeaderboardType.Global && DorlaVia.Utils.Singleton<PlayfabManager>.Instance.LastPlayerPosition != -1)
+                if (_shownLeaderboard == LeaderboardType.Global && global::DorlaVia.Utils.Singleton<PlayfabManager>.Instance.LastPlayerPosition != -1)
                 {
-                    overridePosition = DorlaVia.Utils.Singleton<PlayfabManager>.Instance.PlayerPosition - DorlaVia.Utils.Singleton<PlayfabManager>.Instance.LastPlayerPosition;
+                    overridePosition = global::DorlaVia.Utils.Singleton<PlayfabManager>.Instance.PlayerPosition - global::DorlaVia.Utils.Singleton<PlayfabManager>.Instance.LastPlayerPosition;
                 }
                 PlayerEntryDisplay.Initialize(data.OwnEntry, overridePosition: overridePosition);
             }
@@ -411,7 +410,7 @@ namespace Assets.Scripts.Windows.Leaderboard
                 {
                     int ownPos = leaderboard.OwnEntry.Position;
                     // Swaps only once, and only when the stored position disagrees.
-                    if (leaderboard.OwnEntry is not null && entry.Position != ownPos)
+                    if (leaderboard.OwnEntry != null && entry.Position != ownPos)
                     {
                         var tmp = leaderboard.Entries[i];
                         leaderboard.Entries[i] = leaderboard.Entries[ownPos];

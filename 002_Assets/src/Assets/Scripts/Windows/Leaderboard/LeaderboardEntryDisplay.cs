@@ -82,7 +82,7 @@ namespace Assets.Scripts.Windows.Leaderboard
             }
             else
 			{
-                Initialize(-1, DorlaVia.Utils.Singleton<PlayfabManager>.Instance.PlayerName, -1, DorlaVia.Utils.Singleton<PlayfabManager>.Instance.PlayfabId, "---", backgroundColor, positionBg, overridePosition, null);
+                Initialize(-1, global::DorlaVia.Utils.Singleton<PlayfabManager>.Instance.PlayerName, -1, global::DorlaVia.Utils.Singleton<PlayfabManager>.Instance.PlayfabId, "---", backgroundColor, positionBg, overridePosition, null);
             }
         }
 

@@ -1,14 +1,12 @@
 using Assets.Scripts.Data;
 using Assets.Scripts.Windows.Extensions;
 using DorlaVia.Adverts;
-using DorlaVia.Server.Data;
 using DorlaVia.Server.Playfab;
 using DorlaVia.Utils;
 using PlayFab.ClientModels;
 using UnityEngine;
 using UnityEngine.UI;
 using Assets.Scripts.Core.Dough;
-using Assets.Scripts.Utils.LogBackend;
 using PlayFab;
 
 namespace Assets.Scripts.Windows.Leaderboard

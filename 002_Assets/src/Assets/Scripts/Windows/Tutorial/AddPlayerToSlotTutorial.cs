@@ -1,4 +1,3 @@
-using Assets.Scripts.Windows.Shop;
 using DorlaVia.View;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-using Assets.Scripts.Windows.CharacterSelect;
 using UnityEngine;
 
 namespace Assets.Scripts.Windows.Tutorial

@@ -1,12 +1,6 @@
 using System.Collections;
-using Assets.Scripts.Data.Local;
-using Assets.Scripts.Data.Local.Language;
-using Assets.Scripts.Utils.Analytics;
-using Assets.Scripts.Utils.GameBalance;
-using Assets.Scripts.Utils.Payments;
 using Assets.Scripts.Windows.Extensions;
 using I2.Loc;
-using DorlaVia.View.Animation;
 using DorlaVia.View.Window;
 using TMPro;
 using UnityEngine;

@@ -1,15 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Assets.Scripts.Data;
-using Assets.Scripts.Data.Local;
-using Assets.Scripts.Data.Local.Inventory;
 using Assets.Scripts.Screens.MainScreen;
 using Assets.Scripts.Timers;
 using Assets.Scripts.Utils.Firebase;
-using Assets.Scripts.Utils.GameBalance;
-using Assets.Scripts.Utils.Tutorial;
 using DorlaVia.Utils;
-using DorlaVia.View.Extensions;
 using DorlaVia.View.Window;
 using UnityEngine;
 using UnityEngine.Events;

@@ -259,6 +259,18 @@ namespace Assets.Scripts.Windows.Tutorial
             Controller = controller;
             ReactOnClick = reactOnClick;
         }
+        /// <summary>
+        /// The chest tutorials' form: like the other menu tutorials, a step ends when the player
+        /// taps the focused object. This window draws no bottom gradient and colours no object,
+        /// so BottomGradient and Colored are not kept.
+        /// </summary>
+        public TutorialContext(TutorialTask givenTask, List<Transform> objectsPositions, object controller, bool BottomGradient, UnityEngine.Object Colored = null)
+        {
+            Task = givenTask;
+            ObjectsPositions = objectsPositions;
+            Controller = controller;
+            ReactOnClick = true;
+        }
         public TutorialContext(TutorialTask givenTask, List<Transform> objectsPositions)
         {
             Task = givenTask;

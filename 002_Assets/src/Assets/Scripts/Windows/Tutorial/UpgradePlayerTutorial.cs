@@ -1,4 +1,3 @@
-using DorlaVia.EventSystem;
 using UnityEngine;
 
 using I2.Loc;

@@ -19,6 +19,10 @@ public enum CampaignMatchChangeType
 	Explicit,
 	LockStateChanged,
 	Stars,
+	/// <summary>
+	/// Lock state and stars changed together (a reset of the match data).
+	/// </summary>
+	All,
 }
 
 public enum CampaignRewardChangeType
@@ -42,6 +46,13 @@ public enum CampaignGlobalChangeType
 	
 	RewardUnlocked,
 	RewardClaimed,
+
+	DataReset,
+	Init,
+	/// <summary>
+	/// Same value as Explicit: a change with no more specific type.
+	/// </summary>
+	Undefined = Explicit,
 }
 
 

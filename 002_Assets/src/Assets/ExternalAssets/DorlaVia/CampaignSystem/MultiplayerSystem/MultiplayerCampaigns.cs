@@ -4,20 +4,18 @@ using Assets.ExternalAssets.DorlaVia.CampaignSystem.Match;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Data;
-using Assets.Scripts.Objects.Powerups.Effects;
 using Assets.Scripts.Core.View.Screen;
 using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Screens.LevelScreen;
 using Assets.Scripts.SoccerMatchManager;
 using Assets.Scripts.Objects.LevelObjects;
-using Assets.Scripts.Objects.Leaderboard;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using DorlaVia.Server.Playfab;
 using Assets.Scripts.Utils.Firebase;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.ChangeType;
-using DorlaVia.CampaignSystem;
 using Assets.Scripts.Objects.Chests;
 using Assets.Scripts.Data.ConditionalReward;
+using UnityEngine;
 
 namespace Assets.ExternalAssets.DorlaVia.CampaignSystem.MultiplayerSystem
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.Match;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.Reward;
-using Assets.Scripts.Utils.StrangeIoC;
 using DorlaVia.Saving;
 using DorlaVia.Utils;
 using UnityEngine;

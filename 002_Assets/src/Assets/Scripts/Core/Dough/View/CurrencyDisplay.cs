@@ -163,6 +163,15 @@ namespace Assets.Scripts.Core.Dough.View
 		}
 
 		/// <summary>
+		/// Shows this display (a reward row hidden until it has an amount) with the amount.
+		/// </summary>
+		public void SetCurrencyActivated(CurrencyAmount currencyAmount)
+		{
+			gameObject.SetActive(true);
+			SetCurrency(currencyAmount);
+		}
+
+		/// <summary>
 		/// Same formatting as the displayed text, but it does not touch TextField.
 		/// </summary>
 		public string GetFormatedValue(long amount)

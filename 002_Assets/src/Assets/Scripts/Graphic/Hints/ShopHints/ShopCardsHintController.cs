@@ -1,7 +1,7 @@
 namespace Assets.Scripts.Graphic.Hints.ShopHints {
     using static Assets.Scripts.Data.GlobalData;
     using Assets.Scripts.Data.Offers;
-    using DorlaVia.Utils;
+    using global::DorlaVia.Utils;
     using UnityEngine;
 
     /// <summary>

@@ -15,7 +15,7 @@ namespace Assets.Scripts.Graphic.LeveledCards.Player
         /// The same ability index picks the sprite for both views. Either view may be absent, and a
         /// null definition leaves both views unchanged.
         /// </summary>
-        public void SetPlayer(PlayerAvatarDefinition playerAvatarDefinition, int selecteAbility)
+        public void SetPlayer(PlayerAvatarDefinition playerAvatarDefinition, int selecteAbility = 0)
         {
             _selectedAbility = selecteAbility;
 

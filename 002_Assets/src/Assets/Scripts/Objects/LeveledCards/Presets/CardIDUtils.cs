@@ -20,7 +20,7 @@ namespace Assets.Scripts.Objects.LeveledCards.Presets
 		/// numeric value, so CardIDOld values must line up with CardID. Returns Undefined if
 		/// neither parses.
 		/// </summary>
-		public static CardID ToEnum(string playerStringID)
+		public static CardID ToEnum(this string playerStringID)
 		{
 
 			try

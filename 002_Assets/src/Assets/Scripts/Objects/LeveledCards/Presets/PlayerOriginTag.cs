@@ -8,6 +8,7 @@ namespace Assets.Scripts.Objects.LeveledCards.Presets
     America,
     Africa,
     Asia,
-    Europe
+    Europe,
+    General
   }
 }
