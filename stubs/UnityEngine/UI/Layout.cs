@@ -6,8 +6,10 @@ using UnityEngine.Events;
 namespace UnityEngine.UI
 {
     /// <summary>
-    /// A scrolling view over a content rectangle: it keeps its normalized scroll position and tells
-    /// its onValueChanged listeners when the position changes.
+    /// A scrolling view over a content rectangle. It keeps its normalized scroll position (nothing
+    /// is laid out, so the position is not worked out from the content); as in Unity, its
+    /// onValueChanged listeners hear in LateUpdate of a frame in which the position or the
+    /// content's position changed.
     /// </summary>
     public class ScrollRect : UIBehaviour
     {
@@ -18,20 +20,36 @@ namespace UnityEngine.UI
         }
 
         [SerializeField] private ScrollRectEvent _onValueChanged = new ScrollRectEvent();
+        [SerializeField] private RectTransform _content;
         [SerializeField] private Vector2 _normalizedPosition = new Vector2(0f, 1f);
+        private Vector2 _prevNormalizedPosition = new Vector2(0f, 1f);
+        private Vector2 _prevContentPosition;
 
         public ScrollRectEvent onValueChanged { get { return _onValueChanged; } set { _onValueChanged = value; } }
+
+        /// <summary>The rectangle that scrolls (set in the scene).</summary>
+        public RectTransform content { get { return _content; } set { _content = value; } }
 
         /// <summary>0 is the bottom, 1 the top.</summary>
         public float verticalNormalizedPosition
         {
             get { return _normalizedPosition.y; }
-            set
-            {
-                if (_normalizedPosition.y == value) return;
-                _normalizedPosition.y = value;
-                _onValueChanged.Invoke(_normalizedPosition);
-            }
+            set { _normalizedPosition.y = value; }
+        }
+
+        private void OnEnable()
+        {
+            _prevNormalizedPosition = _normalizedPosition;
+            _prevContentPosition = _content != null ? _content.anchoredPosition : Vector2.zero;
+        }
+
+        private void LateUpdate()
+        {
+            var contentPosition = _content != null ? _content.anchoredPosition : Vector2.zero;
+            if (_normalizedPosition == _prevNormalizedPosition && contentPosition == _prevContentPosition) return;
+            _prevNormalizedPosition = _normalizedPosition;
+            _prevContentPosition = contentPosition;
+            _onValueChanged.Invoke(_normalizedPosition);
         }
     }
 

@@ -110,7 +110,7 @@ namespace DorlaVia.Saving.Dirty
                     // Save immediately
                     stamp.DataStorage.SaveEventHandle(SavingTime.OneSecond);
 
-                    _oneSecondTimers.RemoveAt(i);
+                    _oneSecondTimers.Remove(stamp);
                 }
             }
         }

@@ -18,6 +18,7 @@ using Assets.Scripts.Objects.Chests;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Playfab;
 using Assets.Scripts.Playfab.Data;
+using Assets.Scripts.RateApp;
 using Assets.Scripts.Screens.LevelScreen;
 using Assets.Scripts.SoccerMatchManager;
 using I2.Loc;
