@@ -34,7 +34,6 @@ namespace DorlaVia.Timer
             NOT_SET = NeverRan,
             StateIdle = NeverRan,
             NotRunning = NeverRan,
-            Completed = NeverRan,
 
             Disabled = WaitingToStart,
             Idle = WaitingToStart,

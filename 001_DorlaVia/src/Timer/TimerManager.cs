@@ -26,14 +26,21 @@ namespace DorlaVia.Timer
             }
         }
 
+        /// <summary>
+        /// Only the game's timer manager (Instance) checks and saves the timers: another copy would
+        /// write over the same save.
+        /// </summary>
         protected virtual void Update()
         {
-            tm.RefreshAll();
+            if (Instance == this)
+            {
+                tm.RefreshAll();
+            }
         }
 
         protected virtual void OnApplicationPause(bool paused)
         {
-            if (paused)
+            if (paused && Instance == this)
             {
                 tm.Save();
             }
@@ -41,7 +48,11 @@ namespace DorlaVia.Timer
 
         protected override void OnApplicationQuit()
         {
-            tm.Save();
+            if (Instance == this)
+            {
+                tm.Save();
+            }
+
             base.OnApplicationQuit();
         }
     }

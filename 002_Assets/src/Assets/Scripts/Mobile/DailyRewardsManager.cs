@@ -192,13 +192,14 @@ namespace Assets.Scripts.Mobile
 
 
         /// <summary>
-        /// Expired locks the reward just as Running does; only Completed unlocks it.
+        /// A timer without an ID locks the reward just as Running does; only an expired timer unlocks
+        /// it.
         /// </summary>
         private void OnTimerStateChange(TimerController.TimerState state)
         {
             switch (state)
             {
-                case TimerController.TimerState.Expired:
+                case TimerController.TimerState.NeverRan:
                 case TimerController.TimerState.Running:
                     Claimable = false;
                     break;
@@ -206,7 +207,7 @@ namespace Assets.Scripts.Mobile
                     // A disabled timer restarts right away so the cycle never stalls.
                     RestartTimer();
                     break;
-                case TimerController.TimerState.Completed:
+                case TimerController.TimerState.Expired:
                     Claimable = true;
                     break;
                 default:
