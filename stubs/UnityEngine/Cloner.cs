@@ -125,6 +125,30 @@ namespace UnityEngine
             return t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>));
         }
 
+        /// <summary>
+        /// Gives the serialized fields that are null the values that Unity's serializer gives a new
+        /// component or asset: empty strings, arrays and lists, and new serializable objects.
+        /// </summary>
+        internal static void InitializeSerializedFields(object obj, int depth)
+        {
+            if (depth > MaxDepth) return;
+            foreach (var f in SerializedFields(obj.GetType()))
+            {
+                if (f.GetValue(obj) != null) continue;
+                var t = f.FieldType;
+                if (typeof(Object).IsAssignableFrom(t) || t.IsValueType) continue;
+                if (t == typeof(string)) f.SetValue(obj, "");
+                else if (t.IsArray) f.SetValue(obj, Array.CreateInstance(t.GetElementType(), 0));
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(obj, Activator.CreateInstance(t));
+                else if (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                {
+                    var value = Activator.CreateInstance(t, true);
+                    InitializeSerializedFields(value, depth + 1);
+                    f.SetValue(obj, value);
+                }
+            }
+        }
+
         private static void CopyFields(object from, object to, Dictionary<object, object> map, int depth)
         {
             foreach (var f in SerializedFields(from.GetType()))

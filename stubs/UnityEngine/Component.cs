@@ -130,6 +130,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Cloner.InitializeSerializedFields(so, 0);
             so.name = "";
             StandIn.InvokeMessage(so, "Awake", null);
             StandIn.InvokeMessage(so, "OnEnable", null);

@@ -109,6 +109,7 @@ namespace UnityEngine
                 return transform;
             }
             var c = (Component)Activator.CreateInstance(componentType, true);
+            Cloner.InitializeSerializedFields(c, 0);
             c.Attach(this);
             ComponentList.Add(c);
             foreach (var req in componentType.GetCustomAttributes(typeof(RequireComponent), true).Cast<RequireComponent>())

@@ -100,7 +100,9 @@ namespace UnityEngine
                     found.Add(c);
                 }
             }
-            return found.ToArray();
+            var typed = Array.CreateInstance(type, found.Count);
+            for (var i = 0; i < found.Count; i++) typed.SetValue(found[i], i);
+            return (Object[])typed;
         }
     }
 

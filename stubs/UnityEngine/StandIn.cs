@@ -103,9 +103,18 @@ namespace UnityEngine
         /// </summary>
         public static void Reset(string dataDir = null)
         {
+            for (var pass = 0; pass < 3 && _gameObjects.Count > 0; pass++)
+            {
+                foreach (var go in _gameObjects.ToList())
+                {
+                    if (go.transform.parent == null) Silently(() => DestroyNow(go));
+                }
+            }
+            // Whatever the teardown itself made is ended too.
             foreach (var go in _gameObjects.ToList())
             {
-                if (go.transform.parent == null) Silently(() => DestroyNow(go));
+                foreach (var c in go.ComponentList) c.IsDestroyed = true;
+                go.IsDestroyed = true;
             }
             _gameObjects.Clear();
             _behaviours.Clear();
@@ -120,8 +129,20 @@ namespace UnityEngine
             Time.ResetAll();
             Input.ResetAll();
             Random.InitState(0);
+            ResetServices();
             Application.DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "GameData-" + Guid.NewGuid().ToString("N"));
             PlayerPrefs.Reload();
+        }
+
+        // The other stand-ins keep state outside the objects: a reset starts them afresh too.
+        private static void ResetServices()
+        {
+            PlayFab.PlayFabServer.Reset();
+            I2.Loc.LocalizationManager.StandInReset();
+            Facebook.Unity.FB.StandInReset();
+            Advertisements.Advertisement.Banner.StandInReset();
+            Firebase.Analytics.FirebaseAnalytics.StandInEvents.Clear();
+            Purchasing.UnityPurchasing.StandInPays = false;
         }
 
         private static void Silently(Action a)

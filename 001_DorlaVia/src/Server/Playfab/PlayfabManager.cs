@@ -622,13 +622,14 @@ namespace DorlaVia.Server.Playfab
             {
                 SubscriptionsManager.Instance.SubscriptionDefs = JsonWrapper.DeserializeObject<Dictionary<string, SubscriptionDefinition>>(value);
             }
-            if (titleData.TryGetValue("Campaign", out value))
-            {
-                ServerSeasonLoader.OverwriteSeasonDefinitionsFromTitleData(value);
-            }
+            // The seasons read the star presets, so those come first.
             if (titleData.TryGetValue("MatchStars", out value))
             {
                 ServerSeasonLoader.OverwriteMatchStarsPresets(value);
+            }
+            if (titleData.TryGetValue("Campaign", out value))
+            {
+                ServerSeasonLoader.OverwriteSeasonDefinitionsFromTitleData(value);
             }
             if (titleData.TryGetValue("CampaignRewards", out value))
             {
