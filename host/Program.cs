@@ -1,4 +1,6 @@
 using System;
+using Assets.Scripts.Data;
+using DorlaVia.Server.Playfab;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -6,19 +8,19 @@ namespace Host
 {
     /// <summary>
     /// Plays Unity's part in starting the game: registers the scenes, loads the first one, runs
-    /// frames until the loading has ended, and exits. What it prints is the game's own log.
+    /// frames until the loading has ended and the first screen is open, and exits. What it prints
+    /// is the game's own log, then a short account of where the start ended.
     /// </summary>
     public static class Program
     {
-        private const int MaxFrames = 20000;
+        private const int MaxFrames = 3000;
 
         public static int Main(string[] args)
         {
             Scenes.Register();
             SceneManager.LoadScene(Scenes.Boot);
 
-            var finished = StandIn.RunUntil(() => !SceneManager.GetSceneByName(Scenes.Boot).isLoaded, MaxFrames);
-            StandIn.RunFrames(2);
+            var finished = StandIn.RunUntil(Scenes.StartEnded, MaxFrames);
 
             if (StandIn.Exceptions.Count > 0)
             {
@@ -31,6 +33,10 @@ namespace Host
                 return 2;
             }
             Console.WriteLine("[Host] The start ended after " + Time.frameCount + " frames.");
+            Console.WriteLine("[Host] Loader: " + Scenes.Display.LoadPercentageText.text);
+            Console.WriteLine("[Host] Player: " + PlayfabManager.Instance.PlayfabId + ", app opens: " + GlobalData.ApplicationData.AppOpenCount);
+            Console.WriteLine("[Host] Current card: " + GlobalData.CampaignGlobalData.CurrentLeveledCardID + ", team slot 0: " + GlobalData.CampaignGlobalData.GetPlayerTeamCardID(0));
+            Console.WriteLine("[Host] Screens preloaded: " + Scenes.Screens.Preloaded + ", first screen: " + Scenes.Screens.CurrentScreenID);
             return 0;
         }
     }

@@ -1,7 +1,35 @@
 using System.Collections.Generic;
+using System.Reflection;
+using Assets.ExternalAssets.DorlaVia.CampaignSystem.IDs;
+using Assets.ExternalAssets.DorlaVia.CampaignSystem.MultiplayerSystem;
+using Assets.ExternalAssets.DorlaVia.CampaignSystem.UnlockRequirement;
+using Assets.Scripts.Core.View.Screen;
+using Assets.Scripts.Data;
+using Assets.Scripts.Data.Achievements;
+using Assets.Scripts.Mobile;
+using Assets.Scripts.Objects;
+using Assets.Scripts.Objects.LeveledCards;
+using Assets.Scripts.Objects.LeveledCards.Presets;
+using Assets.Scripts.Playfab;
+using Assets.Scripts.Playfab.Data;
+using Assets.Scripts.Screens.LevelScreen;
+using Assets.Scripts.Screens.MainScreen;
+using Assets.Scripts.Timers;
+using Assets.Scripts.Windows.Extensions;
+using DorlaVia.Adverts.MockAds;
 using DorlaVia.Loader;
+using DorlaVia.Notifications;
+using DorlaVia.Notifications.Push;
+using DorlaVia.Purchasing;
+using DorlaVia.Server;
+using DorlaVia.Server.Playfab;
+using DorlaVia.Timer;
+using DorlaVia.View.Screen;
+using DorlaVia.View.Window;
+using PlayFab;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -15,14 +43,48 @@ namespace Host
         public const string Loader = "Loader";
         public const string Managers = "Managers";
         public const string Game = "Game";
+        public const string FirstScreen = "FirstScreen";
+
+        /// <summary>The loader scene's display, as the last start left it.</summary>
+        public static LoaderDisplay Display { get; private set; }
+
+        /// <summary>The screen manager of the managers' scene, once it is loaded.</summary>
+        public static ScreenManager Screens { get; private set; }
 
         /// <summary>Registers every scene of the start with the engine stand-in.</summary>
         public static void Register()
         {
+            Display = null;
+            Screens = null;
             SceneManager.Register(Boot, MakeBoot);
             SceneManager.Register(Loader, MakeLoader);
-            SceneManager.Register(Managers, () => { });
-            SceneManager.Register(Game, () => { });
+            SceneManager.Register(Managers, MakeManagers);
+            SceneManager.Register(Game, () => new GameObject("GameInitialization").AddComponent<GameInitialization>());
+            SceneManager.Register(FirstScreen, () => new GameObject("FirstScreenInitialization").AddComponent<FirstScreenInitialization>());
+            SceneManager.Register(ScreenIDs.LEVEL_SCREEN, MakeLevelScreen);
+            SceneManager.Register(ScreenIDs.MAIN_SCREEN, MakeMainScreen);
+            RegisterServerAnswers();
+        }
+
+        /// <summary>
+        /// The start has ended once the loader has unloaded itself and the first screen is open.
+        /// </summary>
+        public static bool StartEnded()
+        {
+            return Screens != null && !SceneManager.GetSceneByName(Boot).isLoaded && Screens.CurrentScreenID != null;
+        }
+
+        /// <summary>
+        /// The server's cloud scripts that the start itself calls and waits on: GetOpponentTeam (the
+        /// next league opponent, the last loading step). Every other function answers as unknown.
+        /// </summary>
+        private static void RegisterServerAnswers()
+        {
+            PlayFabServer.RegisterCloudScript("GetOpponentTeam", args => new
+            {
+                opponentId = "Opponent", opponentName = "Rival", opponentMPPoints = 0, opponentCountry = "CZ", opponentXP = 0,
+                team = new[] { new { id = "Troll_0", lvl = 1, data = new { lvl = 1, ability = 0, name = "" } } }
+            });
         }
 
         private static void MakeBoot()
@@ -32,17 +94,170 @@ namespace Host
             loader.SceneLoadList = new List<SceneSetup>
             {
                 new SceneSetup { SceneName = Managers, LoadPercentageWeight = 1f },
-                new SceneSetup { SceneName = Game, LoadPercentageWeight = 3f, RunLoadingCoroutines = true, SetActiveOnLoad = true }
+                new SceneSetup { SceneName = Game, LoadPercentageWeight = 3f, RunLoadingCoroutines = true, SetActiveOnLoad = true },
+                new SceneSetup { SceneName = FirstScreen }
             };
         }
 
         private static void MakeLoader()
         {
-            var display = new GameObject("LoaderDisplay").AddComponent<LoaderDisplay>();
-            display.LoadPercentageText = new GameObject("Percentage", typeof(RectTransform)).AddComponent<TMPro.TextMeshProUGUI>();
-            display.LoadPercentageText.transform.SetParent(display.transform);
-            display.ImageLoading = new GameObject("Bar", typeof(RectTransform)).AddComponent<UnityEngine.UI.Image>();
-            display.ImageLoading.transform.SetParent(display.transform);
+            Display = new GameObject("LoaderDisplay").AddComponent<LoaderDisplay>();
+            Display.LoadPercentageText = Child<TMPro.TextMeshProUGUI>(Display, "Percentage");
+            Display.ImageLoading = Child<Image>(Display, "Bar");
+        }
+
+        /// <summary>
+        /// The managers: the timers first (every timer links to them when it wakes), the server
+        /// with the parts that wake with it (result checker, clans, quests, live ops, advertising
+        /// id and push token registration), the wallet before the login answers, the piggy bank
+        /// with the title data's tiers, the card presets, the leagues, the sound model, ads, the
+        /// store with the piggy bank's products, notifications, and Game with its managers.
+        /// </summary>
+        private static void MakeManagers()
+        {
+            new GameObject("TimerManager").AddComponent<PSLTimerManager>();
+
+            var server = new GameObject("PlayfabManager");
+            server.AddComponent<PlayfabManager>();
+            server.AddComponent<PlayFabResultChecker>();
+            server.AddComponent<ClanPlayFab>();
+            server.AddComponent<QuestboardPlayfab>();
+            server.AddComponent<LiveOpsPlayfab>();
+            server.AddComponent<PlayfabManagerExtensions>();
+            server.AddComponent<AdvertiserIDRegistration>();
+            server.AddComponent<RegisterPushNotifications>();
+
+            new GameObject("Currency").AddComponent<SoccerCurrency>().SetAsMainInstance = true;
+            new GameObject("PiggyBankManager").AddComponent<PiggyBankManager>().TierIDs = new List<string> { "Tier1", "Tier2" };
+
+            MakeCardPresets();
+            MakeLeagues();
+            new GameObject("SoundModel").AddComponent<SoundModel>();
+
+            var mockAds = new GameObject("MockAds");
+            mockAds.AddComponent<MockRewardedVideoAds>();
+            mockAds.AddComponent<MockInterstitialAds>();
+            var ads = new GameObject("AdsManager").AddComponent<AdsManager>();
+            ads.Adverts = mockAds.AddComponent<MockAdverts>();
+
+            var store = new GameObject("IAPManager").AddComponent<IAPManager>();
+            foreach (var productID in new[] { "piggybank_tier1", "piggybank_tier2" })
+            {
+                store.Products.Add(new IAPManager.StoreProduct { ProductID = new ProductID { ID = productID }, Type = UnityEngine.Purchasing.ProductType.Consumable });
+            }
+            new GameObject("NotificationsManager").AddComponent<NotificationsManager>();
+
+            MakeGame();
+        }
+
+        /// <summary>
+        /// The presets hold the definitions of the cards that the start names; the avatars are
+        /// those of every card of the server's title data (its definitions replace these, and a card
+        /// without an avatar is dropped).
+        /// </summary>
+        private static void MakeCardPresets()
+        {
+            var presets = new GameObject("LeveledCardPresets").AddComponent<LeveledCardPresets>();
+            var cardIDs = new[] { CardID.Troll_0, CardID.MechGolem_3 };
+            var definitions = new CardDefinition[cardIDs.Length];
+            for (var i = 0; i < cardIDs.Length; i++)
+            {
+                definitions[i] = ScriptableObject.CreateInstance<CardDefinition>();
+                definitions[i].ID = cardIDs[i];
+            }
+            Set(presets, "_cardDefinitions", definitions);
+
+            presets.AvatarsDefinition = ScriptableObject.CreateInstance<Avatars>();
+            foreach (var cardID in new[] { CardID.Troll_0, CardID.Priest_0, CardID.MechGolem_3 })
+            {
+                presets.AvatarsDefinition.AvatarsForPlayers.Add(new AvatarsAndID { CardId = cardID, AvatarDefinition = new PlayerAvatarDefinition { CardSprites = new Sprite[0] } });
+            }
+        }
+
+        /// <summary>The first league with its first arena, open from the start.</summary>
+        private static void MakeLeagues()
+        {
+            var leagues = new GameObject("MultiplayerLeaguesManager").AddComponent<MultiplayerLeaguesManager>();
+            var league = Child<MultiplayerLeague>(leagues, SeasonIDs.ID.Season1.ToString());
+            league.UniqueID.PresetID = SeasonIDs.ID.Season1;
+            var arena = new MultiplayerArena
+            {
+                UniqueID = new CampaignMatchPresetID { PresetID = CampaignMatchIDs.ID.CampMatch1 },
+                NoLock = true,
+                MatchRequirement = new MatchUnlockRequirement(),
+                SeasonRequirement = new SeasonStarRequirement(),
+                TotalStarRequirement = new TotalStarRequirement(),
+                CrownsRequirement = new CrownsRequirement()
+            };
+            Set(league, "Matches", new List<MultiplayerArena> { arena });
+            leagues.Seasons.Add(league);
+        }
+
+        /// <summary>
+        /// Game with the managers the scene hands it: screens (preloaded in the loading step),
+        /// windows, window extensions, daily rewards (with its timer) and achievements.
+        /// </summary>
+        private static void MakeGame()
+        {
+            var game = new GameObject("Game").AddComponent<Assets.Scripts.Core.Game>();
+
+            var windows = Child<WindowManager>(game, "WindowManager");
+            windows.TopUI = Child<RectTransform>(windows, "TopUI");
+            windows.MainUI = Child<RectTransform>(windows, "MainUI");
+            windows.BottomUI = Child<RectTransform>(windows, "BottomUI");
+            game.RegisterWindowManager(windows);
+
+            Screens = Child<ScreenManager>(game, "ScreenManager");
+            Screens.WindowManager = windows;
+            Screens.PreloadTime = ScreensPreloadTime.InLoadingCoroutine;
+            Screens.ScreenPreloadSetting.Add(new ScreenPreloadSettings { ID = ScreenIDs.MAIN_SCREEN, PreloadType = ScreenPreloadType.Preload });
+            Screens.ScreenPreloadSetting.Add(new ScreenPreloadSettings { ID = ScreenIDs.LEVEL_SCREEN, PreloadType = ScreenPreloadType.Preload });
+            game.RegisterScreenManager(Screens);
+
+            game.RegisterWindowExtensions(Child<WindowExtensions>(game, "WindowExtensions"));
+
+            var dailyRewards = Child<DailyRewardsManager>(game, "DailyRewardsManager");
+            dailyRewards.DailyTimer = Child<TimerController>(dailyRewards, "DailyRewardTimer");
+            Set(dailyRewards.DailyTimer, "_timerID", "DailyRewardTimer");
+            game.RegisterDailyRewardsManager(dailyRewards);
+
+            game.RegisterAchievementsManager(Child<PSZAchievementsManager>(game, "AchievementsManager"));
+        }
+
+        /// <summary>
+        /// The level screen: its controller with the autoplay button that its preparation reads.
+        /// The match itself (MatchManager and its teams) is the battle's part, after the start.
+        /// </summary>
+        private static void MakeLevelScreen()
+        {
+            var screen = new GameObject("LevelScreen").AddComponent<LevelScreenController>();
+            screen.AutoplayButton = Child<Button>(screen, "AutoplayButton");
+        }
+
+        /// <summary>The main screen with its start-match button.</summary>
+        private static void MakeMainScreen()
+        {
+            var screen = new GameObject("MainScreen").AddComponent<MainScreenController>();
+            screen.StartMatchButton = Child<Button>(screen, "StartMatchButton");
+        }
+
+        private static T Child<T>(Component parent, string name) where T : Component
+        {
+            var child = new GameObject(name, typeof(RectTransform));
+            child.transform.SetParent(parent.transform, false);
+            return child.GetComponent<T>() ?? child.AddComponent<T>();
+        }
+
+        /// <summary>Sets a private serialized field, as the scene file does.</summary>
+        private static void Set(object target, string field, object value)
+        {
+            var type = target.GetType();
+            FieldInfo info = null;
+            for (; info == null && type != null; type = type.BaseType)
+            {
+                info = type.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            }
+            info.SetValue(target, value);
         }
     }
 }

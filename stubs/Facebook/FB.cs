@@ -74,6 +74,9 @@ namespace Facebook.Unity
 
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
+        /// <summary>Stand-in only: the link of the last share dialog, null before one.</summary>
+        public static Uri StandInLastSharedLink { get; private set; }
+
         /// <summary>
         /// Stand-in only: not initialized, nobody logged in, dialogs cancelled.
         /// </summary>
@@ -82,6 +85,7 @@ namespace Facebook.Unity
             StandInPlayerAccepts = false;
             IsInitialized = false;
             AccessToken.CurrentAccessToken = null;
+            StandInLastSharedLink = null;
         }
 
         public static void Init(InitDelegate onInitComplete = null)
@@ -135,6 +139,7 @@ namespace Facebook.Unity
         public static void ShareLink(Uri contentURL = null, string contentTitle = "", string contentDescription = "", Uri photoURL = null, FacebookDelegate<IShareResult> callback = null)
         {
             Debug.LogFormat("[FB] ShareLink {0} \"{1}\" \"{2}\" {3}", contentURL, contentTitle, contentDescription, photoURL);
+            StandInLastSharedLink = contentURL;
             var result = StandInPlayerAccepts
                 ? new FacebookResult(null, false, Guid.NewGuid().ToString("N"))
                 : new FacebookResult(null, true);

@@ -21,7 +21,7 @@ namespace UnityEngine
             var so = original as ScriptableObject;
             if (so != null)
             {
-                var copy = (ScriptableObject)Activator.CreateInstance(so.GetType(), true);
+                var copy = (ScriptableObject)NewScriptableObject(so.GetType());
                 CopyFields(so, copy, new Dictionary<object, object>(), 0);
                 copy.name = so.name + "(Clone)";
                 StandIn.InvokeMessage(copy, "Awake", null);
@@ -123,6 +123,30 @@ namespace UnityEngine
         private static bool IsCollection(Type t)
         {
             return t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>));
+        }
+
+        /// <summary>
+        /// A new asset object of the type. Unity makes one whose class has no parameterless
+        /// constructor (a requirement with only a constructor with arguments) without running that
+        /// class's constructors: here the nearest base class's parameterless one runs.
+        /// </summary>
+        internal static object NewScriptableObject(Type type)
+        {
+            if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+            {
+                return Activator.CreateInstance(type, true);
+            }
+            var obj = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            for (var t = type.BaseType; t != null; t = t.BaseType)
+            {
+                var ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                if (ctor != null)
+                {
+                    ctor.Invoke(obj, null);
+                    break;
+                }
+            }
+            return obj;
         }
 
         /// <summary>

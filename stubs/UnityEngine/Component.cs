@@ -129,7 +129,7 @@ namespace UnityEngine
 
         public static ScriptableObject CreateInstance(Type type)
         {
-            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            var so = (ScriptableObject)Cloner.NewScriptableObject(type);
             Cloner.InitializeSerializedFields(so, 0);
             so.name = "";
             StandIn.InvokeMessage(so, "Awake", null);

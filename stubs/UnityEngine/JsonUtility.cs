@@ -37,6 +37,8 @@ namespace UnityEngine
             if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
             var result = Activator.CreateInstance(type, true);
             JsonConvert.PopulateObject(json, result, Settings);
+            // Fields the JSON leaves out come back as Unity's serializer makes them (empty lists…).
+            Cloner.InitializeSerializedFields(result, 0);
             return result;
         }
 
@@ -69,7 +71,10 @@ namespace UnityEngine
                 var c = base.CreateObjectContract(objectType);
                 if (c.DefaultCreator == null)
                 {
-                    c.DefaultCreator = () => Activator.CreateInstance(objectType, true);
+                    // Unity makes an object without a parameterless constructor without running any.
+                    c.DefaultCreator = objectType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                        ? (Func<object>)(() => Activator.CreateInstance(objectType, true))
+                        : () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType);
                 }
                 return c;
             }

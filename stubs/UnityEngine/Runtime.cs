@@ -144,8 +144,18 @@ namespace UnityEngine
 
         public static void OpenURL(string url) { Debug.Log("[Application] OpenURL " + url); }
 
-        /// <summary>The device has no advertising id here: the request is refused.</summary>
-        public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod) { return false; }
+        /// <summary>
+        /// A mobile device answers with its advertising id (stable, kept in the data folder) and
+        /// tracking enabled; other platforms have none and refuse the request.
+        /// </summary>
+        public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod)
+        {
+            if (!isMobilePlatform) return false;
+            const string key = "__advertisingIdentifier";
+            if (!PlayerPrefs.HasKey(key)) PlayerPrefs.SetString(key, Guid.NewGuid().ToString());
+            delegateMethod(PlayerPrefs.GetString(key), true, string.Empty);
+            return true;
+        }
 
         /// <summary>Stand-in only: raises lowMemory as the OS would.</summary>
         public static void RaiseLowMemory()

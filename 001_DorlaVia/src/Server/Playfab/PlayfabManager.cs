@@ -223,6 +223,8 @@ namespace DorlaVia.Server.Playfab
                 if (_crowns != value)
                 {
                     _crowns = value;
+                    // The league follows the crowns; it is worked out again when next read.
+                    Player.ActualLeague = -1;
                     _signalOnCrownsChanged.Dispatch(value);
                 }
             }
@@ -622,6 +624,10 @@ namespace DorlaVia.Server.Playfab
             {
                 SubscriptionsManager.Instance.SubscriptionDefs = JsonWrapper.DeserializeObject<Dictionary<string, SubscriptionDefinition>>(value);
             }
+            if (titleData.TryGetValue("PiggyBankTiers", out value))
+            {
+                PiggyBankManager.Instance.TierDefinitions = JsonWrapper.DeserializeObject<Dictionary<string, PiggyBankTierDefinition>>(value);
+            }
             // The seasons read the star presets, so those come first.
             if (titleData.TryGetValue("MatchStars", out value))
             {
@@ -665,6 +671,7 @@ namespace DorlaVia.Server.Playfab
                 appData.FreeOffer = Currency.ParseCurrencyAmount((JsonObject)data["FreeOffer"]);
             }
             _maxDailyIncome = ReadInt(data, "MaxDailyIncome", _maxDailyIncome);
+            GlobalData.ApplicationData.VideoAdRemoveTime = ReadInt(data, "VideoAdRemoveTime", GlobalData.ApplicationData.VideoAdRemoveTime);
         }
 
         private void ParseReadOnlyData(Dictionary<string, UserDataRecord> data, uint dataVersion)

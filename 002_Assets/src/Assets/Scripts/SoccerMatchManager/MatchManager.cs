@@ -401,6 +401,9 @@ namespace Assets.Scripts.SoccerMatchManager
 			{
 				_playerReadyOneAfterAnim = true;
 				player2.GiveAllCardsRaceBonus();
+				// The opponent's report starts the intro, also when it comes at once from within
+				// the call above; checking again here would start the game a second time.
+				return;
 			}
 			else
 			{

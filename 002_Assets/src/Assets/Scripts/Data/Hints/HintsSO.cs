@@ -22,7 +22,7 @@ namespace Assets.Scripts.Data.Hints
         [SerializeField] private bool _briefcaseUnlocked;
         [SerializeField] private bool _newPlayerInCollection;
 
-        public bool AllTutorialsPlayed { get; private set; }
+        [field: SerializeField] public bool AllTutorialsPlayed { get; private set; }
         public bool AllGameTutorialPlayed
         {
             get
@@ -49,33 +49,33 @@ namespace Assets.Scripts.Data.Hints
             set { }
         }
 
-        public bool Tutorial14Played { get; set; }
+        [field: SerializeField] public bool Tutorial14Played { get; set; }
 
-        public bool GameTutorial1Played { get; set; }
-        public bool GameTutorial2Played { get; set; }
-        public bool GameTutorial3Played { get; set; }
-        public bool GameTutorial4Played { get; set; }
-        public bool GameTutorial5Played { get; set; }
-        public bool GameTutorial6Played { get; set; }
-        public bool GameTutorial7Played { get; set; }
+        [field: SerializeField] public bool GameTutorial1Played { get; set; }
+        [field: SerializeField] public bool GameTutorial2Played { get; set; }
+        [field: SerializeField] public bool GameTutorial3Played { get; set; }
+        [field: SerializeField] public bool GameTutorial4Played { get; set; }
+        [field: SerializeField] public bool GameTutorial5Played { get; set; }
+        [field: SerializeField] public bool GameTutorial6Played { get; set; }
+        [field: SerializeField] public bool GameTutorial7Played { get; set; }
         
-        public bool ChestTutorial1Played { get; set; }
-        public bool ChestTutorial2Played { get; set; }
-        public bool ChestTutorial3Played { get; set; }
+        [field: SerializeField] public bool ChestTutorial1Played { get; set; }
+        [field: SerializeField] public bool ChestTutorial2Played { get; set; }
+        [field: SerializeField] public bool ChestTutorial3Played { get; set; }
         
-        public bool AlbumTutorial1Played { get; set; }
-        public bool AlbumTutorial2Played { get; set; }
-        public bool AlbumTutorial3Played { get; set; }
-        public bool AlbumTutorial3Start { get; set; }
-        public bool AlbumTutorial4Played { get; set; }
-        public bool AlbumTutorial4bStarted { get; set; }
-        public bool AlbumTutorial4bPlayed { get; set; }
-        public bool AlbumTutorial5Played { get; set; }
-        public bool AlbumTutorial1Running { get; set; }
+        [field: SerializeField] public bool AlbumTutorial1Played { get; set; }
+        [field: SerializeField] public bool AlbumTutorial2Played { get; set; }
+        [field: SerializeField] public bool AlbumTutorial3Played { get; set; }
+        [field: SerializeField] public bool AlbumTutorial3Start { get; set; }
+        [field: SerializeField] public bool AlbumTutorial4Played { get; set; }
+        [field: SerializeField] public bool AlbumTutorial4bStarted { get; set; }
+        [field: SerializeField] public bool AlbumTutorial4bPlayed { get; set; }
+        [field: SerializeField] public bool AlbumTutorial5Played { get; set; }
+        [field: SerializeField] public bool AlbumTutorial1Running { get; set; }
 
-        public bool ClanTutoria1Played { get; set; }
+        [field: SerializeField] public bool ClanTutoria1Played { get; set; }
         
-        public bool BossReadyTutorial { get; set; }
+        [field: SerializeField] public bool BossReadyTutorial { get; set; }
         
         public bool CardUpgradeBought 
         {

@@ -291,6 +291,7 @@ namespace Assets.Scripts.Screens.AlbumScreen
         public void SetNewCard(CardID newID)
         {
             GlobalData.CampaignGlobalData.SetPlayerTeamCardID(Position, newID);
+            GlobalData.CampaignGlobalDS.Save();
             SetCard(newID);
             if(ShineObject != null)
             {

@@ -1,0 +1,492 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Assets.Scripts.Data;
+using Assets.Scripts.Graphic.LeveledCards;
+using Assets.Scripts.Graphic.Player;
+using Assets.Scripts.HUD;
+using Assets.Scripts.Objects.LeveledCards;
+using Assets.Scripts.Objects.LeveledCards.Presets;
+using Assets.Scripts.Objects.SpecialAbility;
+using Assets.Scripts.Playfab.Data;
+using Assets.Scripts.Screens.LevelScreen;
+using Assets.Scripts.Screens.MatchUI;
+using Assets.Scripts.SoccerMatchManager;
+using Assets.Scripts.UI;
+using DorlaVia.EditorUtils;
+using DorlaVia.Server.Playfab;
+using DorlaVia.Utils;
+using DorlaVia.View.Window;
+using DorlaVia.View.Window.Behaviour;
+using PathologicalGames;
+using PlayFab;
+using PlayFab.Json;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+using Random = UnityEngine.Random;
+
+namespace Game.Tests
+{
+    /// <summary>The after-match window of the level scene: it keeps what it was opened with.</summary>
+    public class AfterLevelWindowStandIn : BaseWindowController
+    {
+        public static object Context;
+
+        public override void PrepareToOpenWindow(object context)
+        {
+            Context = context;
+            base.PrepareToOpenWindow(context);
+        }
+    }
+
+    /// <summary>
+    /// The level scene as the battle reads it: the match manager with two teams of four active
+    /// slots and one stack slot, the autoplay toggle and the crowns, the card presets with their
+    /// pool and card prefab (stats and effect popups), the cast effects, the prototype flags, the
+    /// window manager with the after-match window, a logged-in player and the server's answers.
+    /// </summary>
+    internal sealed class BattleScene
+    {
+        public MatchManager Match;
+        public ToggleButton Autoplay;
+        public readonly List<JsonObject> Reports = new List<JsonObject>();
+
+        private static int[] _savedUnlock;
+
+        public static CardDefinition Card(CardID id, int health, int damage, SpecialAbilityAction action = SpecialAbilityAction.None, string data = null)
+        {
+            var definition = ScriptableObject.CreateInstance<CardDefinition>();
+            definition.ID = id;
+            definition.ClassTag = PlayerClassTag.None;
+            definition.Health = health;
+            definition.Damage = damage;
+            definition.NumOfAttack = 1;
+            if (action != SpecialAbilityAction.None)
+            {
+                definition.SetSpecialAbility(new[] { new SpecialAbilityInfo { Action = action, Data = data } });
+            }
+            return definition;
+        }
+
+        public static BattleScene Build(CardDefinition[] cards, CardID[] playerTeam, CardID[] opponentTeam, bool race = false)
+        {
+            foreach (var field in typeof(GlobalData).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+            {
+                field.SetValue(null, null);
+            }
+            Assets.Scripts.Objects.LeveledCards.Card.ClearCatchedCard(true);
+            // The title data's unlock table for a first match: every slot is open at level 1.
+            _savedUnlock = _savedUnlock ?? CardUpgradeConstants.ActiveCardLevelUnlock;
+            CardUpgradeConstants.ActiveCardLevelUnlock = new[] { 1, 1, 1, 1, 1, 1 };
+
+            var scene = new BattleScene();
+            PlayFabServer.LoginAs(PlayFabServer.CreatePlayer("Me"));
+            PlayFabServer.RegisterCloudScript("TmpMatchResult", args =>
+            {
+                scene.Reports.Add(args);
+                return PlayFabSimpleJson.DeserializeObject("{\"Won\":" + args["Won"].ToString().ToLower() +
+                    ",\"MPPoints\":30,\"OrigOwnPts\":20,\"OrigOppPts\":20,\"DiffPts\":10,\"WinnerP\":30,\"LoserP\":10}");
+            });
+            PlayFabServer.RegisterCloudScript("GetOpponentTeam", args => PlayFabSimpleJson.DeserializeObject(
+                "{\"opponentId\":\"NEXT\",\"opponentName\":\"Next\",\"opponentMPPoints\":40,\"opponentCountry\":\"CZ\",\"opponentXP\":100,\"team\":[]}"));
+
+            var prototypes = new GameObject("Prototypes").AddComponent<PrototypeManager>();
+            prototypes.SwitchPremisionPrototype = true;
+            prototypes.RacePrototype = race;
+            new GameObject("Sound").AddComponent<SoundModel>();
+            new GameObject("BattleDeck", typeof(RectTransform));
+
+            var presetsObject = new GameObject("LeveledCardPresets");
+            presetsObject.SetActive(false);
+            var presets = presetsObject.AddComponent<LeveledCardPresets>();
+            var cardBase = new GameObject("CardBase", typeof(RectTransform));
+            cardBase.SetActive(false);
+            var view = cardBase.AddComponent<BaseCardView>();
+            view.canvas = cardBase.AddComponent<Canvas>();
+            view.DragPrefab = new GameObject("Drag", typeof(RectTransform));
+            view.DragPrefab.AddComponent<CardDragElement>();
+            view.CardStatsPrefab = new GameObject("Stats", typeof(RectTransform));
+            var stats = view.CardStatsPrefab.AddComponent<CardStatsViewElement>();
+            stats.Health = Display("Health", view.CardStatsPrefab.transform);
+            stats.Attack = Display("Attack", view.CardStatsPrefab.transform);
+            stats.Initiative = Display("Initiative", view.CardStatsPrefab.transform);
+            view.EffectsPrefab = new GameObject("Effects", typeof(RectTransform));
+            var effect = view.EffectsPrefab.AddComponent<CardEffectsElement>().display = view.EffectsPrefab.AddComponent<CardEffectDisplay>();
+            effect.effects = view.EffectsPrefab.AddComponent<Animator>();
+            effect.Health = Popup("Heal", effect.transform);
+            effect.Damage = Popup("Damage", effect.transform);
+            effect.Poison = Popup("Poison", effect.transform);
+            effect.PoisonCure = Popup("Cure", effect.transform);
+            effect.IncreaseStat = Part<ValueDisplayWithSprite>("Increase", effect.transform);
+            effect.IncreaseStat.AmountText = Part<TextMeshProUGUI>("Text", effect.IncreaseStat.transform);
+            effect.DecreaseStat = Part<ValueDisplayWithSprite>("Decrease", effect.transform);
+            effect.DecreaseStat.AmountText = Part<TextMeshProUGUI>("Text", effect.DecreaseStat.transform);
+            effect.Stun = Display("Stun", effect.transform);
+            presets.AvatarsDefinition = ScriptableObject.CreateInstance<Avatars>();
+            presets.objectPool = new GameObject("CardsPool").AddComponent<SpawnPool>();
+            presets.objectPool._perPrefabPoolOptions.Add(new PrefabPool(cardBase.transform));
+            presetsObject.SetActive(true);
+            presets.SetNewCardsDefinitions(cards);
+
+            var effects = new GameObject("Effects").AddComponent<EffectManager>();
+            effects.CastEffectPrefab = new GameObject("CastEffect", typeof(RectTransform));
+            effects.CastEffectPrefab.AddComponent<Canvas>();
+            var cast = effects.CastEffectPrefab.AddComponent<CastEffect>();
+            cast.Image = effects.CastEffectPrefab.AddComponent<Image>();
+            cast.Particle = effects.CastEffectPrefab.AddComponent<ParticleSystem>();
+
+            var managers = new GameObject("Game", typeof(RectTransform));
+            managers.SetActive(false);
+            var windows = managers.AddComponent<WindowManager>();
+            windows.TopUI = Rect("Top", managers.transform);
+            windows.MainUI = Rect("Main", managers.transform);
+            windows.BottomUI = Rect("Bottom", managers.transform);
+            var game = managers.AddComponent<Assets.Scripts.Core.Game>();
+            managers.SetActive(true);
+            game.RegisterWindowManager(windows);
+            var window = new GameObject("AfterLevel", typeof(RectTransform));
+            window.SetActive(false);
+            window.AddComponent<AfterLevelWindowStandIn>();
+            Resources.Register("Windows/AfterLevel", window);
+            var definition = ScriptableObject.CreateInstance<WindowDefinition>();
+            definition.ID = WindowID.AfterLevel;
+            definition.ResourcePath = "Windows/AfterLevel";
+            definition.PoolingBehaviour = WindowHidingBehaviour.Deactivate;
+            windows.WindowDefinitions.Add(definition);
+            AfterLevelWindowStandIn.Context = null;
+
+            var matchObject = new GameObject("Match");
+            matchObject.SetActive(false);
+            var match = matchObject.AddComponent<MatchManager>();
+            match.Config = ScriptableObject.CreateInstance<CardViewConfig>();
+            match.Config.AllowDragging = true;
+            match.Config.AllowStats = true;
+            match.Config.AllowIngameEffects = true;
+            match.TurnControl = new GameObject("TurnControl");
+            match.SwitchControl = new GameObject("SwitchControl");
+            match.Fireworks = new GameObject("Fireworks").AddComponent<FireworksInstantiator>();
+            var autoplay = new GameObject("Autoplay");
+            autoplay.SetActive(false);
+            match.AIToggleButton = scene.Autoplay = autoplay.AddComponent<ToggleButton>();
+            scene.Autoplay.Button = autoplay.AddComponent<Button>();
+            autoplay.SetActive(true);
+            match.CrownsPlayer = new GameObject("CrownsPlayer");
+            match.CrownsPlayer.SetActive(false);
+            match.CrownsPlayer.AddComponent<CrownsDisplayPlayer>().CrownsText = match.CrownsPlayer.AddComponent<TextMeshProUGUI>();
+            match.CrownsOpponent = new GameObject("CrownsOpponent");
+            match.CrownsOpponent.SetActive(false);
+            match.CrownsOpponent.AddComponent<CrownsDisplayOpponent>().CrownsText = match.CrownsOpponent.AddComponent<TextMeshProUGUI>();
+            match.player1 = Team("Player", -200f);
+            match.player2 = Team("Opponent", 200f);
+            matchObject.SetActive(true);
+            StandIn.RunFrame();
+
+            var player = Array.ConvertAll(playerTeam, id => new LevelCardSetup { CardID = id, Level = 1 });
+            var opponent = Array.ConvertAll(opponentTeam, id => new LevelCardSetup { CardID = id, Level = 1 });
+            MultiplayerData.CurrentOpponent = new OpponentData { PlayfabID = "OPP", Name = "Rival", Crowns = 40, Type = OpponentType.Player, Cards = new List<LevelCardSetup>(opponent) };
+            match.ApplySettings(new MultiplayerLevelSettings { PlayerTeam = player, OpponentTeam = opponent });
+            scene.Match = match;
+            return scene;
+        }
+
+        private static LevelTeamController Team(string name, float y)
+        {
+            var team = new GameObject(name).AddComponent<LevelTeamController>();
+            team.ActiveCardsSlots = new LevelTeamSlot[4];
+            team.StackCardsSlots = new LevelTeamSlot[1];
+            for (var i = 0; i < 5; i++)
+            {
+                var slot = Rect(name + "Slot" + i, team.transform).gameObject.AddComponent<LevelTeamSlot>();
+                slot.transform.localPosition = new Vector3(100f * i, y, 0f);
+                slot.Slot = Rect("Card", slot.transform);
+                slot.Slot.gameObject.AddComponent<Animator>();
+                if (i < 4) team.ActiveCardsSlots[i] = slot;
+                else (team.StackCardsSlots[0] = slot).InStack = true;
+            }
+            return team;
+        }
+
+        private static CardDetailInfoDisplay Display(string name, Transform parent)
+        {
+            var display = Part<CardDetailInfoDisplay>(name, parent);
+            display.Text = display.gameObject.AddComponent<TextMeshProUGUI>();
+            return display;
+        }
+
+        private static ValueAnimDisplay Popup(string name, Transform parent)
+        {
+            var popup = Part<ValueAnimDisplay>(name, parent);
+            popup.Damage = popup.gameObject.AddComponent<TextMeshProUGUI>();
+            return popup;
+        }
+
+        private static T Part<T>(string name, Transform parent) where T : Component
+        {
+            return Rect(name, parent).gameObject.AddComponent<T>();
+        }
+
+        private static RectTransform Rect(string name, Transform parent)
+        {
+            var rect = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
+            rect.SetParent(parent, false);
+            return rect;
+        }
+
+        public static MatchCardController At(LevelTeamController team, int slot)
+        {
+            return team.GetActiveCardController(slot);
+        }
+
+        /// <summary>One card's turn against the enemy team, played to its end.</summary>
+        public static void PlayTurn(MatchCardController card, LevelTeamController enemy)
+        {
+            card.StartTurn(enemy);
+            Assert.True(RunUntil(() => !card.RunningTurn, 300));
+        }
+
+        /// <summary>
+        /// Plays the animation clips' part for one frame: a card whose attack was triggered hits and
+        /// ends its attack, and each flying cast lands.
+        /// </summary>
+        private static void PlayClips()
+        {
+            foreach (var card in Object.FindObjectsOfType<MatchCardController>())
+            {
+                if (card.cardAnim != null && card.cardAnim.GetBool("Attack"))
+                {
+                    card.cardAnim.ResetTrigger("Attack");
+                    card.AttackAnimation();
+                    card.EndAttack();
+                }
+            }
+            foreach (var cast in GameObject.Find("BattleDeck").GetComponentsInChildren<CastEffect>())
+            {
+                typeof(CastEffect).GetMethod("EndAnim", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cast, null);
+            }
+        }
+
+        /// <summary>Runs frames, with the clips, until the condition holds.</summary>
+        public static bool RunUntil(Func<bool> condition, int maxFrames = 3000)
+        {
+            for (var i = 0; i < maxFrames; i++)
+            {
+                if (condition()) return true;
+                PlayClips();
+                StandIn.RunFrame();
+            }
+            return condition();
+        }
+
+        public static void Restore()
+        {
+            if (_savedUnlock != null)
+            {
+                CardUpgradeConstants.ActiveCardLevelUnlock = _savedUnlock;
+                _savedUnlock = null;
+            }
+            MultiplayerData.CurrentOpponent = null;
+        }
+    }
+
+    public class BattleTests : EngineTest
+    {
+        public override void Dispose()
+        {
+            BattleScene.Restore();
+            base.Dispose();
+        }
+
+        [Fact]
+        public void TwoSmallTeamsPlayedByTheAIOnBothSidesEndWithTheResultHandedOn()
+        {
+            Random.InitState(7);
+            var troll = BattleScene.Card(CardID.Troll_0, 30, 6);
+            var shaman = BattleScene.Card(CardID.Shaman_0, 20, 4, SpecialAbilityAction.Heal, "{\"V\":[5],\"C\":[1]}");
+            troll.ClassTag = shaman.ClassTag = PlayerClassTag.Orcs;
+            troll.Teammate = new TeammateInfo(CardID.Shaman_0, 2, StatsType.Damage);
+            shaman.Teammate = new TeammateInfo(CardID.Troll_0, 2, StatsType.Damage);
+            var cards = new[]
+            {
+                troll, shaman,
+                BattleScene.Card(CardID.Berserker_0, 25, 5, SpecialAbilityAction.Poison, "{\"V\":[3],\"C\":[2]}"),
+                BattleScene.Card(CardID.WolfRider_0, 15, 5),
+            };
+            var scene = BattleScene.Build(cards, new[] { CardID.Troll_0, CardID.Shaman_0 }, new[] { CardID.Berserker_0, CardID.WolfRider_0 }, true);
+            var match = scene.Match;
+            int prepares = 0, turns = 0;
+            match.OnStartPrepareState.AddListener(() => prepares++);
+            match.OnTurnStart.AddListener(() => turns++);
+
+            Assert.Equal("40", match.CrownsOpponent.GetComponent<TextMeshProUGUI>().text);
+            Assert.Equal(Singleton<PlayfabManager>.Instance.Crowns.ToString(), match.CrownsPlayer.GetComponent<TextMeshProUGUI>().text);
+
+            // The intro deal ends on both teams; the race bonus and the resort then start the game.
+            match.player1.DealedAllCards();
+            match.player2.DealedAllCards();
+            Assert.True(BattleScene.RunUntil(() => match.RunningGame, 600));
+            Assert.Equal(8, BattleScene.At(match.player1, 0).MatchCard.Attack);
+            Assert.Equal(6, BattleScene.At(match.player1, 1).MatchCard.Attack);
+            scene.Autoplay.Button.onClick.Invoke();
+            Assert.True(BattleScene.RunUntil(() => !match.RunningGame));
+            Assert.True(BattleScene.RunUntil(() => AfterLevelWindowStandIn.Context != null, 300));
+
+            Assert.True(turns > 1);
+            Assert.Equal(turns, prepares);
+            Assert.Equal(MatchManager.Result.Victory, match.BattleResult);
+            Assert.Same(match, AfterLevelWindowStandIn.Context);
+            var report = Assert.Single(scene.Reports);
+            Assert.True((bool)report["Won"]);
+            Assert.Equal(2L, Convert.ToInt64(report["OpponentLostCards"]));
+            Assert.Equal((long)match.player1.NumLostCards(), Convert.ToInt64(report["PlayerLostCards"]));
+            Assert.Equal(1, GlobalData.StatsData.MatchesWonMultiplayer);
+            Assert.Equal(2, GlobalData.StatsData.ChestSkulls);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void AnAttackLosesArmorIsCappedByShieldAndACardDiesAtZero()
+        {
+            var armored = BattleScene.Card(CardID.Berserker_0, 30, 1);
+            armored.Armor = 3;
+            var shielded = BattleScene.Card(CardID.WolfRider_0, 30, 1);
+            shielded.Shield = 4;
+            var cards = new[]
+            {
+                BattleScene.Card(CardID.Troll_0, 50, 10), BattleScene.Card(CardID.Shaman_0, 50, 10), BattleScene.Card(CardID.Priest_0, 50, 10),
+                armored, shielded, BattleScene.Card(CardID.MechGolem_3, 6, 1),
+            };
+            var scene = BattleScene.Build(cards, new[] { CardID.Troll_0, CardID.Shaman_0, CardID.Priest_0 }, new[] { CardID.Berserker_0, CardID.WolfRider_0, CardID.MechGolem_3 });
+            var player = scene.Match.player1;
+            var opponent = scene.Match.player2;
+
+            for (var i = 0; i < 3; i++)
+            {
+                BattleScene.PlayTurn(BattleScene.At(player, i), opponent);
+            }
+            StandIn.RunFor(0.5f);
+
+            Assert.Equal(23, BattleScene.At(opponent, 0).MatchCard.Health);
+            Assert.Equal("23", BattleScene.At(opponent, 0).View.GetHealthElem().Text.text);
+            Assert.Equal(26, BattleScene.At(opponent, 1).MatchCard.Health);
+            Assert.Equal("4", BattleScene.At(opponent, 1).View.GetComponentInChildren<CardEffectDisplay>().Damage.Damage.text);
+            Assert.Null(BattleScene.At(opponent, 2));
+            Assert.Equal(1, opponent.NumLostCards());
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void AbilitiesHealPoisonOverTurnsStunForOneTurnAndShootThroughShields()
+        {
+            var shielded = BattleScene.Card(CardID.WolfRider_0, 40, 2);
+            shielded.Shield = 1;
+            var cards = new[]
+            {
+                BattleScene.Card(CardID.Troll_0, 30, 1, SpecialAbilityAction.Poison, "{\"V\":[3],\"C\":[0]}"),
+                BattleScene.Card(CardID.Shaman_0, 30, 1, SpecialAbilityAction.Heal, "{\"V\":[5],\"C\":[0]}"),
+                BattleScene.Card(CardID.Priest_0, 30, 1, SpecialAbilityAction.Stun, "{\"V\":[1],\"C\":[0]}"),
+                BattleScene.Card(CardID.MechGolem_3, 30, 1, SpecialAbilityAction.Shoot, "{\"V\":[4],\"C\":[0]}"),
+                shielded,
+            };
+            var scene = BattleScene.Build(cards, new[] { CardID.Troll_0, CardID.Shaman_0, CardID.Priest_0, CardID.MechGolem_3 }, new[] { CardID.WolfRider_0 });
+            var player = scene.Match.player1;
+            var opponent = scene.Match.player2;
+            var troll = BattleScene.At(player, 0);
+            var enemy = BattleScene.At(opponent, 0);
+
+            BattleScene.PlayTurn(troll, opponent);
+            Assert.Equal(3, enemy.MatchCard.Poison);
+            Assert.Equal(39, enemy.MatchCard.Health);
+            BattleScene.PlayTurn(enemy, player);
+            Assert.Equal(36, enemy.MatchCard.Health);
+            Assert.Equal(28, troll.MatchCard.Health);
+
+            BattleScene.PlayTurn(BattleScene.At(player, 1), opponent);
+            Assert.Equal(30, troll.MatchCard.Health);
+
+            BattleScene.PlayTurn(BattleScene.At(player, 2), opponent);
+            Assert.Equal(1, enemy.MatchCard.Stun);
+            BattleScene.PlayTurn(enemy, player);
+            Assert.Equal(31, enemy.MatchCard.Health);
+            Assert.Equal(0, enemy.MatchCard.Stun);
+            Assert.Equal(30, troll.MatchCard.Health);
+            BattleScene.PlayTurn(enemy, player);
+            Assert.Equal(28, enemy.MatchCard.Health);
+            Assert.Equal(28, troll.MatchCard.Health);
+
+            BattleScene.PlayTurn(BattleScene.At(player, 3), opponent);
+            Assert.Equal(23, enemy.MatchCard.Health);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void ASwapSpendsTheCardsSwitchesAndMovesIntoAnEmptySlot()
+        {
+            var cards = new[] { BattleScene.Card(CardID.Troll_0, 30, 6), BattleScene.Card(CardID.Shaman_0, 30, 6), BattleScene.Card(CardID.Priest_0, 30, 6), BattleScene.Card(CardID.Berserker_0, 30, 6) };
+            var scene = BattleScene.Build(cards, new[] { CardID.Troll_0, CardID.Shaman_0, CardID.Priest_0 }, new[] { CardID.Berserker_0 });
+            var player = scene.Match.player1;
+            var troll = BattleScene.At(player, 0).MatchCard;
+            var shaman = BattleScene.At(player, 1).MatchCard;
+            var priest = BattleScene.At(player, 2).MatchCard;
+
+            player.SwitchActiveCards(0, 1);
+            player.SwitchActiveCards(0, 1);
+            player.SwitchActiveCards(2, 3);
+
+            Assert.Same(shaman, BattleScene.At(player, 0).MatchCard);
+            Assert.Same(troll, BattleScene.At(player, 1).MatchCard);
+            Assert.Null(BattleScene.At(player, 2));
+            Assert.Same(priest, BattleScene.At(player, 3).MatchCard);
+            Assert.Equal(0, troll.SwitchLeft);
+            Assert.Equal(0, priest.SwitchLeft);
+            Assert.Same(BattleScene.At(player, 3), priest.Controller);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void TheAIRefillsADeadCardsSlotFromTheStack()
+        {
+            var cards = new[]
+            {
+                BattleScene.Card(CardID.Troll_0, 10, 3), BattleScene.Card(CardID.Shaman_0, 10, 3), BattleScene.Card(CardID.Priest_0, 10, 3),
+                BattleScene.Card(CardID.MechGolem_3, 10, 3), BattleScene.Card(CardID.WolfRider_0, 10, 3), BattleScene.Card(CardID.Berserker_0, 10, 3),
+            };
+            var scene = BattleScene.Build(cards, new[] { CardID.Troll_0, CardID.Shaman_0, CardID.Priest_0, CardID.MechGolem_3, CardID.WolfRider_0 }, new[] { CardID.Berserker_0 });
+            var player = scene.Match.player1;
+
+            BattleScene.At(player, 1).TakeDamage(10, null, true);
+            Assert.Equal(3, player.NumActiveCards());
+            player.ActivateAI(true);
+            StandIn.RunFrames(2);
+
+            Assert.Equal(0, player.NumStackCards());
+            var moved = BattleScene.At(player, 1);
+            Assert.Equal(CardID.WolfRider_0, moved.LinkedCardID);
+            Assert.Same(BattleScene.At(scene.Match.player2, 0).MatchCard, moved.MatchCard.SelectedTargetCard);
+            Assert.True(player.ReadyForNextTurn);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void SurrenderEndsTheMatchLost()
+        {
+            var cards = new[] { BattleScene.Card(CardID.Troll_0, 30, 6), BattleScene.Card(CardID.Berserker_0, 30, 6) };
+            var scene = BattleScene.Build(cards, new[] { CardID.Troll_0 }, new[] { CardID.Berserker_0 });
+            var match = scene.Match;
+            match.StartGame();
+            StandIn.RunFrames(10);
+
+            match.Surrender();
+            Assert.False(match.RunningGame);
+            Assert.True(BattleScene.RunUntil(() => AfterLevelWindowStandIn.Context != null, 300));
+
+            Assert.Equal(MatchManager.Result.Defeat, match.BattleResult);
+            Assert.Same(match, AfterLevelWindowStandIn.Context);
+            Assert.False((bool)Assert.Single(scene.Reports)["Won"]);
+            Assert.Equal(1, GlobalData.StatsData.MatchesLostMultiplayer);
+            Assert.Empty(StandIn.Exceptions);
+        }
+    }
+}

@@ -1,0 +1,265 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Linq;
+using Assets.Scripts.Data;
+using Assets.Scripts.Graphic.Buttons;
+using Assets.Scripts.Objects;
+using Assets.Scripts.Objects.LeveledCards;
+using Assets.Scripts.Objects.LeveledCards.Presets;
+using Assets.Scripts.Playfab;
+using Assets.Scripts.Playfab.Data;
+using Assets.Scripts.Windows.Extensions;
+using DorlaVia.Server.Playfab;
+using DorlaVia.Utils;
+using DorlaVia.View.Window;
+using DorlaVia.View.Window.Behaviour;
+using PlayFab;
+using PlayFab.Json;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The social tests' scene: the wallet and the server link with its parts, logged in on the
+    /// PlayFab stand-in.
+    /// </summary>
+    public static class SocialScene
+    {
+        /// <summary>
+        /// Logs a fresh device in through PlayfabManager (with its quest and clan parts, as the
+        /// scene holds them) and waits for the loading to end. The card presets hold an avatar for
+        /// each card of the title data's definitions.
+        /// </summary>
+        public static PlayfabManager LogIn()
+        {
+            ResetStatics();
+            var presetsObject = new GameObject("LeveledCardPresets");
+            presetsObject.SetActive(false);
+            var presets = presetsObject.AddComponent<LeveledCardPresets>();
+            presets.AvatarsDefinition = ScriptableObject.CreateInstance<Avatars>();
+            presets.AvatarsDefinition.AvatarsForPlayers = new List<AvatarsAndID>();
+            foreach (CardID cardID in Enum.GetValues(typeof(CardID)))
+            {
+                presets.AvatarsDefinition.AvatarsForPlayers.Add(new AvatarsAndID { CardId = cardID, AvatarDefinition = new PlayerAvatarDefinition { CardSprites = new Sprite[1] } });
+            }
+            presetsObject.SetActive(true);
+
+            var wallet = new GameObject("Wallet");
+            wallet.SetActive(false);
+            wallet.AddComponent<SoccerCurrency>().SetAsMainInstance = true;
+            wallet.SetActive(true);
+            var piggyBank = new GameObject("PiggyBankManager");
+            piggyBank.SetActive(false);
+            piggyBank.AddComponent<PiggyBankManager>().TierIDs = new List<string> { "Tier1", "Tier2" };
+            piggyBank.SetActive(true);
+            // The saved team that the device holds.
+            GlobalData.CampaignGlobalData.SetPlayerTeamCardID(0, CardID.Troll_0);
+            PlayFabServer.RegisterCloudScript("GetOpponentTeam", args => new { opponentId = "Bot", opponentName = "Bot", team = new object[0] });
+            var manager = PlayfabManager.Instance;
+            manager.gameObject.AddComponent<QuestboardPlayfab>();
+            manager.gameObject.AddComponent<ClanPlayFab>();
+            manager.Login();
+            Assert.True(StandIn.RunUntil(() => !manager.IsLoading, 300));
+            return manager;
+        }
+
+        /// <summary>The game's static state as a fresh start of the application has it.</summary>
+        public static void ResetStatics()
+        {
+            foreach (var name in new[] { "_leveledCardsDS", "_campaignGlobalDS", "_applicationDS", "_statsDS", "_hintsDS", "_applicationDataLoaded", "_clanDefinitions", "_clanFilesDS" })
+            {
+                SetStatic(typeof(GlobalData), name, null);
+            }
+            foreach (var type in new[] { typeof(SoccerCurrency), typeof(Assets.Scripts.SoccerMatchManager.SoccerCampaignsManager), typeof(Assets.ExternalAssets.DorlaVia.CampaignSystem.MultiplayerSystem.MultiplayerLeaguesManager) })
+            {
+                SetStatic(type, "_instance", null);
+                SetStatic(type, "_applicationIsQuitting", false);
+            }
+            SetStatic(typeof(InventoryServer), "_instance", null);
+            Card.ClearCatchedCard(true);
+            PlayfabManager.Currencies = null;
+        }
+
+        /// <summary>Drops the saved data held in memory, so the next read loads what was saved.</summary>
+        public static void ReloadSaves()
+        {
+            SetStatic(typeof(GlobalData), "_campaignGlobalDS", null);
+        }
+
+        private static void SetStatic(Type type, string name, object value)
+        {
+            type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
+        }
+
+        /// <summary>
+        /// The window manager as the scene holds it, registered with the game; each window is added
+        /// with AddWindow.
+        /// </summary>
+        public static WindowManager Windows()
+        {
+            new GameObject("SoundModel").AddComponent<SoundModel>();
+            var managerObject = new GameObject("WindowManager");
+            managerObject.SetActive(false);
+            var manager = managerObject.AddComponent<WindowManager>();
+            manager.PreloadWindowsOnStart = false;
+            manager.TopUI = new GameObject("TopUI", typeof(RectTransform)).GetComponent<RectTransform>();
+            manager.MainUI = new GameObject("MainUI", typeof(RectTransform)).GetComponent<RectTransform>();
+            manager.BottomUI = new GameObject("BottomUI", typeof(RectTransform)).GetComponent<RectTransform>();
+            managerObject.SetActive(true);
+            var game = Singleton<Assets.Scripts.Core.Game>.Instance;
+            game.RegisterWindowManager(manager);
+            game.RegisterScreenManager(new GameObject("ScreenManager").AddComponent<DorlaVia.View.Screen.ScreenManager>());
+            game.RegisterWindowExtensions(new GameObject("WindowExtensions").AddComponent<WindowExtensions>());
+            StandIn.RunFrame();
+            return manager;
+        }
+
+        /// <summary>A window prefab with its controller, filled as the prefab holds it.</summary>
+        public static void AddWindow<T>(string id, Action<T> fill = null) where T : BaseWindowController
+        {
+            var prefab = new GameObject(id, typeof(RectTransform));
+            prefab.SetActive(false);
+            var controller = prefab.AddComponent<T>();
+            if (fill != null)
+            {
+                fill(controller);
+            }
+            Resources.Register("Windows/" + id, prefab);
+            var definition = ScriptableObject.CreateInstance<WindowDefinition>();
+            definition.ID = id;
+            definition.ResourcePath = "Windows/" + id;
+            definition.PoolingBehaviour = WindowHidingBehaviour.Deactivate;
+            WindowManager.Instance.WindowDefinitions.Add(definition);
+        }
+
+        /// <summary>A child object with the component, under the given parent.</summary>
+        public static T Child<T>(Component parent, string name = null) where T : Component
+        {
+            var child = new GameObject(name ?? typeof(T).Name, typeof(RectTransform));
+            child.transform.SetParent(parent.transform);
+            return child.AddComponent<T>();
+        }
+
+        /// <summary>Makes server players with the given value of a statistic; returns their ids.</summary>
+        public static List<string> Players(string statistic, params int[] values)
+        {
+            var ids = new List<string>();
+            for (var i = 0; i < values.Length; i++)
+            {
+                ids.Add(PlayFabServer.CreatePlayer("Player" + i));
+                PlayFabServer.SetStatistic(ids[i], statistic, values[i]);
+            }
+            return ids;
+        }
+    }
+
+    public class LeaderboardTests : EngineTest
+    {
+        private static Leaderboard Load(Leaderboard board)
+        {
+            board.UpdateFromServer();
+            Assert.True(StandIn.RunUntil(() => !board.IsLoading && !board.IsLoadingOwnPosition, 20));
+            return board;
+        }
+
+        [Fact]
+        public void GlobalAndAroundPlayerBoardsRankTheServersStatistics()
+        {
+            var manager = SocialScene.LogIn();
+            var others = SocialScene.Players("MPPoints", 300, 100, 200);
+            PlayFabServer.SetStatistic(manager.PlayfabId, "MPPoints", 150);
+
+            var global = Load(Leaderboards.Instance.Global);
+            Assert.Equal(new[] { others[0], others[2], manager.PlayfabId, others[1] }, global.Entries.Select(e => e.PlayFabId));
+            Assert.Equal(2, global.OwnEntry.Position);
+            Assert.Equal(150, global.OwnEntry.StatValue);
+
+            Load(Leaderboards.Instance.Player);
+            Assert.Equal(3, manager.PlayerPosition);
+            Assert.Equal(150, manager.Crowns);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void OwnRowOutsideThePageIsFetchedAndANilScoreHasNoRank()
+        {
+            var manager = SocialScene.LogIn();
+            SocialScene.Players("CampaignTotalStars", 30, 20, 10);
+            PlayFabServer.SetStatistic(manager.PlayfabId, "CampaignTotalStars", 5);
+
+            var top = Load(new Leaderboard("CampaignTotalStars", false, 2));
+            Assert.Equal(2, top.Entries.Count);
+            Assert.Equal(manager.PlayfabId, top.OwnEntry.PlayFabId);
+            Assert.Equal(3, top.OwnEntry.Position);
+
+            PlayFabServer.SetStatistic(manager.PlayfabId, "CampaignTotalStars", 0);
+            Assert.Equal(-1, Load(top).OwnEntry.Position);
+        }
+
+        [Fact]
+        public void CountryBoardMarksThePlayersCountry()
+        {
+            var manager = SocialScene.LogIn();
+            PlayFabServer.RegisterCloudScript("GetCountries", args => new[] { new { Country = "DE", Crowns = 900 }, new { Country = manager.PlayerCountry, Crowns = 500 } });
+
+            var country = Load(Leaderboards.Instance.Country);
+            Assert.Equal(new[] { "Unknown", manager.PlayfabId }, country.Entries.Select(e => e.PlayFabId));
+            Assert.Equal(1, country.OwnEntry.Position);
+            Assert.Equal(500, country.OwnEntry.StatValue);
+        }
+
+        [Fact]
+        public void FinishedQuestIsClaimedOnceAndItsRewardReachesTheWallet()
+        {
+            var manager = SocialScene.LogIn();
+            var badge = new GameObject("Badge");
+            var buttonObject = new GameObject("Quests");
+            buttonObject.SetActive(false);
+            buttonObject.AddComponent<QuestboardButton>().alert = badge;
+            buttonObject.SetActive(true);
+            PlayFabServer.SetUserData(manager.PlayfabId, "DQuests",
+                "{\"QuestsData\":[{\"id\":\"Win3\",\"value\":3,\"threshold_value\":3,\"reward\":40,\"claimed\":false}," +
+                "{\"id\":\"Play5\",\"value\":1,\"threshold_value\":5,\"reward\":20,\"claimed\":false}]}", true);
+            manager.GetQuestboard();
+            StandIn.RunFrames(2);
+            Assert.True(badge.activeSelf);
+
+            // The server's rule: a finished, unclaimed quest pays its reward once.
+            PlayFabServer.RegisterCloudScript("ClaimDailyQuest", args =>
+            {
+                var id = (string)args["Id"];
+                var board = (JsonObject)PlayFabSimpleJson.DeserializeObject(PlayFabServer.GetUserData(manager.PlayfabId, "DQuests", true));
+                var quest = ((JsonArray)board["QuestsData"]).Cast<JsonObject>().First(q => (string)q["id"] == id);
+                if (!(bool)quest["claimed"] && System.Convert.ToInt32(quest["value"]) >= System.Convert.ToInt32(quest["threshold_value"]))
+                {
+                    quest["claimed"] = true;
+                    PlayFabServer.SetUserData(manager.PlayfabId, "DQuests", board.ToString(), true);
+                    PlayFabServer.AddCurrency(manager.PlayfabId, "CN", System.Convert.ToInt32(quest["reward"]));
+                }
+                return new { Id = id, Flag = !(bool)quest["claimed"] };
+            });
+            var coins = Assets.Scripts.Core.Dough.Currency.Instance.Coins;
+            QuestboardPlayfab.instance.ClaimQuest("Win3", 40, false);
+            StandIn.RunFrames(2);
+
+            var claimed = manager.Qboard.QuestsData.First(q => q.id == "Win3");
+            Assert.True(claimed.claimed);
+            Assert.Equal(0, claimed.value);
+            // The quests window closes: the claimed quest no longer counts on the badge.
+            buttonObject.GetComponent<QuestboardButton>().OnWindowClosedCallback(null);
+            Assert.False(badge.activeSelf);
+            // A second claim is refused: the quest stays claimed and pays nothing more.
+            QuestboardPlayfab.instance.ClaimQuest("Win3", 40, false);
+            StandIn.RunFrames(2);
+            Assert.True(claimed.claimed);
+            // Back from a pause the wallet takes the server's balance.
+            StandIn.ApplicationPause(true);
+            StandIn.ApplicationPause(false);
+            StandIn.RunFrames(2);
+            Assert.Equal(coins + 40, Assets.Scripts.Core.Dough.Currency.Instance.Coins);
+            Assert.Empty(StandIn.Exceptions);
+        }
+    }
+}

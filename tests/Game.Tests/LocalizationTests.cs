@@ -1,0 +1,172 @@
+using System.Collections.Generic;
+using Assets.ExternalAssets.DorlaVia.CampaignSystem.SoccerSystem;
+using Assets.Scripts.Core;
+using Assets.Scripts.Data;
+using Assets.Scripts.Objects.LeveledCards;
+using Assets.Scripts.Objects.LeveledCards.Presets;
+using Assets.Scripts.Screens.LevelScreen;
+using Assets.Scripts.UI;
+using Assets.Scripts.Windows;
+using Assets.Scripts.Windows.Extensions;
+using DorlaVia.I2Utils;
+using DorlaVia.View.Screen;
+using DorlaVia.View.Window;
+using DorlaVia.View.Window.Behaviour;
+using I2.Loc;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class LocalizationTests : EngineTest
+    {
+        /// <summary>The game's language source, as the language asset would give it.</summary>
+        private static void AddLanguageSource()
+        {
+            var source = new LanguageSourceData();
+            source.AddLanguage("English", "en");
+            source.AddLanguage("German", "de");
+            var play = source.AddTerm("Menu/Play");
+            play.SetTranslation(0, "Play");
+            play.SetTranslation(1, "Spielen");
+            var goals = source.AddTerm("Level/MinGoals");
+            goals.SetTranslation(0, "Score {[GOALS]} goals");
+            goals.SetTranslation(1, "Schiess {[GOALS]} Tore");
+            LocalizationManager.AddSource(source);
+        }
+
+        private static TextMeshProUGUI MessageText(MessageDisplay display, string key)
+        {
+            var text = new GameObject("Message", typeof(RectTransform)).AddComponent<TextMeshProUGUI>();
+            display.MessageText = text.gameObject.AddComponent<Localize>();
+            display.Messages = new List<MessageData> { new MessageData { Key = key, Term = new I2TermSelector { Term = "Menu/Play" } } };
+            display.SetUpMessage(key);
+            return text;
+        }
+
+        private static RectTransform Rect(string name, Transform parent)
+        {
+            var rect = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
+            rect.SetParent(parent, false);
+            return rect;
+        }
+
+        /// <summary>
+        /// The game's managers with the language window in their definitions; the window is loaded,
+        /// its buttons get SetLanguage.ApplyLanguage (the prefab's own click listener) and it opens.
+        /// </summary>
+        private static LanguageWindowController OpenLanguageWindow()
+        {
+            Make<SoundModel>();
+            var managers = new GameObject("Game", typeof(RectTransform));
+            managers.SetActive(false);
+            var windows = managers.AddComponent<WindowManager>();
+            windows.TopUI = Rect("Top", managers.transform);
+            windows.MainUI = Rect("Main", managers.transform);
+            windows.BottomUI = Rect("Bottom", managers.transform);
+            var game = managers.AddComponent<Assets.Scripts.Core.Game>();
+            managers.SetActive(true);
+            game.RegisterWindowManager(windows);
+            game.RegisterScreenManager(managers.AddComponent<ScreenManager>());
+            game.RegisterWindowExtensions(managers.AddComponent<WindowExtensions>());
+
+            var prefab = new GameObject("LanguageWindow", typeof(RectTransform));
+            prefab.SetActive(false);
+            var controller = prefab.AddComponent<LanguageWindowController>();
+            controller.Selection = Rect("Selection", prefab.transform);
+            controller.LanguageButtonGameObjects = new GameObject[2];
+            var languages = new[] { "English", "German" };
+            for (var i = 0; i < languages.Length; i++)
+            {
+                var button = Rect(languages[i], prefab.transform);
+                button.position = new Vector3(0f, 100f * (i + 1), 0f);
+                button.gameObject.AddComponent<Button>();
+                button.gameObject.AddComponent<SetLanguage>()._Language = languages[i];
+                controller.LanguageButtonGameObjects[i] = button.gameObject;
+            }
+            Resources.Register("Windows/Languages", prefab);
+            var definition = ScriptableObject.CreateInstance<WindowDefinition>();
+            definition.ID = WindowID.Languages;
+            definition.ResourcePath = "Windows/Languages";
+            definition.PoolingBehaviour = WindowHidingBehaviour.Deactivate;
+            windows.WindowDefinitions.Add(definition);
+            StandIn.RunFrame();
+
+            var window = (LanguageWindowController)windows.PreloadWindowOnce(definition).WindowController;
+            foreach (var button in window.LanguageButtonGameObjects)
+            {
+                button.GetComponent<Button>().onClick.AddListener(button.GetComponent<SetLanguage>().ApplyLanguage);
+            }
+            Assert.NotNull(windows.OpenWindowOnRoot(WindowID.Languages));
+            StandIn.RunFrames(2);
+            return window;
+        }
+
+        [Fact]
+        public void LanguageWindowSwitchesEveryTextAndTheChoiceSurvivesARestart()
+        {
+            AddLanguageSource();
+            var title = MessageText(Make<MessageDisplay>(), "play");
+            var button = MessageText(Make<MessageDisplay>(), "play");
+            Assert.Equal("English", LocalizationManager.CurrentLanguage);
+            Assert.Equal("Play", title.text);
+
+            var window = OpenLanguageWindow();
+            var german = window.LanguageButtonGameObjects[1];
+            Assert.Equal(window.LanguageButtonGameObjects[0].transform.position, window.Selection.position);
+            german.GetComponent<Button>().onClick.Invoke();
+
+            Assert.Equal("German", LocalizationManager.CurrentLanguage);
+            Assert.Equal("de", LocalizationManager.CurrentLanguageCode);
+            Assert.Equal("Spielen", title.text);
+            Assert.Equal("Spielen", button.text);
+            Assert.Equal(german.transform.position, window.Selection.position);
+            Assert.Empty(StandIn.Exceptions);
+
+            // A new start on the same device: the saved language is taken again.
+            StandIn.Reset(Application.persistentDataPath);
+            AddLanguageSource();
+            title = MessageText(Make<MessageDisplay>(), "play");
+            Assert.Equal("German", LocalizationManager.CurrentLanguage);
+            Assert.Equal("Spielen", title.text);
+        }
+
+        [Fact]
+        public void ParametersAreFilledIntoTheTranslationInEachLanguage()
+        {
+            AddLanguageSource();
+            var display = Make<StarRequirementDisplay>();
+            display.gameObject.AddComponent<TextMeshProUGUI>();
+            display.Localize = display.gameObject.AddComponent<Localize>();
+            display.LocalizationParamsManager = display.gameObject.AddComponent<LocalizationParamsManager>();
+            display.MinGoalsTerm = new I2TermSelector { Term = "Level/MinGoals" };
+            display.ParamID = "GOALS";
+
+            display.Setup(StarRequirement.Requirement.MinScoredGoals, "3", false);
+            Assert.Equal("Score 3 goals", display.GetComponent<TextMeshProUGUI>().text);
+
+            LocalizationManager.CurrentLanguage = "German";
+            Assert.Equal("Schiess 3 Tore", display.GetComponent<TextMeshProUGUI>().text);
+        }
+
+        [Fact]
+        public void AMissingTermLeavesTheTextAndFallsBackWhereTheCallerSaysSo()
+        {
+            AddLanguageSource();
+            var text = new GameObject("Text").AddComponent<TextMeshProUGUI>();
+            text.text = "prefab text";
+            text.gameObject.AddComponent<Localize>().SetTerm("Menu/Missing");
+            Assert.Equal("prefab text", text.text);
+            Assert.Null(new I2TermSelector { Term = "Menu/Missing" }.GetTranslation());
+
+            var card = ScriptableObject.CreateInstance<CardDefinition>();
+            card.ID = CardID.Troll_0;
+            card.NameTerm = new I2TermSelector { Term = "Cards/Missing" };
+            Assert.Equal("Troll_0", card.GetLocalizedName());
+            card.NameTerm.Term = "Menu/Play";
+            Assert.Equal("Play", card.GetLocalizedName());
+        }
+    }
+}

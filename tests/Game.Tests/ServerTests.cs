@@ -1,0 +1,320 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using Assets.Scripts.Core.Dough;
+using Assets.Scripts.Data;
+using Assets.Scripts.Data.Cards;
+using Assets.Scripts.Objects;
+using Assets.Scripts.Objects.Chests;
+using Assets.Scripts.Objects.LeveledCards;
+using Assets.Scripts.Objects.LeveledCards.Presets;
+using Assets.Scripts.Playfab;
+using Assets.Scripts.Playfab.Data;
+using Assets.Scripts.Windows;
+using Assets.Scripts.Windows.Extensions;
+using DorlaVia.Server.Playfab;
+using DorlaVia.Utils;
+using DorlaVia.View.Window;
+using DorlaVia.View.Window.Behaviour;
+using PlayFab;
+using PlayFab.Json;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// What the game's scenes hold for the server and the wallet: the main wallet with its
+    /// currencies and chests, the piggy bank's tiers, the card presets with the cards' avatars,
+    /// and the next opponent's cloud script; and the game's static state as a fresh start has it.
+    /// </summary>
+    internal static class ServerScene
+    {
+        public static readonly CardID[] AvatarCards = { CardID.Troll_0, CardID.Priest_0, CardID.MechGolem_3 };
+
+        public static void ResetStatics()
+        {
+            foreach (var name in new[] { "_leveledCardsDS", "_campaignGlobalDS", "_applicationDS", "_statsDS", "_hintsDS", "_applicationDataLoaded", "_clanFilesDS" })
+            {
+                SetStatic(typeof(GlobalData), name, null);
+            }
+            SetStatic(typeof(InventoryServer), "_instance", null);
+            // The game's own singletons that stay ended once their object is destroyed.
+            foreach (var type in new[] { typeof(SoccerCurrency), typeof(Assets.Scripts.SoccerMatchManager.SoccerCampaignsManager), typeof(Assets.ExternalAssets.DorlaVia.CampaignSystem.MultiplayerSystem.MultiplayerLeaguesManager) })
+            {
+                SetStatic(type, "_instance", null);
+                SetStatic(type, "_applicationIsQuitting", false);
+            }
+            CardData.ClearCatchedData();
+            Card.ClearCatchedCard(true);
+            PlayfabManager.Currencies = null;
+            MultiplayerData.NextOpponent = null;
+        }
+
+        private static void SetStatic(Type type, string name, object value)
+        {
+            type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, value);
+        }
+
+        /// <summary>
+        /// The card presets (with the three cards' definitions), the wallet and the piggy bank as
+        /// the managers' scene holds them, and the server's answer for the next opponent.
+        /// </summary>
+        public static SoccerCurrency Build()
+        {
+            ResetStatics();
+
+            var presetsObject = new GameObject("LeveledCardPresets");
+            presetsObject.SetActive(false);
+            var presets = presetsObject.AddComponent<LeveledCardPresets>();
+            var definitions = new CardDefinition[AvatarCards.Length];
+            for (var i = 0; i < definitions.Length; i++)
+            {
+                definitions[i] = ScriptableObject.CreateInstance<CardDefinition>();
+                definitions[i].ID = AvatarCards[i];
+                definitions[i].Rarity = AvatarCards[i] == CardID.MechGolem_3 ? PlayerRarityTag.Legendary : PlayerRarityTag.Common;
+                definitions[i].AvailableFromArena = 0;
+            }
+            typeof(LeveledCardPresets).GetField("_cardDefinitions", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(presets, definitions);
+            presets.AvatarsDefinition = ScriptableObject.CreateInstance<Avatars>();
+            presets.AvatarsDefinition.AvatarsForPlayers = new List<AvatarsAndID>();
+            foreach (var cardID in AvatarCards)
+            {
+                presets.AvatarsDefinition.AvatarsForPlayers.Add(new AvatarsAndID { CardId = cardID, AvatarDefinition = new PlayerAvatarDefinition { CardSprites = new Sprite[0] } });
+            }
+            presetsObject.SetActive(true);
+
+            var currencyObject = new GameObject("Currency");
+            currencyObject.SetActive(false);
+            var currency = currencyObject.AddComponent<SoccerCurrency>();
+            currency.SetAsMainInstance = true;
+            currency.Definitions = ScriptableObject.CreateInstance<CurrencyDefinitions>();
+            foreach (CurrencyID id in new[] { CurrencyID.Coins, CurrencyID.Diamonds, CurrencyID.Brick, CurrencyID.Shields, CurrencyID.Energy })
+            {
+                currency.Definitions.List.Add(new CurrencyDefinition { ID = id });
+            }
+            var silver = ScriptableObject.CreateInstance<Chest>();
+            silver.ChestID = ChestID.Silver;
+            currency.Chests = new[] { silver };
+            currencyObject.SetActive(true);
+
+            var piggyBankObject = new GameObject("PiggyBankManager");
+            piggyBankObject.SetActive(false);
+            piggyBankObject.AddComponent<PiggyBankManager>().TierIDs = new List<string> { "Tier1", "Tier2" };
+            piggyBankObject.SetActive(true);
+
+            PlayFabServer.RegisterCloudScript("GetOpponentTeam", args => PlayFabSimpleJson.DeserializeObject(
+                "{\"opponentId\":\"OPP\",\"opponentName\":\"Rival\",\"opponentMPPoints\":40,\"opponentCountry\":\"CZ\",\"opponentXP\":100," +
+                "\"team\":[{\"id\":\"Troll_0\",\"lvl\":1,\"data\":{\"lvl\":1,\"ability\":0,\"name\":\"\"}}]}"));
+            return currency;
+        }
+
+        /// <summary>
+        /// The window manager with the network error pop-up (its retry and close buttons) as a
+        /// loadable prefab.
+        /// </summary>
+        public static WindowManager Windows()
+        {
+            var prefab = new GameObject("NetworkErrorPopUp", typeof(RectTransform));
+            var popUp = prefab.AddComponent<NetworkErrorPopUpController>();
+            popUp.RetryButton = new GameObject("Retry", typeof(RectTransform)).AddComponent<Button>();
+            popUp.RetryButton.transform.SetParent(prefab.transform);
+            popUp.CloseButton = new GameObject("Close", typeof(RectTransform)).AddComponent<Button>();
+            popUp.CloseButton.transform.SetParent(prefab.transform);
+            prefab.SetActive(false);
+            Resources.Register("Windows/NetworkErrorPopUp", prefab);
+
+            new GameObject("SoundModel").AddComponent<SoundModel>();
+            var managerObject = new GameObject("WindowManager");
+            managerObject.SetActive(false);
+            var manager = managerObject.AddComponent<WindowManager>();
+            manager.PreloadWindowsOnStart = false;
+            manager.TopUI = new GameObject("TopUI", typeof(RectTransform)).GetComponent<RectTransform>();
+            manager.MainUI = new GameObject("MainUI", typeof(RectTransform)).GetComponent<RectTransform>();
+            manager.BottomUI = new GameObject("BottomUI", typeof(RectTransform)).GetComponent<RectTransform>();
+            var definition = ScriptableObject.CreateInstance<WindowDefinition>();
+            definition.ID = WindowID.NetworkError;
+            definition.ResourcePath = "Windows/NetworkErrorPopUp";
+            definition.PoolingBehaviour = WindowHidingBehaviour.Deactivate;
+            manager.WindowDefinitions.Add(definition);
+            managerObject.SetActive(true);
+            Singleton<Assets.Scripts.Core.Game>.Instance.RegisterWindowManager(manager);
+            Singleton<Assets.Scripts.Core.Game>.Instance.RegisterWindowExtensions(new GameObject("WindowExtensions").AddComponent<WindowExtensions>());
+            return manager;
+        }
+
+        public static NetworkErrorPopUpController OpenedNetworkError()
+        {
+            var window = Singleton<WindowManager>.Instance.GetOpenedWindow(WindowID.NetworkError);
+            return window == null ? null : (NetworkErrorPopUpController)window.WindowController;
+        }
+
+        /// <summary>
+        /// Runs the start's loading step (GameInitialization) until it ends.
+        /// </summary>
+        public static PlayfabManager LogIn(bool waitForEnd = true)
+        {
+            Singleton<Assets.Scripts.Core.Game>.Instance.RegisterScreenManager(new GameObject("ScreenManager").AddComponent<DorlaVia.View.Screen.ScreenManager>());
+            var initialization = new GameObject("GameInitialization").AddComponent<GameInitialization>();
+            Started = false;
+            initialization.StartCoroutine(Then(initialization.LoadingCoroutine(), () => Started = true));
+            if (waitForEnd)
+            {
+                Assert.True(StandIn.RunUntil(() => Started, 300));
+            }
+            return Singleton<PlayfabManager>.Instance;
+        }
+
+        /// <summary>Whether the loading step of the last LogIn has ended.</summary>
+        public static bool Started;
+
+        private static System.Collections.IEnumerator Then(System.Collections.IEnumerator routine, Action after)
+        {
+            yield return routine;
+            after();
+        }
+    }
+
+    public class ServerTests : EngineTest
+    {
+        [Fact]
+        public void LoginLoadsTheTitleDataAndThePlayersInventoryIntoTheGame()
+        {
+            ServerScene.Build();
+
+            var manager = ServerScene.LogIn();
+
+            Assert.Equal(1f, manager.LoadingProgress);
+            Assert.Equal(PlayFabServer.CurrentPlayFabId, manager.PlayfabId);
+            var golem = Singleton<LeveledCardPresets>.Instance.GetCardDefinition(CardID.MechGolem_3);
+            Assert.Equal(PlayerRarityTag.Legendary, golem.Rarity);
+            Assert.Equal(300, golem.Health);
+            Assert.Equal(1000, Currency.GetPrice(PriceNames.RareCardPrice).Value);
+            Assert.Equal(CurrencyID.Coins, Currency.GetPrice(PriceNames.RareCardPrice).ID);
+            Assert.Equal(1000, Currency.Instance.Coins);
+            Assert.Equal(10, Currency.Instance.GetCurrency(CurrencyID.Energy));
+            Assert.Equal(1000, Currency.Instance.GetBundleInfo("CoinsPack1").ContentCurrencies[0].Value);
+            Assert.True(CardData.GetCachedCardData(CardID.Priest_0).Owned);
+            Assert.False(CardData.GetCachedCardData(CardID.MechGolem_3).Owned);
+            Assert.Equal("Rival", MultiplayerData.NextOpponent.Name);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void AFailedLoginOpensTheNetworkErrorWindowWhoseRetryLogsIn()
+        {
+            ServerScene.Build();
+            ServerScene.Windows();
+            PlayFabServer.FailNext("LoginWithAndroidDeviceID", PlayFabErrorCode.ServiceUnavailable);
+
+            var manager = ServerScene.LogIn(false);
+            Assert.True(StandIn.RunUntil(() => ServerScene.OpenedNetworkError() != null, 30));
+            StandIn.RunFrames(5);
+            Assert.True(manager.IsLoading);
+            Assert.False(manager.IsLoggedIn);
+            var popUp = ServerScene.OpenedNetworkError();
+            Assert.True(popUp.RetryButton.gameObject.activeSelf);
+
+            popUp.RetryButton.onClick.Invoke();
+
+            Assert.True(StandIn.RunUntil(() => ServerScene.Started, 300));
+            Assert.True(manager.IsLoggedIn);
+            Assert.Equal(1f, manager.LoadingProgress);
+            StandIn.RunFrames(2);
+            Assert.Null(ServerScene.OpenedNetworkError());
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void CloudScriptAnswersFromTheRegisteredHandlerAndFailsAnUnknownFunction()
+        {
+            ServerScene.Build();
+            ServerScene.Windows();
+            ServerScene.LogIn();
+            PlayFabServer.RegisterCloudScript("Double", args => new { Value = Convert.ToInt32(args["Value"]) * 2 });
+            JsonObject answer = null;
+            var failures = new List<string>();
+
+            CloudScript.Execute("Double", new { Value = 21 }, result => answer = result, error => failures.Add("Double"));
+            CloudScript.Execute("Missing", new { Value = 1 }, result => failures.Add("Missing answered"), error => failures.Add("Missing"));
+            StandIn.RunFrames(3);
+
+            Assert.Equal(42UL, answer["Value"]);
+            Assert.Equal(new[] { "Missing" }, failures);
+            Assert.Null(ServerScene.OpenedNetworkError());
+            StandIn.RunFor(CloudScript.TimeoutDuration + 1f);
+            Assert.Single(failures);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void CloudScriptRetriesAThrottledCallAfterTheBusyWindowAndFailsAfterTheThirdSend()
+        {
+            ServerScene.Build();
+            ServerScene.Windows();
+            ServerScene.LogIn();
+            PlayFabServer.RegisterCloudScript("Ping", args => "pong");
+            var failures = new List<PlayFabError>();
+            var answers = 0;
+
+            PlayFabServer.FailNext("ExecuteCloudScript", PlayFabErrorCode.APIClientRequestRateLimitExceeded);
+            CloudScript.Execute<string>("Ping", result => answers++, failures.Add);
+            for (var send = 1; send <= 3; send++)
+            {
+                Assert.True(StandIn.RunUntil(() => ServerScene.OpenedNetworkError() != null, 30));
+                Assert.Empty(failures);
+                if (send < 3)
+                {
+                    PlayFabServer.FailNext("ExecuteCloudScript", PlayFabErrorCode.APIClientRequestRateLimitExceeded);
+                }
+                Assert.True(StandIn.RunUntil(() => ServerScene.OpenedNetworkError() == null, 400));
+            }
+            StandIn.RunFrames(3);
+
+            Assert.Equal(PlayFabErrorCode.APIClientRequestRateLimitExceeded, Assert.Single(failures).Error);
+            Assert.Equal(0, answers);
+
+            // Once the server is free again, a throttled call goes through on its retry.
+            PlayFabServer.FailNext("ExecuteCloudScript", PlayFabErrorCode.APIClientRequestRateLimitExceeded);
+            CloudScript.Execute<string>("Ping", result => answers++, failures.Add);
+            Assert.True(StandIn.RunUntil(() => answers == 1, 400));
+            Assert.Single(failures);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void TheResultCheckerHandsAResultToTheMethodOfItsFunctionsName()
+        {
+            ServerScene.Build();
+            PlayFabServer.RegisterCloudScript("GetTitleDataAB", args => PlayFabSimpleJson.DeserializeObject("{\"ProfileLvlUpRew\":[{\"VC\":\"DM\",\"Base\":7,\"Increment\":2}]}"));
+
+            var manager = ServerScene.LogIn();
+            StandIn.RunFrames(3);
+
+            var reward = Assert.Single(manager.Player.LevelUpReward);
+            Assert.Equal(7, reward.Base);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void AReturnFromAPauseReloadsTheWalletFromTheServerUnlessThatWasPrevented()
+        {
+            ServerScene.Build();
+            var manager = ServerScene.LogIn();
+            PlayFabServer.AddCurrency(PlayFabServer.CurrentPlayFabId, "DM", 25);
+
+            manager.PreventNextResyncOnUnpause();
+            StandIn.ApplicationPause(true);
+            StandIn.ApplicationPause(false);
+            StandIn.RunFrames(3);
+            Assert.Equal(50, Currency.Instance.Diamonds);
+
+            StandIn.ApplicationPause(true);
+            StandIn.ApplicationPause(false);
+            StandIn.RunFrames(3);
+            Assert.Equal(75, Currency.Instance.Diamonds);
+            Assert.Empty(StandIn.Exceptions);
+        }
+    }
+}

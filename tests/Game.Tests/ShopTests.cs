@@ -1,0 +1,400 @@
+using System;
+using System.Collections.Generic;
+using Assets.Scripts.Core.Dough;
+using Assets.Scripts.Core.Dough.View;
+using Assets.Scripts.Data;
+using Assets.Scripts.Data.Offers;
+using Assets.Scripts.Graphic.LeveledCards;
+using Assets.Scripts.Graphic.Offers;
+using Assets.Scripts.Graphic.Rewards;
+using Assets.Scripts.Objects;
+using Assets.Scripts.Objects.LeveledCards;
+using Assets.Scripts.Objects.LeveledCards.Presets;
+using Assets.Scripts.Mobile;
+using Assets.Scripts.Timers;
+using Assets.Scripts.Windows;
+using DorlaVia.Purchasing;
+using DorlaVia.Server.Playfab;
+using DorlaVia.Timer;
+using DorlaVia.Utils;
+using DorlaVia.View.Window;
+using PlayFab;
+using PlayFab.Json;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Xunit.Abstractions;
+using static Game.Tests.ChestShopScene;
+
+namespace Game.Tests
+{
+    public class ShopTests : EngineTest
+    {
+        private readonly ITestOutputHelper _out;
+
+        public ShopTests(ITestOutputHelper output)
+        {
+            _out = output;
+        }
+
+        public override void Dispose()
+        {
+            foreach (var e in StandIn.Exceptions) _out.WriteLine(e.ToString());
+            base.Dispose();
+            // What these tests saved stays out of the next test's way.
+            ChestShopScene.ResetGameStatics();
+        }
+
+        /// <summary>The shop window: its scroller, the four sections, the free coin offer and the first card offer.</summary>
+        private static void ShopWindow(ChestShopScene scene)
+        {
+            scene.Window<NewShopWindowController>(WindowID.Shop, (w, root) =>
+            {
+                w.Scroller = Ui<ScrollRect>("Scroller", root);
+                w.ContentPanel = (RectTransform)Go("Content", w.Scroller.transform).transform;
+                w.PageChangeDetector = Go("PageChangeDetector", root).transform;
+                w.ChestsRootObject = (RectTransform)Go("Chests", w.ContentPanel).transform;
+                w.OffersRootObject = (RectTransform)Go("Offers", w.ContentPanel).transform;
+                w.DiamondsRootObject = (RectTransform)Go("Diamonds", w.ContentPanel).transform;
+                w.CoinsRootObject = (RectTransform)Go("Coins", w.ContentPanel).transform;
+                var freeOffer = Go("FreeOffer", w.CoinsRootObject, false);
+                w.FreeOfferTimer = freeOffer.AddComponent<FreeOfferTimerController>();
+                w.FreeOfferTimer.GetRewardButton = Ui<Button>("Get", freeOffer.transform);
+                w.FreeOfferTimer.TimerButton = Go("Timer", freeOffer.transform);
+                w.FreeOfferTimer.RemainingTimeText = Ui<TextMeshProUGUI>("Time", freeOffer.transform);
+                w.FreeOfferTimer.CurrencyText = Display("Amount", freeOffer.transform);
+                freeOffer.SetActive(true);
+                var cardOffer = Ui<CardBuyOffer>("CardOffer0", w.OffersRootObject);
+                cardOffer.BuyButton = Ui<Button>("Buy", cardOffer.transform);
+                cardOffer.CardController = Ui<SimpleCardControler>("Card", cardOffer.transform);
+                cardOffer.PriceDisplay = Display("Price", cardOffer.transform);
+                cardOffer.Shadow = Ui<Image>("Shadow", cardOffer.transform);
+                cardOffer.Label = Go("SoldOut", cardOffer.transform);
+                w.CloseButton = Ui<Button>("Close", root);
+            });
+        }
+
+        private static void OfferPlayerWindow(ChestShopScene scene)
+        {
+            scene.Window<OfferPlayerWindowController>(WindowID.OfferPlayer, (w, root) =>
+            {
+                w.CloseBtn = Ui<Button>("Close", root);
+                w.BuyBtn = Ui<Button>("Buy", root);
+                w.BuyBtnCurrency = Display("BuyPrice", root);
+                w.BuyAllBtn = Ui<Button>("BuyAll", root);
+                w.BuyAllBtnCurrency = Display("BuyAllPrice", root);
+                w.MainCard = Ui<CardController>("Card", root);
+                w.MainCard.View = w.MainCard.gameObject.AddComponent<CardView>();
+                w.CardLeft = Ui<TextMeshProUGUI>("Left", root);
+            });
+        }
+
+        /// <summary>A new offer period, as the server starts it: the day's card offer and the period's countdown.</summary>
+        private static void NewPeriod(ChestShopScene scene)
+        {
+            scene.Answer("ResetPeriodData", args => PlayFabSimpleJson.DeserializeObject("{\"Cards\":[{\"id\":\"Troll_0\",\"amount\":0}],\"TimeRemaining\":86400}"));
+            Singleton<PlayfabManager>.Instance.ResetPlayerPeriodData();
+            StandIn.RunFrames(2);
+        }
+
+        [Fact]
+        public void DailyCardOfferSellsItsCardsAndRefusesWithoutCoins()
+        {
+            var scene = new ChestShopScene(350);
+            ShopWindow(scene);
+            OfferPlayerWindow(scene);
+            var bought = new List<JsonObject>();
+            scene.Answer("BuyCardSpecialOffer", args => { bought.Add(args); return new JsonObject { { "valid", true } }; });
+            NewPeriod(scene);
+            Assert.Equal(CardID.Troll_0, OfferManager.Instance.cardOffers[0].cardID);
+            Assert.Equal(TimerController.TimerState.Running, OfferManager.PeriodTimerRef.State);
+
+            // The shop is kept once: showing it again only changes its tab.
+            scene.WindowExt.ShowShop(NewShopWindowController.Tab.Chests);
+            StandIn.RunFrames(2);
+            scene.WindowExt.ShowShop(NewShopWindowController.Tab.Offers);
+            StandIn.RunFrames(2);
+            Assert.Single(scene.Windows.OpenedWindows);
+            var shop = scene.Opened<NewShopWindowController>(WindowID.Shop);
+            var cardOffer = shop.OffersRootObject.GetComponentInChildren<CardBuyOffer>();
+            Assert.Equal("100", cardOffer.PriceDisplay.TextField.text);
+            Assert.True(Tap(cardOffer.BuyButton));
+            StandIn.RunFrames(2);
+            var offer = scene.Opened<OfferPlayerWindowController>(WindowID.OfferPlayer);
+
+            // The first copy costs the common card price, the next one twice that.
+            Assert.True(Tap(offer.BuyBtn));
+            Assert.Equal(250, scene.Coins);
+            Assert.Equal(1, Card.GetCachedCard(CardID.Troll_0).Data.NumOfCardsOwned);
+            Assert.True(Tap(offer.BuyBtn));
+            Assert.Equal(50, scene.Coins);
+            Assert.Equal(2, Card.GetCachedCard(CardID.Troll_0).Data.NumOfCardsOwned);
+
+            // The third (300) is more than the wallet holds: the window closes to the coin shop.
+            Assert.True(Tap(offer.BuyBtn));
+            StandIn.RunFrames(3);
+            Assert.Null(scene.Opened<OfferPlayerWindowController>(WindowID.OfferPlayer));
+            Assert.Equal(50, scene.Coins);
+            Assert.Equal(2, Card.GetCachedCard(CardID.Troll_0).Data.NumOfCardsOwned);
+            Assert.Equal(2, OfferManager.Instance.cardOffers[0].numBought);
+            Assert.Equal("300", cardOffer.PriceDisplay.TextField.text);
+            Assert.Single(bought);
+            Assert.Equal(0UL, bought[0]["Index"]);
+            Assert.Equal(2UL, bought[0]["Bought"]);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void FreeCoinOfferPaysOncePerItsTimer()
+        {
+            var scene = new ChestShopScene(1000);
+            ShopWindow(scene);
+            scene.Window<SingleRewardWindowController>(WindowID.FreeCurrency, (w, root) =>
+            {
+                w.RewardDisplay = Display("Reward", root);
+                w.ClaimButton = Ui<Button>("Claim", root);
+                w.VideoButton = Ui<Button>("Video", root);
+            });
+            NewPeriod(scene);
+            scene.WindowExt.ShowShop(NewShopWindowController.Tab.Coins);
+            StandIn.RunFrames(2);
+            var offer = scene.Opened<NewShopWindowController>(WindowID.Shop).FreeOfferTimer;
+
+            // The countdown starts when the shop is first seen; the reward waits for it.
+            Assert.Equal(TimerController.TimerState.Running, offer.State);
+            Assert.False(Tap(offer.GetRewardButton));
+            Wait(3601);
+            Assert.Equal(TimerController.TimerState.Expired, offer.State);
+            Assert.True(Tap(offer.GetRewardButton));
+            StandIn.RunFrames(2);
+            var window = scene.Opened<SingleRewardWindowController>(WindowID.FreeCurrency);
+            Assert.Equal("24", window.RewardDisplay.TextField.text);
+            Assert.True(Tap(window.ClaimButton));
+            StandIn.RunFrames(2);
+
+            Assert.Null(scene.Opened<SingleRewardWindowController>(WindowID.FreeCurrency));
+            Assert.Equal(1024, scene.Coins);
+            Assert.Equal(TimerController.TimerState.Running, offer.State);
+            Assert.InRange(offer.GetRemainingTimeInSeconds(), 3590, 3600);
+            Assert.False(Tap(offer.GetRewardButton));
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        private static void PiggyBankWindow(ChestShopScene scene)
+        {
+            scene.Window<PiggyBankWindowController>(WindowID.PiggyBank, (w, root) =>
+            {
+                var purchase = Go("Buy", root, false);
+                purchase.AddComponent<Button>();
+                w.PurchaseButton = purchase.AddComponent<PurchaseButton>();
+                purchase.SetActive(true);
+                w.BreakButtonPaid = Ui<Button>("BreakPaid", root);
+                w.BreakButtonFree = Ui<Button>("BreakFree", root);
+                w.ClaimButton = Ui<Button>("Claim", root);
+                w.CloseButton = Ui<Button>("Close", root);
+                w.BalanceDisplay = Display("Balance", root);
+                w.RibbonFull = Go("Full", root);
+            });
+        }
+
+        [Fact]
+        public void PiggyBankFillsBySpendingUpToItsCapAndBreaksForFree()
+        {
+            var scene = new ChestShopScene(10000);
+            PiggyBankWindow(scene);
+            var claims = new List<JsonObject>();
+            scene.Answer("ClaimPiggyBank", args =>
+            {
+                claims.Add(args);
+                PlayFabServer.AddCurrency(scene.PlayerId, "CN", Convert.ToInt32(args["Balance"]));
+                return new JsonObject { { "DataVersion", 1 }, { "Tier", 1 }, { "Balance", 2000 } };
+            });
+            var piggy = PiggyBankManager.Instance;
+            Assert.Equal(20000, piggy.Capacity);
+            piggy.Balance = 0;
+
+            // Spending feeds the bank at twice the amount while it is nearly empty, at most MaxAdd a time.
+            Currency.Instance.SpendCurrency(CurrencyID.Coins, 500);
+            Assert.Equal(1000, piggy.Balance);
+            Currency.Instance.SpendCurrency(CurrencyID.Coins, 3000);
+            Assert.Equal(3000, piggy.Balance);
+            Currency.Instance.AddCurrency(CurrencyID.Coins, 100);
+            Assert.Equal(3000, piggy.Balance);
+            piggy.Balance = 19500;
+            Currency.Instance.SpendCurrency(CurrencyID.Coins, 1000);
+            Assert.Equal(20000, piggy.Balance);
+            Assert.True(piggy.IsFull);
+            StandIn.RunFrames(2);
+            var coins = PlayFabServer.GetCurrency(scene.PlayerId, "CN");
+            Assert.Equal(5600, coins);
+
+            scene.Windows.OpenWindowOnRoot(WindowID.PiggyBank);
+            StandIn.RunFrames(2);
+            var window = scene.Opened<PiggyBankWindowController>(WindowID.PiggyBank);
+            Assert.True(window.RibbonFull.activeSelf);
+            Assert.False(window.BreakButtonPaid.gameObject.activeSelf);
+            Assert.True(Tap(window.BreakButtonFree));
+            StandIn.RunFrames(4);
+
+            // The server pays the balance out, the wallet follows it and the bank starts again at the next tier.
+            Assert.Single(claims);
+            Assert.Equal(20000UL, claims[0]["Balance"]);
+            Assert.Equal(coins + 20000, scene.Coins);
+            Assert.Equal(1, piggy.CurrentTier);
+            Assert.Equal(2000, piggy.Balance);
+            Assert.True(Tap(window.ClaimButton));
+            StandIn.RunFrames(2);
+            Assert.Null(scene.Opened<PiggyBankWindowController>(WindowID.PiggyBank));
+            Assert.Equal(2000, piggy.Balance);
+            Assert.Equal(0, piggy.FreeUsesRemaining);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        private static GameObject DayPrefab(string name)
+        {
+            var day = Go(name, null, false);
+            var item = day.AddComponent<DailyRewardItemController>();
+            item.CurrencyDisplay = Display("Amount", day.transform);
+            item.CurrencyIconDisplay = Ui<CurrencyIconDisplay>("Icon", day.transform);
+            item.CurrencyIconDisplay.Icon = item.CurrencyIconDisplay.gameObject.AddComponent<Image>();
+            item.ClaimableGraphic = Go("Claimable", day.transform);
+            item.ClaimedGraphic = Go("Claimed", day.transform);
+            return day;
+        }
+
+        /// <summary>The daily reward calendar window and the main screen's button that opens it.</summary>
+        private static DailyRewardNotificationButton DailyRewardsWindow(ChestShopScene scene)
+        {
+            scene.Window<DailyRewardsController>(WindowID.DailyRewards, (w, root) =>
+            {
+                w.Scroller = Ui<ScrollRect>("Scroller", root);
+                w.DailyRewardsRootTransform = (RectTransform)Go("Days", w.Scroller.transform).transform;
+                w.RewardNormalPrefab = DayPrefab("Day");
+                w.RewardSpecialPrefab = DayPrefab("SpecialDay");
+                var thirtieth = DayPrefab("Day30");
+                thirtieth.transform.SetParent(root, false);
+                thirtieth.SetActive(true);
+                w.ThirtiethDayRewardItem = thirtieth.GetComponent<DailyRewardItemController>();
+                w.TimerGameObject = Go("Timer", root);
+                w.TimerText = Ui<TextMeshProUGUI>("Time", root);
+                w.CloseButton = Ui<Button>("Close", root);
+                w.ClaimButton = Ui<Button>("Claim", root);
+                w.VideoButton = Ui<Button>("Video", root);
+                w.DoubleValue = Display("Double", root);
+            });
+            var button = Go("DailyRewardButton", null, false).AddComponent<DailyRewardNotificationButton>();
+            button.Button = button.gameObject.AddComponent<Button>();
+            button.AlertGameObject = Go("Alert", button.transform);
+            button.gameObject.SetActive(true);
+            return button;
+        }
+
+        private static DailyRewardItemController Day(DailyRewardsController window, int day)
+        {
+            return window.DailyRewardsRootTransform.GetChild(day - 1).GetComponent<DailyRewardItemController>();
+        }
+
+        [Fact]
+        public void DailyRewardIsClaimedOnceAndTheNextDayUnlocksAtMidnight()
+        {
+            var scene = new ChestShopScene(1000);
+            var notification = DailyRewardsWindow(scene);
+            var claims = new List<JsonObject>();
+            scene.Answer("ClaimDailyReward", args =>
+            {
+                claims.Add(args);
+                PlayFabServer.AddCurrency(scene.PlayerId, (string)args["Currency"], Convert.ToInt32(args["Value"]));
+                return new JsonObject { { "Index", Convert.ToInt32(args["Index"]) + 1 }, { "AllTimeIndex", claims.Count } };
+            });
+            var daily = scene.DailyRewards;
+
+            // A new player's first reward waits for the first timer.
+            Assert.False(daily.Claimable);
+            Assert.False(notification.AlertGameObject.activeSelf);
+            Wait(daily.InitialTimerDuration + 1);
+            Assert.True(daily.Claimable);
+            Assert.True(notification.AlertGameObject.activeSelf);
+
+            Assert.True(Tap(notification.Button));
+            StandIn.RunFor(1f);
+            var window = scene.Opened<DailyRewardsController>(WindowID.DailyRewards);
+            Assert.True(Day(window, 1).ClaimableGraphic.activeSelf);
+            Assert.True(Tap(window.ClaimButton));
+            StandIn.RunFrames(3);
+            Assert.Null(scene.Opened<DailyRewardsController>(WindowID.DailyRewards));
+            Assert.Equal(1010, scene.Coins);
+            Assert.Single(claims);
+            Assert.Equal(0UL, claims[0]["Index"]);
+            Assert.Equal("CN", claims[0]["Currency"]);
+            Assert.Equal(10UL, claims[0]["Value"]);
+            Assert.Equal(false, claims[0]["Doubled"]);
+            Assert.Equal(1010, PlayFabServer.GetCurrency(scene.PlayerId, "CN"));
+            Assert.False(daily.Claimable);
+            var untilMidnight = daily.DailyTimer.GetRemainingTimeInSeconds();
+            var offset = Math.Abs((DateTime.UtcNow.Date.AddDays(1) - DateTime.UtcNow).TotalSeconds - untilMidnight) % 86400;
+            Assert.True(Math.Min(offset, 86400 - offset) < 5);
+
+            // Claimed once: until midnight the calendar shows it claimed and closing claims nothing.
+            Assert.True(Tap(notification.Button));
+            StandIn.RunFor(1f);
+            window = scene.Opened<DailyRewardsController>(WindowID.DailyRewards);
+            Assert.True(Day(window, 1).ClaimedGraphic.activeSelf);
+            Assert.False(window.ClaimButton.gameObject.activeSelf);
+            Assert.True(Tap(window.CloseButton));
+            StandIn.RunFrames(3);
+            Assert.Equal(1010, scene.Coins);
+            Assert.Single(claims);
+
+            Wait((float)daily.DailyTimer.GetRemainingTimeInSeconds() + 1);
+            Assert.True(daily.Claimable);
+            Assert.True(Tap(notification.Button));
+            StandIn.RunFor(1f);
+            window = scene.Opened<DailyRewardsController>(WindowID.DailyRewards);
+            Assert.True(Day(window, 1).ClaimedGraphic.activeSelf);
+            Assert.True(Day(window, 2).ClaimableGraphic.activeSelf);
+            Assert.True(Tap(window.ClaimButton));
+            StandIn.RunFrames(3);
+            Assert.Equal(1030, scene.Coins);
+            Assert.Equal(2, claims.Count);
+            Assert.Equal(1UL, claims[1]["Index"]);
+            Assert.Equal(2, GlobalData.ApplicationData.DailyRewardIndex);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void DailyRewardIsDoubledOnlyByACompletedVideo()
+        {
+            var scene = new ChestShopScene(1000, 0, true);
+            var notification = DailyRewardsWindow(scene);
+            var claims = new List<JsonObject>();
+            scene.Answer("ClaimDailyReward", args => { claims.Add(args); return new JsonObject { { "Index", 1 } }; });
+            scene.Answer("LogUseVideoReward", args => null);
+            Wait(scene.DailyRewards.InitialTimerDuration + 1);
+            Assert.True(Tap(notification.Button));
+            StandIn.RunFor(1f);
+            var window = scene.Opened<DailyRewardsController>(WindowID.DailyRewards);
+            Assert.Equal("20", window.DoubleValue.TextField.text);
+
+            // A skipped video gives nothing and leaves the reward to claim.
+            Assert.True(Tap(window.VideoButton));
+            scene.Press("HandleRewardVideoClosed");
+            StandIn.RunFrames(2);
+            Assert.Equal(1000, scene.Coins);
+            Assert.Empty(claims);
+            Assert.True(scene.DailyRewards.Claimable);
+
+            Assert.True(StandIn.RunUntil(() => window.VideoButton.isActiveAndEnabled && AdsManager.Instance.IsRewardedVideoReady, 1000));
+            Assert.True(Tap(window.VideoButton));
+            scene.Press("HandleRewardVideoRewarded");
+            StandIn.RunFrames(2);
+            Assert.Equal(1020, scene.Coins);
+            Assert.Single(claims);
+            Assert.Equal(true, claims[0]["Doubled"]);
+            Assert.Equal(10UL, claims[0]["Value"]);
+            Assert.Null(scene.Opened<DailyRewardsController>(WindowID.DailyRewards));
+            Assert.False(scene.DailyRewards.Claimable);
+            Assert.Empty(StandIn.Exceptions);
+        }
+    }
+}

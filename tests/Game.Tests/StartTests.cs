@@ -1,0 +1,112 @@
+using System.Reflection;
+using Assets.ExternalAssets.DorlaVia.CampaignSystem.MultiplayerSystem;
+using Assets.Scripts.Core.View.Screen;
+using Assets.Scripts.Data;
+using Assets.Scripts.Data.Cards;
+using Assets.Scripts.Objects.LeveledCards;
+using Assets.Scripts.Objects.LeveledCards.Presets;
+using Assets.Scripts.Playfab;
+using Assets.Scripts.Screens.LevelScreen;
+using Assets.Scripts.SoccerMatchManager;
+using DorlaVia.Server.Playfab;
+using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// The game's start (J1) as the host plays it: GameLoader with the host's scenes, a player on
+    /// the server stand-in, the local saves in the test's data folder.
+    /// </summary>
+    public class StartTests : EngineTest
+    {
+        /// <summary>
+        /// Starts the game as a new process would over the current data folder: the last run's
+        /// objects end, the game's statics start afresh, and the start runs to its first screen.
+        /// </summary>
+        private static void StartGame()
+        {
+            StandIn.Reset(Application.persistentDataPath);
+            NewProcess();
+            Scenes.Register();
+            SceneManager.LoadScene(Scenes.Boot);
+            Assert.True(StandIn.RunUntil(Scenes.StartEnded, 3000));
+            Assert.Empty(StandIn.Exceptions);
+            Assert.Equal("100%", Scenes.Display.LoadPercentageText.text);
+            Assert.True(PlayfabManager.Instance.IsLoggedIn);
+            Assert.True(Scenes.Screens.Preloaded);
+        }
+
+        /// <summary>The game's static state as a fresh process has it.</summary>
+        private static void NewProcess()
+        {
+            foreach (var field in typeof(GlobalData).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
+            {
+                field.SetValue(null, null);
+            }
+            typeof(InventoryServer).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            foreach (var type in new[] { typeof(SoccerCurrency), typeof(SoccerCampaignsManager), typeof(MultiplayerLeaguesManager) })
+            {
+                type.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+                type.GetField("_applicationIsQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
+            }
+            CardData.ClearCatchedData();
+            Card.ClearCatchedCard(true);
+            PlayfabManager.Currencies = null;
+            MultiplayerData.CurrentOpponent = null;
+            MultiplayerData.NextOpponent = null;
+        }
+
+        private static CardDataSO SavedCard(CardID cardID)
+        {
+            return GlobalData.LeveledCardsData.GetSO(CardIDUtils.ToStringID(cardID));
+        }
+
+        [Fact]
+        public void ANewPlayerGetsTheStarterCardAndHisFirstLeagueMatchAndASecondStartKeepsTheCollection()
+        {
+            StartGame();
+
+            Assert.Equal(1, GlobalData.ApplicationData.AppOpenCount);
+            Assert.True(SavedCard(CardID.Troll_0).Own);
+            Assert.Equal(1, SavedCard(CardID.Troll_0).NumOfCards);
+            Assert.Equal(CardID.Troll_0, GlobalData.CampaignGlobalData.CurrentLeveledCardID);
+            Assert.Equal(CardID.Troll_0, GlobalData.CampaignGlobalData.GetPlayerTeamCardID(0));
+            Assert.Equal(ScreenIDs.LEVEL_SCREEN, Scenes.Screens.CurrentScreenID);
+            var match = Assert.IsType<MultiplayerLevelSettings>(((LevelScreenController)Scenes.Screens.ActiveSceneController).Settings);
+            Assert.Equal(CardID.Troll_0, Assert.Single(match.PlayerTeam).CardID);
+            Assert.Equal("Rival", MultiplayerData.CurrentOpponent.Name);
+
+            StartGame();
+
+            Assert.Equal(2, GlobalData.ApplicationData.AppOpenCount);
+            Assert.Equal(1, SavedCard(CardID.Troll_0).NumOfCards);
+            Assert.Equal(CardID.Troll_0, GlobalData.CampaignGlobalData.CurrentLeveledCardID);
+            Assert.Equal(ScreenIDs.LEVEL_SCREEN, Scenes.Screens.CurrentScreenID);
+        }
+
+        [Fact]
+        public void APlayerWithALeagueWinOpensTheMainScreenAndOneWithoutACurrentCardGetsTheFallbackCard()
+        {
+            NewProcess();
+            GlobalData.StatsData.MatchesWonMultiplayer = 1;
+            GlobalData.StatsDS.Save();
+            // A collection and a team saved by a version that kept no current card.
+            CardUtils.AddCards(CardID.Troll_0, 3);
+            GlobalData.CampaignGlobalData.SetPlayerTeamCardID(0, CardID.Troll_0);
+            GlobalData.CampaignGlobalDS.Save();
+            GlobalData.HintsData.AlbumTutorial3Played = true;
+            GlobalData.HintsDS.Save();
+
+            StartGame();
+
+            Assert.Equal(ScreenIDs.MAIN_SCREEN, Scenes.Screens.CurrentScreenID);
+            Assert.Equal(1, GlobalData.ApplicationData.AppOpenCount);
+            Assert.Equal(3, SavedCard(CardID.Troll_0).NumOfCards);
+            Assert.Equal(CardID.MechGolem_3, GlobalData.CampaignGlobalData.CurrentLeveledCardID);
+            Assert.True(GlobalData.HintsData.AlbumTutorial4Played);
+        }
+    }
+}
