@@ -52,25 +52,6 @@ namespace Game.Tests
         public SoccerCurrency Wallet;
         public readonly List<string> CloudCalls = new List<string>();
 
-        /// <summary>The game's static data outlives the stand-in's objects: it starts afresh here.</summary>
-        public static void ResetGameStatics()
-        {
-            foreach (var f in typeof(GlobalData).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-            {
-                if (!f.FieldType.IsValueType) f.SetValue(null, null);
-            }
-            // The game's own singletons that stay ended once their object is destroyed.
-            foreach (var type in new[] { typeof(SoccerCurrency), typeof(Assets.Scripts.SoccerMatchManager.SoccerCampaignsManager), typeof(Assets.ExternalAssets.DorlaVia.CampaignSystem.MultiplayerSystem.MultiplayerLeaguesManager) })
-            {
-                Reset(type, "_instance", null);
-                Reset(type, "_applicationIsQuitting", false);
-            }
-            Reset(typeof(InventoryServer), "_instance", null);
-            PlayfabManager.Currencies = null;
-            Card.ClearCatchedCard(true);
-            MultiplayerData.NextOpponent = null;
-        }
-
         private static void Reset(Type type, string field, object value)
         {
             type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
@@ -123,7 +104,7 @@ namespace Game.Tests
         /// <param name="videos">Whether the ad provider (the project's mock one) has rewarded videos.</param>
         public ChestShopScene(int coins = 1000, int diamonds = 0, bool videos = false, params Chest[] chests)
         {
-            ResetGameStatics();
+            EngineTest.NewProcess();
             new GameObject("Timers").AddComponent<PSLTimerManager>();
             new GameObject("Sounds").AddComponent<SoundModel>();
             new GameObject("Server").AddComponent<PlayfabManager>();
@@ -370,7 +351,7 @@ namespace Game.Tests
             foreach (var e in StandIn.Exceptions) _out.WriteLine(e.ToString());
             base.Dispose();
             // What these tests saved stays out of the next test's way.
-            ChestShopScene.ResetGameStatics();
+            EngineTest.NewProcess();
         }
 
         /// <summary>A chest slot of the main screen, sharing the chest timer with the other slots.</summary>

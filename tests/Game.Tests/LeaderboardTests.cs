@@ -34,7 +34,7 @@ namespace Game.Tests
         /// </summary>
         public static PlayfabManager LogIn()
         {
-            ResetStatics();
+            EngineTest.NewProcess();
             var presetsObject = new GameObject("LeveledCardPresets");
             presetsObject.SetActive(false);
             var presets = presetsObject.AddComponent<LeveledCardPresets>();
@@ -63,23 +63,6 @@ namespace Game.Tests
             manager.Login();
             Assert.True(StandIn.RunUntil(() => !manager.IsLoading, 300));
             return manager;
-        }
-
-        /// <summary>The game's static state as a fresh start of the application has it.</summary>
-        public static void ResetStatics()
-        {
-            foreach (var name in new[] { "_leveledCardsDS", "_campaignGlobalDS", "_applicationDS", "_statsDS", "_hintsDS", "_applicationDataLoaded", "_clanDefinitions", "_clanFilesDS" })
-            {
-                SetStatic(typeof(GlobalData), name, null);
-            }
-            foreach (var type in new[] { typeof(SoccerCurrency), typeof(Assets.Scripts.SoccerMatchManager.SoccerCampaignsManager), typeof(Assets.ExternalAssets.DorlaVia.CampaignSystem.MultiplayerSystem.MultiplayerLeaguesManager) })
-            {
-                SetStatic(type, "_instance", null);
-                SetStatic(type, "_applicationIsQuitting", false);
-            }
-            SetStatic(typeof(InventoryServer), "_instance", null);
-            Card.ClearCatchedCard(true);
-            PlayfabManager.Currencies = null;
         }
 
         /// <summary>Drops the saved data held in memory, so the next read loads what was saved.</summary>

@@ -75,24 +75,7 @@ namespace Game.Tests
 
         protected MatchSceneTest()
         {
-            ResetGameStatics();
-        }
-
-        /// <summary>
-        /// A play session starts with the game's statics as the runtime makes them; the tests share
-        /// one process, so what the last session left is cleared here.
-        /// </summary>
-        private static void ResetGameStatics()
-        {
-            foreach (var f in typeof(GlobalData).GetFields(BindingFlags.Static | BindingFlags.NonPublic)) f.SetValue(null, null);
-            foreach (var t in new[] { typeof(MultiplayerLeaguesManager), typeof(SoccerCampaignsManager), typeof(SoccerCurrency) })
-            {
-                t.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-                t.GetField("_applicationIsQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-            }
-            PlayfabManager.Currencies = null;
-            MultiplayerData.CurrentOpponent = null;
-            MultiplayerData.NextOpponent = null;
+            EngineTest.NewProcess();
         }
 
         protected static void Set(object target, string field, object value)

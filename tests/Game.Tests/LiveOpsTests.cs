@@ -36,31 +36,11 @@ namespace Game.Tests
     /// </summary>
     internal static class MetaScene
     {
-        /// <summary>The game's statics as a fresh start has them.</summary>
-        public static void ResetStatics()
-        {
-            foreach (var name in new[] { "_leveledCardsDS", "_campaignGlobalDS", "_applicationDS", "_statsDS", "_hintsDS", "_applicationDataLoaded" })
-            {
-                SetStatic(typeof(GlobalData), name, null);
-            }
-            SetStatic(typeof(InventoryServer), "_instance", null);
-            foreach (var type in new[] { typeof(SoccerCurrency), typeof(SoccerCampaignsManager), typeof(MultiplayerLeaguesManager) })
-            {
-                SetStatic(type, "_instance", null);
-                SetStatic(type, "_applicationIsQuitting", false);
-            }
-            // A static signal that every window manager of the run listens to.
-            var closeRequest = typeof(WindowDetail).GetField("WindowCloseRequest", BindingFlags.Static | BindingFlags.NonPublic);
-            closeRequest.SetValue(null, Activator.CreateInstance(closeRequest.FieldType));
-            Card.ClearCatchedCard(true);
-            PlayfabManager.Currencies = null;
-        }
-
         /// <summary>Ends the run and starts a new one on the same device (its saved data kept).</summary>
         public static void Restart()
         {
             StandIn.Reset(Application.persistentDataPath);
-            ResetStatics();
+            EngineTest.NewProcess();
         }
 
         private static void SetStatic(Type type, string name, object value)
@@ -74,7 +54,7 @@ namespace Game.Tests
         /// </summary>
         public static PlayfabManager LogIn(Action<string> serverSetUp, params Type[] parts)
         {
-            ResetStatics();
+            EngineTest.NewProcess();
             var wallet = new GameObject("Wallet");
             wallet.SetActive(false);
             wallet.AddComponent<SoccerCurrency>().SetAsMainInstance = true;

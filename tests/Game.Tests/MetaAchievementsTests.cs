@@ -35,7 +35,7 @@ namespace Game.Tests
         [Fact]
         public void AnAchievementUnlocksOnceWhenTheStatReachesItsThreshold()
         {
-            MetaScene.ResetStatics();
+            EngineTest.NewProcess();
             var achievement = Achievement<MatchesWonReq>(3);
             Manager(achievement);
 
@@ -61,7 +61,7 @@ namespace Game.Tests
         [Fact]
         public void EachRequirementReadsItsOwnStat()
         {
-            MetaScene.ResetStatics();
+            EngineTest.NewProcess();
             var goals = Achievement<GoalsScoredReq>(10);
             var upgrades = Achievement<CardUpgradedReq>(4);
             var experiments = Achievement<LabExperimentsReq>(2);

@@ -51,7 +51,7 @@ namespace Game.Tests
         [Fact]
         public void TheSoundButtonsSettingsAreKeptOverARestart()
         {
-            MetaScene.ResetStatics();
+            EngineTest.NewProcess();
             var button = SoundScene();
             Assert.Same(button.MusicSoundOnSprite, Icon(button));
             Assert.False(SoundManager.IsMusicMuted());

@@ -33,25 +33,6 @@ namespace Game.Tests
     {
         public static readonly CardID[] AvatarCards = { CardID.Troll_0, CardID.Priest_0, CardID.MechGolem_3 };
 
-        public static void ResetStatics()
-        {
-            foreach (var name in new[] { "_leveledCardsDS", "_campaignGlobalDS", "_applicationDS", "_statsDS", "_hintsDS", "_applicationDataLoaded", "_clanFilesDS" })
-            {
-                SetStatic(typeof(GlobalData), name, null);
-            }
-            SetStatic(typeof(InventoryServer), "_instance", null);
-            // The game's own singletons that stay ended once their object is destroyed.
-            foreach (var type in new[] { typeof(SoccerCurrency), typeof(Assets.Scripts.SoccerMatchManager.SoccerCampaignsManager), typeof(Assets.ExternalAssets.DorlaVia.CampaignSystem.MultiplayerSystem.MultiplayerLeaguesManager) })
-            {
-                SetStatic(type, "_instance", null);
-                SetStatic(type, "_applicationIsQuitting", false);
-            }
-            CardData.ClearCatchedData();
-            Card.ClearCatchedCard(true);
-            PlayfabManager.Currencies = null;
-            MultiplayerData.NextOpponent = null;
-        }
-
         private static void SetStatic(Type type, string name, object value)
         {
             type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, value);
@@ -63,7 +44,7 @@ namespace Game.Tests
         /// </summary>
         public static SoccerCurrency Build()
         {
-            ResetStatics();
+            EngineTest.NewProcess();
 
             var presetsObject = new GameObject("LeveledCardPresets");
             presetsObject.SetActive(false);

@@ -43,7 +43,7 @@ namespace Game.Tests
             foreach (var e in StandIn.Exceptions) _out.WriteLine(e.ToString());
             base.Dispose();
             // What these tests saved stays out of the next test's way.
-            ChestShopScene.ResetGameStatics();
+            EngineTest.NewProcess();
         }
 
         /// <summary>The shop window: its scroller, the four sections, the free coin offer and the first card offer.</summary>

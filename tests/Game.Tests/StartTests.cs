@@ -29,7 +29,7 @@ namespace Game.Tests
         private static void StartGame()
         {
             StandIn.Reset(Application.persistentDataPath);
-            NewProcess();
+            EngineTest.NewProcess();
             Scenes.Register();
             SceneManager.LoadScene(Scenes.Boot);
             Assert.True(StandIn.RunUntil(Scenes.StartEnded, 3000));
@@ -37,26 +37,6 @@ namespace Game.Tests
             Assert.Equal("100%", Scenes.Display.LoadPercentageText.text);
             Assert.True(PlayfabManager.Instance.IsLoggedIn);
             Assert.True(Scenes.Screens.Preloaded);
-        }
-
-        /// <summary>The game's static state as a fresh process has it.</summary>
-        private static void NewProcess()
-        {
-            foreach (var field in typeof(GlobalData).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-            {
-                field.SetValue(null, null);
-            }
-            typeof(InventoryServer).GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-            foreach (var type in new[] { typeof(SoccerCurrency), typeof(SoccerCampaignsManager), typeof(MultiplayerLeaguesManager) })
-            {
-                type.GetField("_instance", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
-                type.GetField("_applicationIsQuitting", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-            }
-            CardData.ClearCatchedData();
-            Card.ClearCatchedCard(true);
-            PlayfabManager.Currencies = null;
-            MultiplayerData.CurrentOpponent = null;
-            MultiplayerData.NextOpponent = null;
         }
 
         private static CardDataSO SavedCard(CardID cardID)
@@ -90,7 +70,7 @@ namespace Game.Tests
         [Fact]
         public void APlayerWithALeagueWinOpensTheMainScreenAndOneWithoutACurrentCardGetsTheFallbackCard()
         {
-            NewProcess();
+            EngineTest.NewProcess();
             GlobalData.StatsData.MatchesWonMultiplayer = 1;
             GlobalData.StatsDS.Save();
             // A collection and a team saved by a version that kept no current card.
