@@ -92,11 +92,6 @@ namespace Firebase.Analytics
             Log(name, new Parameter(parameterName, parameterValue));
         }
 
-        public static void LogEvent(string name, string parameterName, double parameterValue)
-        {
-            Log(name, new Parameter(parameterName, parameterValue));
-        }
-
         public static void SetCurrentScreen(string screenName, string screenClass)
         {
             Log("screen_view", new Parameter("screen_name", screenName), new Parameter("screen_class", screenClass));

@@ -1,7 +1,6 @@
 // Stand-in for Google Mobile Ads (GoogleMobileAds.Api), the parts not vendored in the game's folder:
 // MobileAds.Initialize (logged) and the ad request with its builder. No ad is ever loaded or filled.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace GoogleMobileAds.Api
@@ -18,35 +17,24 @@ namespace GoogleMobileAds.Api
     }
 
     /// <summary>
-    /// A request for an ad, with the test devices that it names.
+    /// A request for an ad.
     /// </summary>
     public class AdRequest
     {
-        private AdRequest(Builder builder)
+        private AdRequest()
         {
-            TestDevices = new List<string>(builder.TestDevices);
         }
-
-        internal List<string> TestDevices { get; private set; }
 
         public class Builder
         {
-            internal List<string> TestDevices { get; private set; }
-
-            public Builder()
-            {
-                TestDevices = new List<string>();
-            }
-
             public Builder AddTestDevice(string deviceId)
             {
-                TestDevices.Add(deviceId);
                 return this;
             }
 
             public AdRequest Build()
             {
-                return new AdRequest(this);
+                return new AdRequest();
             }
         }
     }

@@ -5,26 +5,16 @@ using System;
 namespace I2.Loc
 {
     /// <summary>
-    /// A serialized term that converts to and from string.
+    /// A serialized term that converts to string.
     /// </summary>
     [Serializable]
     public struct LocalizedString
     {
         public string mTerm;
 
-        public LocalizedString(string term)
-        {
-            mTerm = term;
-        }
-
         public static implicit operator string(LocalizedString s)
         {
             return s.ToString();
-        }
-
-        public static implicit operator LocalizedString(string term)
-        {
-            return new LocalizedString(term);
         }
 
         public override string ToString()

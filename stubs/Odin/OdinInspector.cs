@@ -1,5 +1,5 @@
 // Stand-in for the Odin Inspector attributes and dropdown lists (Sirenix.OdinInspector): they only
-// shape the editor's inspector, so at run time they carry their settings and do nothing.
+// shape the editor's inspector, so at run time they do nothing.
 using System;
 using System.Collections.Generic;
 
@@ -13,26 +13,15 @@ namespace Sirenix.OdinInspector
     /// <summary>Width of a field's column in a table.</summary>
     public class TableColumnWidthAttribute : Attribute
     {
-        public int Width;
-        public bool Resizable;
-
-        public TableColumnWidthAttribute(int width, bool resizable = true)
-        {
-            Width = width;
-            Resizable = resizable;
-        }
+        public TableColumnWidthAttribute(int width, bool resizable = true) { }
     }
 
     /// <summary>Picks a field's value from the items that the named member gives.</summary>
     public class ValueDropdownAttribute : Attribute
     {
-        public string MemberName;
         public bool ExpandAllMenuItems;
 
-        public ValueDropdownAttribute(string memberName)
-        {
-            MemberName = memberName;
-        }
+        public ValueDropdownAttribute(string memberName) { }
     }
 
     /// <summary>Shows a member that is not serialized.</summary>
@@ -48,25 +37,13 @@ namespace Sirenix.OdinInspector
     /// <summary>Shows a member only while the named condition holds.</summary>
     public class ShowIfAttribute : Attribute
     {
-        public string MemberName;
-
-        public ShowIfAttribute(string memberName)
-        {
-            MemberName = memberName;
-        }
+        public ShowIfAttribute(string memberName) { }
     }
 
     /// <summary>One entry of a value dropdown: the shown text and the value it stands for.</summary>
     public struct ValueDropdownItem<T>
     {
-        public string Text;
-        public T Value;
-
-        public ValueDropdownItem(string text, T value)
-        {
-            Text = text;
-            Value = value;
-        }
+        public ValueDropdownItem(string text, T value) { }
     }
 
     /// <summary>The entries of a value dropdown.</summary>

@@ -8,15 +8,7 @@ namespace PlayFab.ClientModels
 {
     public enum CloudScriptRevisionOption
     {
-        Live,
-        Latest,
-        Specific
-    }
-
-    public enum UserDataPermission
-    {
-        Private,
-        Public
+        Live
     }
 
     /// <summary>
@@ -26,10 +18,7 @@ namespace PlayFab.ClientModels
     {
         title,
         master_player_account,
-        title_player_account,
-        character,
-        group,
-        service
+        title_player_account
     }
 
     /// <summary>
@@ -47,8 +36,6 @@ namespace PlayFab.ClientModels
     public class EntityTokenResponse
     {
         public EntityKey Entity;
-        public string EntityToken;
-        public DateTime? TokenExpiration;
     }
 
     #region Login and account
@@ -82,7 +69,6 @@ namespace PlayFab.ClientModels
         public List<ItemInstance> UserInventory;
         public Dictionary<string, int> UserVirtualCurrency;
         public Dictionary<string, UserDataRecord> UserData;
-        public uint UserDataVersion;
         public Dictionary<string, UserDataRecord> UserReadOnlyData;
         public uint UserReadOnlyDataVersion;
         public Dictionary<string, string> TitleData;
@@ -94,18 +80,8 @@ namespace PlayFab.ClientModels
     {
         public string PlayFabId;
         public bool NewlyCreated;
-        public string SessionTicket;
-        public DateTime? LastLoginTime;
         public EntityTokenResponse EntityToken;
         public GetPlayerCombinedInfoResultPayload InfoResultPayload;
-    }
-
-    public class LoginWithCustomIDRequest : PlayFabRequestCommon
-    {
-        public string TitleId;
-        public string CustomId;
-        public bool? CreateAccount;
-        public GetPlayerCombinedInfoRequestParams InfoRequestParameters;
     }
 
     public class LoginWithAndroidDeviceIDRequest : PlayFabRequestCommon
@@ -119,7 +95,6 @@ namespace PlayFab.ClientModels
     public class LinkCustomIDRequest : PlayFabRequestCommon
     {
         public string CustomId;
-        public bool? ForceLink;
     }
 
     public class LinkCustomIDResult : PlayFabResultCommon
@@ -156,29 +131,18 @@ namespace PlayFab.ClientModels
 
     public class UserAccountInfo
     {
-        public string PlayFabId;
-        public DateTime Created;
         public UserTitleInfo TitleInfo;
         public UserAndroidDeviceInfo AndroidDeviceInfo;
-        public UserCustomIdInfo CustomIdInfo;
     }
 
     public class UserTitleInfo
     {
         public string DisplayName;
-        public DateTime Created;
-        public DateTime? LastLogin;
-        public EntityKey TitlePlayerAccount;
     }
 
     public class UserAndroidDeviceInfo
     {
         public string AndroidDeviceId;
-    }
-
-    public class UserCustomIdInfo
-    {
-        public string CustomId;
     }
 
     public class UpdateUserTitleDisplayNameRequest : PlayFabRequestCommon
@@ -200,10 +164,7 @@ namespace PlayFab.ClientModels
     /// </summary>
     public class PlayerProfileViewConstraints
     {
-        public bool ShowAvatarUrl;
-        public bool ShowCreated;
         public bool ShowDisplayName;
-        public bool ShowLastLogin;
         public bool ShowLocations;
         public bool ShowStatistics;
         public bool ShowTags;
@@ -213,11 +174,7 @@ namespace PlayFab.ClientModels
     public class PlayerProfileModel
     {
         public string PlayerId;
-        public string TitleId;
         public string DisplayName;
-        public string AvatarUrl;
-        public DateTime? Created;
-        public DateTime? LastLogin;
         public List<LocationModel> Locations;
         public List<TagModel> Tags;
         public List<StatisticModel> Statistics;
@@ -226,17 +183,7 @@ namespace PlayFab.ClientModels
 
     public enum CountryCode
     {
-        AF, AX, AL, DZ, AS, AD, AO, AI, AQ, AG, AR, AM, AW, AU, AT, AZ, BS, BH, BD, BB, BY, BE, BZ, BJ,
-        BM, BT, BO, BQ, BA, BW, BV, BR, IO, BN, BG, BF, BI, KH, CM, CA, CV, KY, CF, TD, CL, CN, CX, CC,
-        CO, KM, CG, CD, CK, CR, CI, HR, CU, CW, CY, CZ, DK, DJ, DM, DO, EC, EG, SV, GQ, ER, EE, ET, FK,
-        FO, FJ, FI, FR, GF, PF, TF, GA, GM, GE, DE, GH, GI, GR, GL, GD, GP, GU, GT, GG, GN, GW, GY, HT,
-        HM, VA, HN, HK, HU, IS, IN, ID, IR, IQ, IE, IM, IL, IT, JM, JP, JE, JO, KZ, KE, KI, KP, KR, KW,
-        KG, LA, LV, LB, LS, LR, LY, LI, LT, LU, MO, MK, MG, MW, MY, MV, ML, MT, MH, MQ, MR, MU, YT, MX,
-        FM, MD, MC, MN, ME, MS, MA, MZ, MM, NA, NR, NP, NL, NC, NZ, NI, NE, NG, NU, NF, MP, NO, OM, PK,
-        PW, PS, PA, PG, PY, PE, PH, PN, PL, PT, PR, QA, RE, RO, RU, RW, BL, SH, KN, LC, MF, PM, VC, WS,
-        SM, ST, SA, SN, RS, SC, SL, SG, SX, SK, SI, SB, SO, ZA, GS, SS, ES, LK, SD, SR, SJ, SZ, SE, CH,
-        SY, TW, TJ, TZ, TH, TL, TG, TK, TO, TT, TN, TR, TM, TC, TV, UG, UA, AE, GB, US, UM, UY, UZ, VU,
-        VE, VN, VG, VI, WF, EH, YE, ZM, ZW
+        US
     }
 
     public class LocationModel
@@ -275,7 +222,6 @@ namespace PlayFab.ClientModels
 
     public class GetPlayerCombinedInfoResult : PlayFabResultCommon
     {
-        public string PlayFabId;
         public GetPlayerCombinedInfoResultPayload InfoResultPayload;
     }
 
@@ -284,37 +230,30 @@ namespace PlayFab.ClientModels
     #region Data
 
     /// <summary>
-    /// One key of a player's data: its value, when it changed and who may read it.
+    /// One key of a player's data.
     /// </summary>
     public class UserDataRecord
     {
         public string Value;
-        public DateTime LastUpdated;
-        public UserDataPermission? Permission;
     }
 
     public class GetUserDataRequest : PlayFabRequestCommon
     {
-        public string PlayFabId;
         public List<string> Keys;
     }
 
     public class GetUserDataResult : PlayFabResultCommon
     {
         public Dictionary<string, UserDataRecord> Data;
-        public uint DataVersion;
     }
 
     public class UpdateUserDataRequest : PlayFabRequestCommon
     {
         public Dictionary<string, string> Data;
-        public List<string> KeysToRemove;
-        public UserDataPermission? Permission;
     }
 
     public class UpdateUserDataResult : PlayFabResultCommon
     {
-        public uint DataVersion;
     }
 
     public class GetTitleDataResult : PlayFabResultCommon
@@ -330,12 +269,10 @@ namespace PlayFab.ClientModels
     {
         public string StatisticName;
         public int Value;
-        public uint Version;
     }
 
     public class GetPlayerStatisticsResult : PlayFabResultCommon
     {
-        public List<StatisticValue> Statistics;
     }
 
     public class GetPlayerStatisticVersionsRequest : PlayFabRequestCommon
@@ -345,12 +282,7 @@ namespace PlayFab.ClientModels
 
     public class PlayerStatisticVersion
     {
-        public string StatisticName;
         public uint Version;
-        public DateTime ActivationTime;
-        public DateTime? DeactivationTime;
-        public DateTime? ScheduledActivationTime;
-        public DateTime? ScheduledDeactivationTime;
     }
 
     public class GetPlayerStatisticVersionsResult : PlayFabResultCommon
@@ -373,7 +305,6 @@ namespace PlayFab.ClientModels
     public class GetLeaderboardRequest : PlayFabRequestCommon
     {
         public string StatisticName;
-        public int StartPosition;
         public int? MaxResultsCount;
         public int? Version;
         public PlayerProfileViewConstraints ProfileConstraints;
@@ -408,10 +339,8 @@ namespace PlayFab.ClientModels
 
     public class ModifyUserVirtualCurrencyResult : PlayFabResultCommon
     {
-        public string PlayFabId;
         public string VirtualCurrency;
         public int BalanceChange;
-        public int Balance;
     }
 
     /// <summary>
@@ -422,14 +351,7 @@ namespace PlayFab.ClientModels
         public string ItemId;
         public string ItemInstanceId;
         public string ItemClass;
-        public string CatalogVersion;
-        public string DisplayName;
-        public string BundleParent;
-        public DateTime? PurchaseDate;
         public int? RemainingUses;
-        public int? UsesIncrementedBy;
-        public uint UnitPrice;
-        public string UnitCurrency;
         public Dictionary<string, string> CustomData;
     }
 
@@ -451,10 +373,7 @@ namespace PlayFab.ClientModels
     {
         public string ItemId;
         public string ItemClass;
-        public string CatalogVersion;
-        public string DisplayName;
         public Dictionary<string, uint> VirtualCurrencyPrices;
-        public List<string> Tags;
         public string CustomData;
         public CatalogItemConsumableInfo Consumable;
         public CatalogItemBundleInfo Bundle;
@@ -463,7 +382,6 @@ namespace PlayFab.ClientModels
 
     public class GetCatalogItemsRequest : PlayFabRequestCommon
     {
-        public string CatalogVersion;
     }
 
     public class GetCatalogItemsResult : PlayFabResultCommon
@@ -477,13 +395,11 @@ namespace PlayFab.ClientModels
 
     public class GetUserInventoryResult : PlayFabResultCommon
     {
-        public List<ItemInstance> Inventory;
         public Dictionary<string, int> VirtualCurrency;
     }
 
     public class PurchaseItemRequest : PlayFabRequestCommon
     {
-        public string CatalogVersion;
         public string ItemId;
         public int Price;
         public string VirtualCurrency;
@@ -491,7 +407,6 @@ namespace PlayFab.ClientModels
 
     public class PurchaseItemResult : PlayFabResultCommon
     {
-        public List<ItemInstance> Items;
     }
 
     #endregion

@@ -23,15 +23,12 @@ namespace PlayFab.EntityModels
         title,
         master_player_account,
         title_player_account,
-        character,
-        group,
-        service
+        group
     }
 
     public enum EffectType
     {
-        Allow,
-        Deny
+        Allow
     }
 
     public class EmptyResult : PlayFabResultCommon
@@ -51,23 +48,13 @@ namespace PlayFab.EntityModels
 
     public class EntityMemberRole
     {
-        public string RoleId;
-        public string RoleName;
         public List<EntityWithLineage> Members;
-    }
-
-    public class GroupRole
-    {
-        public string RoleId;
-        public string RoleName;
     }
 
     public class GroupWithRoles
     {
         public EntityKey Group;
         public string GroupName;
-        public int ProfileVersion;
-        public List<GroupRole> Roles;
     }
 
     public class GroupApplication
@@ -79,11 +66,6 @@ namespace PlayFab.EntityModels
 
     public class GroupInvitation
     {
-        public DateTime Expires;
-        public EntityKey Group;
-        public EntityWithLineage InvitedByEntity;
-        public EntityWithLineage InvitedEntity;
-        public string RoleId;
     }
 
     public class ApplyToGroupResponse : PlayFabResultCommon
@@ -156,7 +138,6 @@ namespace PlayFab.EntityModels
 
     public class ObjectResult
     {
-        public string ObjectName;
         public object DataObject;
         public string EscapedDataObject;
     }
@@ -164,14 +145,11 @@ namespace PlayFab.EntityModels
     public class GetObjectsRequest : PlayFabRequestCommon
     {
         public EntityKey Entity;
-        public bool? EscapeObject;
     }
 
     public class GetObjectsResponse : PlayFabResultCommon
     {
-        public EntityKey Entity;
         public Dictionary<string, ObjectResult> Objects;
-        public int ProfileVersion;
     }
 
     #endregion
@@ -191,24 +169,17 @@ namespace PlayFab.EntityModels
     public class EntityProfileFileMetadata
     {
         public string Checksum;
-        public string FileName;
-        public DateTime LastModified;
         public int Size;
     }
 
     public class EntityProfileBody
     {
-        public EntityKey Entity;
-        public string EntityChain;
-        public Dictionary<string, EntityProfileFileMetadata> Files;
         public List<EntityPermissionStatement> Permissions;
-        public int VersionNumber;
     }
 
     public class GetEntityProfileRequest : PlayFabRequestCommon
     {
         public EntityKey Entity;
-        public bool? DataAsObject;
     }
 
     public class GetEntityProfileResponse : PlayFabResultCommon
@@ -224,7 +195,6 @@ namespace PlayFab.EntityModels
 
     public class SetEntityProfilePolicyResponse : PlayFabResultCommon
     {
-        public List<EntityPermissionStatement> Permissions;
     }
 
     public class GetGlobalPolicyRequest : PlayFabRequestCommon
@@ -233,7 +203,6 @@ namespace PlayFab.EntityModels
 
     public class GetGlobalPolicyResponse : PlayFabResultCommon
     {
-        public List<EntityPermissionStatement> Permissions;
     }
 
     #endregion
@@ -245,7 +214,6 @@ namespace PlayFab.EntityModels
         public string Checksum;
         public string DownloadUrl;
         public string FileName;
-        public DateTime LastModified;
         public int Size;
     }
 
@@ -256,7 +224,6 @@ namespace PlayFab.EntityModels
 
     public class GetFilesResponse : PlayFabResultCommon
     {
-        public EntityKey Entity;
         public Dictionary<string, GetFileMetadata> Metadata;
         public int? ProfileVersion;
     }
@@ -270,14 +237,11 @@ namespace PlayFab.EntityModels
 
     public class InitiateFileUploadMetadata
     {
-        public string FileName;
         public string UploadUrl;
     }
 
     public class InitiateFileUploadsResponse : PlayFabResultCommon
     {
-        public EntityKey Entity;
-        public int ProfileVersion;
         public List<InitiateFileUploadMetadata> UploadDetails;
     }
 
@@ -285,27 +249,21 @@ namespace PlayFab.EntityModels
     {
         public EntityKey Entity;
         public List<string> FileNames;
-        public int ProfileVersion;
     }
 
     public class FinalizeFileUploadsResponse : PlayFabResultCommon
     {
-        public EntityKey Entity;
         public Dictionary<string, GetFileMetadata> Metadata;
-        public int ProfileVersion;
     }
 
     public class AbortFileUploadsRequest : PlayFabRequestCommon
     {
         public EntityKey Entity;
         public List<string> FileNames;
-        public int? ProfileVersion;
     }
 
     public class AbortFileUploadsResponse : PlayFabResultCommon
     {
-        public EntityKey Entity;
-        public int ProfileVersion;
     }
 
     #endregion

@@ -73,7 +73,6 @@ namespace PlayFab.Internal
             {
                 _queue.Clear();
                 var go = new GameObject("PlayFabHttp");
-                go.hideFlags = HideFlags.HideAndDontSave;
                 DontDestroyOnLoad(go);
                 _instance = go.AddComponent<PlayFabHttp>();
             }

@@ -16,15 +16,9 @@ namespace PlayFab
     {
         #region Login and account
 
-        public static void LoginWithCustomID(LoginWithCustomIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
-        {
-            PlayFabServer.Call("LoginWithCustomID", request, resultCallback, errorCallback, customData, () =>
-                Login(request.CustomId, p => p.CustomId == request.CustomId, (p, id) => p.CustomId = id, request.CreateAccount, request.InfoRequestParameters, "CustomId"), false);
-        }
-
         public static void LoginWithAndroidDeviceID(LoginWithAndroidDeviceIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("LoginWithAndroidDeviceID", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("LoginWithAndroidDeviceID", resultCallback, errorCallback, () =>
                 Login(request.AndroidDeviceId, p => p.AndroidDeviceId == request.AndroidDeviceId, (p, id) => p.AndroidDeviceId = id, request.CreateAccount, request.InfoRequestParameters, "AndroidDeviceId"), false);
         }
 
@@ -50,20 +44,14 @@ namespace PlayFab
                 link(player, id);
                 created = true;
             }
-            var lastLogin = player.LastLogin;
-            player.LastLogin = DateTime.UtcNow;
             PlayFabServer.Login(player);
             return new LoginResult
             {
                 PlayFabId = player.PlayFabId,
                 NewlyCreated = created,
-                SessionTicket = player.PlayFabId + "-" + player.EntityId,
-                LastLoginTime = lastLogin,
                 EntityToken = new EntityTokenResponse
                 {
-                    Entity = new EntityKey { Id = player.EntityId, Type = EntityTypes.title_player_account },
-                    EntityToken = player.EntityId,
-                    TokenExpiration = DateTime.UtcNow.AddDays(1)
+                    Entity = new EntityKey { Id = player.EntityId, Type = EntityTypes.title_player_account }
                 },
                 InfoResultPayload = info == null ? null : PlayFabServer.BuildCombinedInfo(player, info)
             };
@@ -71,16 +59,16 @@ namespace PlayFab
 
         public static void LinkCustomID(LinkCustomIDRequest request, Action<LinkCustomIDResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("LinkCustomID", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("LinkCustomID", resultCallback, errorCallback, () =>
             {
-                Link(request.CustomId, request.ForceLink, p => p.CustomId, (p, id) => p.CustomId = id);
+                Link(request.CustomId, null, p => p.CustomId, (p, id) => p.CustomId = id);
                 return new LinkCustomIDResult();
             });
         }
 
         public static void LinkAndroidDeviceID(LinkAndroidDeviceIDRequest request, Action<LinkAndroidDeviceIDResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("LinkAndroidDeviceID", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("LinkAndroidDeviceID", resultCallback, errorCallback, () =>
             {
                 Link(request.AndroidDeviceId, request.ForceLink, p => p.AndroidDeviceId, (p, id) => p.AndroidDeviceId = id);
                 return new LinkAndroidDeviceIDResult();
@@ -120,7 +108,7 @@ namespace PlayFab
 
         public static void UnlinkAndroidDeviceID(UnlinkAndroidDeviceIDRequest request, Action<UnlinkAndroidDeviceIDResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("UnlinkAndroidDeviceID", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("UnlinkAndroidDeviceID", resultCallback, errorCallback, () =>
             {
                 var player = PlayFabServer.Current;
                 if (player.AndroidDeviceId == null || (request.AndroidDeviceId != null && request.AndroidDeviceId != player.AndroidDeviceId))
@@ -134,7 +122,7 @@ namespace PlayFab
 
         public static void AndroidDevicePushNotificationRegistration(AndroidDevicePushNotificationRegistrationRequest request, Action<AndroidDevicePushNotificationRegistrationResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("AndroidDevicePushNotificationRegistration", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("AndroidDevicePushNotificationRegistration", resultCallback, errorCallback, () =>
             {
                 if (string.IsNullOrEmpty(request.DeviceToken))
                 {
@@ -150,7 +138,7 @@ namespace PlayFab
         /// </summary>
         public static void UpdateUserTitleDisplayName(UpdateUserTitleDisplayNameRequest request, Action<UpdateUserTitleDisplayNameResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("UpdateUserTitleDisplayName", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("UpdateUserTitleDisplayName", resultCallback, errorCallback, () =>
             {
                 var name = request.DisplayName;
                 if (name == null || name.Length < 3 || name.Length > 25)
@@ -172,18 +160,17 @@ namespace PlayFab
 
         public static void GetPlayerProfile(GetPlayerProfileRequest request, Action<GetPlayerProfileResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("GetPlayerProfile", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("GetPlayerProfile", resultCallback, errorCallback, () =>
                 new GetPlayerProfileResult { PlayerProfile = PlayFabServer.BuildProfile(Target(request.PlayFabId), request.ProfileConstraints) });
         }
 
         public static void GetPlayerCombinedInfo(GetPlayerCombinedInfoRequest request, Action<GetPlayerCombinedInfoResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("GetPlayerCombinedInfo", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("GetPlayerCombinedInfo", resultCallback, errorCallback, () =>
             {
                 var player = Target(request.PlayFabId);
                 return new GetPlayerCombinedInfoResult
                 {
-                    PlayFabId = player.PlayFabId,
                     InfoResultPayload = PlayFabServer.BuildCombinedInfo(player, request.InfoRequestParameters ?? new GetPlayerCombinedInfoRequestParams())
                 };
             });
@@ -212,25 +199,18 @@ namespace PlayFab
 
         public static void GetUserReadOnlyData(GetUserDataRequest request, Action<GetUserDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("GetUserReadOnlyData", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("GetUserReadOnlyData", resultCallback, errorCallback, () =>
             {
-                var player = Target(request.PlayFabId);
-                return new GetUserDataResult
-                {
-                    Data = PlayFabServer.ReadData(player.ReadOnlyData, request.Keys, player != PlayFabServer.Current),
-                    DataVersion = player.ReadOnlyDataVersion
-                };
+                return new GetUserDataResult { Data = PlayFabServer.ReadData(PlayFabServer.Current.ReadOnlyData, request.Keys) };
             });
         }
 
         public static void UpdateUserData(UpdateUserDataRequest request, Action<UpdateUserDataResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("UpdateUserData", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("UpdateUserData", resultCallback, errorCallback, () =>
             {
-                var player = PlayFabServer.Current;
-                PlayFabServer.WriteData(player.Data, request.Data, request.KeysToRemove, request.Permission);
-                player.DataVersion++;
-                return new UpdateUserDataResult { DataVersion = player.DataVersion };
+                PlayFabServer.WriteData(PlayFabServer.Current.Data, request.Data);
+                return new UpdateUserDataResult();
             });
         }
 
@@ -240,10 +220,10 @@ namespace PlayFab
 
         public static void GetPlayerStatisticVersions(GetPlayerStatisticVersionsRequest request, Action<GetPlayerStatisticVersionsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("GetPlayerStatisticVersions", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("GetPlayerStatisticVersions", resultCallback, errorCallback, () =>
                 new GetPlayerStatisticVersionsResult
                 {
-                    StatisticVersions = PlayFabServer.ExistingStatisticVersions(request.StatisticName).Select(PlayFabServer.Copy).ToList()
+                    StatisticVersions = PlayFabServer.StatisticVersions(request.StatisticName)
                 });
         }
 
@@ -252,15 +232,14 @@ namespace PlayFab
         /// </summary>
         public static void GetLeaderboard(GetLeaderboardRequest request, Action<GetLeaderboardResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("GetLeaderboard", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("GetLeaderboard", resultCallback, errorCallback, () =>
             {
                 var version = LeaderboardVersion(request.StatisticName, request.Version);
                 var ranking = PlayFabServer.Ranking(request.StatisticName, version);
                 var count = Math.Min(request.MaxResultsCount ?? 10, 100);
-                var start = Math.Max(request.StartPosition, 0);
                 return new GetLeaderboardResult
                 {
-                    Leaderboard = Rows(ranking, start, count, request.ProfileConstraints),
+                    Leaderboard = Rows(ranking, 0, count, request.ProfileConstraints),
                     Version = (int)version
                 };
             });
@@ -272,7 +251,7 @@ namespace PlayFab
         /// </summary>
         public static void GetLeaderboardAroundPlayer(GetLeaderboardAroundPlayerRequest request, Action<GetLeaderboardAroundPlayerResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("GetLeaderboardAroundPlayer", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("GetLeaderboardAroundPlayer", resultCallback, errorCallback, () =>
             {
                 var player = Target(request.PlayFabId);
                 var version = LeaderboardVersion(request.StatisticName, request.Version);
@@ -299,7 +278,7 @@ namespace PlayFab
             {
                 throw new PlayFabServer.Refusal(PlayFabErrorCode.InvalidParams, "Invalid input parameters");
             }
-            return version.HasValue ? (uint)version.Value : PlayFabServer.CurrentStatisticVersion(statisticName);
+            return version.HasValue ? (uint)version.Value : 0;
         }
 
         private static List<PlayerLeaderboardEntry> Rows(List<KeyValuePair<ServerPlayer, int>> ranking, int start, int count, PlayerProfileViewConstraints constraints)
@@ -326,21 +305,14 @@ namespace PlayFab
 
         public static void GetCatalogItems(GetCatalogItemsRequest request, Action<GetCatalogItemsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("GetCatalogItems", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("GetCatalogItems", resultCallback, errorCallback, () =>
                 new GetCatalogItemsResult { Catalog = PlayFabServer.Catalog.Select(PlayFabServer.Copy).ToList() });
         }
 
         public static void GetUserInventory(GetUserInventoryRequest request, Action<GetUserInventoryResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("GetUserInventory", request, resultCallback, errorCallback, customData, () =>
-            {
-                var player = PlayFabServer.Current;
-                return new GetUserInventoryResult
-                {
-                    Inventory = player.Inventory.Select(PlayFabServer.Copy).ToList(),
-                    VirtualCurrency = new Dictionary<string, int>(player.Currency)
-                };
-            });
+            PlayFabServer.Call("GetUserInventory", resultCallback, errorCallback, () =>
+                new GetUserInventoryResult { VirtualCurrency = new Dictionary<string, int>(PlayFabServer.Current.Currency) });
         }
 
         /// <summary>
@@ -349,7 +321,7 @@ namespace PlayFab
         /// </summary>
         public static void PurchaseItem(PurchaseItemRequest request, Action<PurchaseItemResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("PurchaseItem", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("PurchaseItem", resultCallback, errorCallback, () =>
             {
                 var item = PlayFabServer.CatalogItemById(request.ItemId);
                 if (item == null)
@@ -373,17 +345,8 @@ namespace PlayFab
                     throw new PlayFabServer.Refusal(PlayFabErrorCode.InsufficientFunds, "Insufficient funds");
                 }
                 player.Currency[request.VirtualCurrency] = balance - (int)price;
-                var granted = new List<ItemInstance>();
-                PlayFabServer.Grant(player, item, null, granted);
-                foreach (var instance in granted)
-                {
-                    if (instance.ItemId == item.ItemId)
-                    {
-                        instance.UnitPrice = price;
-                        instance.UnitCurrency = request.VirtualCurrency;
-                    }
-                }
-                return new PurchaseItemResult { Items = granted };
+                PlayFabServer.Grant(player, item, new List<ItemInstance>());
+                return new PurchaseItemResult();
             });
         }
 
@@ -397,7 +360,7 @@ namespace PlayFab
         /// </summary>
         public static void ExecuteCloudScript(ExecuteCloudScriptRequest request, Action<ExecuteCloudScriptResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("ExecuteCloudScript", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("ExecuteCloudScript", resultCallback, errorCallback, () =>
                 PlayFabServer.RunCloudScript(request));
         }
 
@@ -406,7 +369,7 @@ namespace PlayFab
         /// </summary>
         public static void ExecuteCloudScript<TOut>(ExecuteCloudScriptRequest request, Action<ExecuteCloudScriptResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("ExecuteCloudScript", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("ExecuteCloudScript", resultCallback, errorCallback, () =>
             {
                 var result = PlayFabServer.RunCloudScript(request);
                 if (result.FunctionResult != null)

@@ -18,59 +18,55 @@ namespace PlayFab
 
         public static void ListMembership(ListMembershipRequest request, Action<ListMembershipResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("ListMembership", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("ListMembership", resultCallback, errorCallback, () =>
             {
                 var entityId = PlayerEntity(request.Entity).EntityId;
                 return new ListMembershipResponse
                 {
                     Groups = PlayFabServer.Groups
                         .Where(g => g.Members.Any(m => m.Key == entityId))
-                        .Select(g => new GroupWithRoles
-                        {
-                            Group = PlayFabServer.GroupKey(g.Id),
-                            GroupName = g.Name,
-                            ProfileVersion = g.ProfileVersion,
-                            Roles = g.Roles.Where(r => g.Members.Any(m => m.Key == entityId && m.Value == r.RoleId))
-                                .Select(r => new GroupRole { RoleId = r.RoleId, RoleName = r.RoleName }).ToList()
-                        }).ToList()
+                        .Select(g => new GroupWithRoles { Group = PlayFabServer.GroupKey(g.Id), GroupName = g.Name }).ToList()
                 };
             });
         }
 
         public static void ListMembershipOpportunities(ListMembershipOpportunitiesRequest request, Action<ListMembershipOpportunitiesResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("ListMembershipOpportunities", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("ListMembershipOpportunities", resultCallback, errorCallback, () =>
             {
                 var entityId = PlayerEntity(request.Entity).EntityId;
                 return new ListMembershipOpportunitiesResponse
                 {
                     Applications = PlayFabServer.Groups.SelectMany(g => g.Applications).Where(a => a.Entity.Key.Id == entityId).Select(PlayFabServer.Copy).ToList(),
-                    Invitations = PlayFabServer.Groups.SelectMany(g => g.Invitations).Where(i => i.InvitedEntity.Key.Id == entityId).Select(PlayFabServer.Copy).ToList()
+                    Invitations = new List<GroupInvitation>()
                 };
             });
         }
 
         public static void ListGroupMembers(ListGroupMembersRequest request, Action<ListGroupMembersResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("ListGroupMembers", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("ListGroupMembers", resultCallback, errorCallback, () =>
                 PlayFabServer.ListGroupMembers(Group(request.Group).Id));
         }
 
         public static void ListGroupApplications(ListGroupApplicationsRequest request, Action<ListGroupApplicationsResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("ListGroupApplications", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("ListGroupApplications", resultCallback, errorCallback, () =>
                 new ListGroupApplicationsResponse { Applications = Group(request.Group).Applications.Select(PlayFabServer.Copy).ToList() });
         }
 
         public static void ListGroupInvitations(ListGroupInvitationsRequest request, Action<ListGroupInvitationsResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("ListGroupInvitations", request, resultCallback, errorCallback, customData, () =>
-                new ListGroupInvitationsResponse { Invitations = Group(request.Group).Invitations.Select(PlayFabServer.Copy).ToList() });
+            PlayFabServer.Call("ListGroupInvitations", resultCallback, errorCallback, () =>
+            {
+                Group(request.Group);
+                return new ListGroupInvitationsResponse { Invitations = new List<GroupInvitation>() };
+            });
         }
 
         public static void RemoveGroupApplication(RemoveGroupApplicationRequest request, Action<EmptyResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("RemoveGroupApplication", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("RemoveGroupApplication", resultCallback, errorCallback, () =>
             {
                 var group = Group(request.Group);
                 if (request.Entity == null || group.Applications.RemoveAll(a => a.Entity.Key.Id == request.Entity.Id) == 0)
@@ -107,44 +103,24 @@ namespace PlayFab
 
         public static void GetObjects(GetObjectsRequest request, Action<GetObjectsResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("GetObjects", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("GetObjects", resultCallback, errorCallback, () =>
             {
                 var profile = PlayFabServer.Profile(request.Entity);
                 return new GetObjectsResponse
                 {
-                    Entity = PlayFabServer.Copy(profile.Key),
-                    ProfileVersion = profile.Version,
-                    Objects = profile.Objects.ToDictionary(o => o.Key, o => new ObjectResult
-                    {
-                        ObjectName = o.Key,
-                        DataObject = request.EscapeObject == true ? null : PlayFabServer.ToJsonValue(o.Value),
-                        EscapedDataObject = request.EscapeObject == true ? Json.JsonWrapper.SerializeObject(o.Value) : null
-                    })
+                    Objects = profile.Objects.ToDictionary(o => o.Key, o => new ObjectResult { DataObject = PlayFabServer.ToJsonValue(o.Value) })
                 };
             });
         }
 
         public static void GetProfile(GetEntityProfileRequest request, Action<GetEntityProfileResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("GetProfile", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("GetProfile", resultCallback, errorCallback, () =>
             {
                 var profile = PlayFabServer.Profile(request.Entity);
                 return new GetEntityProfileResponse
                 {
-                    Profile = new EntityProfileBody
-                    {
-                        Entity = PlayFabServer.Copy(profile.Key),
-                        EntityChain = PlayFabServer.ProfileId(profile.Key),
-                        VersionNumber = profile.Version,
-                        Permissions = profile.Policy.Select(PlayFabServer.Copy).ToList(),
-                        Files = profile.Files.ToDictionary(f => f.Key, f => new EntityProfileFileMetadata
-                        {
-                            Checksum = f.Value.Checksum,
-                            FileName = f.Key,
-                            LastModified = f.Value.LastModified,
-                            Size = f.Value.Size
-                        })
-                    }
+                    Profile = new EntityProfileBody { Permissions = profile.Policy.Select(PlayFabServer.Copy).ToList() }
                 };
             });
         }
@@ -154,19 +130,19 @@ namespace PlayFab
         /// </summary>
         public static void SetProfilePolicy(SetEntityProfilePolicyRequest request, Action<SetEntityProfilePolicyResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("SetProfilePolicy", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("SetProfilePolicy", resultCallback, errorCallback, () =>
             {
                 var profile = PlayFabServer.Profile(request.Entity);
                 profile.Policy = (request.Statements ?? new List<EntityPermissionStatement>()).Select(PlayFabServer.Copy).ToList();
                 profile.Version++;
-                return new SetEntityProfilePolicyResponse { Permissions = profile.Policy.Select(PlayFabServer.Copy).ToList() };
+                return new SetEntityProfilePolicyResponse();
             });
         }
 
         public static void GetGlobalPolicy(GetGlobalPolicyRequest request, Action<GetGlobalPolicyResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("GetGlobalPolicy", request, resultCallback, errorCallback, customData, () =>
-                new GetGlobalPolicyResponse { Permissions = PlayFabServer.GlobalPolicy.Select(PlayFabServer.Copy).ToList() });
+            PlayFabServer.Call("GetGlobalPolicy", resultCallback, errorCallback, () =>
+                new GetGlobalPolicyResponse());
         }
 
         #endregion
@@ -178,12 +154,11 @@ namespace PlayFab
         /// </summary>
         public static void GetFiles(GetFilesRequest request, Action<GetFilesResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("GetFiles", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("GetFiles", resultCallback, errorCallback, () =>
             {
                 var profile = PlayFabServer.Profile(request.Entity);
                 return new GetFilesResponse
                 {
-                    Entity = PlayFabServer.Copy(profile.Key),
                     ProfileVersion = profile.Version,
                     Metadata = profile.Files.ToDictionary(f => f.Key, f => PlayFabServer.FileMetadata(f.Key, f.Value))
                 };
@@ -196,7 +171,7 @@ namespace PlayFab
         /// </summary>
         public static void InitiateFileUploads(InitiateFileUploadsRequest request, Action<InitiateFileUploadsResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("InitiateFileUploads", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("InitiateFileUploads", resultCallback, errorCallback, () =>
             {
                 var profile = PlayFabServer.Profile(request.Entity);
                 var fileNames = FileNames(request.FileNames);
@@ -210,9 +185,7 @@ namespace PlayFab
                 }
                 return new InitiateFileUploadsResponse
                 {
-                    Entity = PlayFabServer.Copy(profile.Key),
-                    ProfileVersion = profile.Version,
-                    UploadDetails = fileNames.Select(name => new InitiateFileUploadMetadata { FileName = name, UploadUrl = PlayFabServer.OpenUpload(profile, name) }).ToList()
+                    UploadDetails = fileNames.Select(name => new InitiateFileUploadMetadata { UploadUrl = PlayFabServer.OpenUpload(profile, name) }).ToList()
                 };
             });
         }
@@ -223,7 +196,7 @@ namespace PlayFab
         /// </summary>
         public static void FinalizeFileUploads(FinalizeFileUploadsRequest request, Action<FinalizeFileUploadsResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("FinalizeFileUploads", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("FinalizeFileUploads", resultCallback, errorCallback, () =>
             {
                 var profile = PlayFabServer.Profile(request.Entity);
                 var fileNames = FileNames(request.FileNames);
@@ -241,8 +214,6 @@ namespace PlayFab
                 profile.Version++;
                 return new FinalizeFileUploadsResponse
                 {
-                    Entity = PlayFabServer.Copy(profile.Key),
-                    ProfileVersion = profile.Version,
                     Metadata = profile.Files.ToDictionary(f => f.Key, f => PlayFabServer.FileMetadata(f.Key, f.Value))
                 };
             });
@@ -253,7 +224,7 @@ namespace PlayFab
         /// </summary>
         public static void AbortFileUploads(AbortFileUploadsRequest request, Action<AbortFileUploadsResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
         {
-            PlayFabServer.Call("AbortFileUploads", request, resultCallback, errorCallback, customData, () =>
+            PlayFabServer.Call("AbortFileUploads", resultCallback, errorCallback, () =>
             {
                 var profile = PlayFabServer.Profile(request.Entity);
                 var fileNames = FileNames(request.FileNames);
@@ -265,7 +236,7 @@ namespace PlayFab
                 {
                     PlayFabServer.CloseUpload(profile, name);
                 }
-                return new AbortFileUploadsResponse { Entity = PlayFabServer.Copy(profile.Key), ProfileVersion = profile.Version };
+                return new AbortFileUploadsResponse();
             });
         }
 

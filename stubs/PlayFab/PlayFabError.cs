@@ -17,7 +17,6 @@ namespace PlayFab
         public PlayFabErrorCode Error;
         public string ErrorMessage;
         public Dictionary<string, List<string>> ErrorDetails;
-        public object CustomData;
 
         public string GenerateErrorReport()
         {
@@ -51,7 +50,6 @@ namespace PlayFab
     /// </summary>
     public enum PlayFabErrorCode
     {
-        Success = 0,
         ConnectionError = 2,
         ServiceUnavailable = 1123,
         InvalidParams = 1000,

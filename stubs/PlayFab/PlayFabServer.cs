@@ -34,13 +34,11 @@ namespace PlayFab
         private static readonly List<string> _newPlayerItems = new List<string>();
         private static readonly List<CatalogItem> _catalog = new List<CatalogItem>();
         private static readonly List<ServerPlayer> _players = new List<ServerPlayer>();
-        private static readonly Dictionary<string, List<PlayerStatisticVersion>> _statisticVersions = new Dictionary<string, List<PlayerStatisticVersion>>();
         private static readonly List<ServerGroup> _groups = new List<ServerGroup>();
         private static readonly Dictionary<string, EntityProfile> _profiles = new Dictionary<string, EntityProfile>();
         private static readonly Dictionary<string, byte[]> _blobs = new Dictionary<string, byte[]>();
         private static readonly Dictionary<string, Func<JsonObject, object>> _cloudScripts = new Dictionary<string, Func<JsonObject, object>>();
         private static readonly Dictionary<string, PlayFabError> _forcedFailures = new Dictionary<string, PlayFabError>();
-        private static List<EntityPermissionStatement> _globalPolicy = new List<EntityPermissionStatement>();
         private static ServerPlayer _current;
 
         #region Stand-in API: state
@@ -58,13 +56,11 @@ namespace PlayFab
             _newPlayerItems.Clear();
             _catalog.Clear();
             _players.Clear();
-            _statisticVersions.Clear();
             _groups.Clear();
             _profiles.Clear();
             _blobs.Clear();
             _cloudScripts.Clear();
             _forcedFailures.Clear();
-            _globalPolicy = new List<EntityPermissionStatement>();
             _current = null;
             PlayFabHttp.ClearQueue();
             LoadDefaults();
@@ -99,7 +95,6 @@ namespace PlayFab
         public static void LoginAs(string playFabId)
         {
             _current = Player(playFabId);
-            _current.LastLogin = DateTime.UtcNow;
         }
 
         /// <summary>
@@ -129,29 +124,15 @@ namespace PlayFab
         }
 
         /// <summary>
-        /// Adds a catalog item, or replaces the one with the same ItemId.
-        /// </summary>
-        public static void SetCatalogItem(CatalogItem item)
-        {
-            EnsureLoaded();
-            _catalog.RemoveAll(i => i.ItemId == item.ItemId);
-            _catalog.Add(item);
-        }
-
-        /// <summary>
         /// Sets (or with null removes) a key of a player's data, or of their read-only data.
         /// </summary>
         public static void SetUserData(string playFabId, string key, string value, bool readOnly = false)
         {
             var player = Player(playFabId);
-            WriteData(readOnly ? player.ReadOnlyData : player.Data, new Dictionary<string, string> { { key, value } }, null, null);
+            WriteData(readOnly ? player.ReadOnlyData : player.Data, new Dictionary<string, string> { { key, value } });
             if (readOnly)
             {
                 player.ReadOnlyDataVersion++;
-            }
-            else
-            {
-                player.DataVersion++;
             }
         }
 
@@ -168,35 +149,6 @@ namespace PlayFab
         public static void SetStatistic(string playFabId, string statisticName, int value)
         {
             WriteStatistic(Player(playFabId), statisticName, value);
-        }
-
-        /// <summary>
-        /// A player's value of a statistic's current version, or null when they have none.
-        /// </summary>
-        public static int? GetStatistic(string playFabId, string statisticName)
-        {
-            var player = Player(playFabId);
-            Dictionary<uint, StatisticEntry> versions;
-            StatisticEntry entry;
-            if (player.Statistics.TryGetValue(statisticName, out versions) && versions.TryGetValue(CurrentStatisticVersion(statisticName), out entry))
-            {
-                return entry.Value;
-            }
-            return null;
-        }
-
-        /// <summary>
-        /// Starts a new version of a statistic (a leaderboard reset) and returns its number.
-        /// </summary>
-        public static uint IncrementStatisticVersion(string statisticName)
-        {
-            EnsureLoaded();
-            var versions = StatisticVersions(statisticName);
-            var now = DateTime.UtcNow;
-            versions[versions.Count - 1].DeactivationTime = now;
-            var next = new PlayerStatisticVersion { StatisticName = statisticName, Version = (uint)versions.Count, ActivationTime = now };
-            versions.Add(next);
-            return next.Version;
         }
 
         /// <summary>
@@ -230,7 +182,7 @@ namespace PlayFab
                 throw new ArgumentException("Item not in the catalog: " + itemId);
             }
             var granted = new List<ItemInstance>();
-            Grant(player, item, null, granted);
+            Grant(player, item, granted);
             if (customData != null)
             {
                 var instance = player.Inventory.First(i => i.ItemInstanceId == granted[0].ItemInstanceId);
@@ -299,12 +251,6 @@ namespace PlayFab
             _cloudScripts[functionName] = handler;
         }
 
-        public static void UnregisterCloudScript(string functionName)
-        {
-            EnsureLoaded();
-            _cloudScripts.Remove(functionName);
-        }
-
         #endregion
 
         #region Stand-in API: groups and entity objects
@@ -325,16 +271,9 @@ namespace PlayFab
             return group.Id;
         }
 
-        public static void DeleteGroup(string groupId)
-        {
-            var group = Group(groupId);
-            _groups.Remove(group);
-            _profiles.Remove(ProfileId(GroupKey(groupId)));
-        }
-
         /// <summary>
         /// Puts a player in a group's role (moving them from another role), taking away their
-        /// application and invitation.
+        /// application.
         /// </summary>
         public static void AddGroupMember(string groupId, string playFabId, string roleId = "members")
         {
@@ -343,16 +282,6 @@ namespace PlayFab
             group.Members.RemoveAll(m => m.Key == entityId);
             group.Members.Add(new KeyValuePair<string, string>(entityId, roleId));
             group.Applications.RemoveAll(a => a.Entity.Key.Id == entityId);
-            group.Invitations.RemoveAll(i => i.InvitedEntity.Key.Id == entityId);
-            group.ProfileVersion++;
-        }
-
-        public static void RemoveGroupMember(string groupId, string playFabId)
-        {
-            var group = Group(groupId);
-            var entityId = Player(playFabId).EntityId;
-            group.Members.RemoveAll(m => m.Key == entityId);
-            group.ProfileVersion++;
         }
 
         /// <summary>
@@ -384,24 +313,6 @@ namespace PlayFab
         }
 
         /// <summary>
-        /// Invites a player to a group's member role (valid for a week).
-        /// </summary>
-        public static void InviteToGroup(string groupId, string playFabId, string invitedByPlayFabId)
-        {
-            var group = Group(groupId);
-            var player = Player(playFabId);
-            group.Invitations.RemoveAll(i => i.InvitedEntity.Key.Id == player.EntityId);
-            group.Invitations.Add(new GroupInvitation
-            {
-                Expires = DateTime.UtcNow.AddDays(7),
-                Group = GroupKey(groupId),
-                InvitedByEntity = Lineage(Player(invitedByPlayFabId)),
-                InvitedEntity = Lineage(player),
-                RoleId = "members"
-            });
-        }
-
-        /// <summary>
         /// The group ids of which the player is a member.
         /// </summary>
         public static List<string> GetPlayerGroups(string playFabId)
@@ -420,9 +331,7 @@ namespace PlayFab
             {
                 Members = group.Roles.Select(role => new EntityMemberRole
                 {
-                    RoleId = role.RoleId,
-                    RoleName = role.RoleName,
-                    Members = group.Members.Where(m => m.Value == role.RoleId).Select(m => Lineage(PlayerByEntity(m.Key))).ToList()
+                    Members = group.Members.Where(m => m.Value == role).Select(m => Lineage(PlayerByEntity(m.Key))).ToList()
                 }).ToList()
             };
         }
@@ -492,7 +401,7 @@ namespace PlayFab
         /// <summary>
         /// Runs one API call on the server now and queues its answer for a later frame.
         /// </summary>
-        internal static void Call<TResult>(string api, PlayFabRequestCommon request, Action<TResult> resultCallback, Action<PlayFabError> errorCallback, object customData, Func<TResult> handle, bool needsLogin = true)
+        internal static void Call<TResult>(string api, Action<TResult> resultCallback, Action<PlayFabError> errorCallback, Func<TResult> handle, bool needsLogin = true)
             where TResult : PlayFabResultCommon
         {
             EnsureLoaded();
@@ -521,12 +430,6 @@ namespace PlayFab
             if (error != null)
             {
                 error.ApiEndpoint = "/" + api;
-                error.CustomData = customData;
-            }
-            else
-            {
-                result.Request = request;
-                result.CustomData = customData;
             }
 
             PlayFabHttp.Enqueue(() =>
@@ -664,8 +567,7 @@ namespace PlayFab
             var player = new ServerPlayer
             {
                 PlayFabId = NewId(0x91A3),
-                EntityId = NewId(0x3E7B),
-                Created = DateTime.UtcNow
+                EntityId = NewId(0x3E7B)
             };
             foreach (var currency in _initialCurrencies)
             {
@@ -677,7 +579,7 @@ namespace PlayFab
                 var item = CatalogItemById(itemId);
                 if (item != null)
                 {
-                    Grant(player, item, null, new List<ItemInstance>());
+                    Grant(player, item, new List<ItemInstance>());
                 }
             }
             return player;
@@ -689,11 +591,10 @@ namespace PlayFab
         }
 
         /// <summary>
-        /// Writes keys (a null value removes its key) with the given permission.
+        /// Writes keys (a null value removes its key).
         /// </summary>
-        internal static void WriteData(Dictionary<string, UserDataRecord> data, Dictionary<string, string> values, List<string> keysToRemove, UserDataPermission? permission)
+        internal static void WriteData(Dictionary<string, UserDataRecord> data, Dictionary<string, string> values)
         {
-            var now = DateTime.UtcNow;
             if (values != null)
             {
                 foreach (var pair in values)
@@ -704,15 +605,8 @@ namespace PlayFab
                     }
                     else
                     {
-                        data[pair.Key] = new UserDataRecord { Value = pair.Value, LastUpdated = now, Permission = permission ?? UserDataPermission.Private };
+                        data[pair.Key] = new UserDataRecord { Value = pair.Value };
                     }
-                }
-            }
-            if (keysToRemove != null)
-            {
-                foreach (var key in keysToRemove)
-                {
-                    data.Remove(key);
                 }
             }
         }
@@ -720,7 +614,7 @@ namespace PlayFab
         /// <summary>
         /// Copies of the records of the given keys (all when keys is null).
         /// </summary>
-        internal static Dictionary<string, UserDataRecord> ReadData(Dictionary<string, UserDataRecord> data, List<string> keys, bool publicOnly)
+        internal static Dictionary<string, UserDataRecord> ReadData(Dictionary<string, UserDataRecord> data, List<string> keys)
         {
             var read = new Dictionary<string, UserDataRecord>();
             foreach (var pair in data)
@@ -729,11 +623,7 @@ namespace PlayFab
                 {
                     continue;
                 }
-                if (publicOnly && pair.Value.Permission != UserDataPermission.Public)
-                {
-                    continue;
-                }
-                read[pair.Key] = new UserDataRecord { Value = pair.Value.Value, LastUpdated = pair.Value.LastUpdated, Permission = pair.Value.Permission };
+                read[pair.Key] = new UserDataRecord { Value = pair.Value.Value };
             }
             return read;
         }
@@ -744,65 +634,35 @@ namespace PlayFab
         }
 
         /// <summary>
-        /// A statistic's versions, the first one made when the statistic is first written.
+        /// The versions of a statistic: its first (0) once a player has a value of it, else none.
+        /// Nothing starts a new version, so a statistic keeps its first.
         /// </summary>
         internal static List<PlayerStatisticVersion> StatisticVersions(string statisticName)
         {
-            List<PlayerStatisticVersion> versions;
-            if (!_statisticVersions.TryGetValue(statisticName, out versions))
-            {
-                versions = new List<PlayerStatisticVersion>
-                {
-                    new PlayerStatisticVersion { StatisticName = statisticName, Version = 0, ActivationTime = DateTime.UtcNow }
-                };
-                _statisticVersions[statisticName] = versions;
-            }
-            return versions;
-        }
-
-        /// <summary>
-        /// A statistic's versions; none for a statistic never written.
-        /// </summary>
-        internal static List<PlayerStatisticVersion> ExistingStatisticVersions(string statisticName)
-        {
-            List<PlayerStatisticVersion> versions;
-            return statisticName != null && _statisticVersions.TryGetValue(statisticName, out versions) ? versions : new List<PlayerStatisticVersion>();
-        }
-
-        internal static uint CurrentStatisticVersion(string statisticName)
-        {
-            List<PlayerStatisticVersion> versions;
-            return _statisticVersions.TryGetValue(statisticName, out versions) ? versions[versions.Count - 1].Version : 0;
+            var exists = statisticName != null && _players.Any(p => p.Statistics.ContainsKey(statisticName));
+            return exists ? new List<PlayerStatisticVersion> { new PlayerStatisticVersion { Version = 0 } } : new List<PlayerStatisticVersion>();
         }
 
         internal static void WriteStatistic(ServerPlayer player, string statisticName, int value)
         {
-            var version = StatisticVersions(statisticName).Last().Version;
-            Dictionary<uint, StatisticEntry> versions;
-            if (!player.Statistics.TryGetValue(statisticName, out versions))
-            {
-                versions = new Dictionary<uint, StatisticEntry>();
-                player.Statistics[statisticName] = versions;
-            }
             StatisticEntry entry;
-            if (!versions.TryGetValue(version, out entry) || entry.Value != value)
+            if (!player.Statistics.TryGetValue(statisticName, out entry) || entry.Value != value)
             {
-                versions[version] = new StatisticEntry { Value = value, Order = ++_serial };
+                player.Statistics[statisticName] = new StatisticEntry { Value = value, Order = ++_serial };
             }
         }
 
         /// <summary>
         /// The players' values of one statistic version, best first (equal values: reached first,
-        /// ranked first).
+        /// ranked first); a version other than the first has none.
         /// </summary>
         internal static List<KeyValuePair<ServerPlayer, int>> Ranking(string statisticName, uint version)
         {
             var ranked = new List<KeyValuePair<ServerPlayer, StatisticEntry>>();
             foreach (var player in _players)
             {
-                Dictionary<uint, StatisticEntry> versions;
                 StatisticEntry entry;
-                if (player.Statistics.TryGetValue(statisticName, out versions) && versions.TryGetValue(version, out entry))
+                if (version == 0 && player.Statistics.TryGetValue(statisticName, out entry))
                 {
                     ranked.Add(new KeyValuePair<ServerPlayer, StatisticEntry>(player, entry));
                 }
@@ -817,7 +677,7 @@ namespace PlayFab
         /// </summary>
         internal static PlayerProfileModel BuildProfile(ServerPlayer player, PlayerProfileViewConstraints constraints)
         {
-            var profile = new PlayerProfileModel { PlayerId = player.PlayFabId, TitleId = PlayFabSettings.TitleId };
+            var profile = new PlayerProfileModel { PlayerId = player.PlayFabId };
             if (constraints == null || constraints.ShowDisplayName)
             {
                 profile.DisplayName = player.DisplayName;
@@ -825,14 +685,6 @@ namespace PlayFab
             if (constraints == null)
             {
                 return profile;
-            }
-            if (constraints.ShowCreated)
-            {
-                profile.Created = player.Created;
-            }
-            if (constraints.ShowLastLogin)
-            {
-                profile.LastLogin = player.LastLogin;
             }
             if (constraints.ShowLocations)
             {
@@ -844,10 +696,7 @@ namespace PlayFab
             }
             if (constraints.ShowStatistics)
             {
-                profile.Statistics = player.Statistics
-                    .Where(s => s.Value.ContainsKey(CurrentStatisticVersion(s.Key)))
-                    .Select(s => new StatisticModel { Name = s.Key, Value = s.Value[CurrentStatisticVersion(s.Key)].Value, Version = (int)CurrentStatisticVersion(s.Key) })
-                    .ToList();
+                profile.Statistics = player.Statistics.Select(s => new StatisticModel { Name = s.Key, Value = s.Value.Value, Version = 0 }).ToList();
             }
             return profile;
         }
@@ -856,17 +705,8 @@ namespace PlayFab
         {
             return new UserAccountInfo
             {
-                PlayFabId = player.PlayFabId,
-                Created = player.Created,
-                TitleInfo = new UserTitleInfo
-                {
-                    DisplayName = player.DisplayName,
-                    Created = player.Created,
-                    LastLogin = player.LastLogin,
-                    TitlePlayerAccount = new ClientModels.EntityKey { Id = player.EntityId, Type = ClientModels.EntityTypes.title_player_account }
-                },
-                AndroidDeviceInfo = player.AndroidDeviceId == null ? null : new UserAndroidDeviceInfo { AndroidDeviceId = player.AndroidDeviceId },
-                CustomIdInfo = player.CustomId == null ? null : new UserCustomIdInfo { CustomId = player.CustomId }
+                TitleInfo = new UserTitleInfo { DisplayName = player.DisplayName },
+                AndroidDeviceInfo = player.AndroidDeviceId == null ? null : new UserAndroidDeviceInfo { AndroidDeviceId = player.AndroidDeviceId }
             };
         }
 
@@ -890,12 +730,11 @@ namespace PlayFab
             }
             if (info.GetUserData)
             {
-                payload.UserData = ReadData(player.Data, info.UserDataKeys, false);
-                payload.UserDataVersion = player.DataVersion;
+                payload.UserData = ReadData(player.Data, info.UserDataKeys);
             }
             if (info.GetUserReadOnlyData)
             {
-                payload.UserReadOnlyData = ReadData(player.ReadOnlyData, info.UserReadOnlyDataKeys, false);
+                payload.UserReadOnlyData = ReadData(player.ReadOnlyData, info.UserReadOnlyDataKeys);
                 payload.UserReadOnlyDataVersion = player.ReadOnlyDataVersion;
             }
             if (info.GetTitleData)
@@ -918,15 +757,9 @@ namespace PlayFab
             var values = new List<StatisticValue>();
             foreach (var statistic in player.Statistics)
             {
-                if (names != null && !names.Contains(statistic.Key))
+                if (names == null || names.Contains(statistic.Key))
                 {
-                    continue;
-                }
-                var version = CurrentStatisticVersion(statistic.Key);
-                StatisticEntry entry;
-                if (statistic.Value.TryGetValue(version, out entry))
-                {
-                    values.Add(new StatisticValue { StatisticName = statistic.Key, Value = entry.Value, Version = version });
+                    values.Add(new StatisticValue { StatisticName = statistic.Key, Value = statistic.Value.Value });
                 }
             }
             return values;
@@ -950,7 +783,7 @@ namespace PlayFab
         /// Grants an item as PlayFab does: a stackable item adds its uses to the stack the player
         /// has, a bundle also grants its items and currencies.
         /// </summary>
-        internal static void Grant(ServerPlayer player, CatalogItem item, string bundleParent, List<ItemInstance> granted)
+        internal static void Grant(ServerPlayer player, CatalogItem item, List<ItemInstance> granted)
         {
             var uses = item.Consumable != null && item.Consumable.UsageCount.HasValue ? (int?)item.Consumable.UsageCount.Value : null;
             var instance = item.IsStackable ? player.Inventory.Find(i => i.ItemId == item.ItemId) : null;
@@ -960,7 +793,6 @@ namespace PlayFab
                 {
                     instance.RemainingUses = (instance.RemainingUses ?? 0) + uses.Value;
                 }
-                instance.UsesIncrementedBy = uses;
             }
             else
             {
@@ -969,12 +801,7 @@ namespace PlayFab
                     ItemId = item.ItemId,
                     ItemInstanceId = NewId(0x1A7E),
                     ItemClass = item.ItemClass,
-                    CatalogVersion = item.CatalogVersion,
-                    DisplayName = item.DisplayName,
-                    BundleParent = bundleParent,
-                    PurchaseDate = DateTime.UtcNow,
-                    RemainingUses = uses,
-                    UsesIncrementedBy = uses
+                    RemainingUses = uses
                 };
                 player.Inventory.Add(instance);
             }
@@ -1000,7 +827,7 @@ namespace PlayFab
                     var bundledItem = CatalogItemById(bundled);
                     if (bundledItem != null)
                     {
-                        Grant(player, bundledItem, instance.ItemInstanceId, granted);
+                        Grant(player, bundledItem, granted);
                     }
                 }
             }
@@ -1079,11 +906,6 @@ namespace PlayFab
             return profile;
         }
 
-        internal static List<EntityPermissionStatement> GlobalPolicy
-        {
-            get { return _globalPolicy; }
-        }
-
         internal static GetFileMetadata FileMetadata(string fileName, StoredFile file)
         {
             return new GetFileMetadata
@@ -1091,7 +913,6 @@ namespace PlayFab
                 Checksum = file.Checksum,
                 DownloadUrl = file.DownloadUrl,
                 FileName = fileName,
-                LastModified = file.LastModified,
                 Size = file.Size
             };
         }
@@ -1136,7 +957,7 @@ namespace PlayFab
             {
                 checksum = BitConverter.ToString(md5.ComputeHash(content)).Replace("-", "").ToLowerInvariant();
             }
-            profile.Files[fileName] = new StoredFile { Checksum = checksum, Size = content.Length, LastModified = DateTime.UtcNow, DownloadUrl = downloadUrl };
+            profile.Files[fileName] = new StoredFile { Checksum = checksum, Size = content.Length, DownloadUrl = downloadUrl };
             return true;
         }
 

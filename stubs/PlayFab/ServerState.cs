@@ -1,7 +1,6 @@
 // Stand-in for PlayFab's servers (the game's backend): the state that one run keeps in memory —
 // title data, catalog, players, statistics, groups and entity profiles (objects, files,
 // policies) — that PlayFabServer, PlayFabClientAPI and PlayFabEntityAPI work on.
-using System;
 using System.Collections.Generic;
 using PlayFab.ClientModels;
 using PlayFab.EntityModels;
@@ -21,24 +20,21 @@ namespace PlayFab
         public string PushToken;
         public string DisplayName;
         public CountryCode Country = CountryCode.US;
-        public DateTime Created;
-        public DateTime? LastLogin;
         public readonly Dictionary<string, UserDataRecord> Data = new Dictionary<string, UserDataRecord>();
-        public uint DataVersion;
         public readonly Dictionary<string, UserDataRecord> ReadOnlyData = new Dictionary<string, UserDataRecord>();
         public uint ReadOnlyDataVersion;
         public readonly Dictionary<string, int> Currency = new Dictionary<string, int>();
         public readonly List<ItemInstance> Inventory = new List<ItemInstance>();
 
         /// <summary>
-        /// Statistic name → version → value.
+        /// Statistic name → value (of the statistic's only version).
         /// </summary>
-        public readonly Dictionary<string, Dictionary<uint, StatisticEntry>> Statistics = new Dictionary<string, Dictionary<uint, StatisticEntry>>();
+        public readonly Dictionary<string, StatisticEntry> Statistics = new Dictionary<string, StatisticEntry>();
     }
 
     /// <summary>
-    /// A player's value of one statistic version, with the order in which it was reached (earlier
-    /// ranks first among equal values).
+    /// A player's value of a statistic, with the order in which it was reached (earlier ranks first
+    /// among equal values).
     /// </summary>
     internal class StatisticEntry
     {
@@ -47,25 +43,19 @@ namespace PlayFab
     }
 
     /// <summary>
-    /// A group (clan): its roles, members, applications and invitations.
+    /// A group (clan): its roles, members and applications.
     /// </summary>
     internal class ServerGroup
     {
         public string Id;
         public string Name;
-        public readonly List<GroupRole> Roles = new List<GroupRole>
-        {
-            new GroupRole { RoleId = "admins", RoleName = "Administrators" },
-            new GroupRole { RoleId = "members", RoleName = "Members" }
-        };
+        public readonly List<string> Roles = new List<string> { "admins", "members" };
 
         /// <summary>
         /// Member entity id → role id, in joining order.
         /// </summary>
         public readonly List<KeyValuePair<string, string>> Members = new List<KeyValuePair<string, string>>();
         public readonly List<GroupApplication> Applications = new List<GroupApplication>();
-        public readonly List<GroupInvitation> Invitations = new List<GroupInvitation>();
-        public int ProfileVersion;
     }
 
     /// <summary>
@@ -88,7 +78,6 @@ namespace PlayFab
     {
         public string Checksum;
         public int Size;
-        public DateTime LastModified;
         public string DownloadUrl;
     }
 }

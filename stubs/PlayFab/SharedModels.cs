@@ -11,12 +11,10 @@ namespace PlayFab.SharedModels
     }
 
     /// <summary>
-    /// Base of every result model: carries the request it answers and the caller's custom data.
+    /// Base of every result model.
     /// </summary>
     public class PlayFabResultCommon
     {
-        public PlayFabRequestCommon Request;
-        public object CustomData;
     }
 }
 

@@ -1,5 +1,5 @@
 // Stand-in for Sound Manager Pro's global SoundManager (Sound Manager Pro): it plays nothing, but
-// keeps what the game sets: the master, sound-effect and music mutes, the music and the playlist.
+// keeps the master, sound-effect and music mutes that the game sets.
 // Its enums are the vendored ones in 002_Assets/src/AudioEnums.cs.
 using UnityEngine;
 
@@ -15,9 +15,6 @@ public class SoundManager : MonoBehaviour
     private bool _muted;
     private bool _sfxMuted;
     private bool _musicMuted;
-    private float _crossDuration;
-    private AudioClip _music;
-    private AudioClip[] _playList;
 
     private static SoundManager Instance
     {
@@ -38,24 +35,19 @@ public class SoundManager : MonoBehaviour
     {
     }
 
-    /// <summary>Plays a clip as the music, in place of the playlist.</summary>
+    /// <summary>Plays a clip as the music: nothing to do without audio output.</summary>
     public static void Play(AudioClip clip)
     {
-        Instance._music = clip;
-        Instance._playList = null;
     }
 
-    /// <summary>Plays the clips one after the other as the music, cross-fading between them.</summary>
+    /// <summary>Plays the clips one after the other as the music: nothing to do without audio output.</summary>
     public static void PlayList(AudioClip[] clips)
     {
-        Instance._playList = clips;
-        Instance._music = clips != null && clips.Length > 0 ? clips[0] : null;
     }
 
-    /// <summary>Seconds that the music takes to fade from one clip to the next.</summary>
+    /// <summary>Seconds that the music takes to fade from one clip to the next: no music plays here.</summary>
     public static void SetCrossDuration(float duration)
     {
-        Instance._crossDuration = duration;
     }
 
     /// <summary>Mutes or unmutes everything.</summary>

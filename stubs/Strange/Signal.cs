@@ -103,7 +103,6 @@ namespace strange.extensions.signal.impl
     public class Signal<T, U> : BaseSignal
     {
         public void AddListener(Action<T, U> callback) { AddListenerInternal(callback); }
-        public void AddOnce(Action<T, U> callback) { AddOnceInternal(callback); }
         public void RemoveListener(Action<T, U> callback) { Remove(callback); }
 
         public void Dispatch(T type1, U type2)
@@ -120,7 +119,6 @@ namespace strange.extensions.signal.impl
     public class Signal<T, U, V> : BaseSignal
     {
         public void AddListener(Action<T, U, V> callback) { AddListenerInternal(callback); }
-        public void AddOnce(Action<T, U, V> callback) { AddOnceInternal(callback); }
         public void RemoveListener(Action<T, U, V> callback) { Remove(callback); }
 
         public void Dispatch(T type1, U type2, V type3)
@@ -137,7 +135,6 @@ namespace strange.extensions.signal.impl
     public class Signal<T, U, V, W> : BaseSignal
     {
         public void AddListener(Action<T, U, V, W> callback) { AddListenerInternal(callback); }
-        public void AddOnce(Action<T, U, V, W> callback) { AddOnceInternal(callback); }
         public void RemoveListener(Action<T, U, V, W> callback) { Remove(callback); }
 
         public void Dispatch(T type1, U type2, V type3, W type4)

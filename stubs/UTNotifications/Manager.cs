@@ -1,5 +1,5 @@
 // Stand-in for UTNotifications (local and push notifications): Manager.Instance keeps the scheduled
-// notifications in a list (logged; cancel removes them) and the push registration id (logged). The
+// notifications in a list (logged; cancel removes them) and logs the push registration id. The
 // OS's part is played by the stand-in-only calls: StandInSendRegistrationId, StandInClickNotification.
 using System;
 using System.Collections.Generic;
@@ -40,11 +40,6 @@ namespace UTNotifications
         public string Title;
         public string Text;
         public DateTime TriggerDateTime;
-        /// <summary>0 for a single notification.</summary>
-        public int IntervalSeconds;
-        public IDictionary<string, string> UserData;
-        public string NotificationProfile;
-        public int BadgeNumber;
     }
 
     /// <summary>
@@ -84,9 +79,6 @@ namespace UTNotifications
         /// <summary>Stand-in only: the notifications scheduled and not cancelled, in order.</summary>
         public IList<ScheduledNotification> ScheduledNotifications { get { return _scheduled.AsReadOnly(); } }
 
-        /// <summary>Stand-in only: the last push registration id that the OS gave.</summary>
-        public string RegistrationId { get; private set; }
-
         public bool Initialize(bool willHandleReceivedNotifications, int startId = 0, bool incrementalId = false)
         {
             Debug.LogFormat("[UTNotifications] Initialize (handle received: {0})", willHandleReceivedNotifications);
@@ -104,7 +96,7 @@ namespace UTNotifications
 
         public void ScheduleNotification(DateTime triggerDateTime, string title, string text, int id, IDictionary<string, string> userData = null, string notificationProfile = null, int badgeNumber = -1, ICollection<Button> buttons = null)
         {
-            Schedule(triggerDateTime, 0, title, text, id, userData, notificationProfile, badgeNumber);
+            Schedule(triggerDateTime, 0, title, text, id);
         }
 
         public void ScheduleNotificationRepeating(int firstTriggerInSeconds, int intervalSeconds, string title, string text, int id, IDictionary<string, string> userData = null, string notificationProfile = null, int badgeNumber = -1, ICollection<Button> buttons = null)
@@ -114,7 +106,7 @@ namespace UTNotifications
 
         public void ScheduleNotificationRepeating(DateTime firstTriggerDateTime, int intervalSeconds, string title, string text, int id, IDictionary<string, string> userData = null, string notificationProfile = null, int badgeNumber = -1, ICollection<Button> buttons = null)
         {
-            Schedule(firstTriggerDateTime, intervalSeconds, title, text, id, userData, notificationProfile, badgeNumber);
+            Schedule(firstTriggerDateTime, intervalSeconds, title, text, id);
         }
 
         public void CancelNotification(int id)
@@ -130,13 +122,11 @@ namespace UTNotifications
         }
 
         /// <summary>
-        /// Stand-in only: the OS gives the push registration id; it is kept and OnSendRegistrationId
-        /// is raised.
+        /// Stand-in only: the OS gives the push registration id; OnSendRegistrationId is raised.
         /// </summary>
         public void StandInSendRegistrationId(string providerName, string registrationId)
         {
             Debug.LogFormat("[UTNotifications] Registration id from {0}: {1}", providerName, registrationId);
-            RegistrationId = registrationId;
             if (OnSendRegistrationId != null)
             {
                 OnSendRegistrationId(providerName, registrationId);
@@ -163,20 +153,10 @@ namespace UTNotifications
         /// <summary>
         /// A notification with the id of a scheduled one replaces it, as on the device.
         /// </summary>
-        private void Schedule(DateTime trigger, int intervalSeconds, string title, string text, int id, IDictionary<string, string> userData, string notificationProfile, int badgeNumber)
+        private void Schedule(DateTime trigger, int intervalSeconds, string title, string text, int id)
         {
             _scheduled.RemoveAll(n => n.Id == id);
-            _scheduled.Add(new ScheduledNotification
-            {
-                Id = id,
-                Title = title,
-                Text = text,
-                TriggerDateTime = trigger,
-                IntervalSeconds = intervalSeconds,
-                UserData = userData,
-                NotificationProfile = notificationProfile,
-                BadgeNumber = badgeNumber
-            });
+            _scheduled.Add(new ScheduledNotification { Id = id, Title = title, Text = text, TriggerDateTime = trigger });
             Debug.LogFormat("[UTNotifications] Scheduled notification {0} \"{1}\" / \"{2}\" at {3:u}{4}", id, title, text, trigger,
                 intervalSeconds > 0 ? ", then every " + intervalSeconds + " s" : string.Empty);
         }

@@ -35,14 +35,12 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Keeps the parameters of an animation state machine (bools, ints, floats, triggers) and the
-    /// state that Play named; nothing is animated. It has no controller, so it lists no parameters.
+    /// Keeps the bool and trigger parameters of an animation state machine and the state that Play
+    /// named; nothing is animated. It has no controller, so it lists no parameters.
     /// </summary>
     public class Animator : Behaviour
     {
         private readonly Dictionary<int, bool> _bools = new Dictionary<int, bool>();
-        private readonly Dictionary<int, int> _ints = new Dictionary<int, int>();
-        private readonly Dictionary<int, float> _floats = new Dictionary<int, float>();
         private readonly HashSet<int> _triggers = new HashSet<int>();
         private int _stateHash;
 
@@ -74,29 +72,8 @@ namespace UnityEngine
             return _triggers.Contains(id) || (_bools.TryGetValue(id, out value) && value);
         }
 
-        public void SetInteger(string name, int value) { SetInteger(StringToHash(name), value); }
-
-        public void SetInteger(int id, int value) { _ints[id] = value; }
-
-        public int GetInteger(string name) { return GetInteger(StringToHash(name)); }
-
-        public int GetInteger(int id)
-        {
-            int value;
-            return _ints.TryGetValue(id, out value) ? value : 0;
-        }
-
-        public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
-
-        public void SetFloat(int id, float value) { _floats[id] = value; }
-
-        public float GetFloat(string name) { return GetFloat(StringToHash(name)); }
-
-        public float GetFloat(int id)
-        {
-            float value;
-            return _floats.TryGetValue(id, out value) ? value : 0f;
-        }
+        /// <summary>Integer parameters are not kept: nothing reads them back.</summary>
+        public void SetInteger(int id, int value) { }
 
         /// <summary>Sets a trigger; it stays set until reset, since no transition consumes it.</summary>
         public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
@@ -114,8 +91,6 @@ namespace UnityEngine
         public void Rebind()
         {
             _bools.Clear();
-            _ints.Clear();
-            _floats.Clear();
             _triggers.Clear();
             _stateHash = 0;
         }

@@ -15,10 +15,7 @@ namespace UnityEngine
 
     public enum TextureFormat
     {
-        Alpha8 = 1,
         RGB24 = 3,
-        RGBA32 = 4,
-        ARGB32 = 5,
         DXT1 = 10
     }
 
@@ -66,11 +63,11 @@ namespace UnityEngine
 
         public void Apply() { }
 
-        /// <summary>The texture as a PNG file.</summary>
-        public byte[] EncodeToPNG() { return ImageEncoder.Png(width, height, _pixels); }
+        /// <summary>The texture as a PNG file: black, as the stand-in draws nothing.</summary>
+        public byte[] EncodeToPNG() { return ImageEncoder.BlackPng(width, height); }
 
-        /// <summary>The texture as a JPEG file (grey-scale, each 8x8 block at its mean brightness).</summary>
-        public byte[] EncodeToJPG() { return ImageEncoder.Jpg(width, height, _pixels); }
+        /// <summary>The texture's file where a JPEG is asked for: the same black PNG.</summary>
+        public byte[] EncodeToJPG() { return ImageEncoder.BlackPng(width, height); }
     }
 
     /// <summary>A blank sprite.</summary>
@@ -115,11 +112,9 @@ namespace UnityEngine
     /// <summary>A silent audio clip.</summary>
     public class AudioClip : Object
     {
-        public float length { get; private set; }
-
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, length = frequency > 0 ? (float)lengthSamples / frequency : 0f };
+            return new AudioClip { name = name };
         }
 
         public bool SetData(float[] data, int offsetSamples) { return true; }
@@ -157,7 +152,5 @@ namespace UnityEngine
         public void SetInt(string name, int value) { }
 
         public void SetTexture(string name, Texture value) { }
-
-        public void SetColor(string name, Color value) { }
     }
 }

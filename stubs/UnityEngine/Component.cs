@@ -3,7 +3,6 @@
 // the stand-in's frame loop (StandIn).
 using System;
 using System.Collections;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -29,27 +28,14 @@ namespace UnityEngine
 
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
-        public Component GetComponent(string type) { return _gameObject.GetComponent(type); }
-        public bool TryGetComponent<T>(out T component) { return _gameObject.TryGetComponent(out component); }
         public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
-        public void GetComponents<T>(List<T> results) { _gameObject.GetComponents(results); }
-        public Component[] GetComponents(Type type) { return _gameObject.GetComponents(type); }
         public T GetComponentInChildren<T>() { return _gameObject.GetComponentInChildren<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive) { return _gameObject.GetComponentInChildren<T>(includeInactive); }
-        public Component GetComponentInChildren(Type type) { return _gameObject.GetComponentInChildren(type); }
         public T[] GetComponentsInChildren<T>() { return _gameObject.GetComponentsInChildren<T>(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive) { return _gameObject.GetComponentsInChildren<T>(includeInactive); }
-        public void GetComponentsInChildren<T>(List<T> result) { _gameObject.GetComponentsInChildren(result); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) { _gameObject.GetComponentsInChildren(includeInactive, result); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) { return _gameObject.GetComponentsInChildren(type, includeInactive); }
         public T GetComponentInParent<T>() { return _gameObject.GetComponentInParent<T>(); }
         public T GetComponentInParent<T>(bool includeInactive) { return _gameObject.GetComponentInParent<T>(includeInactive); }
-        public Component GetComponentInParent(Type type) { return _gameObject.GetComponentInParent(type); }
-        public T[] GetComponentsInParent<T>() { return _gameObject.GetComponentsInParent<T>(); }
         public T[] GetComponentsInParent<T>(bool includeInactive) { return _gameObject.GetComponentsInParent<T>(includeInactive); }
-        public void SendMessage(string methodName) { _gameObject.SendMessage(methodName); }
-        public void SendMessage(string methodName, object value) { _gameObject.SendMessage(methodName, value); }
-        public void BroadcastMessage(string methodName, object value = null) { _gameObject.BroadcastMessage(methodName, value); }
     }
 
     /// <summary>
@@ -85,8 +71,6 @@ namespace UnityEngine
         internal bool Started;
         internal bool EnableCalled;
 
-        public bool useGUILayout { get; set; }
-
         public Coroutine StartCoroutine(IEnumerator routine) { return StandIn.StartCoroutine(this, routine); }
 
         public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
@@ -99,25 +83,9 @@ namespace UnityEngine
 
         public void StopCoroutine(Coroutine routine) { StandIn.StopCoroutine(this, routine); }
 
-        public void StopCoroutine(IEnumerator routine) { StandIn.StopCoroutine(this, routine); }
-
-        public void StopCoroutine(string methodName) { StandIn.StopCoroutine(this, methodName); }
-
         public void StopAllCoroutines() { StandIn.StopAllCoroutines(this); }
 
-        public void Invoke(string methodName, float time) { StandIn.AddInvoke(this, methodName, time, -1f); }
-
-        public void InvokeRepeating(string methodName, float time, float repeatRate) { StandIn.AddInvoke(this, methodName, time, repeatRate); }
-
-        public void CancelInvoke() { StandIn.CancelInvoke(this, null); }
-
-        public void CancelInvoke(string methodName) { StandIn.CancelInvoke(this, methodName); }
-
-        public bool IsInvoking() { return StandIn.IsInvoking(this, null); }
-
-        public bool IsInvoking(string methodName) { return StandIn.IsInvoking(this, methodName); }
-
-        public static void print(object message) { Debug.Log(message); }
+        public void Invoke(string methodName, float time) { StandIn.AddInvoke(this, methodName, time); }
     }
 
     /// <summary>
@@ -136,16 +104,5 @@ namespace UnityEngine
             StandIn.InvokeMessage(so, "OnEnable", null);
             return so;
         }
-
-        public static ScriptableObject CreateInstance(string className)
-        {
-            foreach (var type in typeof(ScriptableObject).Assembly.GetTypes())
-            {
-                if (type.Name == className && typeof(ScriptableObject).IsAssignableFrom(type)) return CreateInstance(type);
-            }
-            return null;
-        }
-
-        public void SetDirty() { }
     }
 }

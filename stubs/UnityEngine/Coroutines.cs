@@ -15,7 +15,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour Owner;
-        internal readonly IEnumerator Routine;
         internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
         internal Func<bool> Ready;
         internal bool EndOfFrame;
@@ -24,7 +23,6 @@ namespace UnityEngine
         internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             Owner = owner;
-            Routine = routine;
             Stack.Push(routine);
         }
     }
@@ -39,11 +37,6 @@ namespace UnityEngine
 
     /// <summary>Waits until the end of the current frame.</summary>
     public sealed class WaitForEndOfFrame : YieldInstruction
-    {
-    }
-
-    /// <summary>Waits for the next fixed step (the next frame here).</summary>
-    public sealed class WaitForFixedUpdate : YieldInstruction
     {
     }
 
@@ -90,16 +83,6 @@ namespace UnityEngine
         public override bool keepWaiting { get { return !_predicate(); } }
     }
 
-    /// <summary>Waits while the predicate is true.</summary>
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> _predicate;
-
-        public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
-
-        public override bool keepWaiting { get { return _predicate(); } }
-    }
-
     /// <summary>An operation (scene load or unload, asset unload) that finishes over frames.</summary>
     public class AsyncOperation : YieldInstruction
     {
@@ -109,19 +92,7 @@ namespace UnityEngine
 
         public float progress { get; internal set; }
 
-        public int priority { get; set; }
-
         public bool allowSceneActivation { get; set; } = true;
-
-        public event Action<AsyncOperation> completed
-        {
-            add
-            {
-                if (isDone) value(this);
-                else _completed += value;
-            }
-            remove { _completed -= value; }
-        }
 
         internal void Complete()
         {

@@ -48,7 +48,6 @@ namespace UnityEngine.EventSystems
     /// <summary>The data of a UI event.</summary>
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem) { }
     }
 
     /// <summary>A hit of a raycast against the UI.</summary>
@@ -62,8 +61,6 @@ namespace UnityEngine.EventSystems
     {
         /// <summary>The objects under the pointer.</summary>
         public List<GameObject> hovered = new List<GameObject>();
-
-        public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
         public RaycastResult pointerCurrentRaycast { get; set; }
 

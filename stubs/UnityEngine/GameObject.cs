@@ -108,16 +108,19 @@ namespace UnityEngine
                 }
                 return transform;
             }
+            if (componentType.IsAbstract)
+            {
+                Debug.LogError("Cannot add the component '" + componentType.Name + "' to '" + name + "': the class is abstract.");
+                return null;
+            }
             var c = (Component)Activator.CreateInstance(componentType, true);
             Cloner.InitializeSerializedFields(c, 0);
             c.Attach(this);
             ComponentList.Add(c);
             foreach (var req in componentType.GetCustomAttributes(typeof(RequireComponent), true).Cast<RequireComponent>())
             {
-                foreach (var rt in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
-                {
-                    if (rt != null && !rt.IsAbstract && GetComponent(rt) == null) AddComponent(rt);
-                }
+                var rt = req.m_Type0;
+                if (rt != null && !rt.IsAbstract && GetComponent(rt) == null) AddComponent(rt);
             }
             StandIn.OnComponentAdded(c);
             return c;
@@ -134,24 +137,7 @@ namespace UnityEngine
             return null;
         }
 
-        public Component GetComponent(string type)
-        {
-            return ComponentList.FirstOrDefault(c => !c.IsDestroyed && c.GetType().Name == type);
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            component = GetComponent<T>();
-            return component != null;
-        }
-
         public T[] GetComponents<T>() { return ComponentList.Where(c => !c.IsDestroyed && c is T).Cast<T>().ToArray(); }
-
-        public void GetComponents<T>(List<T> results)
-        {
-            results.Clear();
-            results.AddRange(GetComponents<T>());
-        }
 
         public Component[] GetComponents(Type type) { return ComponentList.Where(c => !c.IsDestroyed && type.IsInstanceOfType(c)).ToArray(); }
 
@@ -161,8 +147,6 @@ namespace UnityEngine
         {
             return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
         }
-
-        public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
 
         public Component GetComponentInChildren(Type type, bool includeInactive)
         {
@@ -175,14 +159,6 @@ namespace UnityEngine
         {
             return GetComponentsInChildren(typeof(T), includeInactive).Cast<object>().Cast<T>().ToArray();
         }
-
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result)
-        {
-            result.Clear();
-            result.AddRange(GetComponentsInChildren<T>(includeInactive));
-        }
-
-        public void GetComponentsInChildren<T>(List<T> result) { GetComponentsInChildren(false, result); }
 
         public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
         {
@@ -205,14 +181,10 @@ namespace UnityEngine
 
         public T GetComponentInParent<T>(bool includeInactive) { return (T)(object)GetComponentInParent(typeof(T), includeInactive); }
 
-        public Component GetComponentInParent(Type type) { return GetComponentInParent(type, false); }
-
         public Component GetComponentInParent(Type type, bool includeInactive)
         {
             return GetComponentsInParent(type, includeInactive).FirstOrDefault();
         }
-
-        public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
 
         public T[] GetComponentsInParent<T>(bool includeInactive)
         {
@@ -230,16 +202,6 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null); }
-
-        public void SendMessage(string methodName, object value)
-        {
-            foreach (var c in ComponentList.OfType<MonoBehaviour>().ToList())
-            {
-                StandIn.InvokeMessage(c, methodName, value);
-            }
-        }
-
         public void BroadcastMessage(string methodName, object value = null)
         {
             foreach (var c in GetComponentsInChildren<MonoBehaviour>(true))
@@ -251,18 +213,6 @@ namespace UnityEngine
         public static GameObject Find(string name)
         {
             return StandIn.AllGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.name == name && g.scene.isLoaded);
-        }
-
-        public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-        public static GameObject FindGameObjectWithTag(string tag)
-        {
-            return StandIn.AllGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag && g.scene.isLoaded);
-        }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return StandIn.AllGameObjects().Where(g => g.activeInHierarchy && g.tag == tag && g.scene.isLoaded).ToArray();
         }
     }
 }

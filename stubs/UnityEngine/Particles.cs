@@ -79,8 +79,6 @@ namespace UnityEngine
 
         public float startRotation { get { return _startRotation; } set { _startRotation = value; } }
 
-        public bool isPlaying { get { return _isPlaying; } }
-
         /// <summary>Starts this system and the systems below it.</summary>
         public void Play()
         {

@@ -8,16 +8,7 @@ namespace UnityEngine
 {
     public enum CameraClearFlags
     {
-        Skybox = 1,
-        Color = 2,
-        SolidColor = 2,
-        Depth = 3,
         Nothing = 4
-    }
-
-    public enum RenderTextureFormat
-    {
-        Default = 7
     }
 
     /// <summary>A blank texture that a camera can render into.</summary>
@@ -28,8 +19,6 @@ namespace UnityEngine
             this.width = width;
             this.height = height;
         }
-
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth) { }
 
         /// <summary>The render target that ReadPixels reads (null: the screen).</summary>
         public static RenderTexture active { get; set; }
@@ -47,7 +36,7 @@ namespace UnityEngine
             var path = Path.Combine(Application.persistentDataPath, filename);
             var folder = Path.GetDirectoryName(path);
             if (!string.IsNullOrEmpty(folder)) Directory.CreateDirectory(folder);
-            File.WriteAllBytes(path, ImageEncoder.Png(Screen.width * scale, Screen.height * scale, null));
+            File.WriteAllBytes(path, ImageEncoder.BlackPng(Screen.width * scale, Screen.height * scale));
         }
     }
 

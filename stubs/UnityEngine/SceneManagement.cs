@@ -19,7 +19,6 @@ namespace UnityEngine.SceneManagement
     {
         public int Handle;
         public string Name;
-        public int BuildIndex;
         public bool IsLoaded;
         public readonly List<GameObject> Roots = new List<GameObject>();
     }
@@ -35,13 +34,9 @@ namespace UnityEngine.SceneManagement
 
         public string path { get { return Data != null ? "Assets/Scenes/" + Data.Name + ".unity" : null; } }
 
-        public int buildIndex { get { return Data != null ? Data.BuildIndex : -1; } }
-
         public bool isLoaded { get { return Data != null && Data.IsLoaded; } }
 
         public int handle { get { return Data != null ? Data.Handle : 0; } }
-
-        public int rootCount { get { return Data != null ? Data.Roots.Count : 0; } }
 
         public bool IsValid() { return Data != null; }
 
@@ -69,7 +64,6 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         private static readonly Dictionary<string, Action> _registered = new Dictionary<string, Action>();
-        private static readonly List<string> _buildOrder = new List<string>();
         private static readonly List<SceneData> _loaded = new List<SceneData>();
         private static readonly List<PendingOperation> _operations = new List<PendingOperation>();
         private static SceneData _active;
@@ -94,14 +88,12 @@ namespace UnityEngine.SceneManagement
         /// <summary>Stand-in only: registers a scene by name with the code that makes its root objects.</summary>
         public static void Register(string sceneName, Action makeRootObjects)
         {
-            if (!_registered.ContainsKey(sceneName)) _buildOrder.Add(sceneName);
             _registered[sceneName] = makeRootObjects;
         }
 
         internal static void ResetAll()
         {
             _registered.Clear();
-            _buildOrder.Clear();
             _loaded.Clear();
             _operations.Clear();
             _active = null;
@@ -128,7 +120,6 @@ namespace UnityEngine.SceneManagement
             {
                 Handle = _nextHandle++,
                 Name = sceneName,
-                BuildIndex = _buildOrder.IndexOf(sceneName),
                 IsLoaded = true
             };
             _loaded.Add(data);
@@ -139,7 +130,7 @@ namespace UnityEngine.SceneManagement
         {
             if (_dontDestroy == null)
             {
-                _dontDestroy = new SceneData { Handle = _nextHandle++, Name = "DontDestroyOnLoad", BuildIndex = -1, IsLoaded = true };
+                _dontDestroy = new SceneData { Handle = _nextHandle++, Name = "DontDestroyOnLoad", IsLoaded = true };
             }
             MoveRoot(root, _dontDestroy);
         }
@@ -153,8 +144,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static int sceneCount { get { return _loaded.Count; } }
-
-        public static int sceneCountInBuildSettings { get { return _buildOrder.Count; } }
 
         public static Scene GetActiveScene() { return new Scene(SceneForNewObjects()); }
 
@@ -174,11 +163,6 @@ namespace UnityEngine.SceneManagement
             return new Scene(_loaded.FirstOrDefault(s => s.Name == sceneName || s.Name.EndsWith("/" + sceneName)));
         }
 
-        public static Scene GetSceneByBuildIndex(int index)
-        {
-            return index >= 0 && index < _buildOrder.Count ? GetSceneByName(_buildOrder[index]) : default(Scene);
-        }
-
         public static void MoveGameObjectToScene(GameObject go, Scene scene)
         {
             if (go.transform.parent != null || !scene.IsValid()) return;
@@ -195,13 +179,6 @@ namespace UnityEngine.SceneManagement
                 return;
             }
             MakeScene(sceneName, mode);
-        }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
-
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            return LoadSceneAsync(sceneBuildIndex >= 0 && sceneBuildIndex < _buildOrder.Count ? _buildOrder[sceneBuildIndex] : "#" + sceneBuildIndex, mode);
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
@@ -244,8 +221,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
-
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) { return UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex)); }
 
         public static AsyncOperation UnloadSceneAsync(Scene scene)
         {

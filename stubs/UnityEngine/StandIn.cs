@@ -36,7 +36,6 @@ namespace UnityEngine
             public MonoBehaviour Owner;
             public string Method;
             public float Due;
-            public float Repeat;
         }
 
         #region Frames
@@ -91,9 +90,6 @@ namespace UnityEngine
         /// <summary>Sends OnApplicationPause to every active script, as the OS does on pause and resume.</summary>
         public static void ApplicationPause(bool paused) { SendToActive("OnApplicationPause", paused); }
 
-        /// <summary>Sends OnApplicationFocus to every active script.</summary>
-        public static void ApplicationFocus(bool focus) { SendToActive("OnApplicationFocus", focus); }
-
         /// <summary>Sends OnApplicationQuit to every active script.</summary>
         public static void ApplicationQuit() { SendToActive("OnApplicationQuit"); }
 
@@ -140,7 +136,6 @@ namespace UnityEngine
             PlayFab.PlayFabServer.Reset();
             I2.Loc.LocalizationManager.StandInReset();
             Facebook.Unity.FB.StandInReset();
-            Advertisements.Advertisement.Banner.StandInReset();
             Firebase.Analytics.FirebaseAnalytics.StandInEvents.Clear();
             Purchasing.UnityPurchasing.StandInPays = false;
         }
@@ -353,7 +348,7 @@ namespace UnityEngine
                 }
                 if (mb.Awoken) InvokeMessage(mb, "OnDestroy", null);
                 StopAllCoroutines(mb);
-                CancelInvoke(mb, null);
+                CancelInvokes(mb);
                 _behaviours.Remove(mb);
             }
             c.IsDestroyed = true;
@@ -492,16 +487,6 @@ namespace UnityEngine
             if (routine != null && routine.Owner == owner) Stop(routine);
         }
 
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (var co in _coroutines.Where(c => c.Owner == owner && c.Routine == routine).ToList()) Stop(co);
-        }
-
-        internal static void StopCoroutine(MonoBehaviour owner, string methodName)
-        {
-            foreach (var co in _coroutines.Where(c => c.Owner == owner && c.Routine.GetType().Name.Contains("<" + methodName + ">")).ToList()) Stop(co);
-        }
-
         internal static void StopAllCoroutines(MonoBehaviour owner)
         {
             foreach (var co in _coroutines.Where(c => c.Owner == owner).ToList()) Stop(co);
@@ -517,19 +502,14 @@ namespace UnityEngine
 
         #region Invokes
 
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
+        internal static void AddInvoke(MonoBehaviour owner, string method, float delay)
         {
-            _invokes.Add(new InvokeEntry { Owner = owner, Method = method, Due = Time.time + delay, Repeat = repeat });
+            _invokes.Add(new InvokeEntry { Owner = owner, Method = method, Due = Time.time + delay });
         }
 
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
+        internal static void CancelInvokes(MonoBehaviour owner)
         {
-            _invokes.RemoveAll(i => i.Owner == owner && (method == null || i.Method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return _invokes.Any(i => i.Owner == owner && (method == null || i.Method == method));
+            _invokes.RemoveAll(i => i.Owner == owner);
         }
 
         private static void RunInvokes()
@@ -537,14 +517,8 @@ namespace UnityEngine
             foreach (var entry in _invokes.ToList())
             {
                 if (!_invokes.Contains(entry) || entry.Due > Time.time + 1e-5f) continue;
-                if (entry.Owner.IsDestroyed)
-                {
-                    _invokes.Remove(entry);
-                    continue;
-                }
-                if (entry.Repeat > 0f) entry.Due += entry.Repeat;
-                else _invokes.Remove(entry);
-                InvokeMessage(entry.Owner, entry.Method, null);
+                _invokes.Remove(entry);
+                if (!entry.Owner.IsDestroyed) InvokeMessage(entry.Owner, entry.Method, null);
             }
         }
 

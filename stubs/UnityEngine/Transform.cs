@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Transform and RectTransform (Unity engine): the hierarchy, sibling
 // order, local and world position, rotation and scale, and the UI rectangle fields.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -73,20 +72,10 @@ namespace UnityEngine
             set { _localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
         }
 
-        public Vector3 eulerAngles
-        {
-            get { return rotation.eulerAngles; }
-            set { rotation = Quaternion.Euler(value); }
-        }
-
         public Vector3 lossyScale
         {
             get { return _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale); }
         }
-
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
 
         public Vector3 TransformPoint(Vector3 p) { return position + rotation * Vector3.Scale(lossyScale, p); }
 
@@ -96,10 +85,6 @@ namespace UnityEngine
             var local = Quaternion.Inverse(rotation) * (p - position);
             return new Vector3(s.x == 0 ? 0 : local.x / s.x, s.y == 0 ? 0 : local.y / s.y, s.z == 0 ? 0 : local.z / s.z);
         }
-
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         public void SetParent(Transform p) { SetParent(p, true); }
 
@@ -133,12 +118,6 @@ namespace UnityEngine
             StandIn.ApplyActivityChange(before);
         }
 
-        public void SetPositionAndRotation(Vector3 p, Quaternion r)
-        {
-            position = p;
-            rotation = r;
-        }
-
         public Transform GetChild(int index) { return Children[index]; }
 
         public Transform Find(string n)
@@ -151,17 +130,6 @@ namespace UnityEngine
                 if (t == null) return null;
             }
             return t;
-        }
-
-        public Transform FindChild(string n) { return Find(n); }
-
-        public bool IsChildOf(Transform p)
-        {
-            for (var t = this; t != null; t = t._parent)
-            {
-                if (t == p) return true;
-            }
-            return false;
         }
 
         public int GetSiblingIndex()
@@ -182,28 +150,7 @@ namespace UnityEngine
 
         public void SetAsFirstSibling() { SetSiblingIndex(0); }
 
-        public void DetachChildren()
-        {
-            foreach (var c in Children.ToList()) c.SetParent(null);
-        }
-
-        public void Translate(Vector3 translation) { position += rotation * translation; }
-
-        public void Translate(float x, float y, float z) { Translate(new Vector3(x, y, z)); }
-
         public void Rotate(Vector3 eulers) { _localRotation = _localRotation * Quaternion.Euler(eulers); }
-
-        public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
-
-        public void Rotate(Vector3 axis, float angle) { _localRotation = _localRotation * Quaternion.AngleAxis(angle, axis); }
-
-        public void LookAt(Transform target) { LookAt(target.position); }
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            var d = worldPosition - position;
-            if (d.sqrMagnitude > 0) rotation = Quaternion.LookRotation(d);
-        }
 
         public IEnumerator GetEnumerator() { return Children.ToList().GetEnumerator(); }
     }
@@ -285,45 +232,6 @@ namespace UnityEngine
                 _sizeDelta += offset;
                 anchoredPosition += Vector2.Scale(offset, _pivot);
             }
-        }
-
-        public void SetSizeWithCurrentAnchors(Axis axis, float size)
-        {
-            var ps = ParentSize;
-            if (axis == Axis.Horizontal) _sizeDelta.x = size - ps.x * (_anchorMax.x - _anchorMin.x);
-            else _sizeDelta.y = size - ps.y * (_anchorMax.y - _anchorMin.y);
-        }
-
-        public void GetWorldCorners(Vector3[] fourCornersArray)
-        {
-            var r = rect;
-            fourCornersArray[0] = TransformPoint(new Vector3(r.xMin, r.yMin));
-            fourCornersArray[1] = TransformPoint(new Vector3(r.xMin, r.yMax));
-            fourCornersArray[2] = TransformPoint(new Vector3(r.xMax, r.yMax));
-            fourCornersArray[3] = TransformPoint(new Vector3(r.xMax, r.yMin));
-        }
-
-        public void GetLocalCorners(Vector3[] fourCornersArray)
-        {
-            var r = rect;
-            fourCornersArray[0] = new Vector3(r.xMin, r.yMin);
-            fourCornersArray[1] = new Vector3(r.xMin, r.yMax);
-            fourCornersArray[2] = new Vector3(r.xMax, r.yMax);
-            fourCornersArray[3] = new Vector3(r.xMax, r.yMin);
-        }
-
-        public enum Axis
-        {
-            Horizontal,
-            Vertical
-        }
-
-        public enum Edge
-        {
-            Left,
-            Right,
-            Top,
-            Bottom
         }
     }
 }

@@ -65,6 +65,7 @@ namespace Game.Tests
             PlayfabManager.Currencies = null;
             MultiplayerData.CurrentOpponent = null;
             MultiplayerData.NextOpponent = null;
+            MultiplayerData.IsCurrentlyGettingOpponent = false;
         }
 
         private static void SetStatic(Type type, string name, object value)

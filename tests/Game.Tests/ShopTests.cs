@@ -396,5 +396,71 @@ namespace Game.Tests
             Assert.False(scene.DailyRewards.Claimable);
             Assert.Empty(StandIn.Exceptions);
         }
+
+        [Fact]
+        public void ServerCoinMultiplierOfferIsBoughtThroughTheServerAndItsCountdownEndsTheNext()
+        {
+            var scene = new ChestShopScene(1000, 50);
+            var offerTimers = Make<ServerSpecialOfferTimers>();
+            offerTimers.Timer1 = Timer<TimerController>("ServerOffer1", offerTimers.transform);
+            offerTimers.Timer2 = Timer<TimerController>("ServerOffer2", offerTimers.transform);
+            ((PSLTimerManager)Singleton<TimerManager>.Instance).ServerSpecialOfferTimers = offerTimers;
+            scene.Window<SpecialOfferWindowController>(WindowID.ServerOffer, (w, root) =>
+            {
+                w.CoinsIncomeOfferDisplay = Ui<CoinsIncomeOfferDisplay>("Coins", root);
+                w.CoinsIncomeOfferDisplay.MultiplierVal = Ui<Text>("Multiplier", w.CoinsIncomeOfferDisplay.transform);
+                w.CoinsIncomeOfferDisplay.DayDuration = Ui<Text>("Days", w.CoinsIncomeOfferDisplay.transform);
+                w.CoinsIncomeOfferDisplay.Price = Display("Price", w.CoinsIncomeOfferDisplay.transform);
+                w.NoChestTimersOfferDisplay = Ui<NoChestTimersOfferDisplay>("NoTimers", root);
+                w.ServerOfferBuyButton = Ui<Button>("Buy", root);
+                w.CloseButton = Ui<Button>("Close", root);
+            });
+            var bought = new List<JsonObject>();
+            scene.Answer("BuySpecialOffer", args =>
+            {
+                bought.Add(args);
+                PlayFabServer.AddCurrency(scene.PlayerId, "DM", -30);
+                return new JsonObject { { "IncomeMultiplier", "{\"Multiplier\":2}" }, { "offerID", args["offerID"] } };
+            });
+            // The server's offers, as its answer to CheckAvailableOffers at the end of the loading.
+            Singleton<PlayfabManager>.Instance.GetComponent<Assets.Scripts.Playfab.PlayFabResultChecker>().CheckAvailableOffers(PlayFabSimpleJson.DeserializeObject(
+                "[{\"ID\":\"coins\",\"type\":\"coinsincome\",\"timeRemaining\":3600,\"price\":{\"from\":60,\"to\":30},\"multiplier\":2,\"effectDuration\":72}," +
+                "{\"ID\":\"timers\",\"type\":\"nochesttimers\",\"timeRemaining\":7200,\"price\":{\"from\":40,\"to\":20},\"effectDuration\":24}]"));
+            var button = Go("OfferButton", null, false).AddComponent<Assets.Scripts.Graphic.Buttons.ServerSpecialOfferButton>();
+            button.SpecialOfferButton = Ui<Button>("Button", button.transform);
+            button.TimeRemainingText = Ui<TextMeshProUGUI>("Time", button.transform);
+            button.gameObject.SetActive(true);
+            StandIn.RunFrames(2);
+
+            Assert.True(Tap(button.SpecialOfferButton));
+            StandIn.RunFrames(2);
+            var window = scene.Opened<SpecialOfferWindowController>(WindowID.ServerOffer);
+            Assert.Equal("x2", window.CoinsIncomeOfferDisplay.MultiplierVal.text);
+            Assert.Equal("3", window.CoinsIncomeOfferDisplay.DayDuration.text);
+            Assert.Equal("30", window.CoinsIncomeOfferDisplay.Price.TextField.text);
+            Assert.False(window.NoChestTimersOfferDisplay.gameObject.activeSelf);
+
+            // Bought: the server takes the diamonds and sends the multiplier; the offer ends and its window closes.
+            Assert.True(Tap(window.ServerOfferBuyButton));
+            StandIn.RunFrames(3);
+            Assert.Single(bought);
+            Assert.Equal("coins", bought[0]["offerID"]);
+            Assert.Equal(2, GlobalData.ApplicationData.CoinsMultiplier);
+            Assert.Equal(20, scene.Diamonds);
+            Assert.Equal(20, PlayFabServer.GetCurrency(scene.PlayerId, "DM"));
+            Assert.Null(scene.Opened<SpecialOfferWindowController>(WindowID.ServerOffer));
+            Assert.Equal("timers", Singleton<Assets.Scripts.Playfab.ServerSpecialOfferManager>.Instance.AvailableOffers[0].ID);
+
+            // The next offer's countdown running out closes its window and the button with it.
+            Assert.True(Tap(button.SpecialOfferButton));
+            StandIn.RunFrames(2);
+            Assert.True(scene.Opened<SpecialOfferWindowController>(WindowID.ServerOffer).NoChestTimersOfferDisplay.gameObject.activeSelf);
+            Wait(7201);
+            Assert.Null(scene.Opened<SpecialOfferWindowController>(WindowID.ServerOffer));
+            Assert.Empty(Singleton<Assets.Scripts.Playfab.ServerSpecialOfferManager>.Instance.AvailableOffers);
+            Assert.False(button.SpecialOfferButton.gameObject.activeSelf);
+            Assert.Single(bought);
+            Assert.Empty(StandIn.Exceptions);
+        }
     }
 }

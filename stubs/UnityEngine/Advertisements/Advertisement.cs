@@ -1,5 +1,5 @@
-// Stand-in for Unity Ads' banner (UnityEngine.Advertisements): a load gets no fill (the error callback)
-// unless a test has called StandInFillNextLoad; a banner shows only when a load has filled.
+// Stand-in for Unity Ads' banner (UnityEngine.Advertisements): a load gets no fill (the error callback),
+// so no banner is ever loaded or shown.
 namespace UnityEngine.Advertisements
 {
     /// <summary>
@@ -36,88 +36,28 @@ namespace UnityEngine.Advertisements
         /// </summary>
         public static class Banner
         {
-            private static bool _fillNextLoad;
-            private static bool _isShown;
-            private static BannerOptions _shownOptions;
-
-            public static bool isLoaded { get; private set; }
-
-            /// <summary>
-            /// Stand-in only: the next load fills, so the banner can be shown.
-            /// </summary>
-            public static void StandInFillNextLoad()
-            {
-                _fillNextLoad = true;
-            }
-
-            /// <summary>
-            /// Stand-in only: no banner loaded or shown, and no fill.
-            /// </summary>
-            public static void StandInReset()
-            {
-                _fillNextLoad = false;
-                _isShown = false;
-                _shownOptions = null;
-                isLoaded = false;
-            }
+            public static bool isLoaded { get { return false; } }
 
             public static void Load(string placementId, BannerLoadOptions options)
             {
                 Debug.LogFormat("[Advertisement] Banner load {0}", placementId);
-                if (_fillNextLoad)
-                {
-                    _fillNextLoad = false;
-                    isLoaded = true;
-                    if (options != null && options.loadCallback != null)
-                    {
-                        options.loadCallback();
-                    }
-                }
-                else if (options != null && options.errorCallback != null)
+                if (options != null && options.errorCallback != null)
                 {
                     options.errorCallback("No fill for placement " + placementId);
                 }
             }
 
             /// <summary>
-            /// Shows the banner when a load has filled; otherwise nothing is shown.
+            /// Shows nothing: no load has filled.
             /// </summary>
             public static void Show(string placementId, BannerOptions options)
             {
-                if (!isLoaded)
-                {
-                    Debug.LogFormat("[Advertisement] Banner {0} not loaded, not shown", placementId);
-                    return;
-                }
-                Debug.LogFormat("[Advertisement] Banner show {0}", placementId);
-                _isShown = true;
-                _shownOptions = options;
-                if (options != null && options.showCallback != null)
-                {
-                    options.showCallback();
-                }
+                Debug.LogFormat("[Advertisement] Banner {0} not loaded, not shown", placementId);
             }
 
-            /// <summary>
-            /// Hides the shown banner; destroy also unloads it, so it must load again.
-            /// </summary>
             public static void Hide(bool destroy = false)
             {
                 Debug.LogFormat("[Advertisement] Banner hide (destroy: {0})", destroy);
-                if (destroy)
-                {
-                    isLoaded = false;
-                }
-                if (_isShown)
-                {
-                    _isShown = false;
-                    var options = _shownOptions;
-                    _shownOptions = null;
-                    if (options != null && options.hideCallback != null)
-                    {
-                        options.hideCallback();
-                    }
-                }
             }
         }
     }

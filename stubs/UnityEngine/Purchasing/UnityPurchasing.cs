@@ -24,8 +24,6 @@ namespace UnityEngine.Purchasing
     {
         ProductCollection products { get; }
         void InitiatePurchase(Product product);
-        void InitiatePurchase(string productId);
-        void ConfirmPendingPurchase(Product product);
     }
 
     public interface IStoreExtension
@@ -83,7 +81,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.Add(new ProductDefinition(id, type));
+            products.Add(new ProductDefinition(id));
             return this;
         }
     }
@@ -135,16 +133,6 @@ namespace UnityEngine.Purchasing
 
             public ProductCollection products { get; private set; }
 
-            public void InitiatePurchase(string productId)
-            {
-                var product = products.WithID(productId);
-                if (product == null)
-                {
-                    Debug.LogWarningFormat("[UnityPurchasing] Unable to purchase unknown product with id: {0}", productId);
-                }
-                InitiatePurchase(product);
-            }
-
             public void InitiatePurchase(Product product)
             {
                 if (product == null)
@@ -168,11 +156,6 @@ namespace UnityEngine.Purchasing
                         _listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
                     }
                 });
-            }
-
-            public void ConfirmPendingPurchase(Product product)
-            {
-                Debug.LogFormat("[UnityPurchasing] Confirm pending purchase {0}", product.definition.id);
             }
         }
 

@@ -8,8 +8,7 @@ namespace UnityEngine.UI
     /// <summary>
     /// A scrolling view over a content rectangle. It keeps its normalized scroll position (nothing
     /// is laid out, so the position is not worked out from the content); as in Unity, its
-    /// onValueChanged listeners hear in LateUpdate of a frame in which the position or the
-    /// content's position changed.
+    /// onValueChanged listeners hear in LateUpdate of a frame in which the position changed.
     /// </summary>
     public class ScrollRect : UIBehaviour
     {
@@ -20,15 +19,10 @@ namespace UnityEngine.UI
         }
 
         [SerializeField] private ScrollRectEvent _onValueChanged = new ScrollRectEvent();
-        [SerializeField] private RectTransform _content;
         [SerializeField] private Vector2 _normalizedPosition = new Vector2(0f, 1f);
         private Vector2 _prevNormalizedPosition = new Vector2(0f, 1f);
-        private Vector2 _prevContentPosition;
 
         public ScrollRectEvent onValueChanged { get { return _onValueChanged; } set { _onValueChanged = value; } }
-
-        /// <summary>The rectangle that scrolls (set in the scene).</summary>
-        public RectTransform content { get { return _content; } set { _content = value; } }
 
         /// <summary>0 is the bottom, 1 the top.</summary>
         public float verticalNormalizedPosition
@@ -40,15 +34,12 @@ namespace UnityEngine.UI
         private void OnEnable()
         {
             _prevNormalizedPosition = _normalizedPosition;
-            _prevContentPosition = _content != null ? _content.anchoredPosition : Vector2.zero;
         }
 
         private void LateUpdate()
         {
-            var contentPosition = _content != null ? _content.anchoredPosition : Vector2.zero;
-            if (_normalizedPosition == _prevNormalizedPosition && contentPosition == _prevContentPosition) return;
+            if (_normalizedPosition == _prevNormalizedPosition) return;
             _prevNormalizedPosition = _normalizedPosition;
-            _prevContentPosition = contentPosition;
             _onValueChanged.Invoke(_normalizedPosition);
         }
     }

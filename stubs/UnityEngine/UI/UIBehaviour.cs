@@ -4,9 +4,6 @@ namespace UnityEngine.EventSystems
     /// <summary>Base of the UI components.</summary>
     public abstract class UIBehaviour : MonoBehaviour
     {
-        public virtual bool IsActive() { return isActiveAndEnabled; }
-
-        public bool IsDestroyed() { return this == null; }
     }
 }
 

@@ -30,9 +30,9 @@ namespace Assets.Scripts.Data.AppData
 			}
 		}
 
-		public bool FBPromoRewardClicked { get; set; }
+		public bool FBPromoRewardClicked;
 
-		public bool InstagramPromoRewardClicked { get; set; }
+		public bool InstagramPromoRewardClicked;
 
 		public Signal<string> SignalOnControlTypeChange
 		{

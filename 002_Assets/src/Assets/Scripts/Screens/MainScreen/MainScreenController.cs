@@ -3,6 +3,7 @@ using Assets.ExternalAssets.DorlaVia.CampaignSystem.MultiplayerSystem;
 using Assets.Scripts.Data;
 using Assets.Scripts.Objects.Chests;
 using Assets.Scripts.Timers;
+using Assets.Scripts.Windows.Tutorial;
 using DorlaVia.View.Window;
 using UnityEngine;
 using UnityEngine.UI;
@@ -17,6 +18,7 @@ namespace Assets.Scripts.Screens.MainScreen
     {
         public Button StartMatchButton;
         public LinkedChestTimer[] ChestSlots;
+        public TutorialChestController ChestController;
 
         protected override void ShowScreen()
         {
@@ -37,11 +39,35 @@ namespace Assets.Scripts.Screens.MainScreen
         }
 
         /// <summary>
-        /// Starts the player's current multiplayer match.
+        /// Each time the screen gets the focus back (its first showing, or the last window closed)
+        /// the chest tutorial shows its next step that points at this screen.
+        /// </summary>
+        public override void OnScreenFocusChange(bool hasFocus)
+        {
+            base.OnScreenFocusChange(hasFocus);
+            if (hasFocus && ChestController != null)
+            {
+                ChestController.InitializeTutorial(this);
+            }
+        }
+
+        /// <summary>
+        /// Starts the player's current multiplayer match; while an opponent is still being asked
+        /// for (the next one, or a revenge's), the match starts once it has come.
         /// </summary>
         public void OnStartMatchClicked()
         {
             SoundManager.PlaySFX(SoundModel.Instance.ButtonClick);
+            if (MultiplayerData.IsCurrentlyGettingOpponent)
+            {
+                MultiplayerData.OnOpponentTeamLoadedSignal.AddOnce(StartLeagueMatch);
+                return;
+            }
+            StartLeagueMatch();
+        }
+
+        private void StartLeagueMatch()
+        {
             MultiplayerLeaguesManager.Instance.StartMatch();
         }
 
