@@ -78,7 +78,7 @@ namespace Host
         /// The server's cloud scripts that the start itself calls and waits on: GetOpponentTeam (the
         /// next league opponent, the last loading step). Every other function answers as unknown.
         /// </summary>
-        private static void RegisterServerAnswers()
+        public static void RegisterServerAnswers()
         {
             PlayFabServer.RegisterCloudScript("GetOpponentTeam", args => new
             {
@@ -127,11 +127,21 @@ namespace Host
             server.AddComponent<AdvertiserIDRegistration>();
             server.AddComponent<RegisterPushNotifications>();
 
-            new GameObject("Currency").AddComponent<SoccerCurrency>().SetAsMainInstance = true;
-            new GameObject("PiggyBankManager").AddComponent<PiggyBankManager>().TierIDs = new List<string> { "Tier1", "Tier2" };
+            MakeWallet();
+            MakePiggyBank();
 
-            MakeCardPresets();
-            MakeLeagues();
+            // The presets hold the definitions of the cards that the start names, and the avatars
+            // of every card of the server's title data.
+            var cardIDs = new[] { CardID.Troll_0, CardID.MechGolem_3 };
+            var definitions = new CardDefinition[cardIDs.Length];
+            for (var i = 0; i < cardIDs.Length; i++)
+            {
+                definitions[i] = ScriptableObject.CreateInstance<CardDefinition>();
+                definitions[i].ID = cardIDs[i];
+            }
+            MakeCardPresets(new[] { CardID.Troll_0, CardID.Priest_0, CardID.MechGolem_3 }, definitions);
+
+            MakeLeague(new GameObject("MultiplayerLeaguesManager").AddComponent<MultiplayerLeaguesManager>(), SeasonIDs.ID.Season1, 0);
             new GameObject("SoundModel").AddComponent<SoundModel>();
 
             var mockAds = new GameObject("MockAds");
@@ -150,78 +160,111 @@ namespace Host
             MakeGame();
         }
 
-        /// <summary>
-        /// The presets hold the definitions of the cards that the start names; the avatars are
-        /// those of every card of the server's title data (its definitions replace these, and a card
-        /// without an avatar is dropped).
-        /// </summary>
-        private static void MakeCardPresets()
+        /// <summary>The main wallet; it builds its currencies once the server's have loaded.</summary>
+        public static SoccerCurrency MakeWallet()
         {
-            var presets = new GameObject("LeveledCardPresets").AddComponent<LeveledCardPresets>();
-            var cardIDs = new[] { CardID.Troll_0, CardID.MechGolem_3 };
-            var definitions = new CardDefinition[cardIDs.Length];
-            for (var i = 0; i < cardIDs.Length; i++)
-            {
-                definitions[i] = ScriptableObject.CreateInstance<CardDefinition>();
-                definitions[i].ID = cardIDs[i];
-            }
-            Set(presets, "_cardDefinitions", definitions);
-
-            presets.AvatarsDefinition = ScriptableObject.CreateInstance<Avatars>();
-            foreach (var cardID in new[] { CardID.Troll_0, CardID.Priest_0, CardID.MechGolem_3 })
-            {
-                presets.AvatarsDefinition.AvatarsForPlayers.Add(new AvatarsAndID { CardId = cardID, AvatarDefinition = new PlayerAvatarDefinition { CardSprites = new Sprite[0] } });
-            }
+            var currency = Inactive<SoccerCurrency>("Currency");
+            currency.SetAsMainInstance = true;
+            currency.gameObject.SetActive(true);
+            return currency;
         }
 
-        /// <summary>The first league with its first arena, open from the start.</summary>
-        private static void MakeLeagues()
+        /// <summary>The piggy bank with the title data's tiers.</summary>
+        public static PiggyBankManager MakePiggyBank()
         {
-            var leagues = new GameObject("MultiplayerLeaguesManager").AddComponent<MultiplayerLeaguesManager>();
-            var league = Child<MultiplayerLeague>(leagues, SeasonIDs.ID.Season1.ToString());
-            league.UniqueID.PresetID = SeasonIDs.ID.Season1;
+            var piggyBank = Inactive<PiggyBankManager>("PiggyBankManager");
+            piggyBank.TierIDs = new List<string> { "Tier1", "Tier2" };
+            piggyBank.gameObject.SetActive(true);
+            return piggyBank;
+        }
+
+        /// <summary>
+        /// The card presets with the avatars of the given cards (the server's title data drops a
+        /// card without one) and the given card definitions, until the title data's replace them.
+        /// </summary>
+        public static LeveledCardPresets MakeCardPresets(CardID[] avatarCards, CardDefinition[] definitions = null)
+        {
+            var presets = Inactive<LeveledCardPresets>("LeveledCardPresets");
+            if (definitions != null)
+            {
+                Set(presets, "_cardDefinitions", definitions);
+            }
+            presets.AvatarsDefinition = ScriptableObject.CreateInstance<Avatars>();
+            foreach (var cardID in avatarCards)
+            {
+                presets.AvatarsDefinition.AvatarsForPlayers.Add(new AvatarsAndID { CardId = cardID, AvatarDefinition = new PlayerAvatarDefinition { CardSprites = new Sprite[1] } });
+            }
+            presets.gameObject.SetActive(true);
+            return presets;
+        }
+
+        /// <summary>A league of the leagues' manager with its first arena, open from the start or at the given crowns.</summary>
+        public static MultiplayerLeague MakeLeague(MultiplayerLeaguesManager leagues, SeasonIDs.ID id, int crowns)
+        {
+            var league = Inactive<MultiplayerLeague>(id.ToString(), leagues);
+            league.UniqueID.PresetID = id;
             var arena = new MultiplayerArena
             {
                 UniqueID = new CampaignMatchPresetID { PresetID = CampaignMatchIDs.ID.CampMatch1 },
-                NoLock = true,
+                NoLock = crowns == 0,
                 MatchRequirement = new MatchUnlockRequirement(),
                 SeasonRequirement = new SeasonStarRequirement(),
                 TotalStarRequirement = new TotalStarRequirement(),
-                CrownsRequirement = new CrownsRequirement()
+                CrownsRequirement = new CrownsRequirement { Enabled = crowns > 0, CrownsToUnlock = crowns }
             };
             Set(league, "Matches", new List<MultiplayerArena> { arena });
+            league.gameObject.SetActive(true);
             leagues.Seasons.Add(league);
+            return league;
         }
 
         /// <summary>
-        /// Game with the managers the scene hands it: screens (preloaded in the loading step),
-        /// windows, window extensions, daily rewards (with its timer) and achievements.
+        /// Game with the managers the scene hands it: windows, screens (preloaded in the loading
+        /// step), window extensions, daily rewards (with its timer) and achievements.
         /// </summary>
         private static void MakeGame()
         {
             var game = new GameObject("Game").AddComponent<Assets.Scripts.Core.Game>();
 
+            Screens = MakeWindows(game);
+            Screens.PreloadTime = ScreensPreloadTime.InLoadingCoroutine;
+            Screens.ScreenPreloadSetting.Add(new ScreenPreloadSettings { ID = ScreenIDs.MAIN_SCREEN, PreloadType = ScreenPreloadType.Preload });
+            Screens.ScreenPreloadSetting.Add(new ScreenPreloadSettings { ID = ScreenIDs.LEVEL_SCREEN, PreloadType = ScreenPreloadType.Preload });
+
+            var dailyRewards = Child<DailyRewardsManager>(game, "DailyRewardsManager");
+            dailyRewards.DailyTimer = MakeTimer<TimerController>(dailyRewards, "DailyRewardTimer");
+            game.RegisterDailyRewardsManager(dailyRewards);
+
+            game.RegisterAchievementsManager(Child<PSZAchievementsManager>(game, "AchievementsManager"));
+        }
+
+        /// <summary>
+        /// The window manager with its three layers, the screen manager over it and the window
+        /// extensions, under Game and registered with it; returns the screen manager.
+        /// </summary>
+        public static ScreenManager MakeWindows(Assets.Scripts.Core.Game game)
+        {
             var windows = Child<WindowManager>(game, "WindowManager");
             windows.TopUI = Child<RectTransform>(windows, "TopUI");
             windows.MainUI = Child<RectTransform>(windows, "MainUI");
             windows.BottomUI = Child<RectTransform>(windows, "BottomUI");
             game.RegisterWindowManager(windows);
 
-            Screens = Child<ScreenManager>(game, "ScreenManager");
-            Screens.WindowManager = windows;
-            Screens.PreloadTime = ScreensPreloadTime.InLoadingCoroutine;
-            Screens.ScreenPreloadSetting.Add(new ScreenPreloadSettings { ID = ScreenIDs.MAIN_SCREEN, PreloadType = ScreenPreloadType.Preload });
-            Screens.ScreenPreloadSetting.Add(new ScreenPreloadSettings { ID = ScreenIDs.LEVEL_SCREEN, PreloadType = ScreenPreloadType.Preload });
-            game.RegisterScreenManager(Screens);
+            var screens = Child<ScreenManager>(game, "ScreenManager");
+            screens.WindowManager = windows;
+            game.RegisterScreenManager(screens);
 
             game.RegisterWindowExtensions(Child<WindowExtensions>(game, "WindowExtensions"));
+            return screens;
+        }
 
-            var dailyRewards = Child<DailyRewardsManager>(game, "DailyRewardsManager");
-            dailyRewards.DailyTimer = Child<TimerController>(dailyRewards, "DailyRewardTimer");
-            Set(dailyRewards.DailyTimer, "_timerID", "DailyRewardTimer");
-            game.RegisterDailyRewardsManager(dailyRewards);
-
-            game.RegisterAchievementsManager(Child<PSZAchievementsManager>(game, "AchievementsManager"));
+        /// <summary>A timer of the scene under its ID, which it holds when it wakes.</summary>
+        public static T MakeTimer<T>(Component parent, string id) where T : TimerController
+        {
+            var timer = Inactive<T>(id, parent);
+            Set(timer, "_timerID", id);
+            timer.gameObject.SetActive(true);
+            return timer;
         }
 
         /// <summary>
@@ -241,15 +284,28 @@ namespace Host
             screen.StartMatchButton = Child<Button>(screen, "StartMatchButton");
         }
 
-        private static T Child<T>(Component parent, string name) where T : Component
+        /// <summary>An object with the component under the parent (a root object without one).</summary>
+        public static T Child<T>(Component parent, string name = null) where T : Component
         {
-            var child = new GameObject(name, typeof(RectTransform));
-            child.transform.SetParent(parent.transform, false);
+            var child = new GameObject(name ?? typeof(T).Name, typeof(RectTransform));
+            if (parent != null) child.transform.SetParent(parent.transform, false);
             return child.GetComponent<T>() ?? child.AddComponent<T>();
         }
 
+        /// <summary>
+        /// The component on an inactive object under the parent (a root object without one): a
+        /// prefab asset, or a scene object whose serialized fields are filled before it wakes.
+        /// </summary>
+        public static T Inactive<T>(string name, Component parent = null) where T : Component
+        {
+            var go = new GameObject(name, typeof(RectTransform));
+            go.SetActive(false);
+            if (parent != null) go.transform.SetParent(parent.transform, false);
+            return go.GetComponent<T>() ?? go.AddComponent<T>();
+        }
+
         /// <summary>Sets a private serialized field, as the scene file does.</summary>
-        private static void Set(object target, string field, object value)
+        public static void Set(object target, string field, object value)
         {
             var type = target.GetType();
             FieldInfo info = null;

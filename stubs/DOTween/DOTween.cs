@@ -17,7 +17,7 @@ namespace DG.Tweening
         /// <summary>Tweens the value that getter reads and setter writes to endValue.</summary>
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {
-            return new ValueTweener<float>(() => getter(), x => setter(x), Mathf.LerpUnclamped, endValue, duration, null);
+            return new ValueTweener<float>(getter, setter, Mathf.LerpUnclamped, endValue, duration, null);
         }
 
         /// <summary>The eased share for a linear share t (0 to 1); Unset is the default ease, OutQuad.</summary>

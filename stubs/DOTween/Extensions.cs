@@ -12,7 +12,6 @@ namespace DG.Tweening
         public static T SetEase<T>(this T t, Ease ease) where T : Tween
         {
             t.EaseType = ease;
-            t.EaseCurve = null;
             return t;
         }
 
@@ -29,7 +28,7 @@ namespace DG.Tweening
             return t;
         }
 
-        /// <summary>How many times the tween plays, restarting each time (-1: for ever).</summary>
+        /// <summary>How many times the tween plays, restarting each time.</summary>
         public static T SetLoops<T>(this T t, int loops) where T : Tween
         {
             t.Loops = loops;
@@ -91,7 +90,6 @@ namespace DG.Tweening
         /// <summary>Ends the tween for good, completing it first when complete is true.</summary>
         public static void Kill(this Tween t, bool complete = false)
         {
-            if (!t.Active) return;
             if (complete) t.CompleteNow();
             t.Active = false;
         }
@@ -150,7 +148,7 @@ namespace DG.Tweening
                 Mathf.LerpUnclamped, 1f, duration, target);
         }
 
-        internal static Vector3 Snap(Vector3 v)
+        private static Vector3 Snap(Vector3 v)
         {
             return new Vector3(Mathf.Round(v.x), Mathf.Round(v.y), Mathf.Round(v.z));
         }
@@ -177,9 +175,9 @@ namespace DG.Tweening
                 Mathf.LerpUnclamped, endValue, duration, target);
         }
 
-        public static Tweener DOAnchorPos3D(this RectTransform target, Vector3 endValue, float duration, bool snapping = false)
+        public static Tweener DOAnchorPos3D(this RectTransform target, Vector3 endValue, float duration)
         {
-            return new ValueTweener<Vector3>(() => target.anchoredPosition3D, x => target.anchoredPosition3D = snapping ? ShortcutExtensions.Snap(x) : x, Vector3.LerpUnclamped, endValue, duration, target);
+            return new ValueTweener<Vector3>(() => target.anchoredPosition3D, x => target.anchoredPosition3D = x, Vector3.LerpUnclamped, endValue, duration, target);
         }
     }
 }

@@ -3,6 +3,7 @@
 // runs its parts one after the other. A hidden engine object made on first use drives them all.
 using System;
 using System.Collections.Generic;
+using DG.Tweening.Core;
 using UnityEngine;
 
 namespace DG.Tweening
@@ -44,8 +45,8 @@ namespace DG.Tweening
             DOTweenComponent.Instance.Tweens.Add(this);
         }
 
-        /// <summary>The length of all the loops (infinite with loops -1).</summary>
-        internal float TotalDuration { get { return Loops < 0 ? float.PositiveInfinity : Duration * Mathf.Max(1, Loops); } }
+        /// <summary>The length of all the loops.</summary>
+        internal float TotalDuration { get { return Duration * Mathf.Max(1, Loops); } }
 
         /// <summary>Takes the start values, the first time the tween is played or moved.</summary>
         internal virtual void Startup()
@@ -173,7 +174,7 @@ namespace DG.Tweening
         /// <summary>Sends the tween to the end of the way it plays (its start when backwards).</summary>
         internal void CompleteNow()
         {
-            if (!Active || Loops < 0) return;
+            if (!Active) return;
             DelayLeft = 0f;
             if (isBackwards) Goto(0f, true);
             else Goto(TotalDuration, false);
@@ -188,13 +189,13 @@ namespace DG.Tweening
     /// <summary>A tween of a value of type T, read and written through a getter and a setter.</summary>
     internal sealed class ValueTweener<T> : Tweener
     {
-        private readonly Func<T> _getter;
-        private readonly Action<T> _setter;
+        private readonly DOGetter<T> _getter;
+        private readonly DOSetter<T> _setter;
         private readonly Func<T, T, float, T> _lerp;
         private readonly T _endValue;
         private T _startValue;
 
-        internal ValueTweener(Func<T> getter, Action<T> setter, Func<T, T, float, T> lerp, T endValue, float duration, UnityEngine.Object target)
+        internal ValueTweener(DOGetter<T> getter, DOSetter<T> setter, Func<T, T, float, T> lerp, T endValue, float duration, UnityEngine.Object target)
         {
             _getter = getter;
             _setter = setter;
@@ -222,11 +223,6 @@ namespace DG.Tweening
 
         private readonly List<Part> _parts = new List<Part>();
 
-        internal Sequence()
-        {
-            EaseType = Ease.Linear;
-        }
-
         internal void AddTween(Tween tween)
         {
             tween.InSequence = true;
@@ -241,15 +237,14 @@ namespace DG.Tweening
 
         internal override void Render(float time, bool forward)
         {
-            var at = Duration > 0f ? Duration * EasedShare(time) : time;
             if (forward)
             {
                 foreach (var part in _parts)
                 {
-                    if (at < part.Start) continue;
+                    if (time < part.Start) continue;
                     var first = !part.Reached;
                     part.Reached = true;
-                    if (part.Tween != null) part.Tween.Goto(Mathf.Min(at - part.Start, part.Tween.TotalDuration), false);
+                    if (part.Tween != null) part.Tween.Goto(Mathf.Min(time - part.Start, part.Tween.TotalDuration), false);
                     else if (first) Fire(part.Callback);
                 }
                 return;
@@ -258,8 +253,8 @@ namespace DG.Tweening
             {
                 var part = _parts[i];
                 if (!part.Reached) continue;
-                if (at <= part.Start) part.Reached = false;
-                if (part.Tween != null) part.Tween.Goto(Mathf.Max(at - part.Start, 0f), true);
+                if (time <= part.Start) part.Reached = false;
+                if (part.Tween != null) part.Tween.Goto(Mathf.Max(time - part.Start, 0f), true);
             }
         }
     }

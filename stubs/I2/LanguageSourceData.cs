@@ -1,6 +1,5 @@
 // Stand-in for I2 Localization's term store (I2.Loc.LanguageSourceData, LanguageData, TermData): a
-// source holds languages and terms, each term one translation per language. The game's own language
-// asset is not in the tree, so a source holds only what a caller adds.
+// source holds the languages and terms that a caller adds, each term one translation per language.
 using System;
 using System.Collections.Generic;
 
@@ -77,18 +76,6 @@ namespace I2.Loc
             return -1;
         }
 
-        public int GetLanguageIndexFromCode(string code)
-        {
-            for (int i = 0; i < mLanguages.Count; i++)
-            {
-                if (string.Equals(mLanguages[i].Code, code, StringComparison.OrdinalIgnoreCase))
-                {
-                    return i;
-                }
-            }
-            return -1;
-        }
-
         public TermData GetTermData(string term)
         {
             if (string.IsNullOrEmpty(term))
@@ -123,7 +110,7 @@ namespace I2.Loc
         /// False when the term or the language is not in this source, or the term has no
         /// translation in that language; the translation is then null.
         /// </summary>
-        public bool TryGetTranslation(string term, out string Translation, string overrideLanguage = null)
+        public bool TryGetTranslation(string term, out string Translation)
         {
             Translation = null;
             var termData = GetTermData(term);
@@ -131,7 +118,7 @@ namespace I2.Loc
             {
                 return false;
             }
-            int idx = GetLanguageIndex(overrideLanguage ?? LocalizationManager.CurrentLanguage);
+            int idx = GetLanguageIndex(LocalizationManager.CurrentLanguage);
             Translation = termData.GetTranslation(idx);
             return Translation != null;
         }

@@ -11,7 +11,7 @@ namespace I2.Loc
     /// <summary>
     /// Holds the language sources and the current language, and translates terms.
     /// </summary>
-    public static partial class LocalizationManager
+    public static class LocalizationManager
     {
         private const string LanguagePrefsKey = "I2 Language";
 
@@ -42,10 +42,10 @@ namespace I2.Loc
             set
             {
                 InitializeIfNeeded();
-                string language = GetSupportedLanguage(value);
-                if (!string.IsNullOrEmpty(language) && _currentLanguage != language)
+                var language = FindLanguage(value);
+                if (language != null && _currentLanguage != language.Name)
                 {
-                    SetLanguageAndCode(language, GetLanguageCode(language));
+                    SetLanguage(language);
                 }
             }
         }
@@ -56,15 +56,6 @@ namespace I2.Loc
             {
                 InitializeIfNeeded();
                 return _currentLanguageCode;
-            }
-            set
-            {
-                InitializeIfNeeded();
-                string language = GetLanguageFromCode(value);
-                if (!string.IsNullOrEmpty(language) && _currentLanguageCode != value)
-                {
-                    SetLanguageAndCode(language, value);
-                }
             }
         }
 
@@ -90,42 +81,29 @@ namespace I2.Loc
 
         public static bool HasLanguage(string language)
         {
-            return !string.IsNullOrEmpty(GetSupportedLanguage(language));
+            return FindLanguage(language) != null;
         }
 
         /// <summary>
-        /// The translation in the current language, or null when no source has it.
+        /// The translation in the current language from the first source that has it, or null.
+        /// Right-to-left fixing is not done.
         /// </summary>
-        public static string GetTranslation(string Term, bool FixForRTL = true, int maxLineLengthForRTL = 0, bool ignoreRTLnumbers = true, bool applyParameters = false, GameObject localParametersRoot = null, string overrideLanguage = null)
+        public static string GetTranslation(string Term)
         {
-            string translation;
-            TryGetTranslation(Term, out translation, FixForRTL, maxLineLengthForRTL, ignoreRTLnumbers, applyParameters, localParametersRoot, overrideLanguage);
-            return translation;
-        }
-
-        /// <summary>
-        /// The first source that has the term translated wins. Right-to-left fixing is not done.
-        /// </summary>
-        public static bool TryGetTranslation(string Term, out string Translation, bool FixForRTL = true, int maxLineLengthForRTL = 0, bool ignoreRTLnumbers = true, bool applyParameters = false, GameObject localParametersRoot = null, string overrideLanguage = null)
-        {
-            Translation = null;
             if (string.IsNullOrEmpty(Term))
             {
-                return false;
+                return null;
             }
             InitializeIfNeeded();
             foreach (var source in Sources)
             {
-                if (source.TryGetTranslation(Term, out Translation, overrideLanguage))
+                string translation;
+                if (source.TryGetTranslation(Term, out translation))
                 {
-                    if (applyParameters)
-                    {
-                        ApplyLocalizationParams(ref Translation, localParametersRoot);
-                    }
-                    return true;
+                    return translation;
                 }
             }
-            return false;
+            return null;
         }
 
         public static TermData GetTermData(string term)
@@ -143,19 +121,11 @@ namespace I2.Loc
         }
 
         /// <summary>
-        /// Fills the global parameters into the translation.
-        /// </summary>
-        public static void ApplyLocalizationParams(ref string translation, bool allowLocalizedParameters = true)
-        {
-            ApplyLocalizationParams(ref translation, null, allowLocalizedParameters);
-        }
-
-        /// <summary>
         /// Replaces each {[NAME]} by the parameter's value: first from the enabled parameters
-        /// managers on root, then from the global ones. A value that is itself a term is translated
-        /// when allowLocalizedParameters is set. A parameter without a value stays as written.
+        /// managers on root (when given), then from the global ones. A value that is itself a term is
+        /// translated. A parameter without a value stays as written.
         /// </summary>
-        public static void ApplyLocalizationParams(ref string translation, GameObject root, bool allowLocalizedParameters = true)
+        public static void ApplyLocalizationParams(ref string translation, GameObject root)
         {
             if (translation == null)
             {
@@ -181,14 +151,7 @@ namespace I2.Loc
                     index = end + 2;
                     continue;
                 }
-                if (allowLocalizedParameters)
-                {
-                    string translatedValue;
-                    if (TryGetTranslation(value, out translatedValue))
-                    {
-                        value = translatedValue;
-                    }
-                }
+                value = GetTranslation(value) ?? value;
                 translation = translation.Substring(0, start) + value + translation.Substring(end + 2);
                 index = start + value.Length;
             }
@@ -261,86 +224,51 @@ namespace I2.Loc
             {
                 return;
             }
-            string language = GetSupportedLanguage(PlayerPrefs.GetString(LanguagePrefsKey, string.Empty));
-            bool remember = true;
-            if (string.IsNullOrEmpty(language))
+            var language = FindLanguage(PlayerPrefs.GetString(LanguagePrefsKey, string.Empty));
+            bool remember = language != null;
+            if (language == null)
             {
-                remember = false;
-                language = GetSupportedLanguage(Application.systemLanguage.ToString());
+                language = FindLanguage(Application.systemLanguage.ToString());
             }
-            if (string.IsNullOrEmpty(language))
+            if (language == null)
             {
                 foreach (var source in Sources)
                 {
                     if (source.mLanguages.Count > 0)
                     {
-                        language = source.mLanguages[0].Name;
+                        language = source.mLanguages[0];
                         break;
                     }
                 }
             }
-            if (!string.IsNullOrEmpty(language))
+            if (language != null)
             {
-                SetLanguageAndCode(language, GetLanguageCode(language), remember);
+                SetLanguage(language, remember);
             }
         }
 
-        private static void SetLanguageAndCode(string language, string code, bool rememberLanguage = true)
+        private static void SetLanguage(LanguageData language, bool rememberLanguage = true)
         {
-            if (_currentLanguage == language && _currentLanguageCode == code)
-            {
-                return;
-            }
             if (rememberLanguage)
             {
-                PlayerPrefs.SetString(LanguagePrefsKey, language);
+                PlayerPrefs.SetString(LanguagePrefsKey, language.Name);
                 PlayerPrefs.Save();
             }
-            _currentLanguage = language;
-            _currentLanguageCode = code;
-            Debug.LogFormat("[LocalizationManager] Language: {0} ({1})", language, code);
+            _currentLanguage = language.Name;
+            _currentLanguageCode = language.Code;
+            Debug.LogFormat("[LocalizationManager] Language: {0} ({1})", language.Name, language.Code);
             LocalizeAll();
         }
 
-        /// <summary>The language's name as a source holds it, or null.</summary>
-        private static string GetSupportedLanguage(string language)
-        {
-            if (string.IsNullOrEmpty(language))
-            {
-                return null;
-            }
-            foreach (var source in Sources)
-            {
-                int idx = source.GetLanguageIndex(language);
-                if (idx >= 0)
-                {
-                    return source.mLanguages[idx].Name;
-                }
-            }
-            return null;
-        }
-
-        private static string GetLanguageCode(string language)
+        /// <summary>The language as the first source that holds it has it, or null.</summary>
+        private static LanguageData FindLanguage(string language)
         {
             foreach (var source in Sources)
             {
                 int idx = source.GetLanguageIndex(language);
                 if (idx >= 0)
                 {
-                    return source.mLanguages[idx].Code;
-                }
-            }
-            return string.Empty;
-        }
-
-        private static string GetLanguageFromCode(string code)
-        {
-            foreach (var source in Sources)
-            {
-                int idx = source.GetLanguageIndexFromCode(code);
-                if (idx >= 0)
-                {
-                    return source.mLanguages[idx].Name;
+                    return source.mLanguages[idx];
                 }
             }
             return null;

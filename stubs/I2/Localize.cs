@@ -64,7 +64,7 @@ namespace I2.Loc
                 return;
             }
 
-            string translation = LocalizationManager.GetTranslation(mTerm, false);
+            string translation = LocalizationManager.GetTranslation(mTerm);
             if (translation == null)
             {
                 return;

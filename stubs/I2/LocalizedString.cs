@@ -20,7 +20,7 @@ namespace I2.Loc
         public override string ToString()
         {
             string translation = LocalizationManager.GetTranslation(mTerm);
-            LocalizationManager.ApplyLocalizationParams(ref translation);
+            LocalizationManager.ApplyLocalizationParams(ref translation, null);
             return translation;
         }
     }

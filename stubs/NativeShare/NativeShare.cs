@@ -49,7 +49,7 @@ public class NativeShare
         return this;
     }
 
-    public static bool TargetExists(string androidPackageName, string androidClassName = null)
+    public static bool TargetExists(string androidPackageName)
     {
         return false;
     }

@@ -12,7 +12,8 @@ namespace PlayFab.ClientModels
     }
 
     /// <summary>
-    /// The entity type names, as the API spells them.
+    /// The entity type names, as the API spells them, in the order of EntityModels.EntityTypes
+    /// (the game casts one to the other).
     /// </summary>
     public enum EntityTypes
     {

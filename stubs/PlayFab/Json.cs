@@ -4,7 +4,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Numerics;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 using Newtonsoft.Json.Linq;
@@ -124,17 +123,7 @@ namespace PlayFab.Json
                     }
                     return array;
                 case JTokenType.Integer:
-                    var value = ((JValue)token).Value;
-                    if (value is BigInteger)
-                    {
-                        var big = (BigInteger)value;
-                        if (big >= 0 && big <= ulong.MaxValue)
-                        {
-                            return (ulong)big;
-                        }
-                        return (double)big;
-                    }
-                    var whole = Convert.ToInt64(value);
+                    var whole = Convert.ToInt64(((JValue)token).Value);
                     return whole >= 0 ? (object)(ulong)whole : whole;
                 case JTokenType.Float:
                     return Convert.ToDouble(((JValue)token).Value);

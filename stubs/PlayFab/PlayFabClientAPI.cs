@@ -16,21 +16,21 @@ namespace PlayFab
     {
         #region Login and account
 
-        public static void LoginWithAndroidDeviceID(LoginWithAndroidDeviceIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void LoginWithAndroidDeviceID(LoginWithAndroidDeviceIDRequest request, Action<LoginResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("LoginWithAndroidDeviceID", resultCallback, errorCallback, () =>
-                Login(request.AndroidDeviceId, p => p.AndroidDeviceId == request.AndroidDeviceId, (p, id) => p.AndroidDeviceId = id, request.CreateAccount, request.InfoRequestParameters, "AndroidDeviceId"), false);
+                Login(request.AndroidDeviceId, p => p.AndroidDeviceId == request.AndroidDeviceId, (p, id) => p.AndroidDeviceId = id, request.CreateAccount, request.InfoRequestParameters), false);
         }
 
         /// <summary>
         /// Logs in the player linked to the id; an unknown id makes a new player when asked to,
         /// else it is refused.
         /// </summary>
-        private static LoginResult Login(string id, Func<ServerPlayer, bool> linkedTo, Action<ServerPlayer, string> link, bool? createAccount, GetPlayerCombinedInfoRequestParams info, string field)
+        private static LoginResult Login(string id, Func<ServerPlayer, bool> linkedTo, Action<ServerPlayer, string> link, bool? createAccount, GetPlayerCombinedInfoRequestParams info)
         {
             if (string.IsNullOrEmpty(id))
             {
-                throw new PlayFabServer.Refusal(PlayFabErrorCode.InvalidParams, "Invalid input parameters", new Dictionary<string, List<string>> { { field, new List<string> { "The " + field + " field is required." } } });
+                throw new PlayFabServer.Refusal(PlayFabErrorCode.InvalidParams, "Invalid input parameters");
             }
             var player = PlayFabServer.FindPlayer(linkedTo);
             var created = false;
@@ -57,7 +57,7 @@ namespace PlayFab
             };
         }
 
-        public static void LinkCustomID(LinkCustomIDRequest request, Action<LinkCustomIDResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void LinkCustomID(LinkCustomIDRequest request, Action<LinkCustomIDResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("LinkCustomID", resultCallback, errorCallback, () =>
             {
@@ -66,7 +66,7 @@ namespace PlayFab
             });
         }
 
-        public static void LinkAndroidDeviceID(LinkAndroidDeviceIDRequest request, Action<LinkAndroidDeviceIDResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void LinkAndroidDeviceID(LinkAndroidDeviceIDRequest request, Action<LinkAndroidDeviceIDResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("LinkAndroidDeviceID", resultCallback, errorCallback, () =>
             {
@@ -106,7 +106,7 @@ namespace PlayFab
             link(player, id);
         }
 
-        public static void UnlinkAndroidDeviceID(UnlinkAndroidDeviceIDRequest request, Action<UnlinkAndroidDeviceIDResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void UnlinkAndroidDeviceID(UnlinkAndroidDeviceIDRequest request, Action<UnlinkAndroidDeviceIDResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("UnlinkAndroidDeviceID", resultCallback, errorCallback, () =>
             {
@@ -120,7 +120,7 @@ namespace PlayFab
             });
         }
 
-        public static void AndroidDevicePushNotificationRegistration(AndroidDevicePushNotificationRegistrationRequest request, Action<AndroidDevicePushNotificationRegistrationResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void AndroidDevicePushNotificationRegistration(AndroidDevicePushNotificationRegistrationRequest request, Action<AndroidDevicePushNotificationRegistrationResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("AndroidDevicePushNotificationRegistration", resultCallback, errorCallback, () =>
             {
@@ -136,17 +136,14 @@ namespace PlayFab
         /// <summary>
         /// Sets the player's display name: 3 to 25 characters, not taken by another player.
         /// </summary>
-        public static void UpdateUserTitleDisplayName(UpdateUserTitleDisplayNameRequest request, Action<UpdateUserTitleDisplayNameResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void UpdateUserTitleDisplayName(UpdateUserTitleDisplayNameRequest request, Action<UpdateUserTitleDisplayNameResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("UpdateUserTitleDisplayName", resultCallback, errorCallback, () =>
             {
                 var name = request.DisplayName;
                 if (name == null || name.Length < 3 || name.Length > 25)
                 {
-                    throw new PlayFabServer.Refusal(PlayFabErrorCode.InvalidParams, "Invalid input parameters", new Dictionary<string, List<string>>
-                    {
-                        { "DisplayName", new List<string> { "The field DisplayName must be a string with a minimum length of 3 and a maximum length of 25." } }
-                    });
+                    throw new PlayFabServer.Refusal(PlayFabErrorCode.InvalidParams, "Invalid input parameters");
                 }
                 var player = PlayFabServer.Current;
                 if (PlayFabServer.FindPlayer(p => p != player && string.Equals(p.DisplayName, name, StringComparison.OrdinalIgnoreCase)) != null)
@@ -158,13 +155,13 @@ namespace PlayFab
             });
         }
 
-        public static void GetPlayerProfile(GetPlayerProfileRequest request, Action<GetPlayerProfileResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void GetPlayerProfile(GetPlayerProfileRequest request, Action<GetPlayerProfileResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("GetPlayerProfile", resultCallback, errorCallback, () =>
                 new GetPlayerProfileResult { PlayerProfile = PlayFabServer.BuildProfile(Target(request.PlayFabId), request.ProfileConstraints) });
         }
 
-        public static void GetPlayerCombinedInfo(GetPlayerCombinedInfoRequest request, Action<GetPlayerCombinedInfoResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void GetPlayerCombinedInfo(GetPlayerCombinedInfoRequest request, Action<GetPlayerCombinedInfoResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("GetPlayerCombinedInfo", resultCallback, errorCallback, () =>
             {
@@ -218,7 +215,7 @@ namespace PlayFab
 
         #region Statistics and leaderboards
 
-        public static void GetPlayerStatisticVersions(GetPlayerStatisticVersionsRequest request, Action<GetPlayerStatisticVersionsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void GetPlayerStatisticVersions(GetPlayerStatisticVersionsRequest request, Action<GetPlayerStatisticVersionsResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("GetPlayerStatisticVersions", resultCallback, errorCallback, () =>
                 new GetPlayerStatisticVersionsResult
@@ -230,7 +227,7 @@ namespace PlayFab
         /// <summary>
         /// A page of a statistic version's ranking (10 rows unless asked, at most 100).
         /// </summary>
-        public static void GetLeaderboard(GetLeaderboardRequest request, Action<GetLeaderboardResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void GetLeaderboard(GetLeaderboardRequest request, Action<GetLeaderboardResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("GetLeaderboard", resultCallback, errorCallback, () =>
             {
@@ -249,7 +246,7 @@ namespace PlayFab
         /// The rows of a statistic version's ranking around a player (the logged-in one unless
         /// named); a player with no value stands last with 0.
         /// </summary>
-        public static void GetLeaderboardAroundPlayer(GetLeaderboardAroundPlayerRequest request, Action<GetLeaderboardAroundPlayerResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void GetLeaderboardAroundPlayer(GetLeaderboardAroundPlayerRequest request, Action<GetLeaderboardAroundPlayerResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("GetLeaderboardAroundPlayer", resultCallback, errorCallback, () =>
             {
@@ -303,13 +300,13 @@ namespace PlayFab
 
         #region Currency, catalog and inventory
 
-        public static void GetCatalogItems(GetCatalogItemsRequest request, Action<GetCatalogItemsResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void GetCatalogItems(GetCatalogItemsRequest request, Action<GetCatalogItemsResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("GetCatalogItems", resultCallback, errorCallback, () =>
                 new GetCatalogItemsResult { Catalog = PlayFabServer.Catalog.Select(PlayFabServer.Copy).ToList() });
         }
 
-        public static void GetUserInventory(GetUserInventoryRequest request, Action<GetUserInventoryResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void GetUserInventory(GetUserInventoryRequest request, Action<GetUserInventoryResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("GetUserInventory", resultCallback, errorCallback, () =>
                 new GetUserInventoryResult { VirtualCurrency = new Dictionary<string, int>(PlayFabServer.Current.Currency) });
@@ -319,7 +316,7 @@ namespace PlayFab
         /// Buys a catalog item at its price in the given currency; refused for an unknown item, a
         /// wrong currency or price, or a balance that is short.
         /// </summary>
-        public static void PurchaseItem(PurchaseItemRequest request, Action<PurchaseItemResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void PurchaseItem(PurchaseItemRequest request, Action<PurchaseItemResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("PurchaseItem", resultCallback, errorCallback, () =>
             {
@@ -358,7 +355,7 @@ namespace PlayFab
         /// Runs a cloud script: the handler registered on the stand-in server answers; a function
         /// with no handler answers with the script error CloudScriptNotFound.
         /// </summary>
-        public static void ExecuteCloudScript(ExecuteCloudScriptRequest request, Action<ExecuteCloudScriptResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void ExecuteCloudScript(ExecuteCloudScriptRequest request, Action<ExecuteCloudScriptResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("ExecuteCloudScript", resultCallback, errorCallback, () =>
                 PlayFabServer.RunCloudScript(request));

@@ -16,7 +16,7 @@ namespace PlayFab
     {
         #region Groups
 
-        public static void ListMembership(ListMembershipRequest request, Action<ListMembershipResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void ListMembership(ListMembershipRequest request, Action<ListMembershipResponse> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("ListMembership", resultCallback, errorCallback, () =>
             {
@@ -30,7 +30,7 @@ namespace PlayFab
             });
         }
 
-        public static void ListMembershipOpportunities(ListMembershipOpportunitiesRequest request, Action<ListMembershipOpportunitiesResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void ListMembershipOpportunities(ListMembershipOpportunitiesRequest request, Action<ListMembershipOpportunitiesResponse> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("ListMembershipOpportunities", resultCallback, errorCallback, () =>
             {
@@ -43,19 +43,19 @@ namespace PlayFab
             });
         }
 
-        public static void ListGroupMembers(ListGroupMembersRequest request, Action<ListGroupMembersResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void ListGroupMembers(ListGroupMembersRequest request, Action<ListGroupMembersResponse> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("ListGroupMembers", resultCallback, errorCallback, () =>
                 PlayFabServer.ListGroupMembers(Group(request.Group).Id));
         }
 
-        public static void ListGroupApplications(ListGroupApplicationsRequest request, Action<ListGroupApplicationsResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void ListGroupApplications(ListGroupApplicationsRequest request, Action<ListGroupApplicationsResponse> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("ListGroupApplications", resultCallback, errorCallback, () =>
                 new ListGroupApplicationsResponse { Applications = Group(request.Group).Applications.Select(PlayFabServer.Copy).ToList() });
         }
 
-        public static void ListGroupInvitations(ListGroupInvitationsRequest request, Action<ListGroupInvitationsResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void ListGroupInvitations(ListGroupInvitationsRequest request, Action<ListGroupInvitationsResponse> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("ListGroupInvitations", resultCallback, errorCallback, () =>
             {
@@ -64,7 +64,7 @@ namespace PlayFab
             });
         }
 
-        public static void RemoveGroupApplication(RemoveGroupApplicationRequest request, Action<EmptyResult> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void RemoveGroupApplication(RemoveGroupApplicationRequest request, Action<EmptyResult> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("RemoveGroupApplication", resultCallback, errorCallback, () =>
             {
@@ -101,7 +101,7 @@ namespace PlayFab
 
         #region Objects, profiles and policies
 
-        public static void GetObjects(GetObjectsRequest request, Action<GetObjectsResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void GetObjects(GetObjectsRequest request, Action<GetObjectsResponse> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("GetObjects", resultCallback, errorCallback, () =>
             {
@@ -113,7 +113,7 @@ namespace PlayFab
             });
         }
 
-        public static void GetProfile(GetEntityProfileRequest request, Action<GetEntityProfileResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void GetProfile(GetEntityProfileRequest request, Action<GetEntityProfileResponse> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("GetProfile", resultCallback, errorCallback, () =>
             {
@@ -128,7 +128,7 @@ namespace PlayFab
         /// <summary>
         /// Replaces an entity's access policy with the given statements.
         /// </summary>
-        public static void SetProfilePolicy(SetEntityProfilePolicyRequest request, Action<SetEntityProfilePolicyResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void SetProfilePolicy(SetEntityProfilePolicyRequest request, Action<SetEntityProfilePolicyResponse> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("SetProfilePolicy", resultCallback, errorCallback, () =>
             {
@@ -139,7 +139,7 @@ namespace PlayFab
             });
         }
 
-        public static void GetGlobalPolicy(GetGlobalPolicyRequest request, Action<GetGlobalPolicyResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void GetGlobalPolicy(GetGlobalPolicyRequest request, Action<GetGlobalPolicyResponse> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("GetGlobalPolicy", resultCallback, errorCallback, () =>
                 new GetGlobalPolicyResponse());
@@ -152,7 +152,7 @@ namespace PlayFab
         /// <summary>
         /// An entity's files, each with the URL that serves its current version.
         /// </summary>
-        public static void GetFiles(GetFilesRequest request, Action<GetFilesResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void GetFiles(GetFilesRequest request, Action<GetFilesResponse> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("GetFiles", resultCallback, errorCallback, () =>
             {
@@ -160,7 +160,7 @@ namespace PlayFab
                 return new GetFilesResponse
                 {
                     ProfileVersion = profile.Version,
-                    Metadata = profile.Files.ToDictionary(f => f.Key, f => PlayFabServer.FileMetadata(f.Key, f.Value))
+                    Metadata = PlayFabServer.FilesMetadata(profile)
                 };
             });
         }
@@ -169,7 +169,7 @@ namespace PlayFab
         /// Opens uploads: refused when the profile changed since the given version, or when one of
         /// the files has an upload open already.
         /// </summary>
-        public static void InitiateFileUploads(InitiateFileUploadsRequest request, Action<InitiateFileUploadsResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void InitiateFileUploads(InitiateFileUploadsRequest request, Action<InitiateFileUploadsResponse> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("InitiateFileUploads", resultCallback, errorCallback, () =>
             {
@@ -194,7 +194,7 @@ namespace PlayFab
         /// Makes the uploaded files current; a file with no open upload is refused, one whose
         /// content never arrived fails as the CDN does.
         /// </summary>
-        public static void FinalizeFileUploads(FinalizeFileUploadsRequest request, Action<FinalizeFileUploadsResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void FinalizeFileUploads(FinalizeFileUploadsRequest request, Action<FinalizeFileUploadsResponse> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("FinalizeFileUploads", resultCallback, errorCallback, () =>
             {
@@ -214,7 +214,7 @@ namespace PlayFab
                 profile.Version++;
                 return new FinalizeFileUploadsResponse
                 {
-                    Metadata = profile.Files.ToDictionary(f => f.Key, f => PlayFabServer.FileMetadata(f.Key, f.Value))
+                    Metadata = PlayFabServer.FilesMetadata(profile)
                 };
             });
         }
@@ -222,7 +222,7 @@ namespace PlayFab
         /// <summary>
         /// Closes open uploads; a file with none open (finalized already) is refused.
         /// </summary>
-        public static void AbortFileUploads(AbortFileUploadsRequest request, Action<AbortFileUploadsResponse> resultCallback, Action<PlayFabError> errorCallback, object customData = null)
+        public static void AbortFileUploads(AbortFileUploadsRequest request, Action<AbortFileUploadsResponse> resultCallback, Action<PlayFabError> errorCallback)
         {
             PlayFabServer.Call("AbortFileUploads", resultCallback, errorCallback, () =>
             {

@@ -1,47 +1,25 @@
 // Stand-in for PlayFab.PlayFabError and PlayFab.PlayFabErrorCode (PlayFab SDK): the error that an
 // API call hands to its error callback, and the error codes that the game and the stand-in server
 // name.
-using System.Collections.Generic;
-using System.Text;
-
 namespace PlayFab
 {
     /// <summary>
-    /// An API call's failure: HTTP status, error code and message.
+    /// An API call's failure: the API it came from, error code and message.
     /// </summary>
     public class PlayFabError
     {
         public string ApiEndpoint;
-        public int HttpCode;
-        public string HttpStatus;
         public PlayFabErrorCode Error;
         public string ErrorMessage;
-        public Dictionary<string, List<string>> ErrorDetails;
 
         public string GenerateErrorReport()
         {
-            var report = new StringBuilder();
-            if (ApiEndpoint != null)
-            {
-                report.Append(ApiEndpoint).Append(": ");
-            }
-            report.Append(ErrorMessage);
-            if (ErrorDetails != null)
-            {
-                foreach (var detail in ErrorDetails)
-                {
-                    foreach (var message in detail.Value)
-                    {
-                        report.Append("\n").Append(detail.Key).Append(": ").Append(message);
-                    }
-                }
-            }
-            return report.ToString();
+            return ApiEndpoint == null ? ErrorMessage : ApiEndpoint + ": " + ErrorMessage;
         }
 
         public override string ToString()
         {
-            return Error + " (" + HttpCode + " " + HttpStatus + "): " + ErrorMessage;
+            return Error + ": " + ErrorMessage;
         }
     }
 

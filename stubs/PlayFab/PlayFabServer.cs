@@ -101,10 +101,10 @@ namespace PlayFab
         /// Makes the next call of the named API (its method name, e.g. "GetLeaderboard") fail with
         /// the given error.
         /// </summary>
-        public static void FailNext(string apiName, PlayFabErrorCode error = PlayFabErrorCode.ServiceUnavailable, string message = null)
+        public static void FailNext(string apiName, PlayFabErrorCode error = PlayFabErrorCode.ServiceUnavailable)
         {
             EnsureLoaded();
-            _forcedFailures[apiName] = NewError(error, message ?? error.ToString());
+            _forcedFailures[apiName] = NewError(error, error.ToString());
         }
 
         /// <summary>
@@ -272,15 +272,15 @@ namespace PlayFab
         }
 
         /// <summary>
-        /// Puts a player in a group's role (moving them from another role), taking away their
+        /// Makes a player a member of a group (moving them from another role), taking away their
         /// application.
         /// </summary>
-        public static void AddGroupMember(string groupId, string playFabId, string roleId = "members")
+        public static void AddGroupMember(string groupId, string playFabId)
         {
             var group = Group(groupId);
             var entityId = Player(playFabId).EntityId;
             group.Members.RemoveAll(m => m.Key == entityId);
-            group.Members.Add(new KeyValuePair<string, string>(entityId, roleId));
+            group.Members.Add(new KeyValuePair<string, string>(entityId, "members"));
             group.Applications.RemoveAll(a => a.Entity.Key.Id == entityId);
         }
 
@@ -391,10 +391,9 @@ namespace PlayFab
         {
             public readonly PlayFabError Error;
 
-            public Refusal(PlayFabErrorCode code, string message, Dictionary<string, List<string>> details = null) : base(message)
+            public Refusal(PlayFabErrorCode code, string message) : base(message)
             {
                 Error = NewError(code, message);
-                Error.ErrorDetails = details;
             }
         }
 
@@ -454,17 +453,7 @@ namespace PlayFab
 
         internal static PlayFabError NewError(PlayFabErrorCode code, string message)
         {
-            var httpCode = code == PlayFabErrorCode.ServiceUnavailable ? 503
-                : code == PlayFabErrorCode.NotAuthenticated ? 401
-                : code == PlayFabErrorCode.InternalServerError || code == PlayFabErrorCode.UnableToConnectToDatabase ? 500
-                : 400;
-            return new PlayFabError
-            {
-                HttpCode = httpCode,
-                HttpStatus = httpCode == 503 ? "ServiceUnavailable" : httpCode == 401 ? "Unauthorized" : httpCode == 500 ? "InternalServerError" : "BadRequest",
-                Error = code,
-                ErrorMessage = message
-            };
+            return new PlayFabError { Error = code, ErrorMessage = message };
         }
 
         /// <summary>
@@ -688,7 +677,7 @@ namespace PlayFab
             }
             if (constraints.ShowLocations)
             {
-                profile.Locations = new List<LocationModel> { new LocationModel { CountryCode = player.Country } };
+                profile.Locations = new List<LocationModel> { new LocationModel { CountryCode = CountryCode.US } };
             }
             if (constraints.ShowTags)
             {
@@ -887,7 +876,7 @@ namespace PlayFab
             EnsureLoaded();
             if (entity == null || entity.Id == null)
             {
-                throw new Refusal(PlayFabErrorCode.InvalidParams, "Invalid input parameters", new Dictionary<string, List<string>> { { "Entity", new List<string> { "The Entity field is required." } } });
+                throw new Refusal(PlayFabErrorCode.InvalidParams, "Invalid input parameters");
             }
             var type = entity.Type ?? EntityTypes.title_player_account;
             var exists = type == EntityTypes.group ? FindGroup(entity.Id) != null
@@ -906,15 +895,18 @@ namespace PlayFab
             return profile;
         }
 
-        internal static GetFileMetadata FileMetadata(string fileName, StoredFile file)
+        /// <summary>
+        /// The entity's current files by name, as GetFiles and FinalizeFileUploads give them.
+        /// </summary>
+        internal static Dictionary<string, GetFileMetadata> FilesMetadata(EntityProfile profile)
         {
-            return new GetFileMetadata
+            return profile.Files.ToDictionary(f => f.Key, f => new GetFileMetadata
             {
-                Checksum = file.Checksum,
-                DownloadUrl = file.DownloadUrl,
-                FileName = fileName,
-                Size = file.Size
-            };
+                Checksum = f.Value.Checksum,
+                DownloadUrl = f.Value.DownloadUrl,
+                FileName = f.Key,
+                Size = f.Value.Size
+            });
         }
 
         /// <summary>

@@ -19,7 +19,6 @@ namespace PlayFab
         public string AndroidDeviceId;
         public string PushToken;
         public string DisplayName;
-        public CountryCode Country = CountryCode.US;
         public readonly Dictionary<string, UserDataRecord> Data = new Dictionary<string, UserDataRecord>();
         public readonly Dictionary<string, UserDataRecord> ReadOnlyData = new Dictionary<string, UserDataRecord>();
         public uint ReadOnlyDataVersion;

@@ -37,9 +37,9 @@ namespace TMPro
 
         public OnValidateInput onValidateInput { get; set; }
 
-        public OnChangeEvent onValueChanged { get { return _onValueChanged; } set { _onValueChanged = value; } }
+        public OnChangeEvent onValueChanged { get { return _onValueChanged; } }
 
-        public SubmitEvent onEndEdit { get { return _onEndEdit; } set { _onEndEdit = value; } }
+        public SubmitEvent onEndEdit { get { return _onEndEdit; } }
 
         public string text
         {

@@ -17,7 +17,7 @@ namespace TMPro
         [SerializeField] private string _text = "";
         private readonly TMP_TextInfo _textInfo = new TMP_TextInfo();
 
-        public virtual string text { get { return _text; } set { _text = value ?? ""; } }
+        public string text { get { return _text; } set { _text = value ?? ""; } }
 
         public void SetText(string sourceText) { text = sourceText; }
 

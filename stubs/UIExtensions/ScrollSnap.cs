@@ -29,7 +29,7 @@ namespace UnityEngine.UI.Extensions
         /// <summary>How many pages, from the first, can be scrolled to (0: all of them).</summary>
         public int MaxPages;
 
-        public SelectionPageChangedEvent OnSelectionPageChangedEvent { get { return _onSelectionPageChangedEvent; } set { _onSelectionPageChangedEvent = value; } }
+        public SelectionPageChangedEvent OnSelectionPageChangedEvent { get { return _onSelectionPageChangedEvent; } }
 
         public int CurrentPage { get { return _currentPage; } }
 

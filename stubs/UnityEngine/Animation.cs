@@ -14,7 +14,7 @@ namespace UnityEngine
     /// <summary>A parameter of an animator controller.</summary>
     public class AnimatorControllerParameter
     {
-        public string name { get; set; }
+        public string name { get; }
     }
 
     /// <summary>
@@ -64,10 +64,9 @@ namespace UnityEngine
 
         public void SetBool(int id, bool value) { _bools[id] = value; }
 
-        public bool GetBool(string name) { return GetBool(StringToHash(name)); }
-
-        public bool GetBool(int id)
+        public bool GetBool(string name)
         {
+            var id = StringToHash(name);
             bool value;
             return _triggers.Contains(id) || (_bools.TryGetValue(id, out value) && value);
         }
@@ -80,9 +79,7 @@ namespace UnityEngine
 
         public void SetTrigger(int id) { _triggers.Add(id); }
 
-        public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
-
-        public void ResetTrigger(int id) { _triggers.Remove(id); }
+        public void ResetTrigger(string name) { _triggers.Remove(StringToHash(name)); }
 
         /// <summary>Records the state as the current one.</summary>
         public void Play(string stateName) { _stateHash = StringToHash(stateName); }

@@ -8,9 +8,9 @@ namespace UnityEngine
     /// <summary>A blank texture of a given size.</summary>
     public class Texture : Object
     {
-        public virtual int width { get; set; }
+        public int width { get; set; }
 
-        public virtual int height { get; set; }
+        public int height { get; set; }
     }
 
     public enum TextureFormat
@@ -79,23 +79,13 @@ namespace UnityEngine
 
         public Rect textureRect { get { return rect; } }
 
-        public Vector2 pivot { get; private set; }
-
         public float pixelsPerUnit { get; private set; } = 100f;
 
         /// <summary>Whether the sprite sits in an atlas; a made sprite never does.</summary>
         public bool packed { get { return false; } }
 
-        /// <summary>The sprite's extent in world units around its pivot.</summary>
-        public Bounds bounds
-        {
-            get
-            {
-                var size = rect.size / pixelsPerUnit;
-                var center = Vector2.Scale(new Vector2(0.5f, 0.5f) - new Vector2(pivot.x / rect.width, pivot.y / rect.height), size);
-                return new Bounds(center, size);
-            }
-        }
+        /// <summary>The sprite's extent in world units.</summary>
+        public Bounds bounds { get { return new Bounds { size = rect.size / pixelsPerUnit }; } }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
@@ -104,8 +94,7 @@ namespace UnityEngine
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
         {
-            // Unity takes the pivot as a fraction of the rect and keeps it in pixels.
-            return new Sprite { texture = texture, rect = rect, pivot = Vector2.Scale(pivot, rect.size), pixelsPerUnit = pixelsPerUnit };
+            return new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit };
         }
     }
 

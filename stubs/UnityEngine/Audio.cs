@@ -4,9 +4,7 @@ namespace UnityEngine
     /// <summary>A silent sound source.</summary>
     public sealed class AudioSource : Behaviour
     {
-        [SerializeField] private float _pitch = 1f;
-
-        public float pitch { get { return _pitch; } set { _pitch = value; } }
+        public float pitch { get; set; } = 1f;
 
         public void Stop() { }
     }

@@ -10,12 +10,9 @@ namespace UnityEngine
     /// <summary>The root of a UI.</summary>
     public sealed class Canvas : Behaviour
     {
-        [SerializeField] private RenderMode _renderMode;
-        [SerializeField] private bool _overrideSorting;
+        public RenderMode renderMode { get; set; }
 
-        public RenderMode renderMode { get { return _renderMode; } set { _renderMode = value; } }
-
-        public bool overrideSorting { get { return _overrideSorting; } set { _overrideSorting = value; } }
+        public bool overrideSorting { get; set; }
 
         /// <summary>The outermost canvas above this one (itself when there is none).</summary>
         public Canvas rootCanvas
@@ -34,14 +31,12 @@ namespace UnityEngine
     public sealed class CanvasGroup : Behaviour
     {
         [SerializeField] private float _alpha = 1f;
-        [SerializeField] private bool _interactable = true;
-        [SerializeField] private bool _blocksRaycasts = true;
 
         public float alpha { get { return _alpha; } set { _alpha = Mathf.Clamp01(value); } }
 
-        public bool interactable { get { return _interactable; } set { _interactable = value; } }
+        public bool interactable { get; set; } = true;
 
-        public bool blocksRaycasts { get { return _blocksRaycasts; } set { _blocksRaycasts = value; } }
+        public bool blocksRaycasts { get; set; } = true;
     }
 
     /// <summary>
@@ -53,16 +48,14 @@ namespace UnityEngine
         [SerializeField] private bool _orthographic;
         [SerializeField] private float _orthographicSize = 5f;
         [SerializeField] private float _fieldOfView = 60f;
-        [SerializeField] private float _nearClipPlane = 0.3f;
-        [SerializeField] private float _farClipPlane = 1000f;
 
         public bool orthographic { get { return _orthographic; } set { _orthographic = value; } }
 
         public float orthographicSize { get { return _orthographicSize; } set { _orthographicSize = value; } }
 
-        public float nearClipPlane { get { return _nearClipPlane; } set { _nearClipPlane = value; } }
+        public float nearClipPlane { get; set; } = 0.3f;
 
-        public float farClipPlane { get { return _farClipPlane; } set { _farClipPlane = value; } }
+        public float farClipPlane { get; set; } = 1000f;
 
         /// <summary>Where the camera renders: a render texture, or the screen when null.</summary>
         public RenderTexture targetTexture { get; set; }

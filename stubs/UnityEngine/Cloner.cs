@@ -42,7 +42,7 @@ namespace UnityEngine
                     if (c != null && !(c is Transform)) CopyFields(c, pair.Value, map, 0);
                 }
                 clone.name = go.name + "(Clone)";
-                clone.OwnScene = StandIn.SceneForNewObjects();
+                clone.OwnScene = SceneManagement.SceneManager.SceneForNewObjects();
                 clone.OwnScene.Roots.Add(clone);
                 if (parent != null) clone.transform.SetParent(parent, worldPositionStays || position.HasValue);
                 if (position.HasValue) clone.transform.position = position.Value;
@@ -63,8 +63,6 @@ namespace UnityEngine
             var t = clone.transform;
             map[go.transform] = t;
             t.CopyFrom(go.transform);
-            t.Children.Clear();
-            SetParentField(t, null);
             foreach (var c in go.ComponentList)
             {
                 if (c is Transform || c.IsDestroyed) continue;
@@ -77,16 +75,10 @@ namespace UnityEngine
             }
             foreach (var child in go.transform.Children)
             {
-                var childClone = CloneObject(child.gameObject, map);
-                SetParentField(childClone.transform, t);
-                t.Children.Add(childClone.transform);
+                t.AddClonedChild(CloneObject(child.gameObject, map).transform);
             }
             return clone;
         }
-
-        private static readonly FieldInfo ParentField = typeof(Transform).GetField("_parent", BindingFlags.Instance | BindingFlags.NonPublic);
-
-        private static void SetParentField(Transform t, Transform parent) { ParentField.SetValue(t, parent); }
 
         /// <summary>The fields that Unity serializes on this type and its bases.</summary>
         internal static IEnumerable<FieldInfo> SerializedFields(Type type)
@@ -110,7 +102,7 @@ namespace UnityEngine
             if (t.IsPrimitive || t.IsEnum || t == typeof(string)) return true;
             if (typeof(Object).IsAssignableFrom(t)) return true;
             if (t.IsArray) return t.GetArrayRank() == 1 && !IsCollection(t.GetElementType()) && IsSerializableType(t.GetElementType(), depth + 1);
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            if (IsList(t))
             {
                 var e = t.GetGenericArguments()[0];
                 return !IsCollection(e) && IsSerializableType(e, depth + 1);
@@ -122,7 +114,23 @@ namespace UnityEngine
 
         private static bool IsCollection(Type t)
         {
-            return t.IsArray || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>));
+            return t.IsArray || IsList(t);
+        }
+
+        private static bool IsList(Type t)
+        {
+            return t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
+        }
+
+        private static ConstructorInfo DefaultConstructor(Type t)
+        {
+            return t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+        }
+
+        /// <summary>A new object of the type; one without a parameterless constructor is made without running any, as Unity does.</summary>
+        internal static object NewObject(Type type)
+        {
+            return DefaultConstructor(type) != null ? Activator.CreateInstance(type, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
         }
 
         /// <summary>
@@ -132,14 +140,11 @@ namespace UnityEngine
         /// </summary>
         internal static object NewScriptableObject(Type type)
         {
-            if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
-            {
-                return Activator.CreateInstance(type, true);
-            }
+            if (DefaultConstructor(type) != null) return Activator.CreateInstance(type, true);
             var obj = System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
             for (var t = type.BaseType; t != null; t = t.BaseType)
             {
-                var ctor = t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+                var ctor = DefaultConstructor(t);
                 if (ctor != null)
                 {
                     ctor.Invoke(obj, null);
@@ -163,8 +168,8 @@ namespace UnityEngine
                 if (typeof(Object).IsAssignableFrom(t) || t.IsValueType) continue;
                 if (t == typeof(string)) f.SetValue(obj, "");
                 else if (t.IsArray) f.SetValue(obj, Array.CreateInstance(t.GetElementType(), 0));
-                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(obj, Activator.CreateInstance(t));
-                else if (t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+                else if (IsList(t)) f.SetValue(obj, Activator.CreateInstance(t));
+                else if (DefaultConstructor(t) != null)
                 {
                     var value = Activator.CreateInstance(t, true);
                     InitializeSerializedFields(value, depth + 1);
@@ -177,11 +182,11 @@ namespace UnityEngine
         {
             foreach (var f in SerializedFields(from.GetType()))
             {
-                f.SetValue(to, CloneValue(f.GetValue(from), f.FieldType, map, depth + 1));
+                f.SetValue(to, CloneValue(f.GetValue(from), map, depth + 1));
             }
         }
 
-        private static object CloneValue(object value, Type declared, Dictionary<object, object> map, int depth)
+        private static object CloneValue(object value, Dictionary<object, object> map, int depth)
         {
             if (value == null) return null;
             var type = value.GetType();
@@ -197,21 +202,17 @@ namespace UnityEngine
             if (array != null)
             {
                 var copy = Array.CreateInstance(type.GetElementType(), array.Length);
-                for (var i = 0; i < array.Length; i++) copy.SetValue(CloneValue(array.GetValue(i), type.GetElementType(), map, depth + 1), i);
+                for (var i = 0; i < array.Length; i++) copy.SetValue(CloneValue(array.GetValue(i), map, depth + 1), i);
                 return copy;
             }
-            var list = value as IList;
-            if (list != null && type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            if (IsList(type))
             {
                 var copy = (IList)Activator.CreateInstance(type);
-                var e = type.GetGenericArguments()[0];
-                foreach (var item in list) copy.Add(CloneValue(item, e, map, depth + 1));
+                foreach (var item in (IList)value) copy.Add(CloneValue(item, map, depth + 1));
                 return copy;
             }
             if (type.IsValueType && !type.IsDefined(typeof(SerializableAttribute), false)) return value;
-            var result = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                ? Activator.CreateInstance(type, true)
-                : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(type);
+            var result = NewObject(type);
             CopyFields(value, result, map, depth);
             return result;
         }

@@ -24,7 +24,7 @@ namespace UnityEngine
 
         public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
 
-        public bool CompareTag(string t) { return _gameObject.CompareTag(t); }
+        public bool CompareTag(string t) { return _gameObject.tag == t; }
 
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return _gameObject.GetComponent(type); }
@@ -51,9 +51,8 @@ namespace UnityEngine
             set
             {
                 if (_enabled == value) return;
-                var was = isActiveAndEnabled;
                 _enabled = value;
-                StandIn.OnEnabledChanged(this, was);
+                StandIn.Refresh(this);
             }
         }
 
@@ -73,11 +72,9 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) { return StandIn.StartCoroutine(this, routine); }
 
-        public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-
-        public Coroutine StartCoroutine(string methodName, object value)
+        public Coroutine StartCoroutine(string methodName)
         {
-            var result = StandIn.InvokeMessage(this, methodName, value) as IEnumerator;
+            var result = StandIn.InvokeMessage(this, methodName, null) as IEnumerator;
             return result == null ? null : StartCoroutine(result);
         }
 
@@ -93,11 +90,9 @@ namespace UnityEngine
     /// </summary>
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
-
-        public static ScriptableObject CreateInstance(Type type)
+        public static T CreateInstance<T>() where T : ScriptableObject
         {
-            var so = (ScriptableObject)Cloner.NewScriptableObject(type);
+            var so = (T)Cloner.NewScriptableObject(typeof(T));
             Cloner.InitializeSerializedFields(so, 0);
             so.name = "";
             StandIn.InvokeMessage(so, "Awake", null);

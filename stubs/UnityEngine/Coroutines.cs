@@ -49,23 +49,22 @@ namespace UnityEngine
 
         public bool MoveNext() { return keepWaiting; }
 
-        public virtual void Reset() { }
+        public void Reset() { }
     }
 
     /// <summary>Waits the given seconds of unscaled time.</summary>
     public class WaitForSecondsRealtime : CustomYieldInstruction
     {
+        private readonly float _waitTime;
         private float _waitUntil = -1f;
 
-        public WaitForSecondsRealtime(float time) { waitTime = time; }
-
-        public float waitTime { get; set; }
+        public WaitForSecondsRealtime(float time) { _waitTime = time; }
 
         public override bool keepWaiting
         {
             get
             {
-                if (_waitUntil < 0f) _waitUntil = Time.realtimeSinceStartup + waitTime;
+                if (_waitUntil < 0f) _waitUntil = Time.realtimeSinceStartup + _waitTime;
                 if (Time.realtimeSinceStartup < _waitUntil - 1e-5f) return true;
                 _waitUntil = -1f;
                 return false;
@@ -86,21 +85,14 @@ namespace UnityEngine
     /// <summary>An operation (scene load or unload, asset unload) that finishes over frames.</summary>
     public class AsyncOperation : YieldInstruction
     {
-        private Action<AsyncOperation> _completed;
-
         public bool isDone { get; internal set; }
 
         public float progress { get; internal set; }
-
-        public bool allowSceneActivation { get; set; } = true;
 
         internal void Complete()
         {
             progress = 1f;
             isDone = true;
-            var c = _completed;
-            _completed = null;
-            if (c != null) c(this);
         }
     }
 }

@@ -62,10 +62,10 @@ namespace UnityEngine.EventSystems
         /// <summary>The objects under the pointer.</summary>
         public List<GameObject> hovered = new List<GameObject>();
 
-        public RaycastResult pointerCurrentRaycast { get; set; }
+        public RaycastResult pointerCurrentRaycast { get; }
 
         /// <summary>The camera of the press (null for a screen-space overlay canvas).</summary>
-        public Camera pressEventCamera { get; set; }
+        public Camera pressEventCamera { get; }
     }
 
     /// <summary>Base of the raycasters.</summary>

@@ -16,7 +16,7 @@ namespace UnityEngine
     /// <summary>The look of a GUI element.</summary>
     public class GUIStyle
     {
-        public GUIStyleState normal { get; set; } = new GUIStyleState();
+        public GUIStyleState normal { get; } = new GUIStyleState();
 
         public TextAnchor alignment { get; set; }
 

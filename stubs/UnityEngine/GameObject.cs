@@ -15,22 +15,15 @@ namespace UnityEngine
         internal readonly List<Component> ComponentList = new List<Component>();
         private bool _activeSelf = true;
         internal SceneData OwnScene;
-        private string _goName;
 
         public GameObject() : this("New Game Object") { }
 
         public GameObject(string name) : this(name, new Type[0]) { }
 
-        public GameObject(string name, params Type[] components)
+        public GameObject(string name, params Type[] components) : this(name, components.Contains(typeof(RectTransform)), true)
         {
-            _goName = name;
-            var rect = components.Any(t => t == typeof(RectTransform));
-            var t0 = rect ? new RectTransform() : new Transform();
-            t0.Attach(this);
-            ComponentList.Add(t0);
-            OwnScene = StandIn.SceneForNewObjects();
+            OwnScene = SceneManager.SceneForNewObjects();
             OwnScene.Roots.Add(this);
-            StandIn.Register(this);
             foreach (var type in components)
             {
                 if (type == typeof(RectTransform) || type == typeof(Transform)) continue;
@@ -41,16 +34,13 @@ namespace UnityEngine
         // Used by Instantiate: makes the object without a scene; the caller places it.
         internal GameObject(string name, bool rectTransform, bool activeSelf)
         {
-            _goName = name;
+            this.name = name;
             _activeSelf = activeSelf;
             var t0 = rectTransform ? new RectTransform() : new Transform();
             t0.Attach(this);
             ComponentList.Add(t0);
             StandIn.Register(this);
         }
-
-        internal override string NameOf() { return _goName; }
-        internal override void SetName(string value) { _goName = value; }
 
         public Transform transform { get { return (Transform)ComponentList[0]; } }
 
@@ -81,14 +71,12 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string t) { return tag == t; }
-
         public void SetActive(bool value)
         {
             if (_activeSelf == value) return;
-            var before = StandIn.CollectActivity(this);
+            var before = GetComponentsInChildren<Behaviour>(true);
             _activeSelf = value;
-            StandIn.ApplyActivityChange(before);
+            foreach (var b in before) StandIn.Refresh(b);
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
@@ -102,7 +90,7 @@ namespace UnityEngine
                     var old = transform;
                     var rt = new RectTransform();
                     rt.Attach(this);
-                    rt.CopyFrom(old);
+                    rt.TakePlaceOf(old);
                     ComponentList[0] = rt;
                     return rt;
                 }
@@ -139,18 +127,13 @@ namespace UnityEngine
 
         public T[] GetComponents<T>() { return ComponentList.Where(c => !c.IsDestroyed && c is T).Cast<T>().ToArray(); }
 
-        public Component[] GetComponents(Type type) { return ComponentList.Where(c => !c.IsDestroyed && type.IsInstanceOfType(c)).ToArray(); }
+        private Component[] GetComponents(Type type) { return ComponentList.Where(c => !c.IsDestroyed && type.IsInstanceOfType(c)).ToArray(); }
 
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 
         public T GetComponentInChildren<T>(bool includeInactive)
         {
-            return (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        }
-
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            return GetComponentsInChildren(type, includeInactive).FirstOrDefault();
+            return (T)(object)GetComponentsInChildren(typeof(T), includeInactive).FirstOrDefault();
         }
 
         public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
@@ -160,38 +143,22 @@ namespace UnityEngine
             return GetComponentsInChildren(typeof(T), includeInactive).Cast<object>().Cast<T>().ToArray();
         }
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+        private Component[] GetComponentsInChildren(Type type, bool includeInactive)
         {
-            var list = new List<Component>();
-            CollectInChildren(this, type, includeInactive, list);
-            return list.ToArray();
-        }
-
-        private static void CollectInChildren(GameObject go, Type type, bool includeInactive, List<Component> list)
-        {
-            if (!includeInactive && !go.activeInHierarchy) return;
-            list.AddRange(go.GetComponents(type));
-            foreach (var child in go.transform.Children.ToList())
-            {
-                CollectInChildren(child.gameObject, type, includeInactive, list);
-            }
+            if (!includeInactive && !activeInHierarchy) return new Component[0];
+            return GetComponents(type).Concat(transform.Children.SelectMany(c => c.gameObject.GetComponentsInChildren(type, includeInactive))).ToArray();
         }
 
         public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
 
-        public T GetComponentInParent<T>(bool includeInactive) { return (T)(object)GetComponentInParent(typeof(T), includeInactive); }
-
-        public Component GetComponentInParent(Type type, bool includeInactive)
-        {
-            return GetComponentsInParent(type, includeInactive).FirstOrDefault();
-        }
+        public T GetComponentInParent<T>(bool includeInactive) { return (T)(object)GetComponentsInParent(typeof(T), includeInactive).FirstOrDefault(); }
 
         public T[] GetComponentsInParent<T>(bool includeInactive)
         {
             return GetComponentsInParent(typeof(T), includeInactive).Cast<object>().Cast<T>().ToArray();
         }
 
-        public Component[] GetComponentsInParent(Type type, bool includeInactive = false)
+        private Component[] GetComponentsInParent(Type type, bool includeInactive)
         {
             var list = new List<Component>();
             for (var t = transform; t != null; t = t.parent)
@@ -202,7 +169,7 @@ namespace UnityEngine
             return list.ToArray();
         }
 
-        public void BroadcastMessage(string methodName, object value = null)
+        public void BroadcastMessage(string methodName, object value)
         {
             foreach (var c in GetComponentsInChildren<MonoBehaviour>(true))
             {

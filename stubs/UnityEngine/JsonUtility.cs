@@ -21,25 +21,21 @@ namespace UnityEngine
             ReferenceLoopHandling = ReferenceLoopHandling.Ignore
         };
 
-        public static string ToJson(object obj) { return ToJson(obj, false); }
-
-        public static string ToJson(object obj, bool prettyPrint)
+        public static string ToJson(object obj)
         {
             if (obj == null) return "";
-            return JsonConvert.SerializeObject(obj, prettyPrint ? Formatting.Indented : Formatting.None, Settings);
+            return JsonConvert.SerializeObject(obj, Formatting.None, Settings);
         }
 
-        public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
-
-        public static object FromJson(string json, Type type)
+        public static T FromJson<T>(string json)
         {
-            if (string.IsNullOrEmpty(json)) return null;
-            if (typeof(Object).IsAssignableFrom(type)) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + type.Name + ".'");
-            var result = Activator.CreateInstance(type, true);
+            if (string.IsNullOrEmpty(json)) return default(T);
+            if (typeof(Object).IsAssignableFrom(typeof(T))) throw new ArgumentException("Cannot deserialize JSON to new instances of type '" + typeof(T).Name + ".'");
+            var result = Activator.CreateInstance(typeof(T), true);
             JsonConvert.PopulateObject(json, result, Settings);
             // Fields the JSON leaves out come back as Unity's serializer makes them (empty lists…).
             Cloner.InitializeSerializedFields(result, 0);
-            return result;
+            return (T)result;
         }
 
         public static void FromJsonOverwrite(string json, object objectToOverwrite)
@@ -69,13 +65,7 @@ namespace UnityEngine
             protected override JsonObjectContract CreateObjectContract(Type objectType)
             {
                 var c = base.CreateObjectContract(objectType);
-                if (c.DefaultCreator == null)
-                {
-                    // Unity makes an object without a parameterless constructor without running any.
-                    c.DefaultCreator = objectType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                        ? (Func<object>)(() => Activator.CreateInstance(objectType, true))
-                        : () => System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType);
-                }
+                if (c.DefaultCreator == null) c.DefaultCreator = () => Cloner.NewObject(objectType);
                 return c;
             }
         }

@@ -43,12 +43,10 @@ namespace UnityEngine
 
         public static implicit operator bool(Object o) { return !ReferenceEquals(o, null) && !o.IsDestroyed; }
 
-        public static void Destroy(Object obj) { Destroy(obj, 0f); }
-
-        public static void Destroy(Object obj, float t)
+        public static void Destroy(Object obj)
         {
             if (ReferenceEquals(obj, null) || obj.IsDestroyed) return;
-            StandIn.QueueDestroy(obj, t);
+            StandIn.QueueDestroy(obj);
         }
 
         public static void DontDestroyOnLoad(Object target)

@@ -1,43 +1,19 @@
-// Stand-in for UnityEngine.ParticleSystem (Unity engine): it keeps its settings and its playing
-// flag (Play and Stop reach the systems below it, as in Unity); no particle is made, so a system
-// is alive only while it or a system below it plays.
-using System;
+// Stand-in for UnityEngine.ParticleSystem (Unity engine): it keeps the settings that are read back
+// and its playing flag (Play and Stop reach the systems below it, as in Unity); no particle is
+// made, so a system is alive only while it or a system below it plays.
 
 namespace UnityEngine
 {
-    /// <summary>A value of a particle setting (a constant here).</summary>
-    [Serializable]
+    /// <summary>A value of a particle setting; only ever set, so it holds nothing.</summary>
     public struct MinMaxCurve
     {
-        public float constant;
-
-        public MinMaxCurve(float constant) { this.constant = constant; }
-
-        public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(constant); }
+        public static implicit operator MinMaxCurve(float constant) { return new MinMaxCurve(); }
     }
 
-    /// <summary>A colour setting of particles: a colour or a gradient.</summary>
-    [Serializable]
+    /// <summary>A colour setting of particles; only ever set, so it holds nothing.</summary>
     public struct MinMaxGradient
     {
-        public Color color;
-        public Gradient gradient;
-
-        public MinMaxGradient(Color color)
-        {
-            this.color = color;
-            gradient = null;
-        }
-
-        public MinMaxGradient(Gradient gradient)
-        {
-            color = Color.white;
-            this.gradient = gradient;
-        }
-
-        public static implicit operator MinMaxGradient(Color color) { return new MinMaxGradient(color); }
-
-        public static implicit operator MinMaxGradient(Gradient gradient) { return new MinMaxGradient(gradient); }
+        public static implicit operator MinMaxGradient(Gradient gradient) { return new MinMaxGradient(); }
     }
 
     /// <summary>A particle effect: Play and Stop set its flag; nothing is emitted.</summary>
@@ -47,31 +23,17 @@ namespace UnityEngine
         [SerializeField] private float _startSize = 1f;
         [SerializeField] private float _startSpeed = 5f;
         [SerializeField] private float _startRotation;
-        [SerializeField] private MinMaxCurve _gravityModifier;
-        [SerializeField] private MinMaxGradient _startColor = Color.white;
         private bool _isPlaying;
 
-        /// <summary>The main settings; a copy that writes through to the system.</summary>
+        /// <summary>The main settings; nothing reads them back, so they are not kept.</summary>
         public struct MainModule
         {
-            private readonly ParticleSystem _system;
+            public MinMaxCurve gravityModifier { set { } }
 
-            internal MainModule(ParticleSystem system) { _system = system; }
-
-            public MinMaxCurve gravityModifier
-            {
-                get { return _system._gravityModifier; }
-                set { _system._gravityModifier = value; }
-            }
-
-            public MinMaxGradient startColor
-            {
-                get { return _system._startColor; }
-                set { _system._startColor = value; }
-            }
+            public MinMaxGradient startColor { set { } }
         }
 
-        public MainModule main { get { return new MainModule(this); } }
+        public MainModule main { get { return new MainModule(); } }
 
         public float startSize { get { return _startSize; } set { _startSize = value; } }
 

@@ -13,16 +13,12 @@ namespace UnityEngine
     /// <summary>Base of the 2D colliders.</summary>
     public class Collider2D : Behaviour
     {
-        [SerializeField] private Vector2 _offset;
-
-        public Vector2 offset { get { return _offset; } set { _offset = value; } }
+        public Vector2 offset { get; set; }
     }
 
     /// <summary>A box collider: a size around its offset.</summary>
     public class BoxCollider2D : Collider2D
     {
-        [SerializeField] private Vector2 _size = Vector2.one;
-
-        public Vector2 size { get { return _size; } set { _size = value; } }
+        public Vector2 size { get; set; } = Vector2.one;
     }
 }

@@ -1,7 +1,6 @@
 // Stand-in for Unity's rendering types (Unity engine): renderers, meshes, render textures and
 // screen capture keep their values and draw nothing; a screen capture is a black image file.
 using System;
-using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
@@ -50,12 +49,10 @@ namespace UnityEngine
         public int[] triangles { get; set; } = new int[0];
     }
 
-    /// <summary>Per-renderer material values.</summary>
+    /// <summary>Per-renderer material values (nothing reads them back, so they are not kept).</summary>
     public sealed class MaterialPropertyBlock
     {
-        internal readonly Dictionary<int, float> Floats = new Dictionary<int, float>();
-
-        public void SetFloat(int nameID, float value) { Floats[nameID] = value; }
+        public void SetFloat(int nameID, float value) { }
     }
 
     /// <summary>
@@ -64,14 +61,12 @@ namespace UnityEngine
     /// </summary>
     public class Renderer : Component
     {
-        [SerializeField] private bool _enabled = true;
         [SerializeField] private Material _sharedMaterial;
         [SerializeField] private int _sortingOrder;
         [SerializeField] private int _sortingLayerID;
         private bool _ownMaterial;
-        private readonly MaterialPropertyBlock _propertyBlock = new MaterialPropertyBlock();
 
-        public bool enabled { get { return _enabled; } set { _enabled = value; } }
+        public bool enabled { get; set; } = true;
 
         public Material sharedMaterial
         {
@@ -105,26 +100,15 @@ namespace UnityEngine
 
         public int sortingLayerID { get { return _sortingLayerID; } set { _sortingLayerID = value; } }
 
-        public void GetPropertyBlock(MaterialPropertyBlock properties)
-        {
-            properties.Floats.Clear();
-            foreach (var p in _propertyBlock.Floats) properties.Floats[p.Key] = p.Value;
-        }
+        public void GetPropertyBlock(MaterialPropertyBlock properties) { }
 
-        public void SetPropertyBlock(MaterialPropertyBlock properties)
-        {
-            _propertyBlock.Floats.Clear();
-            if (properties == null) return;
-            foreach (var p in properties.Floats) _propertyBlock.Floats[p.Key] = p.Value;
-        }
+        public void SetPropertyBlock(MaterialPropertyBlock properties) { }
     }
 
     /// <summary>Holds the mesh that a mesh renderer draws.</summary>
     public sealed class MeshFilter : Component
     {
-        [SerializeField] private Mesh _mesh;
-
-        public Mesh mesh { get { return _mesh; } set { _mesh = value; } }
+        public Mesh mesh { get; set; }
     }
 
     /// <summary>Draws a mesh (nothing here).</summary>
@@ -143,24 +127,13 @@ namespace UnityEngine
         public Color color { get { return _color; } set { _color = value; } }
     }
 
-    /// <summary>Draws a line through its points (nothing here); keeps the points and width.</summary>
+    /// <summary>Draws a line through its points (nothing here; nothing reads the points back).</summary>
     public sealed class LineRenderer : Renderer
     {
-        [SerializeField] private Vector3[] _positions = new Vector3[0];
-        [SerializeField] private float _widthMultiplier = 1f;
+        public int positionCount { get; set; }
 
-        public int positionCount
-        {
-            get { return _positions.Length; }
-            set { Array.Resize(ref _positions, Math.Max(0, value)); }
-        }
+        public float widthMultiplier { get; set; } = 1f;
 
-        public float widthMultiplier { get { return _widthMultiplier; } set { _widthMultiplier = value; } }
-
-        /// <summary>Sets the points, as many as positionCount.</summary>
-        public void SetPositions(Vector3[] positions)
-        {
-            Array.Copy(positions, _positions, Math.Min(positions.Length, _positions.Length));
-        }
+        public void SetPositions(Vector3[] positions) { }
     }
 }

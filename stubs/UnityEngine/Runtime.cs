@@ -58,12 +58,6 @@ namespace UnityEngine
         Android = 11
     }
 
-    public enum NetworkReachability
-    {
-        NotReachable,
-        ReachableViaLocalAreaNetwork
-    }
-
     public enum SystemLanguage
     {
         English = 10
@@ -81,15 +75,13 @@ namespace UnityEngine
         public static event LowMemoryCallback lowMemory;
 
         public static bool isPlaying { get { return true; } }
-        public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
 
         /// <summary>The platform the game believes it runs on (the stand-in plays an Android device).</summary>
-        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
+        public static RuntimePlatform platform { get; } = RuntimePlatform.Android;
 
-        public static string version { get; set; } = "1.0.0";
+        public static string version { get; } = "1.0.0";
         public static string identifier { get { return "com.dorlavia.game"; } }
-        public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
-        public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+        public static SystemLanguage systemLanguage { get; } = SystemLanguage.English;
         public static bool runInBackground { get; set; }
         public static ThreadPriority backgroundLoadingPriority { get; set; } = ThreadPriority.Normal;
 
@@ -112,12 +104,11 @@ namespace UnityEngine
         public static void OpenURL(string url) { Debug.Log("[Application] OpenURL " + url); }
 
         /// <summary>
-        /// A mobile device answers with its advertising id (stable, kept in the data folder) and
-        /// tracking enabled; other platforms have none and refuse the request.
+        /// The device answers with its advertising id (stable, kept in the data folder) and tracking
+        /// enabled.
         /// </summary>
         public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback delegateMethod)
         {
-            if (!isMobilePlatform) return false;
             const string key = "__advertisingIdentifier";
             if (!PlayerPrefs.HasKey(key)) PlayerPrefs.SetString(key, Guid.NewGuid().ToString());
             delegateMethod(PlayerPrefs.GetString(key), true, string.Empty);
@@ -139,9 +130,9 @@ namespace UnityEngine
     /// <summary>The device screen: a fixed portrait phone screen.</summary>
     public static class Screen
     {
-        public static int width { get; set; } = 1080;
-        public static int height { get; set; } = 1920;
-        public static ScreenOrientation orientation { get; set; } = ScreenOrientation.Portrait;
+        public static int width { get; } = 1080;
+        public static int height { get; } = 1920;
+        public static ScreenOrientation orientation { get; } = ScreenOrientation.Portrait;
         public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
     }
 
@@ -242,43 +233,28 @@ namespace UnityEngine
         }
     }
 
-    public enum LogType
-    {
-        Error = 0,
-        Warning = 2,
-        Log = 3,
-        Exception = 4
-    }
-
     /// <summary>The log: every line goes to the console.</summary>
     public static class Debug
     {
-        private static void Write(LogType type, object message)
+        private static void Write(string prefix, object message)
         {
-            var text = message == null ? "Null" : message.ToString();
-            switch (type)
-            {
-                case LogType.Warning: Console.WriteLine("Warning: " + text); break;
-                case LogType.Error: Console.WriteLine("Error: " + text); break;
-                case LogType.Exception: Console.WriteLine("Exception: " + text); break;
-                default: Console.WriteLine(text); break;
-            }
+            Console.WriteLine(prefix + (message == null ? "Null" : message.ToString()));
         }
 
-        public static void Log(object message) { Write(LogType.Log, message); }
-        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
-        public static void LogWarning(object message) { Write(LogType.Warning, message); }
-        public static void LogWarningFormat(string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
-        public static void LogWarningFormat(Object context, string format, params object[] args) { Write(LogType.Warning, string.Format(format, args)); }
-        public static void LogError(object message) { Write(LogType.Error, message); }
-        public static void LogError(object message, Object context) { Write(LogType.Error, message); }
-        public static void LogErrorFormat(string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
-        public static void LogErrorFormat(Object context, string format, params object[] args) { Write(LogType.Error, string.Format(format, args)); }
+        public static void Log(object message) { Write("", message); }
+        public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
+        public static void LogWarning(object message) { Write("Warning: ", message); }
+        public static void LogWarningFormat(string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
+        public static void LogWarningFormat(Object context, string format, params object[] args) { Write("Warning: ", string.Format(format, args)); }
+        public static void LogError(object message) { Write("Error: ", message); }
+        public static void LogError(object message, Object context) { Write("Error: ", message); }
+        public static void LogErrorFormat(string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
+        public static void LogErrorFormat(Object context, string format, params object[] args) { Write("Error: ", string.Format(format, args)); }
 
         public static void LogException(Exception exception)
         {
             StandIn.Exceptions.Add(exception);
-            Write(LogType.Exception, exception);
+            Write("Exception: ", exception);
         }
     }
 

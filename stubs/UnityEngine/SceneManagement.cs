@@ -17,7 +17,6 @@ namespace UnityEngine.SceneManagement
     /// <summary>The stand-in's record of a loaded scene.</summary>
     internal sealed class SceneData
     {
-        public int Handle;
         public string Name;
         public bool IsLoaded;
         public readonly List<GameObject> Roots = new List<GameObject>();
@@ -36,8 +35,6 @@ namespace UnityEngine.SceneManagement
 
         public bool isLoaded { get { return Data != null && Data.IsLoaded; } }
 
-        public int handle { get { return Data != null ? Data.Handle : 0; } }
-
         public bool IsValid() { return Data != null; }
 
         public GameObject[] GetRootGameObjects()
@@ -53,7 +50,7 @@ namespace UnityEngine.SceneManagement
 
         public override bool Equals(object other) { return other is Scene && ((Scene)other).Data == Data; }
 
-        public override int GetHashCode() { return handle; }
+        public override int GetHashCode() { return Data != null ? Data.GetHashCode() : 0; }
 
         public static bool operator ==(Scene a, Scene b) { return a.Data == b.Data; }
 
@@ -69,7 +66,6 @@ namespace UnityEngine.SceneManagement
         private static SceneData _active;
         private static SceneData _building;
         private static SceneData _dontDestroy;
-        private static int _nextHandle = 1;
 
         /// <summary>Frames that a scene load or unload takes.</summary>
         private const int OperationFrames = 2;
@@ -80,10 +76,6 @@ namespace UnityEngine.SceneManagement
             public int FramesLeft;
             public Action Finish;
         }
-
-        public static event Action<Scene, LoadSceneMode> sceneLoaded;
-        public static event Action<Scene> sceneUnloaded;
-        public static event Action<Scene, Scene> activeSceneChanged;
 
         /// <summary>Stand-in only: registers a scene by name with the code that makes its root objects.</summary>
         public static void Register(string sceneName, Action makeRootObjects)
@@ -99,9 +91,6 @@ namespace UnityEngine.SceneManagement
             _active = null;
             _building = null;
             _dontDestroy = null;
-            sceneLoaded = null;
-            sceneUnloaded = null;
-            activeSceneChanged = null;
         }
 
         internal static SceneData SceneForNewObjects()
@@ -118,7 +107,6 @@ namespace UnityEngine.SceneManagement
         {
             var data = new SceneData
             {
-                Handle = _nextHandle++,
                 Name = sceneName,
                 IsLoaded = true
             };
@@ -130,7 +118,7 @@ namespace UnityEngine.SceneManagement
         {
             if (_dontDestroy == null)
             {
-                _dontDestroy = new SceneData { Handle = _nextHandle++, Name = "DontDestroyOnLoad", IsLoaded = true };
+                _dontDestroy = new SceneData { Name = "DontDestroyOnLoad", IsLoaded = true };
             }
             MoveRoot(root, _dontDestroy);
         }
@@ -150,9 +138,7 @@ namespace UnityEngine.SceneManagement
         public static bool SetActiveScene(Scene scene)
         {
             if (!scene.isLoaded) return false;
-            var previous = _active;
             _active = scene.Data;
-            if (activeSceneChanged != null) activeSceneChanged(new Scene(previous), scene);
             return true;
         }
 
@@ -169,25 +155,21 @@ namespace UnityEngine.SceneManagement
             MoveRoot(go, scene.Data);
         }
 
-        public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-
-        public static void LoadScene(string sceneName, LoadSceneMode mode)
+        private static bool IsRegistered(string sceneName)
         {
-            if (!_registered.ContainsKey(sceneName))
-            {
-                Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
-                return;
-            }
-            MakeScene(sceneName, mode);
+            if (_registered.ContainsKey(sceneName)) return true;
+            Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
+            return false;
+        }
+
+        public static void LoadScene(string sceneName)
+        {
+            if (IsRegistered(sceneName)) MakeScene(sceneName, LoadSceneMode.Single);
         }
 
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
-            if (!_registered.ContainsKey(sceneName))
-            {
-                Debug.LogError("Scene '" + sceneName + "' couldn't be loaded because it has not been added to the build settings");
-                return null;
-            }
+            if (!IsRegistered(sceneName)) return null;
             var op = new AsyncOperation();
             _operations.Add(new PendingOperation { Operation = op, FramesLeft = OperationFrames, Finish = () => MakeScene(sceneName, mode) });
             return op;
@@ -217,7 +199,6 @@ namespace UnityEngine.SceneManagement
             }
             if (mode == LoadSceneMode.Single || _active == null || !_active.IsLoaded) _active = data;
             StandIn.EndSuspend();
-            if (sceneLoaded != null) sceneLoaded(new Scene(data), mode);
         }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) { return UnloadSceneAsync(GetSceneByName(sceneName)); }
@@ -242,7 +223,6 @@ namespace UnityEngine.SceneManagement
             data.IsLoaded = false;
             _loaded.Remove(data);
             if (_active == data) _active = _loaded.FirstOrDefault();
-            if (sceneUnloaded != null) sceneUnloaded(new Scene(data));
         }
 
         internal static void Tick()
@@ -250,7 +230,7 @@ namespace UnityEngine.SceneManagement
             foreach (var p in _operations.ToList())
             {
                 p.FramesLeft--;
-                if (p.FramesLeft > 0 || !p.Operation.allowSceneActivation)
+                if (p.FramesLeft > 0)
                 {
                     p.Operation.progress = Mathf.Min(0.9f, p.Operation.progress + 0.9f / OperationFrames);
                     continue;

@@ -26,7 +26,7 @@ namespace UnityEngine
         private static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
         private static readonly List<Coroutine> _coroutines = new List<Coroutine>();
         private static readonly List<InvokeEntry> _invokes = new List<InvokeEntry>();
-        private static readonly List<KeyValuePair<Object, float>> _destroyQueue = new List<KeyValuePair<Object, float>>();
+        private static readonly List<Object> _destroyQueue = new List<Object>();
         private static readonly Dictionary<string, MethodInfo> _messageCache = new Dictionary<string, MethodInfo>();
         private static int _suspend;
         private static readonly List<Component> _pending = new List<Component>();
@@ -101,9 +101,10 @@ namespace UnityEngine
         {
             for (var pass = 0; pass < 3 && _gameObjects.Count > 0; pass++)
             {
-                foreach (var go in _gameObjects.ToList())
+                foreach (var go in _gameObjects.Where(g => g.transform.parent == null).ToList())
                 {
-                    if (go.transform.parent == null) Silently(() => DestroyNow(go));
+                    try { DestroyNow(go); }
+                    catch (Exception) { }
                 }
             }
             // Whatever the teardown itself made is ended too.
@@ -140,12 +141,6 @@ namespace UnityEngine
             Purchasing.UnityPurchasing.StandInPays = false;
         }
 
-        private static void Silently(Action a)
-        {
-            try { a(); }
-            catch (Exception) { }
-        }
-
         #endregion
 
         #region Objects and messages
@@ -153,8 +148,6 @@ namespace UnityEngine
         internal static void Register(GameObject go) { _gameObjects.Add(go); }
 
         internal static IEnumerable<GameObject> AllGameObjects() { return _gameObjects.Where(g => !g.IsDestroyed).ToList(); }
-
-        internal static SceneData SceneForNewObjects() { return SceneManager.SceneForNewObjects(); }
 
         /// <summary>Holds Awake and OnEnable of new components until EndSuspend, as a scene load does.</summary>
         internal static void BeginSuspend() { _suspend++; }
@@ -179,16 +172,12 @@ namespace UnityEngine
             Refresh(c);
         }
 
-        private static void Refresh(Component c)
+        /// <summary>Runs Awake, OnEnable or OnDisable as the component's active state now asks.</summary>
+        internal static void Refresh(Component c)
         {
             if (_suspend > 0 || c.IsDestroyed || c.gameObject == null) return;
             var mb = c as MonoBehaviour;
-            if (mb == null)
-            {
-                var b = c as Behaviour;
-                if (b != null) OnEngineComponentActivity(b);
-                return;
-            }
+            if (mb == null) return;
             var active = mb.gameObject.activeInHierarchy;
             if (!mb.Awoken && active)
             {
@@ -210,33 +199,6 @@ namespace UnityEngine
             if (!mb.gameObject.activeInHierarchy) StopAllCoroutines(mb);
         }
 
-        // Engine components (UI graphics and the like) that want to know when they become active.
-        private static void OnEngineComponentActivity(Behaviour b)
-        {
-            var h = b as IActivityListener;
-            if (h != null) h.OnActivityChanged();
-        }
-
-        internal static List<Component> CollectActivity(GameObject go)
-        {
-            var list = new List<Component>();
-            Collect(go, list);
-            return list;
-        }
-
-        private static void Collect(GameObject go, List<Component> list)
-        {
-            list.AddRange(go.ComponentList.Where(c => c is Behaviour));
-            foreach (var child in go.transform.Children) Collect(child.gameObject, list);
-        }
-
-        internal static void ApplyActivityChange(List<Component> components)
-        {
-            foreach (var c in components) Refresh(c);
-        }
-
-        internal static void OnEnabledChanged(Behaviour b, bool wasActiveAndEnabled) { Refresh(b); }
-
         internal static object InvokeMessage(object target, string name, object arg)
         {
             var method = FindMessage(target.GetType(), name, arg != null);
@@ -257,15 +219,13 @@ namespace UnityEngine
             var key = type.FullName + "|" + name + "|" + withArg;
             MethodInfo found;
             if (_messageCache.TryGetValue(key, out found)) return found;
+            // With an argument, a method that takes it comes before one that takes none.
             for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
             {
                 found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                    .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == (withArg ? 1 : 0) && !m.IsGenericMethodDefinition);
-                if (found == null && withArg)
-                {
-                    found = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-                        .FirstOrDefault(m => m.Name == name && m.GetParameters().Length == 0 && !m.IsGenericMethodDefinition);
-                }
+                    .Where(m => m.Name == name && m.GetParameters().Length <= (withArg ? 1 : 0) && !m.IsGenericMethodDefinition)
+                    .OrderByDescending(m => m.GetParameters().Length)
+                    .FirstOrDefault();
                 if (found != null) break;
             }
             _messageCache[key] = found;
@@ -277,24 +237,18 @@ namespace UnityEngine
             foreach (var mb in _behaviours.ToList())
             {
                 if (mb.IsDestroyed || !mb.isActiveAndEnabled) continue;
-                if (message != "OnApplicationPause" && message != "OnApplicationFocus" && message != "OnApplicationQuit" && !mb.Started) continue;
+                if ((message == "Update" || message == "LateUpdate") && !mb.Started) continue;
                 InvokeMessage(mb, message, arg);
             }
         }
 
-        internal static void QueueDestroy(Object obj, float delay)
-        {
-            _destroyQueue.Add(new KeyValuePair<Object, float>(obj, Time.time + delay));
-        }
+        internal static void QueueDestroy(Object obj) { _destroyQueue.Add(obj); }
 
         private static void RunDestroyQueue()
         {
-            var due = _destroyQueue.Where(p => p.Value <= Time.time + 1e-5f).ToList();
-            foreach (var p in due)
-            {
-                _destroyQueue.Remove(p);
-                DestroyNow(p.Key);
-            }
+            var due = _destroyQueue.ToList();
+            _destroyQueue.Clear();
+            foreach (var obj in due) DestroyNow(obj);
         }
 
         internal static void DestroyNow(Object obj)
@@ -523,11 +477,5 @@ namespace UnityEngine
         }
 
         #endregion
-    }
-
-    /// <summary>Engine components that react when their object becomes active or inactive.</summary>
-    internal interface IActivityListener
-    {
-        void OnActivityChanged();
     }
 }

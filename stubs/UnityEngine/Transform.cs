@@ -17,11 +17,18 @@ namespace UnityEngine
         [SerializeField] private Quaternion _localRotation = Quaternion.identity;
         [SerializeField] private Vector3 _localScale = Vector3.one;
 
+        /// <summary>Copies the position, rotation and scale of the other transform (Instantiate).</summary>
         internal virtual void CopyFrom(Transform other)
         {
             _localPosition = other._localPosition;
             _localRotation = other._localRotation;
             _localScale = other._localScale;
+        }
+
+        /// <summary>Takes the values and the place in the hierarchy of the transform that this one replaces.</summary>
+        internal void TakePlaceOf(Transform other)
+        {
+            CopyFrom(other);
             _parent = other._parent;
             if (_parent != null)
             {
@@ -60,6 +67,13 @@ namespace UnityEngine
             set { _localRotation = Quaternion.Euler(value); }
         }
 
+        /// <summary>Hangs a fresh clone under this transform, without SetParent's scene and activity work (Instantiate).</summary>
+        internal void AddClonedChild(Transform child)
+        {
+            child._parent = this;
+            Children.Add(child);
+        }
+
         public Vector3 position
         {
             get { return _parent == null ? _localPosition : _parent.TransformPoint(_localPosition); }
@@ -91,7 +105,7 @@ namespace UnityEngine
         public void SetParent(Transform p, bool worldPositionStays)
         {
             if (p == _parent) return;
-            var before = StandIn.CollectActivity(gameObject);
+            var before = gameObject.GetComponentsInChildren<Behaviour>(true);
             var worldPos = position;
             var worldRot = rotation;
             var worldScale = lossyScale;
@@ -105,7 +119,7 @@ namespace UnityEngine
             }
             else
             {
-                gameObject.OwnScene = StandIn.SceneForNewObjects();
+                gameObject.OwnScene = SceneManagement.SceneManager.SceneForNewObjects();
                 gameObject.OwnScene.Roots.Add(gameObject);
             }
             if (worldPositionStays)
@@ -115,7 +129,7 @@ namespace UnityEngine
                 var ps = p == null ? Vector3.one : p.lossyScale;
                 _localScale = new Vector3(ps.x == 0 ? 0 : worldScale.x / ps.x, ps.y == 0 ? 0 : worldScale.y / ps.y, ps.z == 0 ? 0 : worldScale.z / ps.z);
             }
-            StandIn.ApplyActivityChange(before);
+            foreach (var b in before) StandIn.Refresh(b);
         }
 
         public Transform GetChild(int index) { return Children[index]; }

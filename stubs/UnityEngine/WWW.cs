@@ -1,7 +1,6 @@
-// Stand-in for UnityEngine.WWW (Unity engine, the old web request): no request leaves the machine.
-// While Application.internetReachability says the network is reachable a request succeeds at once
-// with an empty body; otherwise it fails with Unity's error text. The texture is a blank 8x8 one,
-// as Unity hands out for data that is not an image.
+// Stand-in for UnityEngine.WWW (Unity engine, the old web request): no request leaves the machine;
+// a request succeeds at once with an empty body. The texture is a blank 8x8 one, as Unity hands out
+// for data that is not an image.
 using System;
 
 namespace UnityEngine
@@ -11,13 +10,10 @@ namespace UnityEngine
     {
         private const int BlankSize = 8;
 
-        public WWW(string url)
-        {
-            if (Application.internetReachability == NetworkReachability.NotReachable) error = "Cannot resolve destination host";
-        }
+        public WWW(string url) { }
 
-        /// <summary>Null on success, else the error text.</summary>
-        public string error { get; private set; }
+        /// <summary>Null on success, else the error text (a request never fails here).</summary>
+        public string error { get { return null; } }
 
         public override bool keepWaiting { get { return false; } }
 

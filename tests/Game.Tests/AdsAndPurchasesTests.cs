@@ -1,18 +1,15 @@
-using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Core.Dough.View;
-using Assets.Scripts.Data;
 using Assets.Scripts.Mobile;
 using Assets.Scripts.Mobile.Purchasing;
 using DorlaVia.Adverts.MockAds;
 using DorlaVia.Purchasing;
 using DorlaVia.Server.Playfab;
 using Firebase.Analytics;
+using Host;
 using PlayFab;
 using PlayFab.ClientModels;
-using TMPro;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
@@ -25,12 +22,6 @@ namespace Game.Tests
         private string _player;
         private int _coins;
 
-        public override void Dispose()
-        {
-            PlayfabManager.Currencies = null;
-            base.Dispose();
-        }
-
         /// <summary>
         /// The wallet as the game holds it once loaded: the player logged in on the server, the main
         /// Currency built from the server's coins, and the shop's coin bundle from the catalog.
@@ -39,18 +30,10 @@ namespace Game.Tests
         {
             _player = PlayFabServer.CreatePlayer();
             PlayFabServer.LoginAs(_player);
-            PlayFabServer.RegisterCloudScript("addUserCurrency", args => new
-            {
-                VirtualCurrency = args["VirtualCurrency"],
-                Balance = PlayFabServer.AddCurrency(_player, (string)args["VirtualCurrency"], Convert.ToInt32(args["Amount"]))
-            });
+            ServerScene.MirrorWalletScripts();
             _coins = PlayFabServer.GetCurrency(_player, "CN");
             PlayfabManager.Currencies = new Dictionary<string, int> { { "CN", _coins } };
-            var go = new GameObject("Currency");
-            go.SetActive(false);
-            var currency = go.AddComponent<SoccerCurrency>();
-            currency.SetAsMainInstance = true;
-            go.SetActive(true);
+            var currency = Scenes.MakeWallet();
             currency.LoadBundles(new List<CatalogItem>
             {
                 new CatalogItem
@@ -60,14 +43,6 @@ namespace Game.Tests
                 }
             });
             return currency;
-        }
-
-        private static CurrencyDisplay Display(Transform parent)
-        {
-            var display = new GameObject("Display", typeof(RectTransform)).AddComponent<CurrencyDisplay>();
-            display.transform.SetParent(parent, false);
-            display.TextField = display.gameObject.AddComponent<TextMeshProUGUI>();
-            return display;
         }
 
         /// <summary>The mock provider (a video and an interstitial) under the game's ad manager.</summary>
@@ -87,27 +62,18 @@ namespace Game.Tests
             return video;
         }
 
-        /// <summary>The player presses one of the mock video's IMGUI buttons.</summary>
-        private static void Press(MockRewardedVideoAds video, string handler)
-        {
-            typeof(MockRewardedVideoAds).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(video, null);
-        }
-
         /// <summary>A chest's gift card offering 50 coins for a video, shown once a video is ready.</summary>
         private RewardVideoGiftCard GiftCard(AdsManager ads, out List<GameObject> spawned)
         {
             Assert.True(StandIn.RunUntil(() => ads.IsRewardedVideoReady, 1000));
-            var go = new GameObject("GiftCard", typeof(RectTransform));
-            go.SetActive(false);
-            var card = go.AddComponent<RewardVideoGiftCard>();
-            card.VideoButton = new GameObject("Watch", typeof(RectTransform)).AddComponent<Button>();
-            card.VideoButton.transform.SetParent(go.transform, false);
-            card.CurrencyDisplay = Display(go.transform);
+            var card = Scenes.Inactive<RewardVideoGiftCard>("GiftCard");
+            card.VideoButton = Scenes.Child<Button>(card, "Watch");
+            card.CurrencyDisplay = ChestShopScene.Display("Display", card);
             card.CurrencyDisplay.SetCurrency(CurrencyID.Coins, 50);
-            card.CurrencyRewardCardPrefab = Display(null).gameObject;
+            card.CurrencyRewardCardPrefab = ChestShopScene.Display("Display", null).gameObject;
             var cards = spawned = new List<GameObject>();
             card.OnRewardCardSpawned.AddListener(cards.Add);
-            go.SetActive(true);
+            card.gameObject.SetActive(true);
             return card;
         }
 
@@ -122,7 +88,7 @@ namespace Game.Tests
 
             card.VideoButton.onClick.Invoke();
             Assert.False(ads.IsRewardedVideoReady);
-            Press(video, "HandleRewardVideoRewarded");
+            Call(video, "HandleRewardVideoRewarded");
             StandIn.RunFrames(2);
 
             Assert.Equal(_coins + 50, wallet.GetCurrency(CurrencyID.Coins));
@@ -135,7 +101,7 @@ namespace Game.Tests
             // The next video's result, for another caller, gives this card nothing more.
             Assert.True(StandIn.RunUntil(() => ads.IsRewardedVideoReady, 1000));
             ads.ShowRewardedVideoIfReady("DailyReward");
-            Press(video, "HandleRewardVideoRewarded");
+            Call(video, "HandleRewardVideoRewarded");
             StandIn.RunFrames(2);
             Assert.Equal(_coins + 50, wallet.GetCurrency(CurrencyID.Coins));
             Assert.Single(spawned);
@@ -154,7 +120,7 @@ namespace Game.Tests
 
             card.VideoButton.onClick.Invoke();
             Assert.False(card.VideoButton.interactable);
-            Press(video, "HandleRewardVideoClosed");
+            Call(video, "HandleRewardVideoClosed");
 
             Assert.Equal(new[] { false }, results);
             Assert.Equal(_coins, wallet.GetCurrency(CurrencyID.Coins));

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Core.View.Screen;
 using Assets.Scripts.Data;
@@ -14,6 +13,7 @@ using Assets.Scripts.Windows.Tutorial;
 using DorlaVia.Server.Playfab;
 using DorlaVia.Utils;
 using DorlaVia.View.Window;
+using Host;
 using I2.Loc;
 using PathologicalGames;
 using PlayFab;
@@ -72,57 +72,51 @@ namespace Game.Tests
             });
             _manager.ResyncData();
             StandIn.RunFrames(2);
-            SocialScene.Windows();
+            GameWindows();
 
             var config = ScriptableObject.CreateInstance<CardViewConfig>();
-            var holder = new GameObject("Prefabs");
-            holder.SetActive(false);
-            var cardBase = new GameObject("CardBase", typeof(RectTransform));
-            cardBase.transform.SetParent(holder.transform);
-            var view = cardBase.AddComponent<BaseCardView>();
-            view.canvas = cardBase.AddComponent<Canvas>();
-            view.Button = SocialScene.Child<Button>(view);
+            var view = Prefab<BaseCardView>("CardBase");
+            view.canvas = view.gameObject.AddComponent<Canvas>();
+            view.Button = Scenes.Child<Button>(view);
             var pool = new GameObject("CardsPool").AddComponent<SpawnPool>();
-            pool._perPrefabPoolOptions.Add(new PrefabPool(cardBase.transform));
+            pool._perPrefabPoolOptions.Add(new PrefabPool(view.transform));
             Singleton<LeveledCardPresets>.Instance.objectPool = pool;
 
-            SocialScene.AddWindow<UpgradeCardController>(WindowID.UpgradeCard, w =>
+            Window<UpgradeCardController>(WindowID.UpgradeCard, w =>
             {
-                w.CardDetail = SocialScene.Child<CardDetailController>(w);
-                w.Upgradebutton = SocialScene.Child<Button>(w);
-                w.Profile = SocialScene.Child<ProfileDisplayInWindow>(w);
-                w.Profile.ProgressFill = SocialScene.Child<Image>(w);
-                w.albumController = SocialScene.Child<TutorialAlbumController>(w);
+                w.CardDetail = Scenes.Child<CardDetailController>(w);
+                w.Upgradebutton = Scenes.Child<Button>(w);
+                w.Profile = Scenes.Child<ProfileDisplayInWindow>(w);
+                w.Profile.ProgressFill = Scenes.Child<Image>(w);
+                w.albumController = Scenes.Child<TutorialAlbumController>(w);
             });
-            SocialScene.AddWindow<PlayerUpgradeWindowController>(WindowID.PlayerUpgraded, w => w.ContinueButton = SocialScene.Child<Button>(w));
+            Window<PlayerUpgradeWindowController>(WindowID.PlayerUpgraded, w => w.ContinueButton = Scenes.Child<Button>(w));
 
             SceneManager.Register(ScreenIDs.ALBUM_SCREEN, () =>
             {
                 var album = new GameObject("AlbumScreen", typeof(RectTransform)).AddComponent<AlbumScreenController>();
-                album.AlbumController = SocialScene.Child<TutorialAlbumController>(album);
-                var team = SocialScene.Child<AlbumTeamController>(album);
+                album.AlbumController = Scenes.Child<TutorialAlbumController>(album);
+                var team = Scenes.Child<AlbumTeamController>(album);
                 team.Config = config;
                 team.Slots = new TeamSlot[2];
                 for (var i = 0; i < team.Slots.Length; i++)
                 {
-                    var slot = SocialScene.Child<AlbumTeamSlot>(team);
+                    var slot = Scenes.Child<AlbumTeamSlot>(team);
                     slot.Position = slot.SlotIndex = i;
-                    slot.SlotButton = SocialScene.Child<Button>(slot);
-                    slot.Selector = SocialScene.Child<Image>(slot);
+                    slot.SlotButton = Scenes.Child<Button>(slot);
+                    slot.Selector = Scenes.Child<Image>(slot);
                     team.Slots[i] = slot;
                 }
                 album.TeamController = team;
-                var stack = SocialScene.Child<AlbumCardsStack>(album);
-                stack.FoundCardsLayoutGroup = SocialScene.Child<RectTransform>(stack);
-                stack.LockedCardsLayoutGroup = SocialScene.Child<RectTransform>(stack);
-                stack.LoadingPopUp = new GameObject("Loading");
-                stack.LoadingPopUp.transform.SetParent(stack.transform);
+                var stack = Scenes.Child<AlbumCardsStack>(album);
+                stack.FoundCardsLayoutGroup = Scenes.Child<RectTransform>(stack);
+                stack.LockedCardsLayoutGroup = Scenes.Child<RectTransform>(stack);
+                stack.LoadingPopUp = Part(stack, "Loading");
                 stack.Config = config;
                 stack.album = album;
                 album.CardStacks = new List<AlbumCardsStack> { stack };
             });
             var screens = Assets.Scripts.Core.Game.ScreenMgr;
-            screens.WindowManager = WindowManager.Instance;
             screens.UseTransitionManager = false;
             Assert.True(screens.ChangeScreen(ScreenIDs.ALBUM_SCREEN));
             Assert.True(StandIn.RunUntil(() => screens.CurrentScreenID == ScreenIDs.ALBUM_SCREEN, 200));
@@ -222,15 +216,15 @@ namespace Game.Tests
             var filterObject = new GameObject("Filters");
             filterObject.SetActive(false);
             var manager = filterObject.AddComponent<FilterManager>();
-            var rarity = SocialScene.Child<RarityFilter>(manager);
+            var rarity = Scenes.Child<RarityFilter>(manager);
             manager.Filters = new List<FilterBase> { rarity };
             manager.Shadow = new GameObject("Shadow");
             rarity.RollDown = new GameObject("RollDown");
             FilterItem Item(string term)
             {
-                var item = SocialScene.Child<FilterItem>(rarity, term);
-                item.Button = SocialScene.Child<Button>(item);
-                item.Name = SocialScene.Child<Localize>(item);
+                var item = Scenes.Child<FilterItem>(rarity, term);
+                item.Button = Scenes.Child<Button>(item);
+                item.Name = Scenes.Child<Localize>(item);
                 item.Name.Term = term;
                 return item;
             }
@@ -269,14 +263,13 @@ namespace Game.Tests
             StandIn.RunFrames(3);
             var priest = Card.GetCachedCard(CardID.Priest_0);
             var owned = priest.Data.NumOfCardsOwned;
-            SocialScene.AddWindow<EvolvePlayerWindowController>(WindowID.Evolve, w =>
+            Window<EvolvePlayerWindowController>(WindowID.Evolve, w =>
             {
-                w.CardControllerOrigin = SocialScene.Child<CardController>(w);
-                w.CardControllerEvolution = SocialScene.Child<CardController>(w);
-                w.CardControllerEvolutionAnim = SocialScene.Child<CardController>(w);
-                w.EvolveButton = SocialScene.Child<Button>(w);
-                w.Controls = new GameObject("Controls");
-                w.Controls.transform.SetParent(w.transform);
+                w.CardControllerOrigin = Scenes.Child<CardController>(w);
+                w.CardControllerEvolution = Scenes.Child<CardController>(w);
+                w.CardControllerEvolutionAnim = Scenes.Child<CardController>(w);
+                w.EvolveButton = Scenes.Child<Button>(w);
+                w.Controls = Part(w, "Controls");
             });
             var window = (EvolvePlayerWindowController)WindowManager.Instance.OpenWindowOnRoot(WindowID.Evolve, CardID.Priest_0).WindowController;
             StandIn.RunFrames(2);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Assets.Scripts.Data;
 using Assets.Scripts.Graphic.LeveledCards;
 using Assets.Scripts.Graphic.Player;
@@ -17,7 +16,7 @@ using DorlaVia.EditorUtils;
 using DorlaVia.Server.Playfab;
 using DorlaVia.Utils;
 using DorlaVia.View.Window;
-using DorlaVia.View.Window.Behaviour;
+using Host;
 using PathologicalGames;
 using PlayFab;
 using PlayFab.Json;
@@ -30,18 +29,6 @@ using Random = UnityEngine.Random;
 
 namespace Game.Tests
 {
-    /// <summary>The after-match window of the level scene: it keeps what it was opened with.</summary>
-    public class AfterLevelWindowStandIn : BaseWindowController
-    {
-        public static object Context;
-
-        public override void PrepareToOpenWindow(object context)
-        {
-            Context = context;
-            base.PrepareToOpenWindow(context);
-        }
-    }
-
     /// <summary>
     /// The level scene as the battle reads it: the match manager with two teams of four active
     /// slots and one stack slot, the autoplay toggle and the crowns, the card presets with their
@@ -73,11 +60,6 @@ namespace Game.Tests
 
         public static BattleScene Build(CardDefinition[] cards, CardID[] playerTeam, CardID[] opponentTeam, bool race = false)
         {
-            foreach (var field in typeof(GlobalData).GetFields(BindingFlags.Static | BindingFlags.NonPublic))
-            {
-                field.SetValue(null, null);
-            }
-            Assets.Scripts.Objects.LeveledCards.Card.ClearCatchedCard(true);
             // The title data's unlock table for a first match: every slot is open at level 1.
             _savedUnlock = _savedUnlock ?? CardUpgradeConstants.ActiveCardLevelUnlock;
             CardUpgradeConstants.ActiveCardLevelUnlock = new[] { 1, 1, 1, 1, 1, 1 };
@@ -99,13 +81,9 @@ namespace Game.Tests
             new GameObject("Sound").AddComponent<SoundModel>();
             new GameObject("BattleDeck", typeof(RectTransform));
 
-            var presetsObject = new GameObject("LeveledCardPresets");
-            presetsObject.SetActive(false);
-            var presets = presetsObject.AddComponent<LeveledCardPresets>();
-            var cardBase = new GameObject("CardBase", typeof(RectTransform));
-            cardBase.SetActive(false);
-            var view = cardBase.AddComponent<BaseCardView>();
-            view.canvas = cardBase.AddComponent<Canvas>();
+            var presets = Scenes.MakeCardPresets(new CardID[0], cards);
+            var view = Scenes.Inactive<BaseCardView>("CardBase");
+            view.canvas = view.gameObject.AddComponent<Canvas>();
             view.DragPrefab = new GameObject("Drag", typeof(RectTransform));
             view.DragPrefab.AddComponent<CardDragElement>();
             view.CardStatsPrefab = new GameObject("Stats", typeof(RectTransform));
@@ -120,16 +98,13 @@ namespace Game.Tests
             effect.Damage = Popup("Damage", effect.transform);
             effect.Poison = Popup("Poison", effect.transform);
             effect.PoisonCure = Popup("Cure", effect.transform);
-            effect.IncreaseStat = Part<ValueDisplayWithSprite>("Increase", effect.transform);
-            effect.IncreaseStat.AmountText = Part<TextMeshProUGUI>("Text", effect.IncreaseStat.transform);
-            effect.DecreaseStat = Part<ValueDisplayWithSprite>("Decrease", effect.transform);
-            effect.DecreaseStat.AmountText = Part<TextMeshProUGUI>("Text", effect.DecreaseStat.transform);
+            effect.IncreaseStat = Scenes.Child<ValueDisplayWithSprite>(effect, "Increase");
+            effect.IncreaseStat.AmountText = Scenes.Child<TextMeshProUGUI>(effect.IncreaseStat, "Text");
+            effect.DecreaseStat = Scenes.Child<ValueDisplayWithSprite>(effect, "Decrease");
+            effect.DecreaseStat.AmountText = Scenes.Child<TextMeshProUGUI>(effect.DecreaseStat, "Text");
             effect.Stun = Display("Stun", effect.transform);
-            presets.AvatarsDefinition = ScriptableObject.CreateInstance<Avatars>();
             presets.objectPool = new GameObject("CardsPool").AddComponent<SpawnPool>();
-            presets.objectPool._perPrefabPoolOptions.Add(new PrefabPool(cardBase.transform));
-            presetsObject.SetActive(true);
-            presets.SetNewCardsDefinitions(cards);
+            presets.objectPool._perPrefabPoolOptions.Add(new PrefabPool(view.transform));
 
             var effects = new GameObject("Effects").AddComponent<EffectManager>();
             effects.CastEffectPrefab = new GameObject("CastEffect", typeof(RectTransform));
@@ -138,25 +113,8 @@ namespace Game.Tests
             cast.Image = effects.CastEffectPrefab.AddComponent<Image>();
             cast.Particle = effects.CastEffectPrefab.AddComponent<ParticleSystem>();
 
-            var managers = new GameObject("Game", typeof(RectTransform));
-            managers.SetActive(false);
-            var windows = managers.AddComponent<WindowManager>();
-            windows.TopUI = Rect("Top", managers.transform);
-            windows.MainUI = Rect("Main", managers.transform);
-            windows.BottomUI = Rect("Bottom", managers.transform);
-            var game = managers.AddComponent<Assets.Scripts.Core.Game>();
-            managers.SetActive(true);
-            game.RegisterWindowManager(windows);
-            var window = new GameObject("AfterLevel", typeof(RectTransform));
-            window.SetActive(false);
-            window.AddComponent<AfterLevelWindowStandIn>();
-            Resources.Register("Windows/AfterLevel", window);
-            var definition = ScriptableObject.CreateInstance<WindowDefinition>();
-            definition.ID = WindowID.AfterLevel;
-            definition.ResourcePath = "Windows/AfterLevel";
-            definition.PoolingBehaviour = WindowHidingBehaviour.Deactivate;
-            windows.WindowDefinitions.Add(definition);
-            AfterLevelWindowStandIn.Context = null;
+            Scenes.MakeWindows(EngineTest.Make<Assets.Scripts.Core.Game>("Game"));
+            EngineTest.ProbeWindow(WindowID.AfterLevel);
 
             var matchObject = new GameObject("Match");
             matchObject.SetActive(false);
@@ -199,9 +157,9 @@ namespace Game.Tests
             team.StackCardsSlots = new LevelTeamSlot[1];
             for (var i = 0; i < 5; i++)
             {
-                var slot = Rect(name + "Slot" + i, team.transform).gameObject.AddComponent<LevelTeamSlot>();
+                var slot = Scenes.Child<LevelTeamSlot>(team, name + "Slot" + i);
                 slot.transform.localPosition = new Vector3(100f * i, y, 0f);
-                slot.Slot = Rect("Card", slot.transform);
+                slot.Slot = Scenes.Child<RectTransform>(slot, "Card");
                 slot.Slot.gameObject.AddComponent<Animator>();
                 if (i < 4) team.ActiveCardsSlots[i] = slot;
                 else (team.StackCardsSlots[0] = slot).InStack = true;
@@ -211,28 +169,16 @@ namespace Game.Tests
 
         private static CardDetailInfoDisplay Display(string name, Transform parent)
         {
-            var display = Part<CardDetailInfoDisplay>(name, parent);
+            var display = Scenes.Child<CardDetailInfoDisplay>(parent, name);
             display.Text = display.gameObject.AddComponent<TextMeshProUGUI>();
             return display;
         }
 
         private static ValueAnimDisplay Popup(string name, Transform parent)
         {
-            var popup = Part<ValueAnimDisplay>(name, parent);
+            var popup = Scenes.Child<ValueAnimDisplay>(parent, name);
             popup.Damage = popup.gameObject.AddComponent<TextMeshProUGUI>();
             return popup;
-        }
-
-        private static T Part<T>(string name, Transform parent) where T : Component
-        {
-            return Rect(name, parent).gameObject.AddComponent<T>();
-        }
-
-        private static RectTransform Rect(string name, Transform parent)
-        {
-            var rect = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
-            rect.SetParent(parent, false);
-            return rect;
         }
 
         public static MatchCardController At(LevelTeamController team, int slot)
@@ -264,7 +210,7 @@ namespace Game.Tests
             }
             foreach (var cast in GameObject.Find("BattleDeck").GetComponentsInChildren<CastEffect>())
             {
-                typeof(CastEffect).GetMethod("EndAnim", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(cast, null);
+                EngineTest.Call(cast, "EndAnim");
             }
         }
 
@@ -287,7 +233,6 @@ namespace Game.Tests
                 CardUpgradeConstants.ActiveCardLevelUnlock = _savedUnlock;
                 _savedUnlock = null;
             }
-            MultiplayerData.CurrentOpponent = null;
         }
     }
 
@@ -331,12 +276,12 @@ namespace Game.Tests
             Assert.Equal(6, BattleScene.At(match.player1, 1).MatchCard.Attack);
             scene.Autoplay.Button.onClick.Invoke();
             Assert.True(BattleScene.RunUntil(() => !match.RunningGame));
-            Assert.True(BattleScene.RunUntil(() => AfterLevelWindowStandIn.Context != null, 300));
+            Assert.True(BattleScene.RunUntil(() => OpenedWith(WindowID.AfterLevel) != null, 300));
 
             Assert.True(turns > 1);
             Assert.Equal(turns, prepares);
             Assert.Equal(MatchManager.Result.Victory, match.BattleResult);
-            Assert.Same(match, AfterLevelWindowStandIn.Context);
+            Assert.Same(match, OpenedWith(WindowID.AfterLevel));
             var report = Assert.Single(scene.Reports);
             Assert.True((bool)report["Won"]);
             Assert.Equal(2L, Convert.ToInt64(report["OpponentLostCards"]));
@@ -480,10 +425,10 @@ namespace Game.Tests
 
             match.Surrender();
             Assert.False(match.RunningGame);
-            Assert.True(BattleScene.RunUntil(() => AfterLevelWindowStandIn.Context != null, 300));
+            Assert.True(BattleScene.RunUntil(() => OpenedWith(WindowID.AfterLevel) != null, 300));
 
             Assert.Equal(MatchManager.Result.Defeat, match.BattleResult);
-            Assert.Same(match, AfterLevelWindowStandIn.Context);
+            Assert.Same(match, OpenedWith(WindowID.AfterLevel));
             Assert.False((bool)Assert.Single(scene.Reports)["Won"]);
             Assert.Equal(1, GlobalData.StatsData.MatchesLostMultiplayer);
             Assert.Empty(StandIn.Exceptions);

@@ -10,6 +10,7 @@ using Assets.Scripts.Screens.CampaignScreen;
 using Assets.Scripts.SoccerMatchManager;
 using Assets.Scripts.Windows;
 using DorlaVia.View.Window;
+using Host;
 using PlayFab;
 using PlayFab.Json;
 using UnityEngine;
@@ -37,25 +38,23 @@ namespace Game.Tests
 
         private void AfterLevelCampaignWindow()
         {
-            var window = new GameObject("AfterLevelCampaign");
-            window.SetActive(false);
-            window.AddComponent<RectTransform>();
-            var ctl = window.AddComponent<AfterLevelCampaignController>();
-            ctl.ContainerAnimator = window.AddComponent<Animator>();
-            ctl.StarContainerAnimator = Child<Animator>(window.transform, "Stars");
-            ctl.NextButton = Child<Button>(window.transform, "Next");
-            ctl.RewardsDisplay = RewardCards(window);
-            RegisterWindow(WindowID.AfterLevelCampaign, window);
+            Window<AfterLevelCampaignController>(WindowID.AfterLevelCampaign, ctl =>
+            {
+                ctl.ContainerAnimator = ctl.gameObject.AddComponent<Animator>();
+                ctl.StarContainerAnimator = Scenes.Child<Animator>(ctl, "Stars");
+                ctl.NextButton = Scenes.Child<Button>(ctl, "Next");
+                ctl.RewardsDisplay = RewardCards(ctl);
+            });
         }
 
         /// <summary>The campaign screen with its before-match panel; a match button selects a match.</summary>
         private BeforeCampaignWindow SelectMatch(string seasonID, string matchID)
         {
-            var screen = Inactive<CampaignScreenController>("Campaign");
-            var before = Child<BeforeCampaignWindow>(screen, "BeforeMatch");
+            var screen = Scenes.Inactive<CampaignScreenController>("Campaign");
+            var before = Scenes.Child<BeforeCampaignWindow>(screen, "BeforeMatch");
             before.gameObject.SetActive(false);
             before.Animator = before.gameObject.AddComponent<Animator>();
-            before.StarDisplays = Enumerable.Range(0, 3).Select(i => Child<RectTransform>(before, "Star" + i).gameObject).ToArray();
+            before.StarDisplays = Enumerable.Range(0, 3).Select(i => Part(before, "Star" + i)).ToArray();
             before.OpponentCardIcons = new CardIconDisplay[0];
             screen.BeforeCampaignWindow = before;
             screen.gameObject.SetActive(true);
@@ -154,10 +153,10 @@ namespace Game.Tests
                 claims.Add(a);
                 return new { Chest = new { Data = "{\"ChestId\":1,\"Currs\":[{\"ID\":\"CN\",\"Amount\":50}],\"Cards\":[]}" }, seasonId = "_season1" };
             });
-            var briefcase = Inactive<BriefcaseRewardController>("Briefcase");
-            briefcase.RewardView = Child<UnlockableRewardView>(briefcase, "Reward");
-            briefcase.RewardView.ClaimButtonGO = Child<RectTransform>(briefcase.RewardView, "Claim").gameObject;
-            briefcase.RewardView.GeneratingButtonGO = Child<RectTransform>(briefcase.RewardView, "Generating").gameObject;
+            var briefcase = Scenes.Inactive<BriefcaseRewardController>("Briefcase");
+            briefcase.RewardView = Scenes.Child<UnlockableRewardView>(briefcase, "Reward");
+            briefcase.RewardView.ClaimButtonGO = Part(briefcase.RewardView, "Claim");
+            briefcase.RewardView.GeneratingButtonGO = Part(briefcase.RewardView, "Generating");
             briefcase.RewardView.Button = briefcase.RewardView.ClaimButtonGO.AddComponent<Button>();
             briefcase.gameObject.SetActive(true);
             var season = (SoccerSeason)Campaigns.GetSeason(0);

@@ -1,19 +1,15 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
-using Assets.Scripts.Core;
 using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Core.Dough.View;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Offers;
 using Assets.Scripts.Mobile;
-using Assets.Scripts.Objects;
 using Assets.Scripts.Graphic;
 using Assets.Scripts.Graphic.LeveledCards;
 using Assets.Scripts.Objects.Chests;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
-using Assets.Scripts.Playfab;
 using Assets.Scripts.Playfab.Data;
 using Assets.Scripts.Timers;
 using Assets.Scripts.UI;
@@ -24,8 +20,8 @@ using DorlaVia.Adverts.MockAds;
 using DorlaVia.Server.Playfab;
 using DorlaVia.Timer;
 using DorlaVia.Utils;
-using DorlaVia.View.Screen;
 using DorlaVia.View.Window;
+using Host;
 using PlayFab;
 using PlayFab.Json;
 using TMPro;
@@ -44,113 +40,38 @@ namespace Game.Tests
     internal class ChestShopScene
     {
         public string PlayerId;
-        public OfferManager Offers;
         public DailyRewardsManager DailyRewards;
         public MockRewardedVideoAds Video;
         public WindowManager Windows;
         public WindowExtensions WindowExt;
-        public SoccerCurrency Wallet;
         public readonly List<string> CloudCalls = new List<string>();
 
-        private static void Reset(Type type, string field, object value)
+        public static CurrencyDisplay Display(string name, Component parent)
         {
-            type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
-        }
-
-        public static void Set(object target, string field, object value)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                if (f != null)
-                {
-                    f.SetValue(target, value);
-                    return;
-                }
-            }
-            throw new ArgumentException(field);
-        }
-
-        public static GameObject Go(string name, Transform parent = null, bool active = true)
-        {
-            var go = new GameObject(name, typeof(RectTransform));
-            if (parent != null) go.transform.SetParent(parent, false);
-            go.SetActive(active);
-            return go;
-        }
-
-        public static T Ui<T>(string name, Transform parent) where T : Component
-        {
-            return Go(name, parent).AddComponent<T>();
-        }
-
-        /// <summary>A timer of the scene under its ID.</summary>
-        public static T Timer<T>(string id, Transform parent) where T : TimerController
-        {
-            var go = Go(id, parent, false);
-            var timer = go.AddComponent<T>();
-            Set(timer, "_timerID", id);
-            go.SetActive(true);
-            return timer;
-        }
-
-        public static CurrencyDisplay Display(string name, Transform parent)
-        {
-            var display = Ui<CurrencyDisplay>(name, parent);
-            display.TextField = Ui<TextMeshProUGUI>("Text", display.transform);
+            var display = Scenes.Child<CurrencyDisplay>(parent, name);
+            display.TextField = Scenes.Child<TextMeshProUGUI>(display, "Text");
             return display;
         }
 
         /// <param name="videos">Whether the ad provider (the project's mock one) has rewarded videos.</param>
         public ChestShopScene(int coins = 1000, int diamonds = 0, bool videos = false, params Chest[] chests)
         {
-            EngineTest.NewProcess();
             new GameObject("Timers").AddComponent<PSLTimerManager>();
-            new GameObject("Sounds").AddComponent<SoundModel>();
-            new GameObject("Server").AddComponent<PlayfabManager>();
+            // The server's, the wallet's and the windows' part of the scene, with this scene's chests.
+            ServerScene.Build().Chests = chests;
 
-            // The card presets hold the avatars; the cards themselves come with the title data.
-            var presets = new GameObject("CardPresets");
-            presets.SetActive(false);
-            var avatars = ScriptableObject.CreateInstance<Avatars>();
-            avatars.AvatarsForPlayers = new List<AvatarsAndID>();
-            foreach (var card in new[] { CardID.Troll_0, CardID.Priest_0, CardID.MechGolem_3 })
-            {
-                avatars.AvatarsForPlayers.Add(new AvatarsAndID { CardId = card, AvatarDefinition = new PlayerAvatarDefinition { CardSprites = new Sprite[0] } });
-            }
-            presets.AddComponent<LeveledCardPresets>().AvatarsDefinition = avatars;
-            presets.SetActive(true);
+            var campaigns = Scenes.Inactive<Assets.Scripts.SoccerMatchManager.SoccerCampaignsManager>("Campaigns");
+            campaigns.SetAsMainCampaignManager = true;
+            campaigns.gameObject.SetActive(true);
 
-            var wallet = new GameObject("Wallet");
-            wallet.SetActive(false);
-            Wallet = wallet.AddComponent<SoccerCurrency>();
-            Wallet.SetAsMainInstance = true;
-            Wallet.Definitions = ScriptableObject.CreateInstance<CurrencyDefinitions>();
-            Wallet.Chests = chests;
-            wallet.SetActive(true);
+            // The offer and daily reward managers with the timers that their scene gives them.
+            var offers = Scenes.Inactive<OfferManager>("Offers");
+            offers.SpecialOfferTimer = Scenes.MakeTimer<SpecialOfferTimer>(offers, "SpecialOfferTimer");
+            offers.PeriodTimer = Scenes.MakeTimer<TimerController>(offers, "PeriodTimer");
+            offers.gameObject.SetActive(true);
 
-            var campaigns = new GameObject("Campaigns");
-            campaigns.SetActive(false);
-            campaigns.AddComponent<Assets.Scripts.SoccerMatchManager.SoccerCampaignsManager>().SetAsMainCampaignManager = true;
-            campaigns.SetActive(true);
-
-            // The offer, piggy bank and daily reward managers with the timers that their scene gives them.
-            var offers = new GameObject("Offers");
-            offers.SetActive(false);
-            Offers = offers.AddComponent<OfferManager>();
-            Offers.SpecialOfferTimer = Timer<SpecialOfferTimer>("SpecialOfferTimer", offers.transform);
-            Offers.PeriodTimer = Timer<TimerController>("PeriodTimer", offers.transform);
-            offers.SetActive(true);
-
-            var piggy = new GameObject("PiggyBank");
-            piggy.SetActive(false);
-            piggy.AddComponent<PiggyBankManager>().TierIDs = new List<string> { "Tier1", "Tier2" };
-            piggy.SetActive(true);
-
-            var daily = new GameObject("DailyRewards");
-            daily.SetActive(false);
-            DailyRewards = daily.AddComponent<DailyRewardsManager>();
-            DailyRewards.DailyTimer = Timer<TimerController>("DailyRewardTimer", null);
+            DailyRewards = Scenes.Inactive<DailyRewardsManager>("DailyRewards");
+            DailyRewards.DailyTimer = Scenes.MakeTimer<TimerController>(null, "DailyRewardTimer");
             DailyRewards.DailyRewards = new CurrencyAmount[30];
             for (var day = 0; day < 30; day++)
             {
@@ -164,56 +85,24 @@ namespace Game.Tests
             adsManager.Adverts = ads.AddComponent<MockAdverts>();
             ads.SetActive(true);
 
-            var ui = Go("UI", null, false);
-            Windows = ui.AddComponent<WindowManager>();
-            Windows.PreloadWindowsOnStart = false;
-            Windows.MainUI = (RectTransform)Go("Main", ui.transform).transform;
-            Windows.TopUI = (RectTransform)Go("Top", ui.transform).transform;
-            Windows.BottomUI = (RectTransform)Go("Bottom", ui.transform).transform;
-            var screens = ui.AddComponent<ScreenManager>();
-            screens.UseTransitionManager = false;
-            WindowExt = ui.AddComponent<WindowExtensions>();
-            var game = ui.AddComponent<Assets.Scripts.Core.Game>();
-            game.RegisterWindowManager(Windows);
-            game.RegisterScreenManager(screens);
-            game.RegisterWindowExtensions(WindowExt);
-            game.RegisterDailyRewardsManager(DailyRewards);
-            ui.SetActive(true);
-            daily.SetActive(true);
+            Windows = Assets.Scripts.Core.Game.WindowMgr;
+            WindowExt = Assets.Scripts.Core.Game.WindowExt;
+            Assets.Scripts.Core.Game.ScreenMgr.UseTransitionManager = false;
+            Singleton<Assets.Scripts.Core.Game>.Instance.RegisterDailyRewardsManager(DailyRewards);
+            DailyRewards.gameObject.SetActive(true);
 
             // The start's loading step logs in; the player then holds these balances.
             PlayFabServer.SetTitleData("MatchStars", "{\"mStars\":[{\"r1\":{\"rType\":3,\"rVal\":1},\"r2\":{\"rType\":3,\"rVal\":0}}]}");
             PlayFabServer.SetTitleData("Campaign", "[{\"eq\":0,\"ts\":0,\"bg\":\"Default\",\"rMin\":30,\"rMax\":30,\"m\":[{\"n\":\"A\",\"o\":[\"Troll_0\",1]}]}]");
             PlayFabServer.RegisterCloudScript("GetTitleDataAB", args => null);
-            PlayFabServer.RegisterCloudScript("addUserCurrency", args => ChangeCurrency(args, 1));
-            PlayFabServer.RegisterCloudScript("subtractUserCurrency", args => ChangeCurrency(args, -1));
+            ServerScene.MirrorWalletScripts();
             PlayFabServer.RegisterCloudScript("CheckAvailableOffers", args => new JsonArray());
-            PlayFabServer.RegisterCloudScript("GetOpponentTeam", args => PlayFabSimpleJson.DeserializeObject(
-                "{\"opponentId\":\"OPP\",\"opponentName\":\"Rival\",\"opponentMPPoints\":40,\"opponentCountry\":\"CZ\",\"opponentXP\":100," +
-                "\"team\":[{\"id\":\"Troll_0\",\"lvl\":1,\"data\":{\"lvl\":1,\"ability\":0,\"name\":\"\"}}]}"));
-            var start = new GameObject("GameInitialization").AddComponent<GameInitialization>();
-            var done = false;
-            start.StartCoroutine(Then(start.LoadingCoroutine(), () => done = true));
-            Assert.True(StandIn.RunUntil(() => done, 300));
+            ServerScene.LogIn();
             PlayerId = PlayFabServer.CurrentPlayFabId;
             PlayFabServer.AddCurrency(PlayerId, "CN", coins - PlayFabServer.GetCurrency(PlayerId, "CN"));
             PlayFabServer.AddCurrency(PlayerId, "DM", diamonds - PlayFabServer.GetCurrency(PlayerId, "DM"));
             Singleton<PlayfabManager>.Instance.ResyncCurrency();
             StandIn.RunFrames(2);
-        }
-
-        /// <summary>The server's side of a wallet change that the game reports.</summary>
-        private static object ChangeCurrency(JsonObject args, int sign)
-        {
-            var code = (string)args["VirtualCurrency"];
-            var balance = PlayFabServer.AddCurrency(PlayFabServer.CurrentPlayFabId, code, sign * Math.Abs(Convert.ToInt32(args["Amount"])));
-            return new JsonObject { { "VirtualCurrency", code }, { "Balance", balance } };
-        }
-
-        private static System.Collections.IEnumerator Then(System.Collections.IEnumerator routine, Action after)
-        {
-            yield return routine;
-            after();
         }
 
         /// <summary>Answers the named cloud script on the server stand-in, and records each call.</summary>
@@ -224,27 +113,6 @@ namespace Game.Tests
                 CloudCalls.Add(function);
                 return handler(args);
             });
-        }
-
-        /// <summary>A window's definition and its prefab (inactive, as an asset is), registered where the definition points.</summary>
-        public T Window<T>(string id, Action<T, Transform> fill) where T : BaseWindowController
-        {
-            var prefab = Go(id + "Window", null, false);
-            var controller = prefab.AddComponent<T>();
-            fill(controller, prefab.transform);
-            var definition = ScriptableObject.CreateInstance<WindowDefinition>();
-            definition.ID = id;
-            definition.ResourcePath = "Windows/" + id;
-            definition.PoolingBehaviour = DorlaVia.View.Window.Behaviour.WindowHidingBehaviour.Deactivate;
-            Resources.Register(definition.ResourcePath, prefab);
-            Windows.WindowDefinitions.Add(definition);
-            return controller;
-        }
-
-        public T Opened<T>(string id) where T : BaseWindowController
-        {
-            var detail = Windows.GetOpenedWindow(id);
-            return detail == null ? null : (T)detail.WindowController;
         }
 
         /// <summary>A tap: it reaches the button only while the button is shown and interactable.</summary>
@@ -273,7 +141,7 @@ namespace Game.Tests
         /// <summary>The player presses one of the mock video's buttons ("HandleRewardVideoRewarded" or "HandleRewardVideoClosed").</summary>
         public void Press(string handler)
         {
-            typeof(MockRewardedVideoAds).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Video, null);
+            EngineTest.Call(Video, handler);
         }
 
         public long Coins { get { return Currency.Instance.GetCurrency(CurrencyID.Coins); } }
@@ -288,91 +156,78 @@ namespace Game.Tests
             return chest;
         }
 
-        /// <summary>The chest speed-up window as its prefab holds it.</summary>
-        public BriefcaseSpeedupWindowController SpeedupWindow()
+        /// <summary>A chest slot of the main screen, sharing the chest timer with the other slots.</summary>
+        public static LinkedChestTimer Slot(int index, TimerController groupTimer, Component parent = null)
         {
-            return Window<BriefcaseSpeedupWindowController>(WindowID.ChestSpeedup, (w, root) =>
+            var slot = Scenes.Inactive<LinkedChestTimer>("Slot" + index, parent);
+            slot.SlotIndex = index;
+            slot.UniqueID = "slot" + index;
+            slot.GroupTimer = groupTimer;
+            slot.OpenButton = Scenes.Child<Button>(slot, "Open");
+            slot.PreviewButton = Scenes.Child<Button>(slot, "Preview");
+            slot.SkipButton = Scenes.Child<Button>(slot, "Skip");
+            slot.ClaimButton = Scenes.Child<Button>(slot, "Claim");
+            slot.EmptyChestGO = EngineTest.Part(slot, "Empty");
+            slot.ChestGO = EngineTest.Part(slot, "Chest");
+            slot.ChestImage = Scenes.Child<Image>(slot, "Image");
+            slot.NoTimerIco = EngineTest.Part(slot, "NoTimer");
+            slot.TimerText = Scenes.Child<TextMeshProUGUI>(slot, "Time");
+            slot.gameObject.SetActive(true);
+            return slot;
+        }
+
+        /// <summary>The chest speed-up window as its prefab holds it.</summary>
+        public static BriefcaseSpeedupWindowController SpeedupWindow()
+        {
+            return EngineTest.Window<BriefcaseSpeedupWindowController>(WindowID.ChestSpeedup, w =>
             {
-                w.TimerAnim = Go("TimerAnim", root);
-                w.TimerText = Ui<TextMeshProUGUI>("TimerText", root);
-                w.TimerController = Ui<TimerController>("Timer", root);
-                w.BriefcaseContentsDisplay = Ui<BriefcaseContentsDisplay>("Contents", root);
+                w.TimerAnim = EngineTest.Part(w, "TimerAnim");
+                w.TimerText = Scenes.Child<TextMeshProUGUI>(w, "TimerText");
+                w.TimerController = Scenes.Child<TimerController>(w, "Timer");
+                w.BriefcaseContentsDisplay = Scenes.Child<BriefcaseContentsDisplay>(w, "Contents");
                 foreach (var part in new[] { "Coins", "Common", "Rare", "Epic", "LeagueLockRareObj", "LeagueLockEpicObj" })
                 {
-                    Set(w.BriefcaseContentsDisplay, part, Go(part, w.BriefcaseContentsDisplay.transform));
+                    Scenes.Set(w.BriefcaseContentsDisplay, part, EngineTest.Part(w.BriefcaseContentsDisplay, part));
                 }
                 foreach (var text in new[] { "CoinsAmount", "CommonAmount", "RareAmount", "EpicAmount", "LeagueLockRareTxt", "LeagueLockEpicTxt" })
                 {
-                    Set(w.BriefcaseContentsDisplay, text, Ui<TextMeshProUGUI>(text, w.BriefcaseContentsDisplay.transform));
+                    Scenes.Set(w.BriefcaseContentsDisplay, text, Scenes.Child<TextMeshProUGUI>(w.BriefcaseContentsDisplay, text));
                 }
-                w.OpenButton = Ui<Button>("Open", root);
-                w.SkipButton = Ui<Button>("Skip", root);
-                w.VideoButton = Ui<Button>("Video", root);
-                w.GenerateButton = Ui<Button>("Generate", root);
-                w.CloseButton = Ui<Button>("Close", root);
-                w.SkipText = Ui<TextMeshProUGUI>("SkipText", root);
-                w.SkipPrice = Display("SkipPrice", root);
-                w.ChestController = Ui<TutorialChestController>("Tutorial", root);
+                w.OpenButton = Scenes.Child<Button>(w, "Open");
+                w.SkipButton = Scenes.Child<Button>(w, "Skip");
+                w.VideoButton = Scenes.Child<Button>(w, "Video");
+                w.GenerateButton = Scenes.Child<Button>(w, "Generate");
+                w.CloseButton = Scenes.Child<Button>(w, "Close");
+                w.SkipText = Scenes.Child<TextMeshProUGUI>(w, "SkipText");
+                w.SkipPrice = Display("SkipPrice", w);
+                w.ChestController = Scenes.Child<TutorialChestController>(w, "Tutorial");
             });
         }
 
         /// <summary>The chest claim window, with the reward display that reveals one reward per tap.</summary>
-        public ClaimChestController ClaimWindow()
+        public static ClaimChestController ClaimWindow()
         {
-            return Window<ClaimChestController>(WindowID.ClaimChest, (w, root) =>
+            return EngineTest.Window<ClaimChestController>(WindowID.ClaimChest, w =>
             {
-                var display = Ui<ChestRewardsDisplay>("Rewards", root);
-                display.ChestButton = Ui<Button>("Chest", display.transform);
+                var display = Scenes.Child<ChestRewardsDisplay>(w, "Rewards");
+                display.ChestButton = Scenes.Child<Button>(display, "Chest");
                 display.ChestAnimator = display.ChestButton.gameObject.AddComponent<Animator>();
                 display.ChestAnimationControll = display.ChestButton.gameObject.AddComponent<ChestAnimationControllerScript>();
-                display.RewardContainerTransform = (RectTransform)Go("Summary", display.transform).transform;
-                display.RewardPreviewContainerTransform = (RectTransform)Go("Preview", display.transform).transform;
-                display.CardRewardDisplayPrefab = Go("CardReward", null, false);
-                display.CardRewardDisplayPrefab.AddComponent<RewardedCardController>();
+                display.RewardContainerTransform = Scenes.Child<RectTransform>(display, "Summary");
+                display.RewardPreviewContainerTransform = Scenes.Child<RectTransform>(display, "Preview");
+                display.CardRewardDisplayPrefab = Scenes.Inactive<RewardedCardController>("CardReward").gameObject;
                 display.CurrencyRewardDisplayPrefab = Display("CurrencyReward", null).gameObject;
                 display.CurrencyRewardDisplayPrefab.SetActive(false);
                 w.ChestRewardsDisplay = display;
-                w.CloseButton = Ui<Button>("Close", root);
+                w.CloseButton = Scenes.Child<Button>(w, "Close");
             });
         }
     }
 
     public class ChestTests : EngineTest
     {
-        private readonly ITestOutputHelper _out;
-
-        public ChestTests(ITestOutputHelper output)
+        public ChestTests(ITestOutputHelper output) : base(output)
         {
-            _out = output;
-        }
-
-        public override void Dispose()
-        {
-            foreach (var e in StandIn.Exceptions) _out.WriteLine(e.ToString());
-            base.Dispose();
-            // What these tests saved stays out of the next test's way.
-            EngineTest.NewProcess();
-        }
-
-        /// <summary>A chest slot of the main screen, sharing the chest timer with the other slots.</summary>
-        private static LinkedChestTimer Slot(int index, TimerController groupTimer)
-        {
-            var root = ChestShopScene.Go("Slot" + index, null, false);
-            var slot = root.AddComponent<LinkedChestTimer>();
-            slot.SlotIndex = index;
-            slot.UniqueID = "slot" + index;
-            slot.GroupTimer = groupTimer;
-            slot.OpenButton = ChestShopScene.Ui<Button>("Open", root.transform);
-            slot.PreviewButton = ChestShopScene.Ui<Button>("Preview", root.transform);
-            slot.SkipButton = ChestShopScene.Ui<Button>("Skip", root.transform);
-            slot.ClaimButton = ChestShopScene.Ui<Button>("Claim", root.transform);
-            slot.EmptyChestGO = ChestShopScene.Go("Empty", root.transform);
-            slot.ChestGO = ChestShopScene.Go("Chest", root.transform);
-            slot.ChestImage = ChestShopScene.Ui<Image>("Image", root.transform);
-            slot.NoTimerIco = ChestShopScene.Go("NoTimer", root.transform);
-            slot.TimerText = ChestShopScene.Ui<TextMeshProUGUI>("Time", root.transform);
-            root.SetActive(true);
-            return slot;
         }
 
         private static string SlotData(int slot, int chest, int seconds, string card, int cards, int coins)
@@ -386,12 +241,12 @@ namespace Game.Tests
         {
             var silver = ChestShopScene.NewChest(ChestID.Silver, 3600);
             var scene = new ChestShopScene(1000, 0, false, silver);
-            scene.SpeedupWindow();
-            scene.ClaimWindow();
+            ChestShopScene.SpeedupWindow();
+            ChestShopScene.ClaimWindow();
             scene.Answer("AddChestToPlayer", args => new JsonObject { { "Data", SlotData(0, (int)ChestID.Silver, 3600, "Troll_0", 3, 50) }, { "firstUpdate", -1 } });
             scene.Answer("AddChestTimestamp", args => null);
             scene.Answer("OpenChest", args => new JsonObject { { "Slot", 0 } });
-            var slot = Slot(1, ChestShopScene.Timer<TimerController>("ChestSlotsTimer", null));
+            var slot = ChestShopScene.Slot(1, Scenes.MakeTimer<TimerController>(null, "ChestSlotsTimer"));
             StandIn.RunFrames(2);
 
             Singleton<PlayfabManager>.Instance.AddChestToPlayer(ChestSlotID.Slot1, ChestID.Silver);
@@ -402,7 +257,7 @@ namespace Game.Tests
 
             Assert.True(ChestShopScene.Tap(slot.OpenButton));
             StandIn.RunFrames(2);
-            var speedup = scene.Opened<BriefcaseSpeedupWindowController>(WindowID.ChestSpeedup);
+            var speedup = Opened<BriefcaseSpeedupWindowController>(WindowID.ChestSpeedup);
             Assert.NotNull(speedup);
             Assert.True(ChestShopScene.Tap(speedup.OpenButton));
             StandIn.RunFrames(2);
@@ -412,13 +267,13 @@ namespace Game.Tests
             Assert.Contains("AddChestTimestamp", scene.CloudCalls);
 
             ChestShopScene.Wait(3601f);
-            Assert.Null(scene.Opened<BriefcaseSpeedupWindowController>(WindowID.ChestSpeedup));
+            Assert.Null(Opened<BriefcaseSpeedupWindowController>(WindowID.ChestSpeedup));
             Assert.True(slot.ClaimButton.gameObject.activeSelf);
 
             Assert.True(ChestShopScene.Tap(slot.ClaimButton));
             StandIn.RunFrames(3);
             Assert.Contains("OpenChest", scene.CloudCalls);
-            var claim = scene.Opened<ClaimChestController>(WindowID.ClaimChest);
+            var claim = Opened<ClaimChestController>(WindowID.ClaimChest);
             Assert.NotNull(claim);
             var display = claim.ChestRewardsDisplay;
             Assert.True(ChestShopScene.Tap(display.ChestButton));
@@ -444,7 +299,7 @@ namespace Game.Tests
             {
                 new GameObject("Timers").AddComponent<PSLTimerManager>();
                 new GameObject("Consumer").AddComponent<ConsumedTimersChecker>();
-                var timer = ChestShopScene.Timer<TimerController>(FreeChestTimer.Timer1ID, null);
+                var timer = Scenes.MakeTimer<TimerController>(null, FreeChestTimer.Timer1ID);
                 StandIn.RunFrames(1);
                 Assert.Equal(TimerController.TimerState.WaitingToStart, timer.State);
                 timer.StartTimer(60);
@@ -457,7 +312,7 @@ namespace Game.Tests
                 StandIn.Reset(dataDir);
                 new GameObject("Timers").AddComponent<PSLTimerManager>();
                 new GameObject("Consumer").AddComponent<ConsumedTimersChecker>();
-                timer = ChestShopScene.Timer<TimerController>(FreeChestTimer.Timer1ID, null);
+                timer = Scenes.MakeTimer<TimerController>(null, FreeChestTimer.Timer1ID);
                 StandIn.RunFrames(1);
                 Assert.Equal(TimerController.TimerState.Running, timer.State);
                 Assert.InRange(timer.GetRemainingTimeInSeconds(), 50, 60);
@@ -478,7 +333,7 @@ namespace Game.Tests
                 StandIn.Reset(dataDir);
                 new GameObject("Timers").AddComponent<PSLTimerManager>();
                 new GameObject("Consumer").AddComponent<ConsumedTimersChecker>();
-                timer = ChestShopScene.Timer<TimerController>(FreeChestTimer.Timer1ID, null);
+                timer = Scenes.MakeTimer<TimerController>(null, FreeChestTimer.Timer1ID);
                 StandIn.RunFrames(3);
                 Assert.Equal(TimerController.TimerState.Expired, timer.State);
                 Assert.Equal(1, consumed);
@@ -495,14 +350,14 @@ namespace Game.Tests
         {
             var silver = ChestShopScene.NewChest(ChestID.Silver, 3600);
             var scene = new ChestShopScene(1000, 0, false, silver);
-            scene.SpeedupWindow();
-            scene.ClaimWindow();
+            ChestShopScene.SpeedupWindow();
+            ChestShopScene.ClaimWindow();
             var skipped = new List<JsonObject>();
             scene.Answer("AddChestToPlayer", args => new JsonObject { { "Data", SlotData(0, (int)ChestID.Silver, 3600, "Troll_0", 3, 50) }, { "firstUpdate", 0 } });
             scene.Answer("AddChestTimestamp", args => null);
             scene.Answer("SkipSlotChest", args => { skipped.Add(args); return new JsonObject { { "Slot", args["Slot"] } }; });
             scene.Answer("OpenChest", args => new JsonObject { { "Slot", args["Slot"] } });
-            var slot = Slot(1, ChestShopScene.Timer<TimerController>("ChestSlotsTimer", null));
+            var slot = ChestShopScene.Slot(1, Scenes.MakeTimer<TimerController>(null, "ChestSlotsTimer"));
             StandIn.RunFrames(2);
             Singleton<PlayfabManager>.Instance.AddChestToPlayer(ChestSlotID.Slot1, ChestID.Silver);
             StandIn.RunFrames(2);
@@ -510,12 +365,12 @@ namespace Game.Tests
             StandIn.RunFrames(2);
             Assert.True(ChestShopScene.Tap(slot.SkipButton));
             StandIn.RunFrames(2);
-            var speedup = scene.Opened<BriefcaseSpeedupWindowController>(WindowID.ChestSpeedup);
+            var speedup = Opened<BriefcaseSpeedupWindowController>(WindowID.ChestSpeedup);
 
             // 3600 s left cost 5 diamonds: without them the window closes and nothing is spent.
             Assert.True(ChestShopScene.Tap(speedup.SkipButton));
             StandIn.RunFrames(2);
-            Assert.Null(scene.Opened<BriefcaseSpeedupWindowController>(WindowID.ChestSpeedup));
+            Assert.Null(Opened<BriefcaseSpeedupWindowController>(WindowID.ChestSpeedup));
             Assert.Empty(skipped);
             Assert.Equal(0, scene.Diamonds);
             Assert.Equal(TimerController.TimerState.Running, slot.GroupTimer.State);
@@ -525,7 +380,7 @@ namespace Game.Tests
             PlayFabServer.AddCurrency(scene.PlayerId, "DM", 5);
             Assert.True(ChestShopScene.Tap(slot.SkipButton));
             StandIn.RunFrames(2);
-            speedup = scene.Opened<BriefcaseSpeedupWindowController>(WindowID.ChestSpeedup);
+            speedup = Opened<BriefcaseSpeedupWindowController>(WindowID.ChestSpeedup);
             Assert.True(ChestShopScene.Tap(speedup.SkipButton));
             StandIn.RunFrames(3);
             Assert.Single(skipped);
@@ -533,7 +388,7 @@ namespace Game.Tests
             Assert.Equal(5UL, skipped[0]["Price"]);
             Assert.Equal(0, scene.Diamonds);
             Assert.Equal(TimerController.TimerState.WaitingToStart, slot.GroupTimer.State);
-            Assert.NotNull(scene.Opened<ClaimChestController>(WindowID.ClaimChest));
+            Assert.NotNull(Opened<ClaimChestController>(WindowID.ClaimChest));
             Assert.Contains("OpenChest", scene.CloudCalls);
             Assert.Equal(ChestID.Undefined, GlobalData.TruhlyData.Truhla1.ChestID);
             Assert.Empty(StandIn.Exceptions);
@@ -544,7 +399,7 @@ namespace Game.Tests
         {
             var silver = ChestShopScene.NewChest(ChestID.Silver, 3600);
             var scene = new ChestShopScene(1000, 0, true, silver);
-            scene.SpeedupWindow();
+            ChestShopScene.SpeedupWindow();
             var videoCuts = new List<JsonObject>();
             scene.Answer("AddChestToPlayer", args => new JsonObject { { "Data", SlotData(0, (int)ChestID.Silver, 3600, "Troll_0", 3, 50) }, { "firstUpdate", 0 } });
             scene.Answer("AddChestTimestamp", args => null);
@@ -552,14 +407,14 @@ namespace Game.Tests
             scene.Answer("UpdateVideoTimestamp", args => { videoCuts.Add(args); return null; });
             // A player past the tutorials, as the saved stats say.
             GlobalData.StatsData.MatchesWonMultiplayer = 4;
-            var slot = Slot(1, ChestShopScene.Timer<TimerController>("ChestSlotsTimer", null));
+            var slot = ChestShopScene.Slot(1, Scenes.MakeTimer<TimerController>(null, "ChestSlotsTimer"));
             Singleton<PlayfabManager>.Instance.AddChestToPlayer(ChestSlotID.Slot1, ChestID.Silver);
             StandIn.RunFrames(2);
             slot.GroupTimer.StartTimer(3600, "slot1");
             Assert.True(StandIn.RunUntil(() => AdsManager.Instance.IsRewardedVideoReady, 1000));
             Assert.True(ChestShopScene.Tap(slot.SkipButton));
             StandIn.RunFrames(2);
-            var speedup = scene.Opened<BriefcaseSpeedupWindowController>(WindowID.ChestSpeedup);
+            var speedup = Opened<BriefcaseSpeedupWindowController>(WindowID.ChestSpeedup);
 
             // A skipped video cuts nothing; a watched one cuts the title data's 30 minutes.
             Assert.True(ChestShopScene.Tap(speedup.VideoButton));

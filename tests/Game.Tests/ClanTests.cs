@@ -7,6 +7,7 @@ using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Playfab;
 using Assets.Scripts.Windows.Clan;
 using DorlaVia.I2Utils;
+using Host;
 using I2.Loc;
 using DorlaVia.Server.Playfab;
 using DorlaVia.View.Window;
@@ -135,7 +136,7 @@ namespace Game.Tests
         {
             var manager = SocialScene.LogIn();
             ClanServer.Register();
-            SocialScene.Windows();
+            GameWindows();
             return manager;
         }
 
@@ -146,39 +147,29 @@ namespace Game.Tests
             StandIn.RunFrames(6);
         }
 
-        /// <summary>An object under an inactive holder, as a prefab asset that the code instantiates.</summary>
-        private static GameObject Prefab(string name)
-        {
-            var holder = new GameObject("Prefabs");
-            holder.SetActive(false);
-            var prefab = new GameObject(name, typeof(RectTransform));
-            prefab.transform.SetParent(holder.transform);
-            return prefab;
-        }
-
         private static CreateClanController OpenCreateClan()
         {
-            SocialScene.AddWindow<CreateClanController>(WindowID.CreateClan, w =>
+            Window<CreateClanController>(WindowID.CreateClan, w =>
             {
-                w.ClanName = SocialScene.Child<TMP_InputField>(w);
-                w.Badge = SocialScene.Child<BadgeShow>(w);
+                w.ClanName = Scenes.Child<TMP_InputField>(w);
+                w.Badge = Scenes.Child<BadgeShow>(w);
                 w.Badge.data = ScriptableObject.CreateInstance<ClanFlagData>();
                 w.Badge.data.Colors = new Color[10];
                 w.Badge.data.Patterns = new Sprite[10];
                 w.Badge.data.Symbols = new Sprite[10];
-                w.Button0 = SocialScene.Child<ScrollingButtons>(w);
-                w.Button1 = SocialScene.Child<ScrollingButtons>(w);
-                w.Button2 = SocialScene.Child<ScrollingButtons>(w);
-                w.Button3 = SocialScene.Child<ScrollingButtons>(w);
-                w.Button4 = SocialScene.Child<ScrollingButtons>(w);
-                w.ClanTypePicker = SocialScene.Child<ScrollingButtons>(w);
-                w.ClanFactionPicker = SocialScene.Child<ScrollingButtons>(w);
-                w.TrophiesRequiredPicker = SocialScene.Child<ScrollingButtons>(w);
-                w.TrophiesRequiredPicker.displayedText = SocialScene.Child<TextMeshProUGUI>(w);
-                w.ErrorText = SocialScene.Child<TextMeshProUGUI>(w);
-                w.ErrorTextLocalized = SocialScene.Child<Localize>(w);
+                w.Button0 = Scenes.Child<ScrollingButtons>(w);
+                w.Button1 = Scenes.Child<ScrollingButtons>(w);
+                w.Button2 = Scenes.Child<ScrollingButtons>(w);
+                w.Button3 = Scenes.Child<ScrollingButtons>(w);
+                w.Button4 = Scenes.Child<ScrollingButtons>(w);
+                w.ClanTypePicker = Scenes.Child<ScrollingButtons>(w);
+                w.ClanFactionPicker = Scenes.Child<ScrollingButtons>(w);
+                w.TrophiesRequiredPicker = Scenes.Child<ScrollingButtons>(w);
+                w.TrophiesRequiredPicker.displayedText = Scenes.Child<TextMeshProUGUI>(w);
+                w.ErrorText = Scenes.Child<TextMeshProUGUI>(w);
+                w.ErrorTextLocalized = Scenes.Child<Localize>(w);
                 w.TermEmptyName = new I2TermSelector { Term = "Error/EmptyName" };
-                w.CreateButton = SocialScene.Child<Button>(w);
+                w.CreateButton = Scenes.Child<Button>(w);
             });
             var window = WindowManager.Instance.OpenWindowOnRoot(WindowID.CreateClan);
             StandIn.RunFrames(2);
@@ -239,15 +230,15 @@ namespace Game.Tests
             ReloadClan();
             Assert.Single(ClanPlayFab.Instance.Clan.Applications);
 
-            var entry = Prefab("Request").AddComponent<ClanMemberRequestEntryDisplay>();
-            entry.Accept = SocialScene.Child<Button>(entry);
-            SocialScene.AddWindow<MembershipRequestsWindowsContorller>(WindowID.ClanMemberRequest, w =>
+            var entry = Prefab<ClanMemberRequestEntryDisplay>("Request");
+            entry.Accept = Scenes.Child<Button>(entry);
+            Window<MembershipRequestsWindowsContorller>(WindowID.ClanMemberRequest, w =>
             {
-                w.Display = SocialScene.Child<ClanMembersRequestDisplayController>(w);
+                w.Display = Scenes.Child<ClanMembersRequestDisplayController>(w);
                 w.Display.RequestEntryPrefab = entry.gameObject;
             });
             var clanPanel = new GameObject("YourClan").AddComponent<YourClanController>();
-            clanPanel.ButtonInviteRequests = SocialScene.Child<Button>(clanPanel);
+            clanPanel.ButtonInviteRequests = Scenes.Child<Button>(clanPanel);
             clanPanel.gameObject.SetActive(false);
             clanPanel.gameObject.SetActive(true);
             clanPanel.ButtonInviteRequests.onClick.Invoke();
@@ -288,12 +279,12 @@ namespace Game.Tests
             var clanID = ClanWithRequest(manager, out requester);
             ReloadClan();
 
-            var entry = Prefab("Donation").AddComponent<ClanCardDonationEntryDisplay>();
-            entry.Donate = SocialScene.Child<Button>(entry);
-            SocialScene.AddWindow<ClanDonationsWindowController>(WindowID.ClanCardDonations, w =>
+            var entry = Prefab<ClanCardDonationEntryDisplay>("Donation");
+            entry.Donate = Scenes.Child<Button>(entry);
+            Window<ClanDonationsWindowController>(WindowID.ClanCardDonations, w =>
             {
                 w.DonationEntryPrefab = entry.gameObject;
-                w.ListParent = SocialScene.Child<RectTransform>(w);
+                w.ListParent = Scenes.Child<RectTransform>(w);
             });
             var window = (ClanDonationsWindowController)WindowManager.Instance.OpenWindowOnRoot(WindowID.ClanCardDonations).WindowController;
             StandIn.RunFor(5f);
@@ -328,9 +319,9 @@ namespace Game.Tests
             PlayFabServer.LoginAs(manager.PlayfabId);
             var owned = Card.GetCachedCard(CardID.Troll_0).Data.NumOfCardsOwned;
 
-            SocialScene.AddWindow<ClaimDonatedCardsWindowController>(WindowID.ClanClaimDonatedCards);
+            Window<ClaimDonatedCardsWindowController>(WindowID.ClanClaimDonatedCards);
             var screen = new GameObject("ClanScreen").AddComponent<ClanScreenController>();
-            screen.Clan = SocialScene.Child<YourClanController>(screen);
+            screen.Clan = Scenes.Child<YourClanController>(screen);
             screen.Locked = new GameObject("Locked");
             screen.Join = new GameObject("Join");
             ReloadClan();
@@ -353,15 +344,15 @@ namespace Game.Tests
             manager.SetUserName("Lion");
             var clanID = ClanServer.MakeClan("Lions", manager.PlayfabId);
             ReloadClan();
-            var entry = Prefab("Message").AddComponent<ClanChatEntryDisplay>();
-            entry.TextPlayerName = SocialScene.Child<TextMeshProUGUI>(entry);
-            entry.Text = SocialScene.Child<TextMeshProUGUI>(entry);
-            SocialScene.AddWindow<ClanChatWindowController>(WindowID.ClanChat, w =>
+            var entry = Prefab<ClanChatEntryDisplay>("Message");
+            entry.TextPlayerName = Scenes.Child<TextMeshProUGUI>(entry);
+            entry.Text = Scenes.Child<TextMeshProUGUI>(entry);
+            Window<ClanChatWindowController>(WindowID.ClanChat, w =>
             {
                 w.EntryPrefab = entry.gameObject;
-                w.ChatRoot = SocialScene.Child<RectTransform>(w);
-                w.ButtonSend = SocialScene.Child<Button>(w);
-                w.Input = SocialScene.Child<TMP_InputField>(w);
+                w.ChatRoot = Scenes.Child<RectTransform>(w);
+                w.ButtonSend = Scenes.Child<Button>(w);
+                w.Input = Scenes.Child<TMP_InputField>(w);
             });
             var window = (ClanChatWindowController)WindowManager.Instance.OpenWindowOnRoot(WindowID.ClanChat).WindowController;
             StandIn.RunFrames(3);

@@ -12,6 +12,7 @@ using Assets.Scripts.UI;
 using Assets.Scripts.Windows.Historyboard;
 using DorlaVia.Server.Playfab;
 using DorlaVia.Utils;
+using Host;
 using PlayFab;
 using PlayFab.Json;
 using TMPro;
@@ -36,19 +37,17 @@ namespace Game.Tests
         /// <summary>The match history list with its row prefab, as the history window holds it.</summary>
         private static HistoryboardDisplayController HistoryList()
         {
-            var prefabs = new GameObject("Prefabs");
-            prefabs.SetActive(false);
-            var row = Child<HistoryboardEntryDisplay>(prefabs.transform, "Row");
-            row.FirstNameText = Child<TextMeshProUGUI>(row, "First");
-            row.SecondNameText = Child<TextMeshProUGUI>(row, "Second");
-            row.FirstFlagText = Child<TextMeshProUGUI>(row, "FirstFlag");
-            row.SecondFlagText = Child<TextMeshProUGUI>(row, "SecondFlag");
-            row.CrownsNumber = Child<TextMeshProUGUI>(row, "Crowns");
-            row.RevengeNumber = Child<TextMeshProUGUI>(row, "Price");
-            row.RevengeButton = Child<Button>(row, "Revenge");
-            row.Victory = Child<ValueDisplay>(row, "Victory");
-            row.Defeat = Child<ValueDisplay>(row, "Defeat");
-            var list = Inactive<HistoryboardDisplayController>("History");
+            var row = Prefab<HistoryboardEntryDisplay>("Row");
+            row.FirstNameText = Scenes.Child<TextMeshProUGUI>(row, "First");
+            row.SecondNameText = Scenes.Child<TextMeshProUGUI>(row, "Second");
+            row.FirstFlagText = Scenes.Child<TextMeshProUGUI>(row, "FirstFlag");
+            row.SecondFlagText = Scenes.Child<TextMeshProUGUI>(row, "SecondFlag");
+            row.CrownsNumber = Scenes.Child<TextMeshProUGUI>(row, "Crowns");
+            row.RevengeNumber = Scenes.Child<TextMeshProUGUI>(row, "Price");
+            row.RevengeButton = Scenes.Child<Button>(row, "Revenge");
+            row.Victory = Scenes.Child<ValueDisplay>(row, "Victory");
+            row.Defeat = Scenes.Child<ValueDisplay>(row, "Defeat");
+            var list = Scenes.Inactive<HistoryboardDisplayController>("History");
             list.EntryPrefab = row.gameObject;
             list.LoadingPopUp = new GameObject("Loading");
             list.gameObject.SetActive(true);
@@ -109,7 +108,7 @@ namespace Game.Tests
             var claims = 0;
             Func<JsonObject, object> claim = a => { claims++; return new { }; };
             PlayFabServer.RegisterCloudScript("RequestFBromoReward", claim);
-            MetaScene.LogIn(null);
+            LogIn(null);
             var promo = FacebookPromo();
             Assert.Equal("+100", promo.RewardAmountDisplay.GetComponent<TextMeshProUGUI>().text);
             promo.Button.onClick.Invoke();
@@ -118,9 +117,9 @@ namespace Game.Tests
             // The app data is saved by the next of the game's saves.
             GlobalData.ApplicationDS.Save();
 
-            MetaScene.Restart();
+            Restart();
             PlayFabServer.RegisterCloudScript("RequestFBromoReward", claim);
-            MetaScene.LogIn(null);
+            LogIn(null);
             promo = FacebookPromo();
             Assert.False(promo.RewardAmountDisplay.activeSelf);
             promo.Button.onClick.Invoke();

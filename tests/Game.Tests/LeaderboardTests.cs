@@ -1,19 +1,13 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using System.Linq;
 using Assets.Scripts.Data;
 using Assets.Scripts.Graphic.Buttons;
-using Assets.Scripts.Objects;
-using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Playfab;
 using Assets.Scripts.Playfab.Data;
-using Assets.Scripts.Windows.Extensions;
 using DorlaVia.Server.Playfab;
-using DorlaVia.Utils;
-using DorlaVia.View.Window;
-using DorlaVia.View.Window.Behaviour;
+using Host;
 using PlayFab;
 using PlayFab.Json;
 using UnityEngine;
@@ -28,101 +22,19 @@ namespace Game.Tests
     public static class SocialScene
     {
         /// <summary>
-        /// Logs a fresh device in through PlayfabManager (with its quest and clan parts, as the
-        /// scene holds them) and waits for the loading to end. The card presets hold an avatar for
-        /// each card of the title data's definitions.
+        /// Logs a fresh device in through PlayfabManager, with its quest and clan parts as the
+        /// scene holds them. The card presets hold an avatar for every card.
         /// </summary>
         public static PlayfabManager LogIn()
         {
-            EngineTest.NewProcess();
-            var presetsObject = new GameObject("LeveledCardPresets");
-            presetsObject.SetActive(false);
-            var presets = presetsObject.AddComponent<LeveledCardPresets>();
-            presets.AvatarsDefinition = ScriptableObject.CreateInstance<Avatars>();
-            presets.AvatarsDefinition.AvatarsForPlayers = new List<AvatarsAndID>();
-            foreach (CardID cardID in Enum.GetValues(typeof(CardID)))
-            {
-                presets.AvatarsDefinition.AvatarsForPlayers.Add(new AvatarsAndID { CardId = cardID, AvatarDefinition = new PlayerAvatarDefinition { CardSprites = new Sprite[1] } });
-            }
-            presetsObject.SetActive(true);
-
-            var wallet = new GameObject("Wallet");
-            wallet.SetActive(false);
-            wallet.AddComponent<SoccerCurrency>().SetAsMainInstance = true;
-            wallet.SetActive(true);
-            var piggyBank = new GameObject("PiggyBankManager");
-            piggyBank.SetActive(false);
-            piggyBank.AddComponent<PiggyBankManager>().TierIDs = new List<string> { "Tier1", "Tier2" };
-            piggyBank.SetActive(true);
-            // The saved team that the device holds.
-            GlobalData.CampaignGlobalData.SetPlayerTeamCardID(0, CardID.Troll_0);
-            PlayFabServer.RegisterCloudScript("GetOpponentTeam", args => new { opponentId = "Bot", opponentName = "Bot", team = new object[0] });
-            var manager = PlayfabManager.Instance;
-            manager.gameObject.AddComponent<QuestboardPlayfab>();
-            manager.gameObject.AddComponent<ClanPlayFab>();
-            manager.Login();
-            Assert.True(StandIn.RunUntil(() => !manager.IsLoading, 300));
-            return manager;
+            Scenes.MakeCardPresets((CardID[])Enum.GetValues(typeof(CardID)));
+            return EngineTest.LogIn(null, typeof(QuestboardPlayfab), typeof(ClanPlayFab));
         }
 
         /// <summary>Drops the saved data held in memory, so the next read loads what was saved.</summary>
         public static void ReloadSaves()
         {
-            SetStatic(typeof(GlobalData), "_campaignGlobalDS", null);
-        }
-
-        private static void SetStatic(Type type, string name, object value)
-        {
-            type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
-        }
-
-        /// <summary>
-        /// The window manager as the scene holds it, registered with the game; each window is added
-        /// with AddWindow.
-        /// </summary>
-        public static WindowManager Windows()
-        {
-            new GameObject("SoundModel").AddComponent<SoundModel>();
-            var managerObject = new GameObject("WindowManager");
-            managerObject.SetActive(false);
-            var manager = managerObject.AddComponent<WindowManager>();
-            manager.PreloadWindowsOnStart = false;
-            manager.TopUI = new GameObject("TopUI", typeof(RectTransform)).GetComponent<RectTransform>();
-            manager.MainUI = new GameObject("MainUI", typeof(RectTransform)).GetComponent<RectTransform>();
-            manager.BottomUI = new GameObject("BottomUI", typeof(RectTransform)).GetComponent<RectTransform>();
-            managerObject.SetActive(true);
-            var game = Singleton<Assets.Scripts.Core.Game>.Instance;
-            game.RegisterWindowManager(manager);
-            game.RegisterScreenManager(new GameObject("ScreenManager").AddComponent<DorlaVia.View.Screen.ScreenManager>());
-            game.RegisterWindowExtensions(new GameObject("WindowExtensions").AddComponent<WindowExtensions>());
-            StandIn.RunFrame();
-            return manager;
-        }
-
-        /// <summary>A window prefab with its controller, filled as the prefab holds it.</summary>
-        public static void AddWindow<T>(string id, Action<T> fill = null) where T : BaseWindowController
-        {
-            var prefab = new GameObject(id, typeof(RectTransform));
-            prefab.SetActive(false);
-            var controller = prefab.AddComponent<T>();
-            if (fill != null)
-            {
-                fill(controller);
-            }
-            Resources.Register("Windows/" + id, prefab);
-            var definition = ScriptableObject.CreateInstance<WindowDefinition>();
-            definition.ID = id;
-            definition.ResourcePath = "Windows/" + id;
-            definition.PoolingBehaviour = WindowHidingBehaviour.Deactivate;
-            WindowManager.Instance.WindowDefinitions.Add(definition);
-        }
-
-        /// <summary>A child object with the component, under the given parent.</summary>
-        public static T Child<T>(Component parent, string name = null) where T : Component
-        {
-            var child = new GameObject(name ?? typeof(T).Name, typeof(RectTransform));
-            child.transform.SetParent(parent.transform);
-            return child.AddComponent<T>();
+            EngineTest.SetStatic(typeof(GlobalData), "_campaignGlobalDS", null);
         }
 
         /// <summary>Makes server players with the given value of a statistic; returns their ids.</summary>

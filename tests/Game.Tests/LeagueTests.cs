@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.IDs;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.MultiplayerSystem;
-using Assets.ExternalAssets.DorlaVia.CampaignSystem.UnlockRequirement;
 using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Core.Dough.View;
 using Assets.Scripts.Data;
@@ -13,16 +11,13 @@ using Assets.Scripts.Data.ConditionalReward;
 using Assets.Scripts.Graphic;
 using Assets.Scripts.Graphic.UI;
 using Assets.Scripts.Objects.Chests;
-using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
-using Assets.Scripts.Playfab.Data;
 using Assets.Scripts.SoccerMatchManager;
 using Assets.Scripts.Windows;
-using Assets.Scripts.Windows.Extensions;
 using DorlaVia.Server.Playfab;
 using DorlaVia.View.Screen;
 using DorlaVia.View.Window;
-using DorlaVia.View.Window.Behaviour;
+using Host;
 using PlayFab;
 using PlayFab.Json;
 using TMPro;
@@ -45,18 +40,6 @@ namespace Game.Tests
         }
     }
 
-    /// <summary>A window of the scene whose prefab is not in the tree: records what it was opened with.</summary>
-    public class MatchWindowProbe : BaseWindowController
-    {
-        public object Context;
-
-        public override void PrepareToOpenWindow(object context)
-        {
-            base.PrepareToOpenWindow(context);
-            Context = context;
-        }
-    }
-
     /// <summary>
     /// The game scene that league and campaign matches run in: wallet, card presets, Game with its
     /// screen and window managers, both campaign managers, a logged-in player.
@@ -73,34 +56,6 @@ namespace Game.Tests
             "[{\"eq\":0,\"ts\":0,\"bg\":\"Default\",\"rMin\":30,\"rMax\":30,\"m\":[{\"n\":\"A\",\"o\":[\"Troll_0\",1]},{\"n\":\"B\",\"o\":[\"Troll_0\",1]},{\"n\":\"C\",\"o\":[\"Troll_0\",1]},{\"n\":\"D\",\"o\":[\"Troll_0\",1]},{\"n\":\"E\",\"o\":[\"Troll_0\",1]}]}," +
             "{\"eq\":0,\"ts\":6,\"bg\":\"Default\",\"rMin\":30,\"rMax\":30,\"m\":[{\"n\":\"F\",\"o\":[\"Priest_0\",1]},{\"n\":\"G\",\"o\":[\"Priest_0\",1]},{\"n\":\"H\",\"o\":[\"Priest_0\",1]},{\"n\":\"I\",\"o\":[\"Priest_0\",1]},{\"n\":\"J\",\"o\":[\"Priest_0\",1]}]}]";
 
-        protected MatchSceneTest()
-        {
-            EngineTest.NewProcess();
-        }
-
-        protected static void Set(object target, string field, object value)
-        {
-            var t = target.GetType();
-            FieldInfo f = null;
-            for (; f == null && t != null; t = t.BaseType) f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            f.SetValue(target, value);
-        }
-
-        protected static T Inactive<T>(string name, Transform parent = null) where T : Component
-        {
-            var go = new GameObject(name);
-            go.SetActive(false);
-            if (parent != null) go.transform.SetParent(parent, false);
-            return go.AddComponent<T>();
-        }
-
-        protected static T Child<T>(Component parent, string name) where T : Component
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            return go.AddComponent<T>();
-        }
-
         /// <summary>
         /// Builds the scene and logs in (the server answers the opponent); seed then puts on the
         /// server what the player has earned before, and the game reloads it when resumed.
@@ -115,44 +70,28 @@ namespace Game.Tests
                 team = new[] { new { id = "Priest_0", lvl = 2, data = new { lvl = 2, ability = 0, name = "" } } }
             });
 
-            Wallet = Inactive<SoccerCurrency>("Currency");
-            Wallet.SetAsMainInstance = true;
+            Wallet = Scenes.MakeWallet();
             Wallet.Chests = new[] { Chest(ChestID.Wooden), Chest(ChestID.Tutorial), Chest(ChestID.Silver), Chest(ChestID.Gold) };
-            Wallet.gameObject.SetActive(true);
+            Scenes.MakeCardPresets(ServerScene.AvatarCards);
 
-            var presets = Inactive<LeveledCardPresets>("Presets");
-            presets.AvatarsDefinition = ScriptableObject.CreateInstance<Assets.Scripts.Playfab.Data.Avatars>();
-            foreach (var card in new[] { CardID.Troll_0, CardID.Priest_0, CardID.MechGolem_3 })
-            {
-                presets.AvatarsDefinition.AvatarsForPlayers.Add(new AvatarsAndID { CardId = card, AvatarDefinition = new PlayerAvatarDefinition() });
-            }
-            presets.gameObject.SetActive(true);
-
-            var game = Inactive<Assets.Scripts.Core.Game>("Game");
-            Windows = Child<WindowManager>(game, "Windows");
-            Windows.MainUI = Child<RectTransform>(Windows, "Main");
-            Windows.TopUI = Child<RectTransform>(Windows, "Top");
-            Windows.BottomUI = Child<RectTransform>(Windows, "Bottom");
-            Screens = game.gameObject.AddComponent<ScreenManager>();
-            Screens.WindowManager = Windows;
+            var game = Scenes.Inactive<Assets.Scripts.Core.Game>("Game");
+            Screens = Scenes.MakeWindows(game);
+            Windows = Screens.WindowManager;
             Screens.UseTransitionManager = false;
             game.gameObject.SetActive(true);
-            game.RegisterWindowManager(Windows);
-            game.RegisterScreenManager(Screens);
-            game.RegisterWindowExtensions(game.gameObject.AddComponent<WindowExtensions>());
             game.RegisterAchievementsManager(game.gameObject.AddComponent<PSZAchievementsManager>());
             SceneManager.Register(Assets.Scripts.Core.View.Screen.ScreenIDs.LEVEL_SCREEN, () => new GameObject("Level").AddComponent<MatchLevelScreenProbe>());
 
             Make<SoundModel>();
-            var offers = Inactive<Assets.Scripts.Data.Offers.OfferManager>("Offers");
+            var offers = Scenes.Inactive<Assets.Scripts.Data.Offers.OfferManager>("Offers");
             offers.SpecialOfferTimer = offers.gameObject.AddComponent<Assets.Scripts.Timers.SpecialOfferTimer>();
             offers.gameObject.SetActive(true);
-            Campaigns = Inactive<SoccerCampaignsManager>("Campaigns");
+            Campaigns = Scenes.Inactive<SoccerCampaignsManager>("Campaigns");
             Campaigns.gameObject.SetActive(true);
 
-            Leagues = Inactive<MultiplayerLeaguesManager>("Leagues");
-            Leagues.Seasons.Add(League(SeasonIDs.ID.Season1, 0));
-            Leagues.Seasons.Add(League(SeasonIDs.ID.Season2, 200));
+            Leagues = Scenes.Inactive<MultiplayerLeaguesManager>("Leagues");
+            League(SeasonIDs.ID.Season1, 0);
+            League(SeasonIDs.ID.Season2, 200);
             Leagues.gameObject.SetActive(true);
 
             GlobalData.CampaignGlobalData.SetPlayerTeamCardID(0, CardID.Troll_0);
@@ -176,37 +115,13 @@ namespace Game.Tests
         }
 
         /// <summary>A league of one arena that pays 60 coins a win and opens at the given crowns.</summary>
-        private MultiplayerLeague League(SeasonIDs.ID id, int crowns)
+        private void League(SeasonIDs.ID id, int crowns)
         {
-            var league = Inactive<MultiplayerLeague>(id.ToString(), Leagues.transform);
-            league.UniqueID.PresetID = id;
+            var league = Scenes.MakeLeague(Leagues, id, crowns);
             league.MatchReward = ScriptableObject.CreateInstance<MultiReward>();
             league.MatchReward.ConditionalReward.RandomCurrencyAmount.CurrencyID = CurrencyID.Coins;
             league.MatchReward.ConditionalReward.RandomCurrencyAmount.Amount = 60;
             league.RandomChestDefinition.Chests = new[] { new ChestProbability { ChestID = ChestID.Silver, Weight = 1 } };
-            var arena = new MultiplayerArena
-            {
-                UniqueID = new CampaignMatchPresetID { PresetID = CampaignMatchIDs.ID.CampMatch1 },
-                NoLock = crowns == 0,
-                MatchRequirement = new MatchUnlockRequirement(),
-                SeasonRequirement = new SeasonStarRequirement(),
-                TotalStarRequirement = new TotalStarRequirement(),
-                CrownsRequirement = new CrownsRequirement { Enabled = crowns > 0, CrownsToUnlock = crowns }
-            };
-            Set(league, "Matches", new List<MultiplayerArena> { arena });
-            league.gameObject.SetActive(true);
-            return league;
-        }
-
-        /// <summary>Registers a window prefab under its ID, as the project's window definitions do.</summary>
-        protected void RegisterWindow(string id, GameObject prefab)
-        {
-            var definition = ScriptableObject.CreateInstance<WindowDefinition>();
-            definition.ID = id;
-            definition.ResourcePath = "Windows/" + id;
-            definition.PoolingBehaviour = WindowHidingBehaviour.Deactivate;
-            Windows.WindowDefinitions.Add(definition);
-            Resources.Register(definition.ResourcePath, prefab);
         }
 
         /// <summary>
@@ -234,46 +149,25 @@ namespace Game.Tests
             return team;
         }
 
-        private static void Call(object target, string method, params object[] args)
-        {
-            target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
-        }
-
-        protected void ProbeWindow(string id)
-        {
-            var window = new GameObject(id);
-            window.SetActive(false);
-            window.AddComponent<RectTransform>();
-            window.AddComponent<MatchWindowProbe>();
-            RegisterWindow(id, window);
-        }
-
-        protected object OpenedWith(string id)
-        {
-            var window = Windows.GetOpenedWindow(id);
-            return window == null ? null : ((MatchWindowProbe)window.WindowController).Context;
-        }
-
         /// <summary>The reward cards: a currency card prefab with its daily-limit parts, the chest card.</summary>
-        protected static CardRewardsDisplay RewardCards(GameObject window)
+        protected static CardRewardsDisplay RewardCards(Component window)
         {
-            var cards = Child<CardRewardsDisplay>(window.transform, "Rewards");
-            var currencyCard = new GameObject("CurrencyCard");
-            currencyCard.SetActive(false);
-            currencyCard.AddComponent<CurrencyDisplay>().TextField = Child<TextMeshProUGUI>(currencyCard.transform, "Amount");
-            var limit = currencyCard.AddComponent<CurrencyRewardCard>();
-            limit.AmountObject = Child<RectTransform>(currencyCard.transform, "AmountObject").gameObject;
-            limit.DailyLimitObject = Child<RectTransform>(currencyCard.transform, "DailyLimit").gameObject;
-            cards.CurrencyRewardDisplayPrefab = currencyCard;
+            var cards = Scenes.Child<CardRewardsDisplay>(window, "Rewards");
+            var currencyCard = Scenes.Inactive<CurrencyDisplay>("CurrencyCard");
+            currencyCard.TextField = Scenes.Child<TextMeshProUGUI>(currencyCard, "Amount");
+            var limit = currencyCard.gameObject.AddComponent<CurrencyRewardCard>();
+            limit.AmountObject = Part(currencyCard, "AmountObject");
+            limit.DailyLimitObject = Part(currencyCard, "DailyLimit");
+            cards.CurrencyRewardDisplayPrefab = currencyCard.gameObject;
             cards.CardRewardDisplayPrefab = new GameObject("CardCard");
-            cards.ChestRewardCard = Child<ChestRewardCard>(cards, "Chest");
-            cards.ChestRewardCard.AvailableGO = Child<RectTransform>(cards.ChestRewardCard, "Available").gameObject;
-            cards.ChestRewardCard.NotAvailableGO = Child<RectTransform>(cards.ChestRewardCard, "NotAvailable").gameObject;
-            cards.ChestRewardCard.AChestImage = Child<Image>(cards.ChestRewardCard, "AImage");
-            cards.ChestRewardCard.NAChestImage = Child<Image>(cards.ChestRewardCard, "NAImage");
-            cards.ChestButton = Child<Button>(cards, "ChestButton");
+            cards.ChestRewardCard = Scenes.Child<ChestRewardCard>(cards, "Chest");
+            cards.ChestRewardCard.AvailableGO = Part(cards.ChestRewardCard, "Available");
+            cards.ChestRewardCard.NotAvailableGO = Part(cards.ChestRewardCard, "NotAvailable");
+            cards.ChestRewardCard.AChestImage = Scenes.Child<Image>(cards.ChestRewardCard, "AImage");
+            cards.ChestRewardCard.NAChestImage = Scenes.Child<Image>(cards.ChestRewardCard, "NAImage");
+            cards.ChestButton = Scenes.Child<Button>(cards, "ChestButton");
             cards.ChestAnimator = cards.gameObject.AddComponent<Animator>();
-            cards.RewardContainerTransform = Child<RectTransform>(cards, "Container");
+            cards.RewardContainerTransform = Scenes.Child<RectTransform>(cards, "Container");
             return cards;
         }
     }
@@ -286,26 +180,24 @@ namespace Game.Tests
         /// <summary>The league's after-match window prefab, as its WindowDefinition loads it.</summary>
         private void AfterLevelWindow()
         {
-            var window = new GameObject("AfterLevel");
-            window.SetActive(false);
-            window.AddComponent<RectTransform>();
-            var ctl = window.AddComponent<AfterLevelController>();
-            ctl.ContainerAnimator = window.AddComponent<Animator>();
-            ctl.WinnerHighlightLeft = Child<RectTransform>(window.transform, "WinLeft").gameObject;
-            ctl.WinnerHighlightRight = Child<RectTransform>(window.transform, "WinRight").gameObject;
-            ctl.LeftPlayerFlag = Child<Image>(window.transform, "LeftFlag");
-            ctl.RightPlayerFlag = Child<Image>(window.transform, "RightFlag");
-            ctl.LeftPlayerFlagText = Child<TextMeshProUGUI>(window.transform, "LeftFlagText");
-            ctl.RightPlayerFlagText = Child<TextMeshProUGUI>(window.transform, "RightFlagText");
-            ctl.OpponentNameText = Child<TextMeshProUGUI>(window.transform, "OpponentName");
-            ctl.ScoreResults = Child<MatchResultsDisplay>(window.transform, "Score");
-            ctl.ScoreResults.CrownsLeft = Child<TextMeshProUGUI>(ctl.ScoreResults, "CrownsLeft");
-            ctl.ScoreResults.CrownsRight = Child<TextMeshProUGUI>(ctl.ScoreResults, "CrownsRight");
-            ctl.ScoreResults.CrownsDiffLeft = Child<TextMeshProUGUI>(ctl.ScoreResults, "DiffLeft");
-            ctl.ScoreResults.CrownsDiffRight = Child<TextMeshProUGUI>(ctl.ScoreResults, "DiffRight");
-            ctl.NextButton = Child<Button>(window.transform, "Next");
-            ctl.RewardsDisplay = RewardCards(window);
-            RegisterWindow(WindowID.AfterLevel, window);
+            Window<AfterLevelController>(WindowID.AfterLevel, ctl =>
+            {
+                ctl.ContainerAnimator = ctl.gameObject.AddComponent<Animator>();
+                ctl.WinnerHighlightLeft = Part(ctl, "WinLeft");
+                ctl.WinnerHighlightRight = Part(ctl, "WinRight");
+                ctl.LeftPlayerFlag = Scenes.Child<Image>(ctl, "LeftFlag");
+                ctl.RightPlayerFlag = Scenes.Child<Image>(ctl, "RightFlag");
+                ctl.LeftPlayerFlagText = Scenes.Child<TextMeshProUGUI>(ctl, "LeftFlagText");
+                ctl.RightPlayerFlagText = Scenes.Child<TextMeshProUGUI>(ctl, "RightFlagText");
+                ctl.OpponentNameText = Scenes.Child<TextMeshProUGUI>(ctl, "OpponentName");
+                ctl.ScoreResults = Scenes.Child<MatchResultsDisplay>(ctl, "Score");
+                ctl.ScoreResults.CrownsLeft = Scenes.Child<TextMeshProUGUI>(ctl.ScoreResults, "CrownsLeft");
+                ctl.ScoreResults.CrownsRight = Scenes.Child<TextMeshProUGUI>(ctl.ScoreResults, "CrownsRight");
+                ctl.ScoreResults.CrownsDiffLeft = Scenes.Child<TextMeshProUGUI>(ctl.ScoreResults, "DiffLeft");
+                ctl.ScoreResults.CrownsDiffRight = Scenes.Child<TextMeshProUGUI>(ctl.ScoreResults, "DiffRight");
+                ctl.NextButton = Scenes.Child<Button>(ctl, "Next");
+                ctl.RewardsDisplay = RewardCards(ctl);
+            });
         }
 
         private MultiplayerLevelSettings StartLeagueMatch()
@@ -402,9 +294,9 @@ namespace Game.Tests
             ProbeWindow(WindowID.PlayerLevelUp);
             var player = PlayfabManager.Instance.Player;
             Assert.Equal(5, player.Level);
-            var profile = Inactive<ProfileDisplay>("Profile");
-            profile.LevelNumber = Child<RectTransform>(profile, "Level").gameObject.AddComponent<TextMeshProUGUI>();
-            profile.ProgressFill = Child<Image>(profile, "Fill");
+            var profile = Scenes.Inactive<ProfileDisplay>("Profile");
+            profile.LevelNumber = Part(profile, "Level").AddComponent<TextMeshProUGUI>();
+            profile.ProgressFill = Scenes.Child<Image>(profile, "Fill");
             profile.XPFly = new GameObject("XPFly");
             profile.XPFly.AddComponent<Assets.Scripts.Core.Dough.View.XPFlyAnimation>();
             profile.gameObject.SetActive(true);

@@ -1,27 +1,19 @@
 using System.Collections.Generic;
-using System.Reflection;
 using System;
-using Assets.ExternalAssets.DorlaVia.CampaignSystem.MultiplayerSystem;
 using Assets.Scripts.Core.Dough.View;
 using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Data.LiveOps;
-using Assets.Scripts.Data;
 using Assets.Scripts.Graphic;
 using Assets.Scripts.Objects.LeveledCards.Presets;
-using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects;
-using Assets.Scripts.Playfab.Data;
 using Assets.Scripts.Playfab;
 using Assets.Scripts.Screens.LiveOps;
-using Assets.Scripts.SoccerMatchManager;
-using Assets.Scripts.Windows.Extensions;
 using Assets.Scripts.Windows.Leaderboard;
 using Assets.Scripts.Windows;
 using DorlaVia.Server.Playfab;
 using DorlaVia.Utils;
-using DorlaVia.View.Screen;
-using DorlaVia.View.Window.Behaviour;
 using DorlaVia.View.Window;
+using Host;
 using PlayFab;
 using TMPro;
 using UnityEngine.UI;
@@ -30,118 +22,13 @@ using Xunit;
 
 namespace Game.Tests
 {
-    /// <summary>
-    /// The scene of the live-ops, achievement, tutorial and profile tests: the wallet and the
-    /// server link with the given parts, logged in on the PlayFab stand-in, on a fresh start.
-    /// </summary>
-    internal static class MetaScene
-    {
-        /// <summary>Ends the run and starts a new one on the same device (its saved data kept).</summary>
-        public static void Restart()
-        {
-            StandIn.Reset(Application.persistentDataPath);
-            EngineTest.NewProcess();
-        }
-
-        private static void SetStatic(Type type, string name, object value)
-        {
-            type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, value);
-        }
-
-        /// <summary>
-        /// Logs the device in with the given parts on the server object and waits for the loading;
-        /// serverSetUp then changes the player's server data and the device logs in again.
-        /// </summary>
-        public static PlayfabManager LogIn(Action<string> serverSetUp, params Type[] parts)
-        {
-            EngineTest.NewProcess();
-            var wallet = new GameObject("Wallet");
-            wallet.SetActive(false);
-            wallet.AddComponent<SoccerCurrency>().SetAsMainInstance = true;
-            wallet.SetActive(true);
-            GlobalData.CampaignGlobalData.SetPlayerTeamCardID(0, CardID.Troll_0);
-            PlayFabServer.RegisterCloudScript("GetOpponentTeam", args => new { opponentId = "Bot", opponentName = "Bot", team = new object[0] });
-            var manager = PlayfabManager.Instance;
-            foreach (var part in parts)
-            {
-                manager.gameObject.AddComponent(part);
-            }
-            manager.Login();
-            Assert.True(StandIn.RunUntil(() => !manager.IsLoading, 300));
-            if (serverSetUp != null)
-            {
-                serverSetUp(manager.PlayfabId);
-                manager.Login();
-                Assert.True(StandIn.RunUntil(() => !manager.IsLoading, 300));
-            }
-            return manager;
-        }
-
-        /// <summary>
-        /// The window manager, the window extensions (the loading overlay) and the screen manager
-        /// on Game, as the managers' scene holds them.
-        /// </summary>
-        public static WindowManager Windows()
-        {
-            var managerObject = new GameObject("WindowManager");
-            managerObject.SetActive(false);
-            var manager = managerObject.AddComponent<WindowManager>();
-            manager.PreloadWindowsOnStart = false;
-            manager.TopUI = new GameObject("TopUI", typeof(RectTransform)).GetComponent<RectTransform>();
-            manager.MainUI = new GameObject("MainUI", typeof(RectTransform)).GetComponent<RectTransform>();
-            manager.BottomUI = new GameObject("BottomUI", typeof(RectTransform)).GetComponent<RectTransform>();
-            managerObject.SetActive(true);
-            var game = Singleton<Assets.Scripts.Core.Game>.Instance;
-            game.RegisterWindowManager(manager);
-            game.RegisterScreenManager(new GameObject("ScreenManager").AddComponent<ScreenManager>());
-            game.RegisterWindowExtensions(new GameObject("WindowExtensions").AddComponent<WindowExtensions>());
-            var sounds = new GameObject("Sounds");
-            sounds.SetActive(false);
-            sounds.AddComponent<SoundModel>()._IgnoreListOnBuild = new List<AudioClip>();
-            sounds.SetActive(true);
-            StandIn.RunFrame();
-            return manager;
-        }
-
-        /// <summary>
-        /// A window prefab with its controller, wired by the caller, registered at its resource
-        /// path under its ID.
-        /// </summary>
-        public static T Window<T>(string id, Action<T, Func<string, GameObject>> wire) where T : BaseWindowController
-        {
-            var prefab = new GameObject(id, typeof(RectTransform));
-            prefab.SetActive(false);
-            var controller = prefab.AddComponent<T>();
-            wire(controller, name =>
-            {
-                var go = new GameObject(name, typeof(RectTransform));
-                go.transform.SetParent(prefab.transform);
-                return go;
-            });
-            Resources.Register("Windows/" + id, prefab);
-            var definition = ScriptableObject.CreateInstance<WindowDefinition>();
-            definition.ID = id;
-            definition.ResourcePath = "Windows/" + id;
-            definition.PoolingBehaviour = WindowHidingBehaviour.Deactivate;
-            Singleton<WindowManager>.Instance.WindowDefinitions.Add(definition);
-            return controller;
-        }
-
-        /// <summary>The controller of the opened window with the ID, or null.</summary>
-        public static T Opened<T>(string id) where T : BaseWindowController
-        {
-            var window = Singleton<WindowManager>.Instance.GetOpenedWindow(id);
-            return window == null ? null : (T)window.WindowController;
-        }
-    }
-
     public class LiveOpsTests : EngineTest
     {
         private const string Event = "{\"CurrentEvent\":{\"EventTier\":\"Tier1\",\"ClaimedRewards\":[]}}";
 
         private static void LogInToEvent(string liveOpsData = Event)
         {
-            MetaScene.LogIn(id => PlayFabServer.SetUserData(id, "LiveOpsData", liveOpsData, true), typeof(LiveOpsPlayfab));
+            LogIn(id => PlayFabServer.SetUserData(id, "LiveOpsData", liveOpsData, true), typeof(LiveOpsPlayfab));
         }
 
         [Fact]
@@ -160,30 +47,23 @@ namespace Game.Tests
         private static LiveOpsProgressDisplay ProgressDisplay()
         {
             var display = Make<LiveOpsProgressDisplay>("Progress");
-            Func<string, GameObject> child = name =>
-            {
-                var go = new GameObject(name, typeof(RectTransform));
-                go.transform.SetParent(display.transform);
-                return go;
-            };
-            Func<string, TextMeshProUGUI> text = name => child(name).AddComponent<TextMeshProUGUI>();
-            display.ProgressPoints = text("Points");
-            display.ProgressBonusPoints = text("Bonus");
-            display.ProgressPointsAmount = text("Amount");
-            display.NormalGO = child("Normal");
-            display.BonusGO = child("BonusRow");
-            display.NormalImageGO = child("NormalImage");
-            display.BonusImageGO = child("BonusImage");
-            display.ProgressionAlert = child("Alert");
-            display.ProgressBtnGlow = child("Glow");
-            display.DefeatGO = child("Defeat");
-            display.RewardsGO = child("Rewards");
-            display.ProgressButton = child("Button").AddComponent<Button>();
-            display.ChunkManager = child("Chunks").AddComponent<PointsChunksManager>();
-            display.ChunkManager.UICanvas = child("Canvas").AddComponent<Canvas>();
-            display.ChunkManager.TweenTargetPos = child("Target").transform;
+            display.ProgressPoints = Scenes.Child<TextMeshProUGUI>(display, "Points");
+            display.ProgressBonusPoints = Scenes.Child<TextMeshProUGUI>(display, "Bonus");
+            display.ProgressPointsAmount = Scenes.Child<TextMeshProUGUI>(display, "Amount");
+            display.NormalGO = Part(display, "Normal");
+            display.BonusGO = Part(display, "BonusRow");
+            display.NormalImageGO = Part(display, "NormalImage");
+            display.BonusImageGO = Part(display, "BonusImage");
+            display.ProgressionAlert = Part(display, "Alert");
+            display.ProgressBtnGlow = Part(display, "Glow");
+            display.DefeatGO = Part(display, "Defeat");
+            display.RewardsGO = Part(display, "Rewards");
+            display.ProgressButton = Scenes.Child<Button>(display, "Button");
+            display.ChunkManager = Scenes.Child<PointsChunksManager>(display, "Chunks");
+            display.ChunkManager.UICanvas = Scenes.Child<Canvas>(display, "Canvas");
+            display.ChunkManager.TweenTargetPos = Part(display, "Target").transform;
             var chunk = new GameObject("Chunk", typeof(RectTransform));
-            new GameObject("Image", typeof(RectTransform)).AddComponent<Image>().transform.SetParent(chunk.transform);
+            Scenes.Child<Image>(chunk.transform, "Image");
             display.ChunkManager.XPChunkPrefab = chunk;
             return display;
         }
@@ -240,35 +120,21 @@ namespace Game.Tests
         /// <summary>A milestone row of the event's reward track, set up for the entry.</summary>
         private static LiveOpsRewardController Milestone(LiveOpsRewardEntry entry, int index)
         {
-            var go = new GameObject("Milestone", typeof(RectTransform));
-            go.SetActive(false);
-            var row = go.AddComponent<LiveOpsRewardController>();
-            Func<string, GameObject> child = name =>
-            {
-                var c = new GameObject(name, typeof(RectTransform));
-                c.transform.SetParent(go.transform);
-                return c;
-            };
-            Func<string, CurrencyDisplay> currency = name =>
-            {
-                var display = child(name).AddComponent<CurrencyDisplay>();
-                display.TextField = display.gameObject.AddComponent<TextMeshProUGUI>();
-                return display;
-            };
-            row.CurrencyCoinsDisplay = currency("Coins");
-            row.CurrencyDiamondsDisplay = currency("Diamonds");
-            row.ChestCoinsDisplay = currency("ChestCoins");
-            row.ChestDiamondsDisplay = currency("ChestDiamonds");
-            row.ChestGO = child("Chest");
-            row.ChestSprite = child("ChestSprite").AddComponent<Image>();
-            row.CrownGO = child("Crown");
-            row.CrownPts = child("CrownPoints").AddComponent<TextMeshProUGUI>();
-            row.RewardClaimed = child("Claimed");
-            row.RewardNotClaimed = child("NotClaimed");
-            row.MysteryReward = child("Mystery");
-            row.ClaimBtn = child("Claim").AddComponent<Button>();
-            row.Checkpoints = child("Checkpoints").AddComponent<TextMeshProUGUI>();
-            go.SetActive(true);
+            var row = Scenes.Inactive<LiveOpsRewardController>("Milestone");
+            row.CurrencyCoinsDisplay = ChestShopScene.Display("Coins", row);
+            row.CurrencyDiamondsDisplay = ChestShopScene.Display("Diamonds", row);
+            row.ChestCoinsDisplay = ChestShopScene.Display("ChestCoins", row);
+            row.ChestDiamondsDisplay = ChestShopScene.Display("ChestDiamonds", row);
+            row.ChestGO = Part(row, "Chest");
+            row.ChestSprite = Scenes.Child<Image>(row, "ChestSprite");
+            row.CrownGO = Part(row, "Crown");
+            row.CrownPts = Scenes.Child<TextMeshProUGUI>(row, "CrownPoints");
+            row.RewardClaimed = Part(row, "Claimed");
+            row.RewardNotClaimed = Part(row, "NotClaimed");
+            row.MysteryReward = Part(row, "Mystery");
+            row.ClaimBtn = Scenes.Child<Button>(row, "Claim");
+            row.Checkpoints = Scenes.Child<TextMeshProUGUI>(row, "Checkpoints");
+            row.gameObject.SetActive(true);
             row.Setup(entry, index);
             return row;
         }
@@ -277,17 +143,17 @@ namespace Game.Tests
         public void AReachedMilestonesChestsAndCurrenciesAreHandedOutOnceOneAfterTheOther()
         {
             LogInToEvent();
-            MetaScene.Windows();
-            MetaScene.Window<ClaimChestController>(WindowID.ClaimChest, (c, child) =>
+            GameWindows();
+            Window<ClaimChestController>(WindowID.ClaimChest, c =>
             {
-                c.CloseButton = child("Close").AddComponent<Button>();
-                c.ChestRewardsDisplay = child("Rewards").AddComponent<ChestRewardsDisplay>();
+                c.CloseButton = Scenes.Child<Button>(c, "Close");
+                c.ChestRewardsDisplay = Scenes.Child<ChestRewardsDisplay>(c, "Rewards");
             });
-            MetaScene.Window<BoughtCurrencyController>(WindowID.BoughtCurrency, (c, child) =>
+            Window<BoughtCurrencyController>(WindowID.BoughtCurrency, c =>
             {
-                c.CoinsGO = child("CoinsRow");
-                c.Coins = child("Coins").AddComponent<TextMeshProUGUI>();
-                c.Close = child("Close").AddComponent<Button>();
+                c.CoinsGO = Part(c, "CoinsRow");
+                c.Coins = Scenes.Child<TextMeshProUGUI>(c, "Coins");
+                c.Close = Scenes.Child<Button>(c, "Close");
             });
             var claims = 0;
             PlayFabServer.RegisterCloudScript("ClaimProgressReward", args =>
@@ -308,11 +174,11 @@ namespace Game.Tests
             Assert.Equal("100", row.CurrencyCoinsDisplay.TextField.text);
 
             row.ClaimBtn.onClick.Invoke();
-            Assert.True(StandIn.RunUntil(() => MetaScene.Opened<ClaimChestController>(WindowID.ClaimChest) != null, 30));
-            Assert.Null(MetaScene.Opened<BoughtCurrencyController>(WindowID.BoughtCurrency));
-            MetaScene.Opened<ClaimChestController>(WindowID.ClaimChest).CloseButton.onClick.Invoke();
-            Assert.True(StandIn.RunUntil(() => MetaScene.Opened<BoughtCurrencyController>(WindowID.BoughtCurrency) != null, 30));
-            var bought = MetaScene.Opened<BoughtCurrencyController>(WindowID.BoughtCurrency);
+            Assert.True(StandIn.RunUntil(() => Opened<ClaimChestController>(WindowID.ClaimChest) != null, 30));
+            Assert.Null(Opened<BoughtCurrencyController>(WindowID.BoughtCurrency));
+            Opened<ClaimChestController>(WindowID.ClaimChest).CloseButton.onClick.Invoke();
+            Assert.True(StandIn.RunUntil(() => Opened<BoughtCurrencyController>(WindowID.BoughtCurrency) != null, 30));
+            var bought = Opened<BoughtCurrencyController>(WindowID.BoughtCurrency);
             Assert.Equal("100", bought.Coins.text);
             Assert.Equal(coins, Currency.Instance.Coins);
             bought.Close.onClick.Invoke();
@@ -325,8 +191,8 @@ namespace Game.Tests
             row.ClaimBtn.onClick.Invoke();
             StandIn.RunFrames(30);
             Assert.Equal(2, claims);
-            Assert.Null(MetaScene.Opened<ClaimChestController>(WindowID.ClaimChest));
-            Assert.Null(MetaScene.Opened<BoughtCurrencyController>(WindowID.BoughtCurrency));
+            Assert.Null(Opened<ClaimChestController>(WindowID.ClaimChest));
+            Assert.Null(Opened<BoughtCurrencyController>(WindowID.BoughtCurrency));
             Assert.Equal(coins + 100, Currency.Instance.Coins);
             Assert.Empty(StandIn.Exceptions);
         }
@@ -353,25 +219,24 @@ namespace Game.Tests
                     CurrencyRewards = new[] { new { VirtualCurrency = "DM", BalanceChange = 50 } }
                 };
             });
-            MetaScene.Windows();
-            MetaScene.Window<BoughtCurrencyController>(WindowID.BoughtCurrency, (c, child) =>
+            GameWindows();
+            Window<BoughtCurrencyController>(WindowID.BoughtCurrency, c =>
             {
-                c.DiamondGO = child("DiamondsRow");
-                c.Diamonds = child("Diamonds").AddComponent<TextMeshProUGUI>();
-                c.Close = child("Close").AddComponent<Button>();
+                c.DiamondGO = Part(c, "DiamondsRow");
+                c.Diamonds = Scenes.Child<TextMeshProUGUI>(c, "Diamonds");
+                c.Close = Scenes.Child<Button>(c, "Close");
             });
-            MetaScene.Window<LiveOpsOverWindowController>("LiveOpsOver", (c, child) =>
+            Window<LiveOpsOverWindowController>("LiveOpsOver", c =>
             {
-                c.Chest = child("Chest");
-                c.Trophy = child("Trophy");
-                c.NoRewards = child("NoRewards");
-                c.ChestSprite = child("ChestSprite").AddComponent<Image>();
-                c.CurrencyCoinsDisplay = child("Coins").AddComponent<CurrencyDisplay>();
-                c.CurrencyDiamondsDisplay = child("Diamonds").AddComponent<CurrencyDisplay>();
-                c.CurrencyDiamondsDisplay.TextField = c.CurrencyDiamondsDisplay.gameObject.AddComponent<TextMeshProUGUI>();
-                c.EventPoints = child("Points").AddComponent<TextMeshProUGUI>();
-                c.PositionText = child("Position").AddComponent<TextMeshProUGUI>();
-                c.Continue = child("Continue").AddComponent<Button>();
+                c.Chest = Part(c, "Chest");
+                c.Trophy = Part(c, "Trophy");
+                c.NoRewards = Part(c, "NoRewards");
+                c.ChestSprite = Scenes.Child<Image>(c, "ChestSprite");
+                c.CurrencyCoinsDisplay = Scenes.Child<CurrencyDisplay>(c, "Coins");
+                c.CurrencyDiamondsDisplay = ChestShopScene.Display("Diamonds", c);
+                c.EventPoints = Scenes.Child<TextMeshProUGUI>(c, "Points");
+                c.PositionText = Scenes.Child<TextMeshProUGUI>(c, "Position");
+                c.Continue = Scenes.Child<Button>(c, "Continue");
             });
             LiveOpsManager.Instance.LiveOpsPoints = 155;
             var board = Leaderboards.Instance.GetLeaderboard(LeaderboardType.LiveOpsEvent);
@@ -381,18 +246,18 @@ namespace Game.Tests
 
             Singleton<WindowManager>.Instance.OpenWindowOnRoot("LiveOpsOver");
             StandIn.RunFrames(5);
-            var over = MetaScene.Opened<LiveOpsOverWindowController>("LiveOpsOver");
+            var over = Opened<LiveOpsOverWindowController>("LiveOpsOver");
             Assert.Equal("#2", over.PositionText.text);
             Assert.Equal("155", over.EventPoints.text);
             Assert.Equal("50", over.CurrencyDiamondsDisplay.TextField.text);
             Assert.False(over.Trophy.activeSelf);
             over.Continue.onClick.Invoke();
-            Assert.True(StandIn.RunUntil(() => MetaScene.Opened<BoughtCurrencyController>(WindowID.BoughtCurrency) != null, 30));
-            MetaScene.Opened<BoughtCurrencyController>(WindowID.BoughtCurrency).Close.onClick.Invoke();
+            Assert.True(StandIn.RunUntil(() => Opened<BoughtCurrencyController>(WindowID.BoughtCurrency) != null, 30));
+            Opened<BoughtCurrencyController>(WindowID.BoughtCurrency).Close.onClick.Invoke();
             StandIn.RunFrames(30);
             Assert.Equal(diamonds + 50, Currency.Instance.Diamonds);
             Assert.True(LiveOpsManager.Instance.LiveOpsUserData.CurrentEvent.ClaimedFinalReward);
-            Assert.Null(MetaScene.Opened<LiveOpsOverWindowController>("LiveOpsOver"));
+            Assert.Null(Opened<LiveOpsOverWindowController>("LiveOpsOver"));
             Assert.Equal(1, claims);
             Assert.Empty(StandIn.Exceptions);
         }

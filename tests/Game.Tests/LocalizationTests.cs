@@ -1,17 +1,13 @@
 using System.Collections.Generic;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.SoccerSystem;
-using Assets.Scripts.Core;
-using Assets.Scripts.Data;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Screens.LevelScreen;
 using Assets.Scripts.UI;
 using Assets.Scripts.Windows;
-using Assets.Scripts.Windows.Extensions;
 using DorlaVia.I2Utils;
-using DorlaVia.View.Screen;
 using DorlaVia.View.Window;
-using DorlaVia.View.Window.Behaviour;
+using Host;
 using I2.Loc;
 using TMPro;
 using UnityEngine;
@@ -46,53 +42,28 @@ namespace Game.Tests
             return text;
         }
 
-        private static RectTransform Rect(string name, Transform parent)
-        {
-            var rect = new GameObject(name, typeof(RectTransform)).GetComponent<RectTransform>();
-            rect.SetParent(parent, false);
-            return rect;
-        }
-
         /// <summary>
         /// The game's managers with the language window in their definitions; the window is loaded,
         /// its buttons get SetLanguage.ApplyLanguage (the prefab's own click listener) and it opens.
         /// </summary>
         private static LanguageWindowController OpenLanguageWindow()
         {
-            Make<SoundModel>();
-            var managers = new GameObject("Game", typeof(RectTransform));
-            managers.SetActive(false);
-            var windows = managers.AddComponent<WindowManager>();
-            windows.TopUI = Rect("Top", managers.transform);
-            windows.MainUI = Rect("Main", managers.transform);
-            windows.BottomUI = Rect("Bottom", managers.transform);
-            var game = managers.AddComponent<Assets.Scripts.Core.Game>();
-            managers.SetActive(true);
-            game.RegisterWindowManager(windows);
-            game.RegisterScreenManager(managers.AddComponent<ScreenManager>());
-            game.RegisterWindowExtensions(managers.AddComponent<WindowExtensions>());
-
-            var prefab = new GameObject("LanguageWindow", typeof(RectTransform));
-            prefab.SetActive(false);
-            var controller = prefab.AddComponent<LanguageWindowController>();
-            controller.Selection = Rect("Selection", prefab.transform);
-            controller.LanguageButtonGameObjects = new GameObject[2];
-            var languages = new[] { "English", "German" };
-            for (var i = 0; i < languages.Length; i++)
+            var windows = GameWindows();
+            Window<LanguageWindowController>(WindowID.Languages, controller =>
             {
-                var button = Rect(languages[i], prefab.transform);
-                button.position = new Vector3(0f, 100f * (i + 1), 0f);
-                button.gameObject.AddComponent<Button>();
-                button.gameObject.AddComponent<SetLanguage>()._Language = languages[i];
-                controller.LanguageButtonGameObjects[i] = button.gameObject;
-            }
-            Resources.Register("Windows/Languages", prefab);
-            var definition = ScriptableObject.CreateInstance<WindowDefinition>();
-            definition.ID = WindowID.Languages;
-            definition.ResourcePath = "Windows/Languages";
-            definition.PoolingBehaviour = WindowHidingBehaviour.Deactivate;
-            windows.WindowDefinitions.Add(definition);
-            StandIn.RunFrame();
+                controller.Selection = Scenes.Child<RectTransform>(controller, "Selection");
+                controller.LanguageButtonGameObjects = new GameObject[2];
+                var languages = new[] { "English", "German" };
+                for (var i = 0; i < languages.Length; i++)
+                {
+                    var button = Scenes.Child<RectTransform>(controller, languages[i]);
+                    button.position = new Vector3(0f, 100f * (i + 1), 0f);
+                    button.gameObject.AddComponent<Button>();
+                    button.gameObject.AddComponent<SetLanguage>()._Language = languages[i];
+                    controller.LanguageButtonGameObjects[i] = button.gameObject;
+                }
+            });
+            var definition = windows.GetWindowDefinitionFromID(WindowID.Languages);
 
             var window = (LanguageWindowController)windows.PreloadWindowOnce(definition).WindowController;
             foreach (var button in window.LanguageButtonGameObjects)

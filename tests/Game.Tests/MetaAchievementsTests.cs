@@ -1,10 +1,10 @@
-using System.Reflection;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Achievements;
 using DorlaVia.Unlockables;
 using DorlaVia.Unlockables.Achievements;
 using DorlaVia.Unlockables.Requirements;
 using DorlaVia.Utils;
+using Host;
 using UnityEngine;
 using Xunit;
 using CoreGame = Assets.Scripts.Core.Game;
@@ -20,7 +20,7 @@ namespace Game.Tests
             JsonUtility.FromJsonOverwrite("{\"_activationRule\":" + (int)NumberActivationRule.GreaterOrEqualsTo + ",\"_activationValue\":" + threshold + "}", requirement);
             var achievement = ScriptableObject.CreateInstance<Achievement>();
             achievement.ID = typeof(T).Name + threshold;
-            typeof(Achievement).GetField("_requirements", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(achievement, new ARequirement[] { requirement });
+            Scenes.Set(achievement, "_requirements", new ARequirement[] { requirement });
             return achievement;
         }
 
@@ -35,7 +35,6 @@ namespace Game.Tests
         [Fact]
         public void AnAchievementUnlocksOnceWhenTheStatReachesItsThreshold()
         {
-            EngineTest.NewProcess();
             var achievement = Achievement<MatchesWonReq>(3);
             Manager(achievement);
 
@@ -48,7 +47,7 @@ namespace Game.Tests
             Assert.True(achievement.Unlocked);
             Assert.True(achievement.JustUnlockedFlag);
 
-            MetaScene.Restart();
+            Restart();
             achievement = Achievement<MatchesWonReq>(3);
             Manager(achievement);
             Assert.Equal(3, GlobalData.StatsData.MatchesWonMultiplayer);
@@ -61,7 +60,6 @@ namespace Game.Tests
         [Fact]
         public void EachRequirementReadsItsOwnStat()
         {
-            EngineTest.NewProcess();
             var goals = Achievement<GoalsScoredReq>(10);
             var upgrades = Achievement<CardUpgradedReq>(4);
             var experiments = Achievement<LabExperimentsReq>(2);

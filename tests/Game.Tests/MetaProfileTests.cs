@@ -4,6 +4,7 @@ using Assets.Scripts.Data;
 using Assets.Scripts.Windows;
 using DorlaVia.Utils;
 using DorlaVia.View.Window;
+using Host;
 using PlayFab;
 using TMPro;
 using UnityEngine;
@@ -17,20 +18,20 @@ namespace Game.Tests
         [Fact]
         public void ANameChangeIsRefusedWhenEmptyOrTakenAndAcceptedOtherwise()
         {
-            var manager = MetaScene.LogIn(null);
+            var manager = LogIn(null);
             PlayFabServer.CreatePlayer("Rival");
-            MetaScene.Windows();
-            MetaScene.Window<ChangeNameWindowController>(WindowID.ChangeName, (c, child) =>
+            GameWindows();
+            Window<ChangeNameWindowController>(WindowID.ChangeName, c =>
             {
-                c.ButtonSubmit = child("Submit").AddComponent<Button>();
-                c.ButtonSkip = child("Skip").AddComponent<Button>();
-                c.nameText = child("Name").AddComponent<TextMeshProUGUI>();
-                c.ErrorNameTaken = child("Taken");
-                c.ErrorNameTooShort = child("TooShort");
+                c.ButtonSubmit = Scenes.Child<Button>(c, "Submit");
+                c.ButtonSkip = Scenes.Child<Button>(c, "Skip");
+                c.nameText = Scenes.Child<TextMeshProUGUI>(c, "Name");
+                c.ErrorNameTaken = Part(c, "Taken");
+                c.ErrorNameTooShort = Part(c, "TooShort");
             });
             Singleton<WindowManager>.Instance.OpenWindowOnRoot(WindowID.ChangeName);
             StandIn.RunFrames(5);
-            var window = MetaScene.Opened<ChangeNameWindowController>(WindowID.ChangeName);
+            var window = Opened<ChangeNameWindowController>(WindowID.ChangeName);
 
             window.nameText.text = "";
             window.ButtonSubmit.onClick.Invoke();
@@ -41,40 +42,40 @@ namespace Game.Tests
             StandIn.RunFrames(5);
             Assert.True(window.ErrorNameTaken.activeSelf);
             Assert.False(window.ErrorNameTooShort.activeSelf);
-            Assert.NotNull(MetaScene.Opened<ChangeNameWindowController>(WindowID.ChangeName));
+            Assert.NotNull(Opened<ChangeNameWindowController>(WindowID.ChangeName));
 
             window.nameText.text = "Striker";
             window.ButtonSubmit.onClick.Invoke();
             StandIn.RunFrames(30);
             Assert.Equal("Striker", PlayFabServer.GetDisplayName(manager.PlayfabId));
             Assert.Equal("Striker", manager.PlayerName);
-            Assert.Null(MetaScene.Opened<ChangeNameWindowController>(WindowID.ChangeName));
+            Assert.Null(Opened<ChangeNameWindowController>(WindowID.ChangeName));
             Assert.Empty(StandIn.Exceptions);
         }
             [Fact]
         public void APromoCodesRewardFromTheServerReachesTheWalletAndARefusedCodeSaysSo()
         {
-            MetaScene.LogIn(null);
+            LogIn(null);
             PlayFabServer.RegisterCloudScript("RequestPromoCodeReward", args => (string)args["Code"] == "GOAL"
                 ? (object)new { result = 0, reward = new { ID = "CN", Amount = 500 } }
                 : new { result = -1 });
-            MetaScene.Windows();
-            MetaScene.Window<CodeChestWindowController>(WindowID.PromoCodeOffer, (c, child) =>
+            GameWindows();
+            Window<CodeChestWindowController>(WindowID.PromoCodeOffer, c =>
             {
-                c.OpenChestButton = child("Open").AddComponent<Button>();
-                c.InputField = child("Code").AddComponent<TMP_InputField>();
-                c.CodeInvalidText = child("Invalid").AddComponent<TextMeshProUGUI>();
-                c.CodeTakenText = child("Taken").AddComponent<TextMeshProUGUI>();
-                c.WindowContent = child("Content");
-                c.LoadingPopup = child("Loading");
-                c.ChestReward = child("Reward");
-                c.Confets = child("Confetti");
-                c.RewardedCurrency = child("Currency").AddComponent<CurrencyRewardCard>();
+                c.OpenChestButton = Scenes.Child<Button>(c, "Open");
+                c.InputField = Scenes.Child<TMP_InputField>(c, "Code");
+                c.CodeInvalidText = Scenes.Child<TextMeshProUGUI>(c, "Invalid");
+                c.CodeTakenText = Scenes.Child<TextMeshProUGUI>(c, "Taken");
+                c.WindowContent = Part(c, "Content");
+                c.LoadingPopup = Part(c, "Loading");
+                c.ChestReward = Part(c, "Reward");
+                c.Confets = Part(c, "Confetti");
+                c.RewardedCurrency = Scenes.Child<CurrencyRewardCard>(c, "Currency");
                 c.RewardedCurrency.gameObject.AddComponent<CurrencyDisplay>().TextField = c.RewardedCurrency.gameObject.AddComponent<TextMeshProUGUI>();
             });
             Singleton<WindowManager>.Instance.OpenWindowOnRoot(WindowID.PromoCodeOffer);
             StandIn.RunFrames(5);
-            var window = MetaScene.Opened<CodeChestWindowController>(WindowID.PromoCodeOffer);
+            var window = Opened<CodeChestWindowController>(WindowID.PromoCodeOffer);
             var coins = Currency.Instance.Coins;
 
             window.InputField.text = "NOPE";

@@ -51,7 +51,6 @@ namespace Game.Tests
         [Fact]
         public void TheSoundButtonsSettingsAreKeptOverARestart()
         {
-            EngineTest.NewProcess();
             var button = SoundScene();
             Assert.Same(button.MusicSoundOnSprite, Icon(button));
             Assert.False(SoundManager.IsMusicMuted());
@@ -62,7 +61,7 @@ namespace Game.Tests
             button.GetComponent<Button>().onClick.Invoke();
             Assert.True(SoundManager.IsSFXMuted());
 
-            MetaScene.Restart();
+            Restart();
             Assert.False(SoundManager.IsSFXMuted());
             button = SoundScene();
             Assert.True(SoundManager.IsSFXMuted());

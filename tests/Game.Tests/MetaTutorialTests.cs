@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Assets.Scripts.Core.View.Screen;
 using Assets.Scripts.Data;
@@ -9,6 +8,7 @@ using Assets.Scripts.Windows;
 using Assets.Scripts.Windows.Tutorial;
 using DorlaVia.Utils;
 using DorlaVia.View.Window;
+using Host;
 using I2.Loc;
 using PlayFab;
 using UnityEngine;
@@ -20,50 +20,38 @@ namespace Game.Tests
     public class MetaTutorialTests : EngineTest
     {
         /// <summary>The tutorial window, as its prefab holds it, under a canvas.</summary>
-        private static void TutorialWindow()
+        internal static void TutorialWindow()
         {
-            MetaScene.Window<TutorialMainWindow>(WindowID.TutorialMain, (w, child) =>
+            Window<TutorialMainWindow>(WindowID.TutorialMain, w =>
             {
                 w.gameObject.AddComponent<Canvas>();
-                w.TutorialArrow = child("Arrow").AddComponent<TutorialArrowController>();
-                w.TutorialHole = child("Hole");
-                var hole = new GameObject("HoleButton", typeof(RectTransform));
-                hole.transform.SetParent(w.TutorialHole.transform);
-                hole.AddComponent<Image>();
-                hole.AddComponent<Button>();
-                w.SkipButton = child("Skip").AddComponent<Button>();
-                w.Continue = child("Continue").AddComponent<Button>();
-                w.bck1 = child("bck1").AddComponent<Image>();
-                w.bck2 = child("bck2").AddComponent<Image>();
-                w.bck3 = child("bck3").AddComponent<Image>();
-                w.bck4 = child("bck4").AddComponent<Image>();
-                w.pointingbck = child("pointingbck").AddComponent<Image>();
-                w.TutorialGuide = child("Guide");
-                w.TutorialBackground = child("Background");
-                w.GuideText = child("GuideText").AddComponent<Localize>();
+                w.TutorialArrow = Scenes.Child<TutorialArrowController>(w, "Arrow");
+                w.TutorialHole = Part(w, "Hole");
+                Scenes.Child<Image>(w.TutorialHole.transform, "HoleButton").gameObject.AddComponent<Button>();
+                w.SkipButton = Scenes.Child<Button>(w, "Skip");
+                w.Continue = Scenes.Child<Button>(w, "Continue");
+                w.bck1 = Scenes.Child<Image>(w, "bck1");
+                w.bck2 = Scenes.Child<Image>(w, "bck2");
+                w.bck3 = Scenes.Child<Image>(w, "bck3");
+                w.bck4 = Scenes.Child<Image>(w, "bck4");
+                w.pointingbck = Scenes.Child<Image>(w, "pointingbck");
+                w.TutorialGuide = Part(w, "Guide");
+                w.TutorialBackground = Part(w, "Background");
+                w.GuideText = Scenes.Child<Localize>(w, "GuideText");
             });
         }
 
-        private static TutorialTask Task(params string[] terms)
+        /// <summary>A tutorial with one step, shown with the given term.</summary>
+        internal static TutorialTask Task(string term)
         {
             var task = ScriptableObject.CreateInstance<TutorialTask>();
-            foreach (var term in terms)
-            {
-                var part = new TutorialTask.TutorialPart();
-                part.TutorialTerm = new DorlaVia.I2Utils.I2TermSelector { Term = term };
-                task.TutorialSetups.Add(part);
-            }
+            task.TutorialSetups.Add(new TutorialTask.TutorialPart { TutorialTerm = new DorlaVia.I2Utils.I2TermSelector { Term = term } });
             return task;
         }
 
-        /// <summary>
-        /// Logged in, with the tutorial window, the upgrade pop-up whose album tutorial holds the
-        /// upgrade step, the navigation bar and the main screen; the tutorials that the server
-        /// is told of are recorded.
-        /// </summary>
-        private static List<string> UpgradeScene()
+        /// <summary>The tutorials that the server is told of, finished or skipped ("Skip"), as they are told.</summary>
+        internal static List<string> ReportedTutorials()
         {
-            MetaScene.LogIn(null);
             var reported = new List<string>();
             PlayFabServer.RegisterCloudScript("TutorialFinished", args =>
             {
@@ -75,13 +63,25 @@ namespace Game.Tests
                 reported.Add("Skip");
                 return null;
             });
-            MetaScene.Windows();
+            return reported;
+        }
+
+        /// <summary>
+        /// Logged in, with the tutorial window, the upgrade pop-up whose album tutorial holds the
+        /// upgrade step, the navigation bar and the main screen; the tutorials that the server
+        /// is told of are recorded.
+        /// </summary>
+        private static List<string> UpgradeScene()
+        {
+            LogIn(null);
+            var reported = ReportedTutorials();
+            GameWindows();
             TutorialWindow();
-            MetaScene.Window<PlayerUpgradeWindowController>(WindowID.PlayerUpgraded, (w, child) =>
+            Window<PlayerUpgradeWindowController>(WindowID.PlayerUpgraded, w =>
             {
-                w.ContinueButton = child("Continue").AddComponent<Button>();
+                w.ContinueButton = Scenes.Child<Button>(w, "Continue");
                 w.gameObject.AddComponent<Canvas>();
-                w.AlbumController = child("Tutorial").AddComponent<TutorialAlbumController>();
+                w.AlbumController = Scenes.Child<TutorialAlbumController>(w, "Tutorial");
                 w.AlbumController.AlbumTutorial4 = Task("TutUpgradeDone");
             });
             Make<NavigationBarController>("Navigation");
@@ -93,7 +93,7 @@ namespace Game.Tests
         {
             Singleton<WindowManager>.Instance.OpenWindowOnRoot(WindowID.PlayerUpgraded);
             StandIn.RunFrames(10);
-            return MetaScene.Opened<TutorialMainWindow>(WindowID.TutorialMain);
+            return Opened<TutorialMainWindow>(WindowID.TutorialMain);
         }
 
         [Fact]
@@ -102,7 +102,7 @@ namespace Game.Tests
             var reported = UpgradeScene();
 
             Assert.Null(OpenUpgradePopUp());
-            MetaScene.Opened<PlayerUpgradeWindowController>(WindowID.PlayerUpgraded).ContinueButton.onClick.Invoke();
+            Opened<PlayerUpgradeWindowController>(WindowID.PlayerUpgraded).ContinueButton.onClick.Invoke();
             StandIn.RunFrames(10);
 
             GlobalData.HintsData.TutorialCompleted(new List<string> { "AlbumTutorial3Played" });
@@ -110,12 +110,12 @@ namespace Game.Tests
             Assert.Equal("TutUpgradeDone", tutorial.GuideText.Term);
             tutorial.TutorialHole.GetComponentInChildren<Button>().onClick.Invoke();
             StandIn.RunFrames(30);
-            Assert.Null(MetaScene.Opened<TutorialMainWindow>(WindowID.TutorialMain));
-            Assert.Null(MetaScene.Opened<PlayerUpgradeWindowController>(WindowID.PlayerUpgraded));
+            Assert.Null(Opened<TutorialMainWindow>(WindowID.TutorialMain));
+            Assert.Null(Opened<PlayerUpgradeWindowController>(WindowID.PlayerUpgraded));
             Assert.True(GlobalData.HintsData.AlbumTutorial4Played);
             Assert.Equal(new[] { "AlbumTutorial3Played", "AlbumTutorial4Played" }, reported);
 
-            MetaScene.Restart();
+            Restart();
             Assert.True(GlobalData.HintsData.AlbumTutorial3Played);
             Assert.True(GlobalData.HintsData.AlbumTutorial4Played);
             Assert.False(GlobalData.HintsData.AlbumTutorial5Played);
@@ -131,8 +131,8 @@ namespace Game.Tests
             OpenUpgradePopUp().SkipButton.onClick.Invoke();
             StandIn.RunFrames(30);
 
-            Assert.Null(MetaScene.Opened<TutorialMainWindow>(WindowID.TutorialMain));
-            Assert.NotNull(MetaScene.Opened<PlayerUpgradeWindowController>(WindowID.PlayerUpgraded));
+            Assert.Null(Opened<TutorialMainWindow>(WindowID.TutorialMain));
+            Assert.NotNull(Opened<PlayerUpgradeWindowController>(WindowID.PlayerUpgraded));
             Assert.True(GlobalData.HintsData.AllGameTutorialPlayed);
             Assert.True(GlobalData.HintsData.ChestTutorial1Played);
             Assert.Equal(new[] { "Skip" }, reported);

@@ -16,6 +16,7 @@ using DorlaVia.Server.Playfab;
 using DorlaVia.Timer;
 using Facebook.Unity;
 using Firebase.Analytics;
+using Host;
 using I2.Loc;
 using PlayFab;
 using Social.Sharing;
@@ -28,16 +29,6 @@ namespace Game.Tests
 {
     public class NotificationsAndSharingTests : EngineTest
     {
-        private readonly long _dailyRewardOpenedTicks = GlobalData.ApplicationData.DailyRewardOpenedTicks;
-
-        public override void Dispose()
-        {
-            PlayfabManager.Currencies = null;
-            GlobalData.TruhlyData.Truhla1.ChestID = ChestID.Undefined;
-            GlobalData.ApplicationData.DailyRewardOpenedTicks = _dailyRewardOpenedTicks;
-            base.Dispose();
-        }
-
         private static T Preset<T>(int id, ScheduleModes mode) where T : LocalNotificationPreset
         {
             var preset = ScriptableObject.CreateInstance<T>();
@@ -64,10 +55,7 @@ namespace Game.Tests
             DailyRewardNotificationPreset.DailyRewardOpenedTicks = timers.GetCurrentTicks() - TimeSpan.FromHours(10).Ticks;
             GlobalData.TruhlyData.Truhla1.ChestID = ChestID.Silver;
             PlayfabManager.Currencies = new Dictionary<string, int> { { "EP", 30 } };
-            var wallet = new GameObject("Currency");
-            wallet.SetActive(false);
-            wallet.AddComponent<SoccerCurrency>().SetAsMainInstance = true;
-            wallet.SetActive(true);
+            Scenes.MakeWallet();
             var game = Make<Assets.Scripts.Core.Game>();
             var daily = new GameObject("DailyRewards");
             daily.SetActive(false);
@@ -151,8 +139,7 @@ namespace Game.Tests
         public void FacebookLoginAndLogoutButtonsReachFacebookAndTheStateIsShown()
         {
             var game = Make<Assets.Scripts.Core.Game>();
-            typeof(Assets.Scripts.Core.Game).GetField("GameVersion", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
-                .SetValue(game, ScriptableObject.CreateInstance<GameVersion>());
+            Scenes.Set(game, "GameVersion", ScriptableObject.CreateInstance<GameVersion>());
             var facebook = Make<FacebookManager>();
             var stateObject = new GameObject("State");
             stateObject.SetActive(false);

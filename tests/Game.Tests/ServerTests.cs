@@ -1,21 +1,17 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Cards;
-using Assets.Scripts.Objects;
 using Assets.Scripts.Objects.Chests;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Playfab;
-using Assets.Scripts.Playfab.Data;
 using Assets.Scripts.Windows;
-using Assets.Scripts.Windows.Extensions;
 using DorlaVia.Server.Playfab;
 using DorlaVia.Utils;
 using DorlaVia.View.Window;
-using DorlaVia.View.Window.Behaviour;
+using Host;
 using PlayFab;
 using PlayFab.Json;
 using UnityEngine;
@@ -27,28 +23,19 @@ namespace Game.Tests
     /// <summary>
     /// What the game's scenes hold for the server and the wallet: the main wallet with its
     /// currencies and chests, the piggy bank's tiers, the card presets with the cards' avatars,
-    /// and the next opponent's cloud script; and the game's static state as a fresh start has it.
+    /// the window managers, and the next opponent's cloud script.
     /// </summary>
     internal static class ServerScene
     {
         public static readonly CardID[] AvatarCards = { CardID.Troll_0, CardID.Priest_0, CardID.MechGolem_3 };
 
-        private static void SetStatic(Type type, string name, object value)
-        {
-            type.GetField(name, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, value);
-        }
-
         /// <summary>
-        /// The card presets (with the three cards' definitions), the wallet and the piggy bank as
-        /// the managers' scene holds them, and the server's answer for the next opponent.
+        /// The card presets (with the three cards' definitions), the wallet, the piggy bank and the
+        /// window managers as the managers' scene holds them, and the server's answer for the next
+        /// opponent.
         /// </summary>
         public static SoccerCurrency Build()
         {
-            EngineTest.NewProcess();
-
-            var presetsObject = new GameObject("LeveledCardPresets");
-            presetsObject.SetActive(false);
-            var presets = presetsObject.AddComponent<LeveledCardPresets>();
             var definitions = new CardDefinition[AvatarCards.Length];
             for (var i = 0; i < definitions.Length; i++)
             {
@@ -57,19 +44,9 @@ namespace Game.Tests
                 definitions[i].Rarity = AvatarCards[i] == CardID.MechGolem_3 ? PlayerRarityTag.Legendary : PlayerRarityTag.Common;
                 definitions[i].AvailableFromArena = 0;
             }
-            typeof(LeveledCardPresets).GetField("_cardDefinitions", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(presets, definitions);
-            presets.AvatarsDefinition = ScriptableObject.CreateInstance<Avatars>();
-            presets.AvatarsDefinition.AvatarsForPlayers = new List<AvatarsAndID>();
-            foreach (var cardID in AvatarCards)
-            {
-                presets.AvatarsDefinition.AvatarsForPlayers.Add(new AvatarsAndID { CardId = cardID, AvatarDefinition = new PlayerAvatarDefinition { CardSprites = new Sprite[0] } });
-            }
-            presetsObject.SetActive(true);
+            Scenes.MakeCardPresets(AvatarCards, definitions);
 
-            var currencyObject = new GameObject("Currency");
-            currencyObject.SetActive(false);
-            var currency = currencyObject.AddComponent<SoccerCurrency>();
-            currency.SetAsMainInstance = true;
+            var currency = Scenes.MakeWallet();
             currency.Definitions = ScriptableObject.CreateInstance<CurrencyDefinitions>();
             foreach (CurrencyID id in new[] { CurrencyID.Coins, CurrencyID.Diamonds, CurrencyID.Brick, CurrencyID.Shields, CurrencyID.Energy })
             {
@@ -78,57 +55,37 @@ namespace Game.Tests
             var silver = ScriptableObject.CreateInstance<Chest>();
             silver.ChestID = ChestID.Silver;
             currency.Chests = new[] { silver };
-            currencyObject.SetActive(true);
 
-            var piggyBankObject = new GameObject("PiggyBankManager");
-            piggyBankObject.SetActive(false);
-            piggyBankObject.AddComponent<PiggyBankManager>().TierIDs = new List<string> { "Tier1", "Tier2" };
-            piggyBankObject.SetActive(true);
-
-            PlayFabServer.RegisterCloudScript("GetOpponentTeam", args => PlayFabSimpleJson.DeserializeObject(
-                "{\"opponentId\":\"OPP\",\"opponentName\":\"Rival\",\"opponentMPPoints\":40,\"opponentCountry\":\"CZ\",\"opponentXP\":100," +
-                "\"team\":[{\"id\":\"Troll_0\",\"lvl\":1,\"data\":{\"lvl\":1,\"ability\":0,\"name\":\"\"}}]}"));
+            Scenes.MakePiggyBank();
+            EngineTest.GameWindows();
+            Scenes.RegisterServerAnswers();
             return currency;
         }
 
-        /// <summary>
-        /// The window manager with the network error pop-up (its retry and close buttons) as a
-        /// loadable prefab.
-        /// </summary>
-        public static WindowManager Windows()
+        /// <summary>The network error pop-up (its retry and close buttons) as a loadable window prefab.</summary>
+        public static void NetworkErrorWindow()
         {
-            var prefab = new GameObject("NetworkErrorPopUp", typeof(RectTransform));
-            var popUp = prefab.AddComponent<NetworkErrorPopUpController>();
-            popUp.RetryButton = new GameObject("Retry", typeof(RectTransform)).AddComponent<Button>();
-            popUp.RetryButton.transform.SetParent(prefab.transform);
-            popUp.CloseButton = new GameObject("Close", typeof(RectTransform)).AddComponent<Button>();
-            popUp.CloseButton.transform.SetParent(prefab.transform);
-            prefab.SetActive(false);
-            Resources.Register("Windows/NetworkErrorPopUp", prefab);
-
-            new GameObject("SoundModel").AddComponent<SoundModel>();
-            var managerObject = new GameObject("WindowManager");
-            managerObject.SetActive(false);
-            var manager = managerObject.AddComponent<WindowManager>();
-            manager.PreloadWindowsOnStart = false;
-            manager.TopUI = new GameObject("TopUI", typeof(RectTransform)).GetComponent<RectTransform>();
-            manager.MainUI = new GameObject("MainUI", typeof(RectTransform)).GetComponent<RectTransform>();
-            manager.BottomUI = new GameObject("BottomUI", typeof(RectTransform)).GetComponent<RectTransform>();
-            var definition = ScriptableObject.CreateInstance<WindowDefinition>();
-            definition.ID = WindowID.NetworkError;
-            definition.ResourcePath = "Windows/NetworkErrorPopUp";
-            definition.PoolingBehaviour = WindowHidingBehaviour.Deactivate;
-            manager.WindowDefinitions.Add(definition);
-            managerObject.SetActive(true);
-            Singleton<Assets.Scripts.Core.Game>.Instance.RegisterWindowManager(manager);
-            Singleton<Assets.Scripts.Core.Game>.Instance.RegisterWindowExtensions(new GameObject("WindowExtensions").AddComponent<WindowExtensions>());
-            return manager;
+            EngineTest.Window<NetworkErrorPopUpController>(WindowID.NetworkError, popUp =>
+            {
+                popUp.RetryButton = Scenes.Child<Button>(popUp, "Retry");
+                popUp.CloseButton = Scenes.Child<Button>(popUp, "Close");
+            });
         }
 
-        public static NetworkErrorPopUpController OpenedNetworkError()
+        /// <summary>
+        /// The server's wallet scripts: each applies the change that it is sent (the game sends a
+        /// spend as a negative change) and answers the new balance.
+        /// </summary>
+        public static void MirrorWalletScripts()
         {
-            var window = Singleton<WindowManager>.Instance.GetOpenedWindow(WindowID.NetworkError);
-            return window == null ? null : (NetworkErrorPopUpController)window.WindowController;
+            Func<JsonObject, object> apply = args =>
+            {
+                var code = (string)args["VirtualCurrency"];
+                var balance = PlayFabServer.AddCurrency(PlayFabServer.CurrentPlayFabId, code, Convert.ToInt32(args["Amount"]));
+                return new { VirtualCurrency = code, Balance = balance };
+            };
+            PlayFabServer.RegisterCloudScript("addUserCurrency", apply);
+            PlayFabServer.RegisterCloudScript("subtractUserCurrency", apply);
         }
 
         /// <summary>
@@ -136,7 +93,6 @@ namespace Game.Tests
         /// </summary>
         public static PlayfabManager LogIn(bool waitForEnd = true)
         {
-            Singleton<Assets.Scripts.Core.Game>.Instance.RegisterScreenManager(new GameObject("ScreenManager").AddComponent<DorlaVia.View.Screen.ScreenManager>());
             var initialization = new GameObject("GameInitialization").AddComponent<GameInitialization>();
             Started = false;
             initialization.StartCoroutine(Then(initialization.LoadingCoroutine(), () => Started = true));
@@ -186,15 +142,15 @@ namespace Game.Tests
         public void AFailedLoginOpensTheNetworkErrorWindowWhoseRetryLogsIn()
         {
             ServerScene.Build();
-            ServerScene.Windows();
+            ServerScene.NetworkErrorWindow();
             PlayFabServer.FailNext("LoginWithAndroidDeviceID", PlayFabErrorCode.ServiceUnavailable);
 
             var manager = ServerScene.LogIn(false);
-            Assert.True(StandIn.RunUntil(() => ServerScene.OpenedNetworkError() != null, 30));
+            Assert.True(StandIn.RunUntil(() => Opened<NetworkErrorPopUpController>(WindowID.NetworkError) != null, 30));
             StandIn.RunFrames(5);
             Assert.True(manager.IsLoading);
             Assert.False(manager.IsLoggedIn);
-            var popUp = ServerScene.OpenedNetworkError();
+            var popUp = Opened<NetworkErrorPopUpController>(WindowID.NetworkError);
             Assert.True(popUp.RetryButton.gameObject.activeSelf);
 
             popUp.RetryButton.onClick.Invoke();
@@ -203,7 +159,7 @@ namespace Game.Tests
             Assert.True(manager.IsLoggedIn);
             Assert.Equal(1f, manager.LoadingProgress);
             StandIn.RunFrames(2);
-            Assert.Null(ServerScene.OpenedNetworkError());
+            Assert.Null(Opened<NetworkErrorPopUpController>(WindowID.NetworkError));
             Assert.Empty(StandIn.Exceptions);
         }
 
@@ -211,7 +167,7 @@ namespace Game.Tests
         public void CloudScriptAnswersFromTheRegisteredHandlerAndFailsAnUnknownFunction()
         {
             ServerScene.Build();
-            ServerScene.Windows();
+            ServerScene.NetworkErrorWindow();
             ServerScene.LogIn();
             PlayFabServer.RegisterCloudScript("Double", args => new { Value = Convert.ToInt32(args["Value"]) * 2 });
             JsonObject answer = null;
@@ -223,7 +179,7 @@ namespace Game.Tests
 
             Assert.Equal(42UL, answer["Value"]);
             Assert.Equal(new[] { "Missing" }, failures);
-            Assert.Null(ServerScene.OpenedNetworkError());
+            Assert.Null(Opened<NetworkErrorPopUpController>(WindowID.NetworkError));
             StandIn.RunFor(CloudScript.TimeoutDuration + 1f);
             Assert.Single(failures);
             Assert.Empty(StandIn.Exceptions);
@@ -233,7 +189,7 @@ namespace Game.Tests
         public void CloudScriptRetriesAThrottledCallAfterTheBusyWindowAndFailsAfterTheThirdSend()
         {
             ServerScene.Build();
-            ServerScene.Windows();
+            ServerScene.NetworkErrorWindow();
             ServerScene.LogIn();
             PlayFabServer.RegisterCloudScript("Ping", args => "pong");
             var failures = new List<PlayFabError>();
@@ -243,13 +199,13 @@ namespace Game.Tests
             CloudScript.Execute<string>("Ping", result => answers++, failures.Add);
             for (var send = 1; send <= 3; send++)
             {
-                Assert.True(StandIn.RunUntil(() => ServerScene.OpenedNetworkError() != null, 30));
+                Assert.True(StandIn.RunUntil(() => Opened<NetworkErrorPopUpController>(WindowID.NetworkError) != null, 30));
                 Assert.Empty(failures);
                 if (send < 3)
                 {
                     PlayFabServer.FailNext("ExecuteCloudScript", PlayFabErrorCode.APIClientRequestRateLimitExceeded);
                 }
-                Assert.True(StandIn.RunUntil(() => ServerScene.OpenedNetworkError() == null, 400));
+                Assert.True(StandIn.RunUntil(() => Opened<NetworkErrorPopUpController>(WindowID.NetworkError) == null, 400));
             }
             StandIn.RunFrames(3);
 

@@ -18,6 +18,7 @@ using DorlaVia.Server.Playfab;
 using DorlaVia.Timer;
 using DorlaVia.Utils;
 using DorlaVia.View.Window;
+using Host;
 using PlayFab;
 using PlayFab.Json;
 using TMPro;
@@ -31,62 +32,50 @@ namespace Game.Tests
 {
     public class ShopTests : EngineTest
     {
-        private readonly ITestOutputHelper _out;
-
-        public ShopTests(ITestOutputHelper output)
+        public ShopTests(ITestOutputHelper output) : base(output)
         {
-            _out = output;
-        }
-
-        public override void Dispose()
-        {
-            foreach (var e in StandIn.Exceptions) _out.WriteLine(e.ToString());
-            base.Dispose();
-            // What these tests saved stays out of the next test's way.
-            EngineTest.NewProcess();
         }
 
         /// <summary>The shop window: its scroller, the four sections, the free coin offer and the first card offer.</summary>
-        private static void ShopWindow(ChestShopScene scene)
+        private static void ShopWindow()
         {
-            scene.Window<NewShopWindowController>(WindowID.Shop, (w, root) =>
+            Window<NewShopWindowController>(WindowID.Shop, w =>
             {
-                w.Scroller = Ui<ScrollRect>("Scroller", root);
-                w.ContentPanel = (RectTransform)Go("Content", w.Scroller.transform).transform;
-                w.PageChangeDetector = Go("PageChangeDetector", root).transform;
-                w.ChestsRootObject = (RectTransform)Go("Chests", w.ContentPanel).transform;
-                w.OffersRootObject = (RectTransform)Go("Offers", w.ContentPanel).transform;
-                w.DiamondsRootObject = (RectTransform)Go("Diamonds", w.ContentPanel).transform;
-                w.CoinsRootObject = (RectTransform)Go("Coins", w.ContentPanel).transform;
-                var freeOffer = Go("FreeOffer", w.CoinsRootObject, false);
-                w.FreeOfferTimer = freeOffer.AddComponent<FreeOfferTimerController>();
-                w.FreeOfferTimer.GetRewardButton = Ui<Button>("Get", freeOffer.transform);
-                w.FreeOfferTimer.TimerButton = Go("Timer", freeOffer.transform);
-                w.FreeOfferTimer.RemainingTimeText = Ui<TextMeshProUGUI>("Time", freeOffer.transform);
-                w.FreeOfferTimer.CurrencyText = Display("Amount", freeOffer.transform);
-                freeOffer.SetActive(true);
-                var cardOffer = Ui<CardBuyOffer>("CardOffer0", w.OffersRootObject);
-                cardOffer.BuyButton = Ui<Button>("Buy", cardOffer.transform);
-                cardOffer.CardController = Ui<SimpleCardControler>("Card", cardOffer.transform);
-                cardOffer.PriceDisplay = Display("Price", cardOffer.transform);
-                cardOffer.Shadow = Ui<Image>("Shadow", cardOffer.transform);
-                cardOffer.Label = Go("SoldOut", cardOffer.transform);
-                w.CloseButton = Ui<Button>("Close", root);
+                w.Scroller = Scenes.Child<ScrollRect>(w, "Scroller");
+                w.ContentPanel = Scenes.Child<RectTransform>(w.Scroller, "Content");
+                w.PageChangeDetector = Scenes.Child<RectTransform>(w, "PageChangeDetector");
+                w.ChestsRootObject = Scenes.Child<RectTransform>(w.ContentPanel, "Chests");
+                w.OffersRootObject = Scenes.Child<RectTransform>(w.ContentPanel, "Offers");
+                w.DiamondsRootObject = Scenes.Child<RectTransform>(w.ContentPanel, "Diamonds");
+                w.CoinsRootObject = Scenes.Child<RectTransform>(w.ContentPanel, "Coins");
+                w.FreeOfferTimer = Scenes.Inactive<FreeOfferTimerController>("FreeOffer", w.CoinsRootObject);
+                w.FreeOfferTimer.GetRewardButton = Scenes.Child<Button>(w.FreeOfferTimer, "Get");
+                w.FreeOfferTimer.TimerButton = Part(w.FreeOfferTimer, "Timer");
+                w.FreeOfferTimer.RemainingTimeText = Scenes.Child<TextMeshProUGUI>(w.FreeOfferTimer, "Time");
+                w.FreeOfferTimer.CurrencyText = Display("Amount", w.FreeOfferTimer);
+                w.FreeOfferTimer.gameObject.SetActive(true);
+                var cardOffer = Scenes.Child<CardBuyOffer>(w.OffersRootObject, "CardOffer0");
+                cardOffer.BuyButton = Scenes.Child<Button>(cardOffer, "Buy");
+                cardOffer.CardController = Scenes.Child<SimpleCardControler>(cardOffer, "Card");
+                cardOffer.PriceDisplay = Display("Price", cardOffer);
+                cardOffer.Shadow = Scenes.Child<Image>(cardOffer, "Shadow");
+                cardOffer.Label = Part(cardOffer, "SoldOut");
+                w.CloseButton = Scenes.Child<Button>(w, "Close");
             });
         }
 
-        private static void OfferPlayerWindow(ChestShopScene scene)
+        private static void OfferPlayerWindow()
         {
-            scene.Window<OfferPlayerWindowController>(WindowID.OfferPlayer, (w, root) =>
+            Window<OfferPlayerWindowController>(WindowID.OfferPlayer, w =>
             {
-                w.CloseBtn = Ui<Button>("Close", root);
-                w.BuyBtn = Ui<Button>("Buy", root);
-                w.BuyBtnCurrency = Display("BuyPrice", root);
-                w.BuyAllBtn = Ui<Button>("BuyAll", root);
-                w.BuyAllBtnCurrency = Display("BuyAllPrice", root);
-                w.MainCard = Ui<CardController>("Card", root);
+                w.CloseBtn = Scenes.Child<Button>(w, "Close");
+                w.BuyBtn = Scenes.Child<Button>(w, "Buy");
+                w.BuyBtnCurrency = Display("BuyPrice", w);
+                w.BuyAllBtn = Scenes.Child<Button>(w, "BuyAll");
+                w.BuyAllBtnCurrency = Display("BuyAllPrice", w);
+                w.MainCard = Scenes.Child<CardController>(w, "Card");
                 w.MainCard.View = w.MainCard.gameObject.AddComponent<CardView>();
-                w.CardLeft = Ui<TextMeshProUGUI>("Left", root);
+                w.CardLeft = Scenes.Child<TextMeshProUGUI>(w, "Left");
             });
         }
 
@@ -102,8 +91,8 @@ namespace Game.Tests
         public void DailyCardOfferSellsItsCardsAndRefusesWithoutCoins()
         {
             var scene = new ChestShopScene(350);
-            ShopWindow(scene);
-            OfferPlayerWindow(scene);
+            ShopWindow();
+            OfferPlayerWindow();
             var bought = new List<JsonObject>();
             scene.Answer("BuyCardSpecialOffer", args => { bought.Add(args); return new JsonObject { { "valid", true } }; });
             NewPeriod(scene);
@@ -116,12 +105,12 @@ namespace Game.Tests
             scene.WindowExt.ShowShop(NewShopWindowController.Tab.Offers);
             StandIn.RunFrames(2);
             Assert.Single(scene.Windows.OpenedWindows);
-            var shop = scene.Opened<NewShopWindowController>(WindowID.Shop);
+            var shop = Opened<NewShopWindowController>(WindowID.Shop);
             var cardOffer = shop.OffersRootObject.GetComponentInChildren<CardBuyOffer>();
             Assert.Equal("100", cardOffer.PriceDisplay.TextField.text);
             Assert.True(Tap(cardOffer.BuyButton));
             StandIn.RunFrames(2);
-            var offer = scene.Opened<OfferPlayerWindowController>(WindowID.OfferPlayer);
+            var offer = Opened<OfferPlayerWindowController>(WindowID.OfferPlayer);
 
             // The first copy costs the common card price, the next one twice that.
             Assert.True(Tap(offer.BuyBtn));
@@ -134,7 +123,7 @@ namespace Game.Tests
             // The third (300) is more than the wallet holds: the window closes to the coin shop.
             Assert.True(Tap(offer.BuyBtn));
             StandIn.RunFrames(3);
-            Assert.Null(scene.Opened<OfferPlayerWindowController>(WindowID.OfferPlayer));
+            Assert.Null(Opened<OfferPlayerWindowController>(WindowID.OfferPlayer));
             Assert.Equal(50, scene.Coins);
             Assert.Equal(2, Card.GetCachedCard(CardID.Troll_0).Data.NumOfCardsOwned);
             Assert.Equal(2, OfferManager.Instance.cardOffers[0].numBought);
@@ -149,17 +138,17 @@ namespace Game.Tests
         public void FreeCoinOfferPaysOncePerItsTimer()
         {
             var scene = new ChestShopScene(1000);
-            ShopWindow(scene);
-            scene.Window<SingleRewardWindowController>(WindowID.FreeCurrency, (w, root) =>
+            ShopWindow();
+            Window<SingleRewardWindowController>(WindowID.FreeCurrency, w =>
             {
-                w.RewardDisplay = Display("Reward", root);
-                w.ClaimButton = Ui<Button>("Claim", root);
-                w.VideoButton = Ui<Button>("Video", root);
+                w.RewardDisplay = Display("Reward", w);
+                w.ClaimButton = Scenes.Child<Button>(w, "Claim");
+                w.VideoButton = Scenes.Child<Button>(w, "Video");
             });
             NewPeriod(scene);
             scene.WindowExt.ShowShop(NewShopWindowController.Tab.Coins);
             StandIn.RunFrames(2);
-            var offer = scene.Opened<NewShopWindowController>(WindowID.Shop).FreeOfferTimer;
+            var offer = Opened<NewShopWindowController>(WindowID.Shop).FreeOfferTimer;
 
             // The countdown starts when the shop is first seen; the reward waits for it.
             Assert.Equal(TimerController.TimerState.Running, offer.State);
@@ -168,12 +157,12 @@ namespace Game.Tests
             Assert.Equal(TimerController.TimerState.Expired, offer.State);
             Assert.True(Tap(offer.GetRewardButton));
             StandIn.RunFrames(2);
-            var window = scene.Opened<SingleRewardWindowController>(WindowID.FreeCurrency);
+            var window = Opened<SingleRewardWindowController>(WindowID.FreeCurrency);
             Assert.Equal("24", window.RewardDisplay.TextField.text);
             Assert.True(Tap(window.ClaimButton));
             StandIn.RunFrames(2);
 
-            Assert.Null(scene.Opened<SingleRewardWindowController>(WindowID.FreeCurrency));
+            Assert.Null(Opened<SingleRewardWindowController>(WindowID.FreeCurrency));
             Assert.Equal(1024, scene.Coins);
             Assert.Equal(TimerController.TimerState.Running, offer.State);
             Assert.InRange(offer.GetRemainingTimeInSeconds(), 3590, 3600);
@@ -181,20 +170,18 @@ namespace Game.Tests
             Assert.Empty(StandIn.Exceptions);
         }
 
-        private static void PiggyBankWindow(ChestShopScene scene)
+        private static void PiggyBankWindow()
         {
-            scene.Window<PiggyBankWindowController>(WindowID.PiggyBank, (w, root) =>
+            Window<PiggyBankWindowController>(WindowID.PiggyBank, w =>
             {
-                var purchase = Go("Buy", root, false);
-                purchase.AddComponent<Button>();
-                w.PurchaseButton = purchase.AddComponent<PurchaseButton>();
-                purchase.SetActive(true);
-                w.BreakButtonPaid = Ui<Button>("BreakPaid", root);
-                w.BreakButtonFree = Ui<Button>("BreakFree", root);
-                w.ClaimButton = Ui<Button>("Claim", root);
-                w.CloseButton = Ui<Button>("Close", root);
-                w.BalanceDisplay = Display("Balance", root);
-                w.RibbonFull = Go("Full", root);
+                w.PurchaseButton = Scenes.Inactive<Button>("Buy", w).gameObject.AddComponent<PurchaseButton>();
+                w.PurchaseButton.gameObject.SetActive(true);
+                w.BreakButtonPaid = Scenes.Child<Button>(w, "BreakPaid");
+                w.BreakButtonFree = Scenes.Child<Button>(w, "BreakFree");
+                w.ClaimButton = Scenes.Child<Button>(w, "Claim");
+                w.CloseButton = Scenes.Child<Button>(w, "Close");
+                w.BalanceDisplay = Display("Balance", w);
+                w.RibbonFull = Part(w, "Full");
             });
         }
 
@@ -202,7 +189,7 @@ namespace Game.Tests
         public void PiggyBankFillsBySpendingUpToItsCapAndBreaksForFree()
         {
             var scene = new ChestShopScene(10000);
-            PiggyBankWindow(scene);
+            PiggyBankWindow();
             var claims = new List<JsonObject>();
             scene.Answer("ClaimPiggyBank", args =>
             {
@@ -231,7 +218,7 @@ namespace Game.Tests
 
             scene.Windows.OpenWindowOnRoot(WindowID.PiggyBank);
             StandIn.RunFrames(2);
-            var window = scene.Opened<PiggyBankWindowController>(WindowID.PiggyBank);
+            var window = Opened<PiggyBankWindowController>(WindowID.PiggyBank);
             Assert.True(window.RibbonFull.activeSelf);
             Assert.False(window.BreakButtonPaid.gameObject.activeSelf);
             Assert.True(Tap(window.BreakButtonFree));
@@ -245,7 +232,7 @@ namespace Game.Tests
             Assert.Equal(2000, piggy.Balance);
             Assert.True(Tap(window.ClaimButton));
             StandIn.RunFrames(2);
-            Assert.Null(scene.Opened<PiggyBankWindowController>(WindowID.PiggyBank));
+            Assert.Null(Opened<PiggyBankWindowController>(WindowID.PiggyBank));
             Assert.Equal(2000, piggy.Balance);
             Assert.Equal(0, piggy.FreeUsesRemaining);
             Assert.Empty(StandIn.Exceptions);
@@ -253,39 +240,38 @@ namespace Game.Tests
 
         private static GameObject DayPrefab(string name)
         {
-            var day = Go(name, null, false);
-            var item = day.AddComponent<DailyRewardItemController>();
-            item.CurrencyDisplay = Display("Amount", day.transform);
-            item.CurrencyIconDisplay = Ui<CurrencyIconDisplay>("Icon", day.transform);
+            var item = Scenes.Inactive<DailyRewardItemController>(name);
+            item.CurrencyDisplay = Display("Amount", item);
+            item.CurrencyIconDisplay = Scenes.Child<CurrencyIconDisplay>(item, "Icon");
             item.CurrencyIconDisplay.Icon = item.CurrencyIconDisplay.gameObject.AddComponent<Image>();
-            item.ClaimableGraphic = Go("Claimable", day.transform);
-            item.ClaimedGraphic = Go("Claimed", day.transform);
-            return day;
+            item.ClaimableGraphic = Part(item, "Claimable");
+            item.ClaimedGraphic = Part(item, "Claimed");
+            return item.gameObject;
         }
 
         /// <summary>The daily reward calendar window and the main screen's button that opens it.</summary>
-        private static DailyRewardNotificationButton DailyRewardsWindow(ChestShopScene scene)
+        private static DailyRewardNotificationButton DailyRewardsWindow()
         {
-            scene.Window<DailyRewardsController>(WindowID.DailyRewards, (w, root) =>
+            Window<DailyRewardsController>(WindowID.DailyRewards, w =>
             {
-                w.Scroller = Ui<ScrollRect>("Scroller", root);
-                w.DailyRewardsRootTransform = (RectTransform)Go("Days", w.Scroller.transform).transform;
+                w.Scroller = Scenes.Child<ScrollRect>(w, "Scroller");
+                w.DailyRewardsRootTransform = Scenes.Child<RectTransform>(w.Scroller, "Days");
                 w.RewardNormalPrefab = DayPrefab("Day");
                 w.RewardSpecialPrefab = DayPrefab("SpecialDay");
                 var thirtieth = DayPrefab("Day30");
-                thirtieth.transform.SetParent(root, false);
+                thirtieth.transform.SetParent(w.transform, false);
                 thirtieth.SetActive(true);
                 w.ThirtiethDayRewardItem = thirtieth.GetComponent<DailyRewardItemController>();
-                w.TimerGameObject = Go("Timer", root);
-                w.TimerText = Ui<TextMeshProUGUI>("Time", root);
-                w.CloseButton = Ui<Button>("Close", root);
-                w.ClaimButton = Ui<Button>("Claim", root);
-                w.VideoButton = Ui<Button>("Video", root);
-                w.DoubleValue = Display("Double", root);
+                w.TimerGameObject = Part(w, "Timer");
+                w.TimerText = Scenes.Child<TextMeshProUGUI>(w, "Time");
+                w.CloseButton = Scenes.Child<Button>(w, "Close");
+                w.ClaimButton = Scenes.Child<Button>(w, "Claim");
+                w.VideoButton = Scenes.Child<Button>(w, "Video");
+                w.DoubleValue = Display("Double", w);
             });
-            var button = Go("DailyRewardButton", null, false).AddComponent<DailyRewardNotificationButton>();
+            var button = Scenes.Inactive<DailyRewardNotificationButton>("DailyRewardButton");
             button.Button = button.gameObject.AddComponent<Button>();
-            button.AlertGameObject = Go("Alert", button.transform);
+            button.AlertGameObject = Part(button, "Alert");
             button.gameObject.SetActive(true);
             return button;
         }
@@ -299,7 +285,7 @@ namespace Game.Tests
         public void DailyRewardIsClaimedOnceAndTheNextDayUnlocksAtMidnight()
         {
             var scene = new ChestShopScene(1000);
-            var notification = DailyRewardsWindow(scene);
+            var notification = DailyRewardsWindow();
             var claims = new List<JsonObject>();
             scene.Answer("ClaimDailyReward", args =>
             {
@@ -318,11 +304,11 @@ namespace Game.Tests
 
             Assert.True(Tap(notification.Button));
             StandIn.RunFor(1f);
-            var window = scene.Opened<DailyRewardsController>(WindowID.DailyRewards);
+            var window = Opened<DailyRewardsController>(WindowID.DailyRewards);
             Assert.True(Day(window, 1).ClaimableGraphic.activeSelf);
             Assert.True(Tap(window.ClaimButton));
             StandIn.RunFrames(3);
-            Assert.Null(scene.Opened<DailyRewardsController>(WindowID.DailyRewards));
+            Assert.Null(Opened<DailyRewardsController>(WindowID.DailyRewards));
             Assert.Equal(1010, scene.Coins);
             Assert.Single(claims);
             Assert.Equal(0UL, claims[0]["Index"]);
@@ -338,7 +324,7 @@ namespace Game.Tests
             // Claimed once: until midnight the calendar shows it claimed and closing claims nothing.
             Assert.True(Tap(notification.Button));
             StandIn.RunFor(1f);
-            window = scene.Opened<DailyRewardsController>(WindowID.DailyRewards);
+            window = Opened<DailyRewardsController>(WindowID.DailyRewards);
             Assert.True(Day(window, 1).ClaimedGraphic.activeSelf);
             Assert.False(window.ClaimButton.gameObject.activeSelf);
             Assert.True(Tap(window.CloseButton));
@@ -350,7 +336,7 @@ namespace Game.Tests
             Assert.True(daily.Claimable);
             Assert.True(Tap(notification.Button));
             StandIn.RunFor(1f);
-            window = scene.Opened<DailyRewardsController>(WindowID.DailyRewards);
+            window = Opened<DailyRewardsController>(WindowID.DailyRewards);
             Assert.True(Day(window, 1).ClaimedGraphic.activeSelf);
             Assert.True(Day(window, 2).ClaimableGraphic.activeSelf);
             Assert.True(Tap(window.ClaimButton));
@@ -366,14 +352,14 @@ namespace Game.Tests
         public void DailyRewardIsDoubledOnlyByACompletedVideo()
         {
             var scene = new ChestShopScene(1000, 0, true);
-            var notification = DailyRewardsWindow(scene);
+            var notification = DailyRewardsWindow();
             var claims = new List<JsonObject>();
             scene.Answer("ClaimDailyReward", args => { claims.Add(args); return new JsonObject { { "Index", 1 } }; });
             scene.Answer("LogUseVideoReward", args => null);
             Wait(scene.DailyRewards.InitialTimerDuration + 1);
             Assert.True(Tap(notification.Button));
             StandIn.RunFor(1f);
-            var window = scene.Opened<DailyRewardsController>(WindowID.DailyRewards);
+            var window = Opened<DailyRewardsController>(WindowID.DailyRewards);
             Assert.Equal("20", window.DoubleValue.TextField.text);
 
             // A skipped video gives nothing and leaves the reward to claim.
@@ -392,7 +378,7 @@ namespace Game.Tests
             Assert.Single(claims);
             Assert.Equal(true, claims[0]["Doubled"]);
             Assert.Equal(10UL, claims[0]["Value"]);
-            Assert.Null(scene.Opened<DailyRewardsController>(WindowID.DailyRewards));
+            Assert.Null(Opened<DailyRewardsController>(WindowID.DailyRewards));
             Assert.False(scene.DailyRewards.Claimable);
             Assert.Empty(StandIn.Exceptions);
         }
@@ -402,18 +388,18 @@ namespace Game.Tests
         {
             var scene = new ChestShopScene(1000, 50);
             var offerTimers = Make<ServerSpecialOfferTimers>();
-            offerTimers.Timer1 = Timer<TimerController>("ServerOffer1", offerTimers.transform);
-            offerTimers.Timer2 = Timer<TimerController>("ServerOffer2", offerTimers.transform);
+            offerTimers.Timer1 = Scenes.MakeTimer<TimerController>(offerTimers, "ServerOffer1");
+            offerTimers.Timer2 = Scenes.MakeTimer<TimerController>(offerTimers, "ServerOffer2");
             ((PSLTimerManager)Singleton<TimerManager>.Instance).ServerSpecialOfferTimers = offerTimers;
-            scene.Window<SpecialOfferWindowController>(WindowID.ServerOffer, (w, root) =>
+            Window<SpecialOfferWindowController>(WindowID.ServerOffer, w =>
             {
-                w.CoinsIncomeOfferDisplay = Ui<CoinsIncomeOfferDisplay>("Coins", root);
-                w.CoinsIncomeOfferDisplay.MultiplierVal = Ui<Text>("Multiplier", w.CoinsIncomeOfferDisplay.transform);
-                w.CoinsIncomeOfferDisplay.DayDuration = Ui<Text>("Days", w.CoinsIncomeOfferDisplay.transform);
-                w.CoinsIncomeOfferDisplay.Price = Display("Price", w.CoinsIncomeOfferDisplay.transform);
-                w.NoChestTimersOfferDisplay = Ui<NoChestTimersOfferDisplay>("NoTimers", root);
-                w.ServerOfferBuyButton = Ui<Button>("Buy", root);
-                w.CloseButton = Ui<Button>("Close", root);
+                w.CoinsIncomeOfferDisplay = Scenes.Child<CoinsIncomeOfferDisplay>(w, "Coins");
+                w.CoinsIncomeOfferDisplay.MultiplierVal = Scenes.Child<Text>(w.CoinsIncomeOfferDisplay, "Multiplier");
+                w.CoinsIncomeOfferDisplay.DayDuration = Scenes.Child<Text>(w.CoinsIncomeOfferDisplay, "Days");
+                w.CoinsIncomeOfferDisplay.Price = Display("Price", w.CoinsIncomeOfferDisplay);
+                w.NoChestTimersOfferDisplay = Scenes.Child<NoChestTimersOfferDisplay>(w, "NoTimers");
+                w.ServerOfferBuyButton = Scenes.Child<Button>(w, "Buy");
+                w.CloseButton = Scenes.Child<Button>(w, "Close");
             });
             var bought = new List<JsonObject>();
             scene.Answer("BuySpecialOffer", args =>
@@ -426,15 +412,15 @@ namespace Game.Tests
             Singleton<PlayfabManager>.Instance.GetComponent<Assets.Scripts.Playfab.PlayFabResultChecker>().CheckAvailableOffers(PlayFabSimpleJson.DeserializeObject(
                 "[{\"ID\":\"coins\",\"type\":\"coinsincome\",\"timeRemaining\":3600,\"price\":{\"from\":60,\"to\":30},\"multiplier\":2,\"effectDuration\":72}," +
                 "{\"ID\":\"timers\",\"type\":\"nochesttimers\",\"timeRemaining\":7200,\"price\":{\"from\":40,\"to\":20},\"effectDuration\":24}]"));
-            var button = Go("OfferButton", null, false).AddComponent<Assets.Scripts.Graphic.Buttons.ServerSpecialOfferButton>();
-            button.SpecialOfferButton = Ui<Button>("Button", button.transform);
-            button.TimeRemainingText = Ui<TextMeshProUGUI>("Time", button.transform);
+            var button = Scenes.Inactive<Assets.Scripts.Graphic.Buttons.ServerSpecialOfferButton>("OfferButton");
+            button.SpecialOfferButton = Scenes.Child<Button>(button, "Button");
+            button.TimeRemainingText = Scenes.Child<TextMeshProUGUI>(button, "Time");
             button.gameObject.SetActive(true);
             StandIn.RunFrames(2);
 
             Assert.True(Tap(button.SpecialOfferButton));
             StandIn.RunFrames(2);
-            var window = scene.Opened<SpecialOfferWindowController>(WindowID.ServerOffer);
+            var window = Opened<SpecialOfferWindowController>(WindowID.ServerOffer);
             Assert.Equal("x2", window.CoinsIncomeOfferDisplay.MultiplierVal.text);
             Assert.Equal("3", window.CoinsIncomeOfferDisplay.DayDuration.text);
             Assert.Equal("30", window.CoinsIncomeOfferDisplay.Price.TextField.text);
@@ -448,15 +434,15 @@ namespace Game.Tests
             Assert.Equal(2, GlobalData.ApplicationData.CoinsMultiplier);
             Assert.Equal(20, scene.Diamonds);
             Assert.Equal(20, PlayFabServer.GetCurrency(scene.PlayerId, "DM"));
-            Assert.Null(scene.Opened<SpecialOfferWindowController>(WindowID.ServerOffer));
+            Assert.Null(Opened<SpecialOfferWindowController>(WindowID.ServerOffer));
             Assert.Equal("timers", Singleton<Assets.Scripts.Playfab.ServerSpecialOfferManager>.Instance.AvailableOffers[0].ID);
 
             // The next offer's countdown running out closes its window and the button with it.
             Assert.True(Tap(button.SpecialOfferButton));
             StandIn.RunFrames(2);
-            Assert.True(scene.Opened<SpecialOfferWindowController>(WindowID.ServerOffer).NoChestTimersOfferDisplay.gameObject.activeSelf);
+            Assert.True(Opened<SpecialOfferWindowController>(WindowID.ServerOffer).NoChestTimersOfferDisplay.gameObject.activeSelf);
             Wait(7201);
-            Assert.Null(scene.Opened<SpecialOfferWindowController>(WindowID.ServerOffer));
+            Assert.Null(Opened<SpecialOfferWindowController>(WindowID.ServerOffer));
             Assert.Empty(Singleton<Assets.Scripts.Playfab.ServerSpecialOfferManager>.Instance.AvailableOffers);
             Assert.False(button.SpecialOfferButton.gameObject.activeSelf);
             Assert.Single(bought);

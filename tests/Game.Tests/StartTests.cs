@@ -1,11 +1,8 @@
-using System.Reflection;
-using Assets.ExternalAssets.DorlaVia.CampaignSystem.MultiplayerSystem;
 using Assets.Scripts.Core.View.Screen;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Cards;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
-using Assets.Scripts.Playfab;
 using Assets.Scripts.Screens.LevelScreen;
 using Assets.Scripts.SoccerMatchManager;
 using DorlaVia.Server.Playfab;
@@ -28,8 +25,7 @@ namespace Game.Tests
         /// </summary>
         private static void StartGame()
         {
-            StandIn.Reset(Application.persistentDataPath);
-            EngineTest.NewProcess();
+            Restart();
             Scenes.Register();
             SceneManager.LoadScene(Scenes.Boot);
             Assert.True(StandIn.RunUntil(Scenes.StartEnded, 3000));
@@ -70,7 +66,6 @@ namespace Game.Tests
         [Fact]
         public void APlayerWithALeagueWinOpensTheMainScreenAndOneWithoutACurrentCardGetsTheFallbackCard()
         {
-            EngineTest.NewProcess();
             GlobalData.StatsData.MatchesWonMultiplayer = 1;
             GlobalData.StatsDS.Save();
             // A collection and a team saved by a version that kept no current card.

@@ -55,13 +55,6 @@ namespace Game.Tests
         private WindowDefinition _probe;
         private SlideTransition _slide;
 
-        public override void Dispose()
-        {
-            // The window close requests go through a static signal: the manager leaves it here.
-            if (_windows != null) _windows.DestroyManager();
-            base.Dispose();
-        }
-
         /// <summary>
         /// The scene of the managers (window layers, screen manager, transitions if asked), the two
         /// screen scenes and the window prefab: a scale-in animated window, registered in Resources.

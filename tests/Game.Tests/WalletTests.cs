@@ -24,22 +24,6 @@ namespace Game.Tests
     public class WalletTests : EngineTest
     {
         /// <summary>
-        /// The server's wallet scripts: each applies the change that it is sent (the game sends a
-        /// spend as a negative change) and answers the new balance.
-        /// </summary>
-        private static void MirrorWalletScripts()
-        {
-            Func<JsonObject, object> apply = args =>
-            {
-                var code = (string)args["VirtualCurrency"];
-                var balance = PlayFabServer.AddCurrency(PlayFabServer.CurrentPlayFabId, code, Convert.ToInt32(args["Amount"]));
-                return new { VirtualCurrency = code, Balance = balance };
-            };
-            PlayFabServer.RegisterCloudScript("addUserCurrency", apply);
-            PlayFabServer.RegisterCloudScript("subtractUserCurrency", apply);
-        }
-
-        /// <summary>
         /// The window extensions' currency overlay showing the coins; returns the coins' display.
         /// </summary>
         private static CurrencyDisplay CoinsOverlay()
@@ -62,7 +46,7 @@ namespace Game.Tests
         public void ASpendBeyondTheBalanceIsRefusedAndOneWithinItIsMirroredOnTheServerAndShown()
         {
             ServerScene.Build();
-            MirrorWalletScripts();
+            ServerScene.MirrorWalletScripts();
             ServerScene.LogIn();
             var coins = CoinsOverlay();
             var wallet = Currency.Instance;
@@ -98,7 +82,7 @@ namespace Game.Tests
             GlobalData.StatsDS.Save();
 
             // A second run: new objects and stores on the same data folder.
-            StandIn.Reset(Application.persistentDataPath);
+            Restart();
             ServerScene.Build();
 
             var golem = CardData.GetCachedCardData(CardID.MechGolem_3);

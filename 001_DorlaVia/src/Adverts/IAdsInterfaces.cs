@@ -8,7 +8,7 @@ namespace DorlaVia.Adverts
     /// Where a banner shows. None is no particular place (the provider's own); All stands for every
     /// position, as when hiding all banners.
     /// </summary>
-    public enum BannerPosition { None, All, Top, Bottom }
+    public enum BannerPosition { None, All, Bottom }
 
     // Separates ad markers for rewarded videos and interstitials while allowing App to have one video/interstitial manager
     public interface IAdAnalytics

@@ -30,11 +30,6 @@ namespace DorlaVia.Saving
             }
         }
 
-        public string UniqueSaveID
-        {
-            get { return _uniqueSaveID; }
-        }
-
         /// <summary>
         /// Writes the object into its string form and stores it.
         /// </summary>

@@ -13,8 +13,8 @@ namespace DorlaVia.Timer
     public class TimerController : AViewBehaviour
     {
         /// <summary>
-        /// The state of the controller's timer. The callers of several versions name the same four
-        /// states differently; each name below is the state that its caller's code means.
+        /// The state of the controller's timer: four states, each also known under the other names
+        /// below.
         /// </summary>
         public enum TimerState
         {

@@ -1,4 +1,5 @@
 using System;
+using DorlaVia.Utils;
 
 namespace DorlaVia.Timer
 {
@@ -7,8 +8,6 @@ namespace DorlaVia.Timer
     /// </summary>
     public static class TimerUtils
     {
-        private static readonly DateTime Epoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
-
         /// <summary>
         /// Seconds from now to the next time the UTC clock shows the given hour: at 18:30 UTC,
         /// hour 20 gives 1.5 hours and hour 6 gives 11.5 hours.
@@ -30,7 +29,7 @@ namespace DorlaVia.Timer
         /// </summary>
         public static int GetTimeStampUTCForNow()
         {
-            return (int)(DateTime.UtcNow - Epoch).TotalSeconds;
+            return (int)DateTimeHelper.ToEpochTimeInSeconds(DateTime.UtcNow);
         }
     }
 }

@@ -10,17 +10,17 @@ namespace DorlaVia.Utils
         /// </summary>
         public static float Saturate(float value)
         {
-            return value < 0f ? 0f : value > 1f ? 1f : value;
+            return UnityEngine.Mathf.Clamp01(value);
         }
 
         public static long Min(long a, long b)
         {
-            return a < b ? a : b;
+            return System.Math.Min(a, b);
         }
 
         public static long Max(long a, long b)
         {
-            return a > b ? a : b;
+            return System.Math.Max(a, b);
         }
 
         /// <summary>

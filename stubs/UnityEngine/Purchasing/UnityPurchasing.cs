@@ -54,11 +54,9 @@ namespace UnityEngine.Purchasing
     /// </summary>
     public class StandardPurchasingModule : IPurchasingModule
     {
-        private static readonly StandardPurchasingModule _instance = new StandardPurchasingModule();
-
         public static StandardPurchasingModule Instance()
         {
-            return _instance;
+            return new StandardPurchasingModule();
         }
     }
 
@@ -67,12 +65,7 @@ namespace UnityEngine.Purchasing
     /// </summary>
     public class ConfigurationBuilder
     {
-        private ConfigurationBuilder()
-        {
-            products = new HashSet<ProductDefinition>();
-        }
-
-        public HashSet<ProductDefinition> products { get; private set; }
+        internal readonly HashSet<ProductDefinition> Products = new HashSet<ProductDefinition>();
 
         public static ConfigurationBuilder Instance(IPurchasingModule first, params IPurchasingModule[] rest)
         {
@@ -81,7 +74,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            products.Add(new ProductDefinition(id));
+            Products.Add(new ProductDefinition(id));
             return this;
         }
     }
@@ -103,7 +96,7 @@ namespace UnityEngine.Purchasing
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var products = new List<Product>();
-            foreach (var definition in builder.products)
+            foreach (var definition in builder.Products)
             {
                 products.Add(new Product(definition));
             }

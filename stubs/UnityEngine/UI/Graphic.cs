@@ -8,15 +8,14 @@ namespace UnityEngine.UI
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] private Color _color = Color.white;
-        [SerializeField] private bool _raycastTarget = true;
 
-        public virtual Color color { get { return _color; } set { _color = value; } }
+        public Color color { get { return _color; } set { _color = value; } }
 
-        public virtual bool raycastTarget { get { return _raycastTarget; } set { _raycastTarget = value; } }
+        public bool raycastTarget { get; set; } = true;
 
         public RectTransform rectTransform { get { return transform as RectTransform; } }
 
-        public virtual void SetNativeSize() { }
+        public void SetNativeSize() { }
     }
 
     /// <summary>A graphic that masks can clip.</summary>
@@ -40,6 +39,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] private string _text = "";
 
-        public virtual string text { get { return _text; } set { _text = value ?? ""; } }
+        public string text { get { return _text; } set { _text = value ?? ""; } }
     }
 }

@@ -20,9 +20,9 @@ namespace UnityEngine.UI
 
         [SerializeField] private ScrollRectEvent _onValueChanged = new ScrollRectEvent();
         [SerializeField] private Vector2 _normalizedPosition = new Vector2(0f, 1f);
-        private Vector2 _prevNormalizedPosition = new Vector2(0f, 1f);
+        private Vector2 _prevNormalizedPosition;
 
-        public ScrollRectEvent onValueChanged { get { return _onValueChanged; } set { _onValueChanged = value; } }
+        public ScrollRectEvent onValueChanged { get { return _onValueChanged; } }
 
         /// <summary>0 is the bottom, 1 the top.</summary>
         public float verticalNormalizedPosition
@@ -49,7 +49,7 @@ namespace UnityEngine.UI
     {
         [SerializeField] private float _minHeight = -1f;
 
-        public virtual float minHeight { get { return _minHeight; } set { _minHeight = value; } }
+        public float minHeight { get { return _minHeight; } set { _minHeight = value; } }
     }
 
     /// <summary>Fits the rectangle to its content (nothing is laid out here).</summary>

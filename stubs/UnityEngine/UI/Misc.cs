@@ -12,7 +12,7 @@ namespace UnityEngine.UI
     /// <summary>Clips its children to its rectangle (nothing is clipped here).</summary>
     public class RectMask2D : UIBehaviour
     {
-        public virtual void PerformClipping() { }
+        public void PerformClipping() { }
     }
 
     /// <summary>Base of the effects that change a graphic's mesh.</summary>
@@ -23,9 +23,7 @@ namespace UnityEngine.UI
     /// <summary>A shadow under a graphic.</summary>
     public class Shadow : BaseMeshEffect
     {
-        [SerializeField] private Color _effectColor = new Color(0f, 0f, 0f, 0.5f);
-
-        public Color effectColor { get { return _effectColor; } set { _effectColor = value; } }
+        public Color effectColor { get; set; } = new Color(0f, 0f, 0f, 0.5f);
     }
 
     /// <summary>An outline around a graphic.</summary>

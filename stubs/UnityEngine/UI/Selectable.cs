@@ -15,11 +15,11 @@ namespace UnityEngine.UI
     public class Selectable : UIBehaviour
     {
         [SerializeField] private bool _interactable = true;
-        [SerializeField] private Graphic _targetGraphic;
 
         public bool interactable { get { return _interactable; } set { _interactable = value; } }
 
-        public Graphic targetGraphic { get { return _targetGraphic; } set { _targetGraphic = value; } }
+        /// <summary>Null: nothing hands a selectable its graphic.</summary>
+        public Graphic targetGraphic { get; }
     }
 
     /// <summary>A button: its onClick listeners run when it is tapped.</summary>
@@ -33,6 +33,6 @@ namespace UnityEngine.UI
 
         [SerializeField] private ButtonClickedEvent _onClick = new ButtonClickedEvent();
 
-        public ButtonClickedEvent onClick { get { return _onClick; } set { _onClick = value; } }
+        public ButtonClickedEvent onClick { get { return _onClick; } }
     }
 }

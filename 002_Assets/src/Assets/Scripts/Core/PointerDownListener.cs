@@ -1,32 +1,13 @@
 using UnityEngine;
-using UnityEngine.EventSystems;
 
 namespace Assets.Scripts.Core
 {
     /// <summary>
-    /// Tells whether an on-screen control is held down: a press on the object sets IsDown until the
-    /// pointer is released. A disabled listener ignores presses and reports released.
+    /// An on-screen control of the level (move, jump, kick, ability). The level lays the controls
+    /// out by the chosen preset and the ability button switches it on and off with itself; nothing
+    /// reads its presses, so it holds nothing more.
     /// </summary>
-    public class PointerDownListener : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+    public class PointerDownListener : MonoBehaviour
     {
-        public bool IsDown { get; private set; }
-
-        public void OnPointerDown(PointerEventData eventData)
-        {
-            if (enabled)
-            {
-                IsDown = true;
-            }
-        }
-
-        public void OnPointerUp(PointerEventData eventData)
-        {
-            IsDown = false;
-        }
-
-        private void OnDisable()
-        {
-            IsDown = false;
-        }
     }
 }

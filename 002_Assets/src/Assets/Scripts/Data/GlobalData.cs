@@ -4,6 +4,7 @@ using Assets.Scripts.Data.Cards;
 using Assets.Scripts.Data.Hints;
 using Assets.Scripts.Data.Multiplayer;
 using Assets.Scripts.Data.Multiplayer.Clan;
+using Assets.Scripts.Managers;
 using Assets.Scripts.Objects.Chests;
 using DorlaVia.Saving;
 using DorlaVia.Server.Playfab;

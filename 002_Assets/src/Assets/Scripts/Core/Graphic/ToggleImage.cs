@@ -12,13 +12,6 @@ namespace Assets.Scripts.Core.Graphic
     public Sprite OnSprite;
     public Sprite OffSprite;
 
-    bool _state = false;
-    public bool State
-    {
-      get { return _state; }
-      set { SetState(value); }
-    }
-
     /// <summary>
     /// Without an assigned Image the one on this object is used.
     /// </summary>
@@ -32,8 +25,6 @@ namespace Assets.Scripts.Core.Graphic
     {
       if (Image != null)
         Image.sprite = state ? OnSprite : OffSprite;
-
-      _state = state;
     }
   }
 }

@@ -1,15 +1,13 @@
 using System;
-using UnityEngine;
 
 namespace Assets.Scripts.Core.Graphic
 {
     /// <summary>
-    /// A colour offered with a weight, one option of a weighted random pick.
+    /// A colour offered with a weight, one option of a weighted random pick of a level background.
+    /// Nothing picks from the options, so it holds no values.
     /// </summary>
     [Serializable]
     public class WeightedProbabilityColor
     {
-        public Color Color = Color.white;
-        public float Weight = 1f;
     }
 }

@@ -1,15 +1,13 @@
 using System;
-using UnityEngine;
 
 namespace Assets.Scripts.Core.Graphic
 {
     /// <summary>
-    /// A sprite offered with a weight, one option of a weighted random pick.
+    /// A sprite offered with a weight, one option of a weighted random pick of a level background.
+    /// Nothing picks from the options, so it holds no values.
     /// </summary>
     [Serializable]
     public class WeightedProbabilitySprite
     {
-        public Sprite Sprite;
-        public float Weight = 1f;
     }
 }

@@ -4,7 +4,7 @@ namespace Assets.Scripts.Core.Protection
 {
     /// <summary>
     /// One wallet balance, kept in memory only as a masked value so that it cannot be found and
-    /// changed by scanning memory for the shown number.
+    /// changed by scanning memory for the shown number. The save code it is made with is not kept.
     /// </summary>
     public class CurrencySafeItem
     {
@@ -14,12 +14,10 @@ namespace Assets.Scripts.Core.Protection
         private long _maskedValue;
 
         public CurrencyID ID { get; private set; }
-        public string SaveID { get; private set; }
 
         public CurrencySafeItem(CurrencyID id, string saveID, long value)
         {
             ID = id;
-            SaveID = saveID;
             _mask = ((long)MaskSource.Next() << 32) ^ MaskSource.Next();
             Value = value;
         }

@@ -11,8 +11,8 @@ namespace Assets.Scripts.Data.Multiplayer
 {
     /// <summary>
     /// A clan as the server holds it: its settings (the group's "Settings" object), its members
-    /// with their profiles, the open applications and invitations, and the player's own card
-    /// request in it. An empty ClanID means no clan.
+    /// with their profiles, the open applications, and the player's own card request in it. An
+    /// empty ClanID means no clan.
     /// </summary>
     public class ClanData
     {
@@ -54,7 +54,6 @@ namespace Assets.Scripts.Data.Multiplayer
         /// </summary>
         public readonly Signal SignalOnMembersLoaded = new Signal();
 
-        private List<GroupInvitation> _invitations;
         private readonly Dictionary<string, PlayFab.EntityModels.EntityKey> _titleEntityKeys = new Dictionary<string, PlayFab.EntityModels.EntityKey>();
         private int _profilesToLoad;
 
@@ -149,34 +148,22 @@ namespace Assets.Scripts.Data.Multiplayer
             {
                 Owner = Convert.ToString(value);
             }
-            if (settings.TryGetValue("ClanMaxMembers", out value))
-            {
-                MaxMembers = Convert.ToInt32(value);
-            }
-            if (settings.TryGetValue("ClanFlag", out value))
-            {
-                FlagData = Convert.ToInt32(value);
-            }
+            MaxMembers = ReadInt(settings, "ClanMaxMembers", MaxMembers);
+            FlagData = ReadInt(settings, "ClanFlag", FlagData);
             if (settings.TryGetValue("Private", out value))
             {
                 IsPrivate = Convert.ToBoolean(value);
             }
-            if (settings.TryGetValue("CrownLimit", out value))
-            {
-                CrownLimit = Convert.ToInt32(value);
-            }
-            if (settings.TryGetValue("Crowns", out value))
-            {
-                ClanCrowns = Convert.ToInt32(value);
-            }
-            if (settings.TryGetValue("Faction", out value))
-            {
-                Faction = Convert.ToInt32(value);
-            }
-            if (settings.TryGetValue("ClanLevel", out value))
-            {
-                ClanLevel = Convert.ToInt32(value);
-            }
+            CrownLimit = ReadInt(settings, "CrownLimit", CrownLimit);
+            ClanCrowns = ReadInt(settings, "Crowns", ClanCrowns);
+            Faction = ReadInt(settings, "Faction", Faction);
+            ClanLevel = ReadInt(settings, "ClanLevel", ClanLevel);
+        }
+
+        private static int ReadInt(JsonObject settings, string key, int current)
+        {
+            object value;
+            return settings.TryGetValue(key, out value) ? Convert.ToInt32(value) : current;
         }
 
         /// <summary>
@@ -240,14 +227,15 @@ namespace Assets.Scripts.Data.Multiplayer
             Applications = applications != null ? new List<GroupApplication>(applications) : new List<GroupApplication>();
         }
 
+        /// <summary>
+        /// Nothing shows the clan's invitations, so they are not kept.
+        /// </summary>
         public void LoadListInvations(ListGroupInvitationsResponse response)
         {
-            LoadListInvations(response != null ? response.Invitations : null);
         }
 
         public void LoadListInvations(List<GroupInvitation> invitations)
         {
-            _invitations = invitations != null ? new List<GroupInvitation>(invitations) : new List<GroupInvitation>();
         }
 
         private void OnMemberProfile(GetPlayerProfileResult result)

@@ -31,11 +31,6 @@ namespace Assets.Scripts.Graphic.LeveledCards
         private int _opponentLevel;
         private CardID _linkedCardID;
 
-        public CardID LinkedCardID
-        {
-            get { return _linkedCardID; }
-        }
-
         /// <summary>
         /// Whether the card takes taps; a card without a button never does.
         /// </summary>

@@ -6,6 +6,7 @@ using System.Text;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Cards;
 using Assets.Scripts.Graphic.LeveledCards;
+using Assets.Scripts.Managers;
 using Assets.Scripts.Objects.Ability;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Objects.SpecialAbility;

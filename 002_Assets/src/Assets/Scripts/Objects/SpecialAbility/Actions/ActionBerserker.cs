@@ -4,6 +4,7 @@ using Assets.Scripts.Objects.SpecialAbility.Actions;
 using PlayFab.Json;
 using Assets.Scripts.Graphic;
 using System;
+using Assets.Scripts.Managers;
 using UnityEngine;
 
 namespace Assets.Scripts.Objects.SpecialAbility.Actions
