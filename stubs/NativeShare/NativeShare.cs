@@ -54,16 +54,10 @@ public class NativeShare
         return false;
     }
 
-    /// <summary>
-    /// Stand-in only: what the last Share would have shared, as it was logged.
-    /// </summary>
-    public static string StandInLastShare { get; private set; }
-
     public void Share()
     {
-        StandInLastShare = string.Format("files: [{0}], subject: \"{1}\", text: \"{2}\", title: \"{3}\", target: {4}",
+        Debug.Log("[NativeShare] Share " + string.Format("files: [{0}], subject: \"{1}\", text: \"{2}\", title: \"{3}\", target: {4}",
             string.Join(", ", _files), _subject, _text, _title,
-            _targetPackage != null ? _targetPackage + (_targetClass != null ? "/" + _targetClass : string.Empty) : "share sheet");
-        Debug.Log("[NativeShare] Share " + StandInLastShare);
+            _targetPackage != null ? _targetPackage + (_targetClass != null ? "/" + _targetClass : string.Empty) : "share sheet"));
     }
 }

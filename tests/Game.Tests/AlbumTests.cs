@@ -108,13 +108,15 @@ namespace Game.Tests
                     team.Slots[i] = slot;
                 }
                 album.TeamController = team;
-                var stack = Scenes.Child<AlbumCardsStack>(album);
+                album.Filter = RarityFilterManager(album);
+                var stack = Scenes.Inactive<AlbumCardsStack>("Stack", album);
                 stack.FoundCardsLayoutGroup = Scenes.Child<RectTransform>(stack);
                 stack.LockedCardsLayoutGroup = Scenes.Child<RectTransform>(stack);
                 stack.LoadingPopUp = Part(stack, "Loading");
                 stack.Config = config;
                 stack.album = album;
                 album.CardStacks = new List<AlbumCardsStack> { stack };
+                stack.gameObject.SetActive(true);
             });
             var screens = Assets.Scripts.Core.Game.ScreenMgr;
             screens.UseTransitionManager = false;
@@ -122,6 +124,33 @@ namespace Game.Tests
             Assert.True(StandIn.RunUntil(() => screens.CurrentScreenID == ScreenIDs.ALBUM_SCREEN, 200));
             StandIn.RunFrames(5);
             _album = (AlbumScreenController)screens.ActiveSceneController;
+        }
+
+        /// <summary>The album's filter bar with its rarity filter, as the album screen holds it.</summary>
+        private static FilterManager RarityFilterManager(Component album)
+        {
+            var manager = Scenes.Inactive<FilterManager>("Filters", album);
+            var rarity = Scenes.Child<RarityFilter>(manager);
+            manager.Filters = new List<FilterBase> { rarity };
+            manager.Shadow = Part(manager, "Shadow");
+            rarity.RollDown = Part(rarity, "RollDown");
+            FilterItem Item(string term)
+            {
+                var item = Scenes.Child<FilterItem>(rarity, term);
+                item.Button = Scenes.Child<Button>(item);
+                item.Name = Scenes.Child<Localize>(item);
+                item.Name.Term = term;
+                return item;
+            }
+            rarity.MainItem = Item("Main");
+            rarity.DefaultFilterItem = Item("All");
+            rarity.Common = Item("Common");
+            rarity.Rare = Item("Rare");
+            rarity.Epic = Item("Epic");
+            rarity.Legendary = Item("Legendary");
+            rarity.Heroic = Item("Hero");
+            manager.gameObject.SetActive(true);
+            return manager;
         }
 
         private BaseCardController InAlbum(CardID cardID)
@@ -210,45 +239,28 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void RarityFilterPassesOnlyTheChosenRarity()
+        public void TheAlbumListsOnlyTheCardsOfTheChosenRarity()
         {
             Boot();
-            var filterObject = new GameObject("Filters");
-            filterObject.SetActive(false);
-            var manager = filterObject.AddComponent<FilterManager>();
-            var rarity = Scenes.Child<RarityFilter>(manager);
-            manager.Filters = new List<FilterBase> { rarity };
-            manager.Shadow = new GameObject("Shadow");
-            rarity.RollDown = new GameObject("RollDown");
-            FilterItem Item(string term)
-            {
-                var item = Scenes.Child<FilterItem>(rarity, term);
-                item.Button = Scenes.Child<Button>(item);
-                item.Name = Scenes.Child<Localize>(item);
-                item.Name.Term = term;
-                return item;
-            }
-            rarity.MainItem = Item("Main");
-            rarity.DefaultFilterItem = Item("All");
-            rarity.Common = Item("Common");
-            rarity.Rare = Item("Rare");
-            rarity.Epic = Item("Epic");
-            rarity.Legendary = Item("Legendary");
-            rarity.Heroic = Item("Hero");
-            filterObject.SetActive(true);
+            var rarity = (RarityFilter)_album.Filter.Filters[0];
+            Assert.True(InAlbum(CardID.Priest_0).gameObject.activeSelf);
 
             rarity.Rare.Button.onClick.Invoke();
-            Assert.True(manager.CanShowCard(CardID.Knight_0));
-            Assert.False(manager.CanShowCard(CardID.Troll_0));
-            Assert.False(manager.CanShowCard(CardID.MechGolem_3));
+            StandIn.RunFrames(5);
             Assert.Equal("Rare", rarity.MainItem.Name.Term);
+            Assert.True(InAlbum(CardID.Knight_0).gameObject.activeSelf);
+            Assert.True(InAlbum(CardID.Priest_1).gameObject.activeSelf);
+            Assert.False(InAlbum(CardID.Priest_0).gameObject.activeSelf);
+            Assert.False(InAlbum(CardID.MechGolem_3).gameObject.activeSelf);
 
             rarity.DefaultFilterItem.Button.onClick.Invoke();
-            Assert.True(manager.CanShowCard(CardID.Troll_0));
-            Assert.True(manager.CanShowCard(CardID.MechGolem_3));
+            StandIn.RunFrames(5);
+            Assert.True(InAlbum(CardID.Priest_0).gameObject.activeSelf);
+            Assert.True(InAlbum(CardID.MechGolem_3).gameObject.activeSelf);
             Assert.Equal("All", rarity.MainItem.Name.Term);
             Assert.Empty(StandIn.Exceptions);
         }
+
         [Fact]
         public void CardAtItsEvolveLevelEvolvesForItsCopies()
         {

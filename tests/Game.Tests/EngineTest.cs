@@ -113,6 +113,7 @@ namespace Game.Tests
             MultiplayerData.CurrentOpponent = null;
             MultiplayerData.NextOpponent = null;
             MultiplayerData.IsCurrentlyGettingOpponent = false;
+            MultiplayerData.PlayerName = "Unnamed";
         }
 
         /// <summary>Ends the run and starts a new one on the same device (its saved data kept).</summary>

@@ -59,7 +59,6 @@ namespace Game.Tests
         {
             Boot();
             Singleton<PiggyBankManager>.Instance.TierIDs = new List<string> { "Tier1" };
-            PlayfabManager.Instance.SetUserName("Striker");
             var revenges = new List<JsonObject>();
             PlayFabServer.RegisterCloudScript("updateRevenge", a => { revenges.Add(a); return new { }; });
             PlayFabServer.RegisterCloudScript("GetOpponentTeam", a => (string)a["OpponentID"] == "opp2" ? Opponent("opp2", "MechGolem_3") : Opponent("opp1", "Priest_0"));
@@ -72,7 +71,8 @@ namespace Game.Tests
             PlayfabManager.Instance.GetHistoryboard();
             StandIn.RunFrames(3);
             var row = list.GetComponentInChildren<HistoryboardEntryDisplay>();
-            Assert.Equal(new[] { "Striker", "Avenger", "-12" }, new[] { row.FirstNameText.text, row.SecondNameText.text, row.CrownsNumber.text });
+            // A player who has not chosen a name yet goes by the game's default one.
+            Assert.Equal(new[] { "Unnamed", "Avenger", "-12" }, new[] { row.FirstNameText.text, row.SecondNameText.text, row.CrownsNumber.text });
             var coins = Wallet.Coins;
 
             // The revenge asks for the avenged player's team; the match waits for it.

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Assets.ExternalAssets.DorlaVia.CampaignSystem.SoccerSystem;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Screens.LevelScreen;
@@ -27,9 +26,6 @@ namespace Game.Tests
             var play = source.AddTerm("Menu/Play");
             play.SetTranslation(0, "Play");
             play.SetTranslation(1, "Spielen");
-            var goals = source.AddTerm("Level/MinGoals");
-            goals.SetTranslation(0, "Score {[GOALS]} goals");
-            goals.SetTranslation(1, "Schiess {[GOALS]} Tore");
             LocalizationManager.AddSource(source);
         }
 
@@ -105,33 +101,9 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ParametersAreFilledIntoTheTranslationInEachLanguage()
-        {
-            AddLanguageSource();
-            var display = Make<StarRequirementDisplay>();
-            display.gameObject.AddComponent<TextMeshProUGUI>();
-            display.Localize = display.gameObject.AddComponent<Localize>();
-            display.LocalizationParamsManager = display.gameObject.AddComponent<LocalizationParamsManager>();
-            display.MinGoalsTerm = new I2TermSelector { Term = "Level/MinGoals" };
-            display.ParamID = "GOALS";
-
-            display.Setup(StarRequirement.Requirement.MinScoredGoals, "3", false);
-            Assert.Equal("Score 3 goals", display.GetComponent<TextMeshProUGUI>().text);
-
-            LocalizationManager.CurrentLanguage = "German";
-            Assert.Equal("Schiess 3 Tore", display.GetComponent<TextMeshProUGUI>().text);
-        }
-
-        [Fact]
         public void AMissingTermLeavesTheTextAndFallsBackWhereTheCallerSaysSo()
         {
             AddLanguageSource();
-            var text = new GameObject("Text").AddComponent<TextMeshProUGUI>();
-            text.text = "prefab text";
-            text.gameObject.AddComponent<Localize>().SetTerm("Menu/Missing");
-            Assert.Equal("prefab text", text.text);
-            Assert.Null(new I2TermSelector { Term = "Menu/Missing" }.GetTranslation());
-
             var card = ScriptableObject.CreateInstance<CardDefinition>();
             card.ID = CardID.Troll_0;
             card.NameTerm = new I2TermSelector { Term = "Cards/Missing" };

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Assets.Scripts.Data;
 using DorlaVia.Saving;
 using DorlaVia.Saving.Dirty;
 using Newtonsoft.Json;
@@ -87,6 +88,14 @@ namespace Game.Tests
             plain.Data.Save();
             Assert.Equal(JsonUtility.ToJson(plain.Data), PlayerPrefs.GetString("_plain"));
             Assert.Equal(9, new JSDataStorage<SavingProbe>("_plain", null).Data.Coins);
+
+            // A plain save cut in half (the hints) is unreadable too: the next start gets the defaults.
+            GlobalData.HintsData.AlbumTutorial3Played = true;
+            GlobalData.HintsDS.Save();
+            var hints = PlayerPrefs.GetString("_hints");
+            PlayerPrefs.SetString("_hints", hints.Substring(0, hints.Length / 2));
+            NewProcess();
+            Assert.False(GlobalData.HintsData.AlbumTutorial3Played);
         }
 
         [Fact]

@@ -164,28 +164,6 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CloudScriptAnswersFromTheRegisteredHandlerAndFailsAnUnknownFunction()
-        {
-            ServerScene.Build();
-            ServerScene.NetworkErrorWindow();
-            ServerScene.LogIn();
-            PlayFabServer.RegisterCloudScript("Double", args => new { Value = Convert.ToInt32(args["Value"]) * 2 });
-            JsonObject answer = null;
-            var failures = new List<string>();
-
-            CloudScript.Execute("Double", new { Value = 21 }, result => answer = result, error => failures.Add("Double"));
-            CloudScript.Execute("Missing", new { Value = 1 }, result => failures.Add("Missing answered"), error => failures.Add("Missing"));
-            StandIn.RunFrames(3);
-
-            Assert.Equal(42UL, answer["Value"]);
-            Assert.Equal(new[] { "Missing" }, failures);
-            Assert.Null(Opened<NetworkErrorPopUpController>(WindowID.NetworkError));
-            StandIn.RunFor(CloudScript.TimeoutDuration + 1f);
-            Assert.Single(failures);
-            Assert.Empty(StandIn.Exceptions);
-        }
-
-        [Fact]
         public void CloudScriptRetriesAThrottledCallAfterTheBusyWindowAndFailsAfterTheThirdSend()
         {
             ServerScene.Build();

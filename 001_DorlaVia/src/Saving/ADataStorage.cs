@@ -55,12 +55,15 @@ namespace DorlaVia.Saving
             {
                 var data = PlayerPrefs.GetString(_uniqueSaveID);
 
-                if (_crypt == null || _crypt.Decrypt(data, out data))
+                try
                 {
-                    if (ParseData(data, overrideExisting))
+                    if ((_crypt == null || _crypt.Decrypt(data, out data)) && ParseData(data, overrideExisting))
                     {
                         return true;
                     }
+                }
+                catch (Exception)
+                {
                 }
 
                 Debug.LogWarningFormat("[ADataStorage] Unable to load '{0}', writing defaults.", _uniqueSaveID);

@@ -567,10 +567,9 @@ namespace DorlaVia.Server.Playfab
                 Player.ValueToDateInUSD = profile.TotalValueToDateInUSD ?? 0;
             }
 
-            if (PlayerName != null)
-            {
-                MultiplayerData.PlayerName = PlayerName;
-            }
+            // A player without a display name yet goes by the game's default name.
+            PlayerName = PlayerName ?? MultiplayerData.PlayerName;
+            MultiplayerData.PlayerName = PlayerName;
             if (PlayerCountry != null)
             {
                 MultiplayerData.PlayerCountry = PlayerCountry;

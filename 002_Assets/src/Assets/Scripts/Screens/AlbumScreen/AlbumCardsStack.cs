@@ -41,7 +41,17 @@ namespace Assets.Scripts.Screens.AlbumScreen
             {
                 OriginText.SetTerm(OriginName.Term);
             }
+            album.Filter.FilterUpdated.AddListener(OnFilterUpdated);
+        }
 
+        private void OnDisable()
+        {
+            album.Filter.FilterUpdated.RemoveListener(OnFilterUpdated);
+        }
+
+        private void OnFilterUpdated(FilterBase filter)
+        {
+            UpdateCardsState();
         }
 
         public void UpdateCardsState()
@@ -183,6 +193,7 @@ namespace Assets.Scripts.Screens.AlbumScreen
             for (int i = 0; i < ownedCards.Count + lockedCards.Count; i++)
             {
                 AttachedCards[i].View.canvas.enabled = true;
+                AttachedCards[i].gameObject.SetActive(album.Filter.CanShowCard(AttachedCards[i].LinkedCardID));
             }
 
             LoadingPopUp.SetActive(false);

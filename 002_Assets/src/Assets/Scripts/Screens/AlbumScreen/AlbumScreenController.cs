@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using static Assets.Scripts.Core.Game;
 using Assets.Scripts.Core.View.Screen;
 using Assets.Scripts.Data;
@@ -38,6 +39,7 @@ namespace Assets.Scripts.Screens.AlbumScreen
         public Button                          ShareDeckButton;
         public GameObject                      InfoBubble;
         public List<AlbumCardsStack>           CardStacks;
+        public FilterManager                   Filter;
 
         [Header("Tutorial")]
         public TutorialAlbumController AlbumController;
@@ -171,6 +173,7 @@ namespace Assets.Scripts.Screens.AlbumScreen
             {
                 CardStacks[i].UpdateCardsState();
             }
+            Filter.Data = CardStacks.SelectMany(stack => stack.AttachedCards).ToList();
 
             FillNewCardHintArrow();
         }
