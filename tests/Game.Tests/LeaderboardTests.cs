@@ -6,11 +6,14 @@ using Assets.Scripts.Graphic.Buttons;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Playfab;
 using Assets.Scripts.Playfab.Data;
+using Assets.Scripts.Windows.DailyQuests;
 using DorlaVia.Server.Playfab;
+using DorlaVia.View.Window;
 using Host;
 using PlayFab;
 using PlayFab.Json;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Game.Tests
@@ -109,10 +112,20 @@ namespace Game.Tests
         public void FinishedQuestIsClaimedOnceAndItsRewardReachesTheWallet()
         {
             var manager = SocialScene.LogIn();
+            GameWindows();
+            var entry = Prefab<DailyQuestEntryDisplay>("Quest");
+            entry.ClaimButton = Scenes.Child<Button>(entry, "Claim");
+            Window<DailyQuestsWindowController>(WindowID.DailyQuests, w =>
+            {
+                w.EntryPrefab = entry;
+                w.ListParent = Scenes.Child<RectTransform>(w, "List");
+            });
             var badge = new GameObject("Badge");
             var buttonObject = new GameObject("Quests");
             buttonObject.SetActive(false);
-            buttonObject.AddComponent<QuestboardButton>().alert = badge;
+            var button = buttonObject.AddComponent<QuestboardButton>();
+            button.alert = badge;
+            button.Button = Scenes.Child<Button>(button);
             buttonObject.SetActive(true);
             PlayFabServer.SetUserData(manager.PlayfabId, "DQuests",
                 "{\"QuestsData\":[{\"id\":\"Win3\",\"value\":3,\"threshold_value\":3,\"reward\":40,\"claimed\":false}," +
@@ -136,14 +149,24 @@ namespace Game.Tests
                 return new { Id = id, Flag = !(bool)quest["claimed"] };
             });
             var coins = Assets.Scripts.Core.Dough.Currency.Instance.Coins;
-            QuestboardPlayfab.instance.ClaimQuest("Win3", 40, false);
+            button.Button.onClick.Invoke();
+            StandIn.RunFrames(2);
+            var window = Opened<DailyQuestsWindowController>(WindowID.DailyQuests);
+            var rows = window.ListParent.GetComponentsInChildren<DailyQuestEntryDisplay>();
+            Assert.Equal(2, rows.Length);
+            // The unfinished quest offers no claim; the finished one is claimed from its row.
+            Assert.False(rows[1].ClaimButton.gameObject.activeSelf);
+            rows[0].ClaimButton.onClick.Invoke();
             StandIn.RunFrames(2);
 
             var claimed = manager.Qboard.QuestsData.First(q => q.id == "Win3");
             Assert.True(claimed.claimed);
             Assert.Equal(0, claimed.value);
+            rows = window.ListParent.GetComponentsInChildren<DailyQuestEntryDisplay>();
+            Assert.DoesNotContain(rows, r => r.ClaimButton.gameObject.activeSelf);
             // The quests window closes: the claimed quest no longer counts on the badge.
-            buttonObject.GetComponent<QuestboardButton>().OnWindowClosedCallback(null);
+            window.CloseWindowImmediately();
+            StandIn.RunFrames(2);
             Assert.False(badge.activeSelf);
             // A second claim is refused: the quest stays claimed and pays nothing more.
             QuestboardPlayfab.instance.ClaimQuest("Win3", 40, false);

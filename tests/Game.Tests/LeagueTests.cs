@@ -288,11 +288,25 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void LevelUpOpensItsRewardWindow()
+        public void EachLevelGainedOpensItsWindowInTurnAndPaysItsRewardOnce()
         {
             Boot(xp: 1450);
-            ProbeWindow(WindowID.PlayerLevelUp);
+            ServerScene.MirrorWalletScripts();
+            Window<PlayerLevelUpWindowController>(WindowID.PlayerLevelUp, w =>
+            {
+                w.LevelText = Part(w, "Level").AddComponent<TextMeshProUGUI>();
+                w.ClaimButton = Scenes.Child<Button>(w, "Claim");
+                w.RewardsDisplay = Scenes.Child<RewardsDisplay>(w, "Rewards");
+                var reward = Prefab<CurrencyDisplay>("Reward");
+                reward.TextField = Part(reward, "Amount").AddComponent<TextMeshProUGUI>();
+                w.RewardsDisplay.RewardDisplayPrefab = reward.gameObject;
+                w.RewardsDisplay.RewardContainerTransform = Scenes.Child<RectTransform>(w.RewardsDisplay, "List");
+            });
             var player = PlayfabManager.Instance.Player;
+            var id = PlayfabManager.Instance.PlayfabId;
+            var coins = PlayFabServer.GetCurrency(id, "CN");
+            var diamonds = PlayFabServer.GetCurrency(id, "DM");
+            var walletCoins = Wallet.Coins;
             Assert.Equal(5, player.Level);
             var profile = Scenes.Inactive<ProfileDisplay>("Profile");
             profile.LevelNumber = Part(profile, "Level").AddComponent<TextMeshProUGUI>();
@@ -300,17 +314,30 @@ namespace Game.Tests
             profile.XPFly = new GameObject("XPFly");
             profile.XPFly.AddComponent<Assets.Scripts.Core.Dough.View.XPFlyAnimation>();
             profile.gameObject.SetActive(true);
-            var levels = new List<int>();
-            player.SignalOnLevelChanged.AddListener(levels.Add);
 
-            profile.AddXP(100, Vector3.zero);
-            Assert.Equal(new[] { 6 }, levels);
-            StandIn.RunFor(2f);
-            Assert.Equal(6, OpenedWith(WindowID.PlayerLevelUp));
+            // 1450 + 700 XP passes the thresholds of levels 6 and 7.
+            profile.AddXP(700, Vector3.zero);
+            Assert.Equal(7, player.Level);
+            StandIn.RunFor(3f);
+            var window = Opened<PlayerLevelUpWindowController>(WindowID.PlayerLevelUp);
+            Assert.Equal("6", window.LevelText.text);
             // The reward of level 6 from the title data: 100 + 4 × 50 coins and 5 + 4 diamonds.
-            var reward = player.GetLevelReward(6);
-            Assert.Equal(new long[] { 300, 9 }, reward.Select(r => r.Value));
-            Assert.Equal(new[] { CurrencyID.Coins, CurrencyID.Diamonds }, reward.Select(r => r.ID));
+            Assert.Equal(new[] { "300", "9" }, window.RewardsDisplay._rewardsList.Select(r => r.TextField.text));
+            // A second tap before the window has closed pays nothing more.
+            window.ClaimButton.onClick.Invoke();
+            window.ClaimButton.onClick.Invoke();
+            StandIn.RunFor(3f);
+            window = Opened<PlayerLevelUpWindowController>(WindowID.PlayerLevelUp);
+            Assert.Equal("7", window.LevelText.text);
+            Assert.Equal(coins + 300, PlayFabServer.GetCurrency(id, "CN"));
+
+            window.ClaimButton.onClick.Invoke();
+            StandIn.RunFor(3f);
+            Assert.Null(Opened<PlayerLevelUpWindowController>(WindowID.PlayerLevelUp));
+            Assert.Equal(-1, player.FirstUnsubscribeLevel());
+            Assert.Equal(coins + 300 + 350, PlayFabServer.GetCurrency(id, "CN"));
+            Assert.Equal(diamonds + 9 + 10, PlayFabServer.GetCurrency(id, "DM"));
+            Assert.Equal(walletCoins + 650, Wallet.Coins);
             Assert.Empty(StandIn.Exceptions);
         }
     }
