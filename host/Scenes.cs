@@ -76,14 +76,34 @@ namespace Host
 
         /// <summary>
         /// The server's cloud scripts that the start itself calls and waits on: GetOpponentTeam (the
-        /// next league opponent, the last loading step). Every other function answers as unknown.
+        /// next league opponent, the last loading step; a revenge names the player, who is answered
+        /// with his name, deck and cards as the server holds them). Every other function answers as
+        /// unknown.
         /// </summary>
         public static void RegisterServerAnswers()
         {
-            PlayFabServer.RegisterCloudScript("GetOpponentTeam", args => new
+            PlayFabServer.RegisterCloudScript("GetOpponentTeam", args =>
             {
-                opponentId = "Opponent", opponentName = "Rival", opponentMPPoints = 0, opponentCountry = "CZ", opponentXP = 0,
-                team = new[] { new { id = "Troll_0", lvl = 1, data = new { lvl = 1, ability = 0, name = "" } } }
+                var opponentID = args["OpponentID"] as string;
+                var deck = opponentID == null ? null : PlayFabServer.GetUserData(opponentID, "MainDeck", true);
+                var team = new List<object>();
+                foreach (var card in deck == null ? new[] { "Troll_0" } : PlayFab.Json.JsonWrapper.DeserializeObject<string[]>(deck))
+                {
+                    if (card == "Undefined")
+                    {
+                        continue;
+                    }
+                    var item = opponentID == null ? null : PlayFabServer.GetInventory(opponentID).Find(i => i.ItemId == card);
+                    var custom = (item == null ? null : item.CustomData) ?? new Dictionary<string, string>();
+                    var lvl = custom.ContainsKey("lvl") ? int.Parse(custom["lvl"]) : 1;
+                    var ability = custom.ContainsKey("ability") ? int.Parse(custom["ability"]) : 0;
+                    team.Add(new { id = card, lvl, data = new { lvl, ability, name = custom.ContainsKey("name") ? custom["name"] : "" } });
+                }
+                return new
+                {
+                    opponentId = opponentID ?? "Opponent", opponentName = opponentID == null ? "Rival" : PlayFabServer.GetDisplayName(opponentID),
+                    opponentMPPoints = 0, opponentCountry = "CZ", opponentXP = 0, team
+                };
             });
         }
 

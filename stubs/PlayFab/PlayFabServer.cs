@@ -1,5 +1,6 @@
 // Stand-in for PlayFab's servers (the game's backend), and the stand-in's own API for the host and
-// the tests (not part of the PlayFab SDK): one run's state in memory, started from the embedded
+// the tests (not part of the PlayFab SDK): its players, groups and entity files kept in the data
+// folder (PlayFabServer.json beside PlayerPrefs) from one run to the next, on top of the embedded
 // TitleData.json (title data, virtual currencies with their starting balances, the items a new
 // player gets, the catalog); cloud-script handlers registered by name; forced failures.
 using System;
@@ -44,8 +45,8 @@ namespace PlayFab
         #region Stand-in API: state
 
         /// <summary>
-        /// Forgets every player, group, file, handler and forced failure and every answer still on
-        /// its way, and starts again from TitleData.json.
+        /// Forgets every handler and forced failure and every answer still on its way, and starts
+        /// again from TitleData.json and the players, groups and files that the data folder holds.
         /// </summary>
         public static void Reset()
         {
@@ -64,6 +65,7 @@ namespace PlayFab
             _current = null;
             PlayFabHttp.ClearQueue();
             LoadDefaults();
+            LoadState();
         }
 
         /// <summary>
@@ -424,6 +426,7 @@ namespace PlayFab
                 {
                     error = refusal.Error;
                 }
+                SaveState();
             }
 
             if (error != null)
@@ -991,6 +994,56 @@ namespace PlayFab
             {
                 Reset();
             }
+        }
+
+        /// <summary>
+        /// What the server keeps in the data folder from one run to the next.
+        /// </summary>
+        private class SavedState
+        {
+            public long Serial;
+            public List<ServerPlayer> Players;
+            public List<ServerGroup> Groups;
+            public Dictionary<string, EntityProfile> Profiles;
+            public Dictionary<string, byte[]> Blobs;
+        }
+
+        private static string StatePath
+        {
+            get { return Path.Combine(Application.persistentDataPath, "PlayFabServer.json"); }
+        }
+
+        /// <summary>
+        /// Reads what an earlier run left in the data folder; a folder without it is a new server.
+        /// </summary>
+        private static void LoadState()
+        {
+            if (!File.Exists(StatePath))
+            {
+                return;
+            }
+            var saved = PlayFabSimpleJson.DeserializeObject<SavedState>(File.ReadAllText(StatePath));
+            _serial = saved.Serial;
+            _players.AddRange(saved.Players);
+            _groups.AddRange(saved.Groups);
+            foreach (var profile in saved.Profiles)
+            {
+                _profiles[profile.Key] = profile.Value;
+            }
+            foreach (var blob in saved.Blobs)
+            {
+                _blobs[blob.Key] = blob.Value;
+            }
+        }
+
+        /// <summary>
+        /// Writes the players, groups and files to the data folder after each call (what the
+        /// stand-in API changes goes with the next call).
+        /// </summary>
+        private static void SaveState()
+        {
+            var state = new SavedState { Serial = _serial, Players = _players, Groups = _groups, Profiles = _profiles, Blobs = _blobs };
+            File.WriteAllText(StatePath, PlayFabSimpleJson.SerializeObject(state));
         }
 
         /// <summary>

@@ -1,6 +1,7 @@
-// Stand-in for PlayFab's servers (the game's backend): the state that one run keeps in memory —
-// title data, catalog, players, statistics, groups and entity profiles (objects, files,
-// policies) — that PlayFabServer, PlayFabClientAPI and PlayFabEntityAPI work on.
+// Stand-in for PlayFab's servers (the game's backend): the state — title data, catalog, players,
+// statistics, groups and entity profiles (objects, files, policies) — that PlayFabServer,
+// PlayFabClientAPI and PlayFabEntityAPI work on; PlayFabServer keeps the players, groups and
+// profiles in the data folder.
 using System.Collections.Generic;
 using PlayFab.ClientModels;
 using PlayFab.EntityModels;

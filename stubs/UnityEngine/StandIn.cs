@@ -126,12 +126,13 @@ namespace UnityEngine
             Time.ResetAll();
             Input.ResetAll();
             Random.InitState(0);
-            ResetServices();
             Application.DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "GameData-" + Guid.NewGuid().ToString("N"));
             PlayerPrefs.Reload();
+            ResetServices();
         }
 
-        // The other stand-ins keep state outside the objects: a reset starts them afresh too.
+        // The other stand-ins keep state outside the objects: a reset starts them afresh too (the
+        // server from what the new data folder holds).
         private static void ResetServices()
         {
             PlayFab.PlayFabServer.Reset();

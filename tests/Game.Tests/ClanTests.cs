@@ -123,10 +123,8 @@ namespace Game.Tests
         /// <summary>Gives a player copies of a card (a stack of count + 1 uses), as the server holds them.</summary>
         public static void GiveCards(string playFabID, string cardID, int count)
         {
-            for (var i = 0; i <= count; i++)
-            {
-                PlayFabServer.GrantItem(playFabID, cardID);
-            }
+            var stack = PlayFabServer.GrantItem(playFabID, cardID)[0];
+            PlayFabServer.SetItemUses(playFabID, stack.ItemInstanceId, count + 1);
         }
     }
 

@@ -25,15 +25,6 @@ namespace Game.Tests
 {
     public class FollowUpRevengeTests : MatchSceneTest
     {
-        private static object Opponent(string id, string card)
-        {
-            return new
-            {
-                opponentId = id, opponentName = id, opponentMPPoints = 120, opponentCountry = "CZ", opponentXP = 1000,
-                team = new[] { new { id = card, lvl = 2, data = new { lvl = 2, ability = 0, name = "" } } }
-            };
-        }
-
         /// <summary>The match history list with its row prefab, as the history window holds it.</summary>
         private static HistoryboardDisplayController HistoryList()
         {
@@ -62,9 +53,13 @@ namespace Game.Tests
             PlayfabManager.Instance.SetUserName("Striker");
             var revenges = new List<JsonObject>();
             PlayFabServer.RegisterCloudScript("updateRevenge", a => { revenges.Add(a); return new { }; });
-            PlayFabServer.RegisterCloudScript("GetOpponentTeam", a => (string)a["OpponentID"] == "opp2" ? Opponent("opp2", "MechGolem_3") : Opponent("opp1", "Priest_0"));
+            // The avenged player as the server holds him: his name, his deck and his card's level.
+            var avenger = PlayFabServer.CreatePlayer("Avenger");
+            PlayFabServer.GrantItem(avenger, "MechGolem_3", new Dictionary<string, string> { { "lvl", "2" } });
+            PlayFabServer.SetUserData(avenger, "MainDeck", "[\"MechGolem_3\",\"Undefined\"]", true);
+            Scenes.RegisterServerAnswers();
             PlayFabServer.SetUserData(PlayfabManager.Instance.PlayfabId, "History",
-                "{\"Matches\":[{\"ID\":7,\"OID\":\"opp2\",\"Oname\":\"Avenger\",\"Country\":\"CZ\",\"Yscore\":1,\"Oscore\":3,\"Crowns\":-12,\"Initiator\":true,\"Revenge\":false}]}", true);
+                "{\"Matches\":[{\"ID\":7,\"OID\":\"" + avenger + "\",\"Oname\":\"Avenger\",\"Country\":\"CZ\",\"Yscore\":1,\"Oscore\":3,\"Crowns\":-12,\"Initiator\":true,\"Revenge\":false}]}", true);
             SceneManager.Register(ScreenIDs.MAIN_SCREEN, () => new GameObject("Main").AddComponent<MainScreenController>());
             Screens.ChangeScreen(ScreenIDs.MAIN_SCREEN);
             Assert.True(StandIn.RunUntil(() => Screens.CurrentScreenID == ScreenIDs.MAIN_SCREEN, 100));
@@ -80,6 +75,8 @@ namespace Game.Tests
             Assert.True(StandIn.RunUntil(() => Screens.CurrentScreenID == ScreenIDs.LEVEL_SCREEN, 100));
             var settings = (MultiplayerLevelSettings)((MatchLevelScreenProbe)Screens.ActiveSceneController).Settings;
             Assert.Equal(CardID.MechGolem_3, settings.OpponentTeam.Single().CardID);
+            Assert.Equal(2, settings.OpponentTeam.Single().Level);
+            Assert.Equal("Avenger", PlayfabManager.Instance.OpponentName);
             Assert.Equal(coins - long.Parse(row.RevengeNumber.text), Wallet.Coins);
             Assert.Equal(7, Convert.ToInt32(revenges.Single()["ID"]));
             Assert.Empty(StandIn.Exceptions);

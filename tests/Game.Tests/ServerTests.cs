@@ -89,6 +89,30 @@ namespace Game.Tests
         }
 
         /// <summary>
+        /// The server's card scripts: AddUserItemsUses grants each card it is sent as many times
+        /// as its amount, UpdatePlayerTeam keeps the deck in the player's read-only data.
+        /// </summary>
+        public static void MirrorCardScripts()
+        {
+            PlayFabServer.RegisterCloudScript("AddUserItemsUses", args =>
+            {
+                foreach (JsonObject card in (JsonArray)args["Cards"])
+                {
+                    for (var i = 0; i < Convert.ToInt32(card["Amount"]); i++)
+                    {
+                        PlayFabServer.GrantItem(PlayFabServer.CurrentPlayFabId, (string)card["ID"]);
+                    }
+                }
+                return null;
+            });
+            PlayFabServer.RegisterCloudScript("UpdatePlayerTeam", args =>
+            {
+                PlayFabServer.SetUserData(PlayFabServer.CurrentPlayFabId, "MainDeck", (string)((JsonObject)args["Data"])["MainDeck"], true);
+                return null;
+            });
+        }
+
+        /// <summary>
         /// Runs the start's loading step (GameInitialization) until it ends.
         /// </summary>
         public static PlayfabManager LogIn(bool waitForEnd = true)

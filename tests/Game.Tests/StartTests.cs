@@ -1,8 +1,11 @@
+using System.Collections.Generic;
+using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Core.View.Screen;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Cards;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
+using Assets.Scripts.Playfab;
 using Assets.Scripts.Screens.LevelScreen;
 using Assets.Scripts.SoccerMatchManager;
 using DorlaVia.Server.Playfab;
@@ -41,7 +44,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ANewPlayerGetsTheStarterCardAndHisFirstLeagueMatchAndASecondStartKeepsTheCollection()
+        public void ANewPlayerGetsTheStarterCardAndHisFirstLeagueMatchAndASecondStartLogsIntoHisAccountWithWhatTheServerKept()
         {
             StartGame();
 
@@ -55,10 +58,25 @@ namespace Game.Tests
             Assert.Equal(CardID.Troll_0, Assert.Single(match.PlayerTeam).CardID);
             Assert.Equal("Rival", MultiplayerData.CurrentOpponent.Name);
 
+            // Cards, coins and a deck that go to the server; the device does not save the deck.
+            var player = PlayfabManager.Instance.PlayfabId;
+            ServerScene.MirrorWalletScripts();
+            ServerScene.MirrorCardScripts();
+            CardUtils.UnlockAndAddCards(new List<CardAmount> { new CardAmount(CardID.MechGolem_3, 2), new CardAmount(CardID.Troll_0, 3) });
+            Currency.Instance.AddCurrency(CurrencyID.Coins, 500);
+            GlobalData.CampaignGlobalData.SetPlayerTeamCardID(1, CardID.MechGolem_3);
+            InventoryServer.Instance.SavePositions();
+            StandIn.RunFrames(3);
+
             StartGame();
 
+            Assert.Equal(player, PlayfabManager.Instance.PlayfabId);
+            Assert.False(PlayfabManager.Instance.NewlyCreated);
             Assert.Equal(2, GlobalData.ApplicationData.AppOpenCount);
-            Assert.Equal(1, SavedCard(CardID.Troll_0).NumOfCards);
+            Assert.Equal(2, InventoryServer.Instance.GetLoadedCards("MechGolem_3").NumOfCards);
+            Assert.Equal(3, InventoryServer.Instance.GetLoadedCards("Troll_0").NumOfCards);
+            Assert.Equal(1500, PlayfabManager.Currencies["CN"]);
+            Assert.Equal(CardID.MechGolem_3, GlobalData.CampaignGlobalData.GetPlayerTeamCardID(1));
             Assert.Equal(CardID.Troll_0, GlobalData.CampaignGlobalData.CurrentLeveledCardID);
             Assert.Equal(ScreenIDs.LEVEL_SCREEN, Scenes.Screens.CurrentScreenID);
         }

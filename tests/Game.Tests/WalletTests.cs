@@ -105,17 +105,7 @@ namespace Game.Tests
         public void NewCardsGoToTheServerWithTheExtraUseThatTheInventoryTakesOff()
         {
             ServerScene.Build();
-            PlayFabServer.RegisterCloudScript("AddUserItemsUses", args =>
-            {
-                foreach (JsonObject card in (JsonArray)args["Cards"])
-                {
-                    for (var i = 0; i < Convert.ToInt32(card["Amount"]); i++)
-                    {
-                        PlayFabServer.GrantItem(PlayFabServer.CurrentPlayFabId, (string)card["ID"]);
-                    }
-                }
-                return null;
-            });
+            ServerScene.MirrorCardScripts();
             ServerScene.LogIn();
 
             CardUtils.UnlockAndAddCards(new List<CardAmount> { new CardAmount(CardID.MechGolem_3, 2), new CardAmount(CardID.Priest_0, 2) });
