@@ -150,11 +150,7 @@ namespace Host
             var ads = new GameObject("AdsManager").AddComponent<AdsManager>();
             ads.Adverts = mockAds.AddComponent<MockAdverts>();
 
-            var store = new GameObject("IAPManager").AddComponent<IAPManager>();
-            foreach (var productID in new[] { "piggybank_tier1", "piggybank_tier2" })
-            {
-                store.Products.Add(new IAPManager.StoreProduct { ProductID = new ProductID { ID = productID }, Type = UnityEngine.Purchasing.ProductType.Consumable });
-            }
+            MakeStore();
             new GameObject("NotificationsManager").AddComponent<NotificationsManager>();
 
             MakeGame();
@@ -167,6 +163,18 @@ namespace Host
             currency.SetAsMainInstance = true;
             currency.gameObject.SetActive(true);
             return currency;
+        }
+
+        /// <summary>The store with the piggy bank's products.</summary>
+        public static IAPManager MakeStore()
+        {
+            var store = Inactive<IAPManager>("IAPManager");
+            foreach (var productID in new[] { "piggybank_tier1", "piggybank_tier2" })
+            {
+                store.Products.Add(new IAPManager.StoreProduct { ProductID = new ProductID { ID = productID }, Type = UnityEngine.Purchasing.ProductType.Consumable });
+            }
+            store.gameObject.SetActive(true);
+            return store;
         }
 
         /// <summary>The piggy bank with the title data's tiers.</summary>

@@ -410,6 +410,19 @@ namespace PlayFab.ClientModels
     {
     }
 
+    /// <summary>
+    /// A Google Play purchase: the purchase data that the store signed and its signature.
+    /// </summary>
+    public class ValidateGooglePlayPurchaseRequest : PlayFabRequestCommon
+    {
+        public string ReceiptJson;
+        public string Signature;
+    }
+
+    public class ValidateGooglePlayPurchaseResult : PlayFabResultCommon
+    {
+    }
+
     #endregion
 
     #region Cloud script

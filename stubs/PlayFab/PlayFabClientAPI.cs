@@ -10,7 +10,7 @@ namespace PlayFab
 {
     /// <summary>
     /// The client API: logins and links, player data, statistics and leaderboards, currencies,
-    /// catalog and inventory, profiles and cloud script.
+    /// catalog and inventory, store receipts, profiles and cloud script.
     /// </summary>
     public static class PlayFabClientAPI
     {
@@ -344,6 +344,30 @@ namespace PlayFab
                 player.Currency[request.VirtualCurrency] = balance - (int)price;
                 PlayFabServer.Grant(player, item, new List<ItemInstance>());
                 return new PurchaseItemResult();
+            });
+        }
+
+        /// <summary>
+        /// Validates a Google Play purchase as PlayFab does: refused unless the store paid it with
+        /// that signature; else the player gets the catalog item whose id is the purchase's
+        /// product, with what its bundle holds.
+        /// </summary>
+        public static void ValidateGooglePlayPurchase(ValidateGooglePlayPurchaseRequest request, Action<ValidateGooglePlayPurchaseResult> resultCallback, Action<PlayFabError> errorCallback)
+        {
+            PlayFabServer.Call("ValidateGooglePlayPurchase", resultCallback, errorCallback, () =>
+            {
+                string signature;
+                if (request.ReceiptJson == null || !UnityEngine.Purchasing.UnityPurchasing.StandInPaid.TryGetValue(request.ReceiptJson, out signature) || signature != request.Signature)
+                {
+                    throw new PlayFabServer.Refusal(PlayFabErrorCode.InvalidReceipt, "Invalid receipt");
+                }
+                var item = PlayFabServer.CatalogItemById((string)PlayFabSimpleJson.DeserializeObject<JsonObject>(request.ReceiptJson)["productId"]);
+                if (item == null)
+                {
+                    throw new PlayFabServer.Refusal(PlayFabErrorCode.ItemNotFound, "Item not found");
+                }
+                PlayFabServer.Grant(PlayFabServer.Current, item, new List<ItemInstance>());
+                return new ValidateGooglePlayPurchaseResult();
             });
         }
 

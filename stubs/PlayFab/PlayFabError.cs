@@ -33,6 +33,7 @@ namespace PlayFab
         InvalidParams = 1000,
         AccountNotFound = 1001,
         FailedByPaymentProvider = 1015,
+        InvalidReceipt = 1021,
         GameNotFound = 1024,
         BuildNotFound = 1032,
         InvalidDeveloper = 1035,

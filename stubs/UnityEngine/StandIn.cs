@@ -139,6 +139,7 @@ namespace UnityEngine
             Facebook.Unity.FB.StandInReset();
             Firebase.Analytics.FirebaseAnalytics.StandInEvents.Clear();
             Purchasing.UnityPurchasing.StandInPays = false;
+            Purchasing.UnityPurchasing.StandInPaid.Clear();
         }
 
         #endregion

@@ -9,7 +9,6 @@ using DorlaVia.Server.Playfab;
 using Firebase.Analytics;
 using Host;
 using PlayFab;
-using PlayFab.ClientModels;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
@@ -23,8 +22,8 @@ namespace Game.Tests
         private int _coins;
 
         /// <summary>
-        /// The wallet as the game holds it once loaded: the player logged in on the server, the main
-        /// Currency built from the server's coins, and the shop's coin bundle from the catalog.
+        /// The wallet as the game holds it once loaded: the player logged in on the server and the
+        /// main Currency built from the server's coins.
         /// </summary>
         private Currency Wallet()
         {
@@ -33,16 +32,7 @@ namespace Game.Tests
             ServerScene.MirrorWalletScripts();
             _coins = PlayFabServer.GetCurrency(_player, "CN");
             PlayfabManager.Currencies = new Dictionary<string, int> { { "CN", _coins } };
-            var currency = Scenes.MakeWallet();
-            currency.LoadBundles(new List<CatalogItem>
-            {
-                new CatalogItem
-                {
-                    ItemId = "coins_small", VirtualCurrencyPrices = new Dictionary<string, uint>(),
-                    Bundle = new CatalogItemBundleInfo { BundledVirtualCurrencies = new Dictionary<string, uint> { { "CN", 500 } } }
-                }
-            });
-            return currency;
+            return Scenes.MakeWallet();
         }
 
         /// <summary>The mock provider (a video and an interstitial) under the game's ad manager.</summary>
@@ -132,7 +122,7 @@ namespace Game.Tests
             Assert.Empty(StandIn.Exceptions);
         }
 
-        /// <summary>The store with the coin bundle and its reward, and the bundle's buy button.</summary>
+        /// <summary>The store with the shop's coin bundle and its reward, and the bundle's buy button.</summary>
         private static PurchaseButton Store(out IAPManager store)
         {
             var reward = ScriptableObject.CreateInstance<PlayfabAutoCurrencyReward>();
@@ -140,13 +130,13 @@ namespace Game.Tests
             var go = new GameObject("IAPManager");
             go.SetActive(false);
             store = go.AddComponent<IAPManager>();
-            store.Rewards.Add(new RewardForPurchase { ProductID = new ProductID { ID = "coins_small" }, Reward = reward });
+            store.Rewards.Add(new RewardForPurchase { ProductID = new ProductID { ID = "CoinsPack1" }, Reward = reward });
             go.SetActive(true);
 
             var buttonObject = new GameObject("Buy", typeof(RectTransform), typeof(Button));
             buttonObject.SetActive(false);
             var button = buttonObject.AddComponent<PurchaseButton>();
-            button.ProductID = "coins_small";
+            button.ProductID = "CoinsPack1";
             button.PriceText = new GameObject("Price").AddComponent<Text>();
             buttonObject.SetActive(true);
             return button;
@@ -165,7 +155,7 @@ namespace Game.Tests
             button.OnPurchaseResult.AddListener((product, paid, reason) => results.Add(paid ? PurchaseFailureReason.Unknown : reason));
 
             button.GetComponent<Button>().onClick.Invoke();
-            Assert.Equal("coins_small", store.CurrentPurchaseID);
+            Assert.Equal("CoinsPack1", store.CurrentPurchaseID);
             Assert.False(button.GetComponent<Button>().interactable);
             StandIn.RunFrames(2);
 
@@ -173,13 +163,15 @@ namespace Game.Tests
             Assert.Null(store.CurrentPurchaseID);
             Assert.True(button.GetComponent<Button>().interactable);
             Assert.Equal(_coins, wallet.GetCurrency(CurrencyID.Coins));
+            Assert.Equal(_coins, PlayFabServer.GetCurrency(_player, "CN"));
             Assert.Empty(StandIn.Exceptions);
         }
 
         [Fact]
         public void APaidPurchaseGivesItsRewardOnce()
         {
-            var wallet = Wallet();
+            var scene = new ChestShopScene(1020);
+            var wallet = Currency.Instance;
             var button = Store(out var store);
             Assert.True(StandIn.RunUntil(() => store.Initialized, 5));
             var added = new List<long>();
@@ -192,11 +184,14 @@ namespace Game.Tests
             UnityPurchasing.StandInPays = true;
             button.GetComponent<Button>().onClick.Invoke();
             Assert.True(StandIn.RunUntil(() => paid.Count > 0, 5));
+            Assert.Equal(new long[] { 1000 }, added);
+            StandIn.RunFrames(3);
 
+            // The server validated the receipt and granted the bundle: the resync keeps the coins.
             Assert.Single(paid);
-            Assert.Equal(new long[] { 500 }, added);
-            Assert.Equal(_coins + 500, wallet.GetCurrency(CurrencyID.Coins));
-            Assert.Equal(new[] { "coins_small" }, bought);
+            Assert.Equal(2020, scene.Coins);
+            Assert.Equal(2020, PlayFabServer.GetCurrency(scene.PlayerId, "CN"));
+            Assert.Equal(new[] { "CoinsPack1" }, bought);
             Assert.True(button.GetComponent<Button>().interactable);
             Assert.Empty(StandIn.Exceptions);
         }

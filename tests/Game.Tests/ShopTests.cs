@@ -23,6 +23,7 @@ using PlayFab;
 using PlayFab.Json;
 using TMPro;
 using UnityEngine;
+using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 using Xunit.Abstractions;
@@ -174,13 +175,15 @@ namespace Game.Tests
         {
             Window<PiggyBankWindowController>(WindowID.PiggyBank, w =>
             {
-                w.PurchaseButton = Scenes.Inactive<Button>("Buy", w).gameObject.AddComponent<PurchaseButton>();
-                w.PurchaseButton.gameObject.SetActive(true);
-                w.BreakButtonPaid = Scenes.Child<Button>(w, "BreakPaid");
+                // The paid break button is the store's purchase button.
+                w.BreakButtonPaid = Scenes.Inactive<Button>("BreakPaid", w);
+                w.PurchaseButton = w.BreakButtonPaid.gameObject.AddComponent<PurchaseButton>();
+                w.BreakButtonPaid.gameObject.SetActive(true);
                 w.BreakButtonFree = Scenes.Child<Button>(w, "BreakFree");
                 w.ClaimButton = Scenes.Child<Button>(w, "Claim");
                 w.CloseButton = Scenes.Child<Button>(w, "Close");
                 w.BalanceDisplay = Display("Balance", w);
+                w.ClaimAmountDisplay = Display("ClaimAmount", w);
                 w.RibbonFull = Part(w, "Full");
             });
         }
@@ -235,6 +238,44 @@ namespace Game.Tests
             Assert.Null(Opened<PiggyBankWindowController>(WindowID.PiggyBank));
             Assert.Equal(2000, piggy.Balance);
             Assert.Equal(0, piggy.FreeUsesRemaining);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void APaidPiggyBankBreakIsValidatedByTheServerAndRestartsTheBankOnce()
+        {
+            var scene = new ChestShopScene(1000);
+            PiggyBankWindow();
+            var store = Scenes.MakeStore();
+            Assert.True(StandIn.RunUntil(() => store.Initialized, 5));
+            var piggy = PiggyBankManager.Instance;
+            piggy.CurrentTier = 1;
+            piggy.Balance = 6000;
+            scene.Windows.OpenWindowOnRoot(WindowID.PiggyBank);
+            StandIn.RunFrames(2);
+            var window = Opened<PiggyBankWindowController>(WindowID.PiggyBank);
+            // The prefab hands the purchase button's validation result to the window.
+            window.PurchaseButton.OnValidationResult.AddListener(window.OnPurchaseVerified);
+            var validations = new List<bool>();
+            window.PurchaseButton.OnValidationResult.AddListener((product, valid, error) => validations.Add(valid));
+            Assert.False(window.BreakButtonFree.gameObject.activeSelf);
+
+            UnityPurchasing.StandInPays = true;
+            Assert.True(Tap(window.BreakButtonPaid));
+            StandIn.RunFrames(3);
+
+            // The server took the receipt of the second tier's product; the window breaks the bank.
+            Assert.Equal(new[] { true }, validations);
+            Assert.Single(PlayFabServer.GetInventory(scene.PlayerId), i => i.ItemId == "piggybank_tier2");
+            Assert.False(window.BreakButtonPaid.gameObject.activeSelf);
+            Assert.Equal("6000", window.ClaimAmountDisplay.TextField.text);
+            Assert.True(Tap(window.ClaimButton));
+            StandIn.RunFrames(3);
+
+            Assert.Null(Opened<PiggyBankWindowController>(WindowID.PiggyBank));
+            Assert.Equal(2000, piggy.Balance);
+            Assert.Single(validations);
+            Assert.Single(PlayFabServer.GetInventory(scene.PlayerId), i => i.ItemId == "piggybank_tier2");
             Assert.Empty(StandIn.Exceptions);
         }
 

@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using Assets.Scripts.Mobile.Purchasing;
 using DorlaVia.Utils;
-using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using PlayFab;
+using PlayFab.ClientModels;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.Purchasing;
@@ -14,7 +15,8 @@ namespace DorlaVia.Purchasing
     /// The game's in-app store: initializes the store with its products, runs one purchase at a
     /// time and restores purchases. A paid purchase reaches the purchase listeners and the product's
     /// reward (at purchase, or after its receipt is validated, as the reward asks), once per
-    /// transaction; every result and state change is told through its events.
+    /// transaction; its receipt goes to the game's server, which validates it and grants what was
+    /// bought. Every result and state change is told through its events.
     /// </summary>
     public class IAPManager : Singleton<IAPManager>, IStoreListener
     {
@@ -180,6 +182,8 @@ namespace DorlaVia.Purchasing
             }
 
             Debug.LogFormat("[IAPManager] Purchase of '{0}' paid", productID);
+            // The receipt goes before the rewards' own server calls, so a resync reads what it granted.
+            ValidateOnServer(product);
 
             foreach (var listener in ListenersOf(productID))
             {
@@ -196,23 +200,6 @@ namespace DorlaVia.Purchasing
             }
 
             OnPurchaseResult.Invoke(product, true, PurchaseFailureReason.Unknown);
-
-            if (reward != null && reward.ValidatePurchase)
-            {
-                string errorMessage;
-                if (ValidateReceipt(product, out errorMessage))
-                {
-                    reward.OnPurchaseValidated(product);
-                    OnValidationResult.Invoke(product, true, null);
-                }
-                else
-                {
-                    Debug.LogWarningFormat("[IAPManager] Purchase of '{0}' not validated: {1}", productID, errorMessage);
-                    reward.OnValidationFailed(product, errorMessage);
-                    OnValidationResult.Invoke(product, false, errorMessage);
-                }
-            }
-
             EndPurchase(productID);
             return result;
         }
@@ -275,34 +262,38 @@ namespace DorlaVia.Purchasing
         }
 
         /// <summary>
-        /// The store's receipt must be there and name the purchase's own transaction.
+        /// Hands the Google Play receipt (the signed purchase data) to the server; its answer runs
+        /// the reward's validated hooks, when the reward asks for validation, and the validation
+        /// result.
         /// </summary>
-        private static bool ValidateReceipt(Product product, out string errorMessage)
+        private void ValidateOnServer(Product product)
         {
-            if (!product.hasReceipt)
+            var payload = JObject.Parse((string)JObject.Parse(product.receipt)["Payload"]);
+            var request = new ValidateGooglePlayPurchaseRequest { ReceiptJson = (string)payload["json"], Signature = (string)payload["signature"] };
+            PlayFabClientAPI.ValidateGooglePlayPurchase(request, result => OnValidated(product, null), error => OnValidated(product, error.GenerateErrorReport()));
+        }
+
+        private void OnValidated(Product product, string errorMessage)
+        {
+            var reward = GetReward(product.definition.id);
+            if (errorMessage != null)
             {
-                errorMessage = "The purchase has no receipt.";
-                return false;
+                Debug.LogWarningFormat("[IAPManager] Purchase of '{0}' not validated: {1}", product.definition.id, errorMessage);
             }
 
-            string transactionID;
-            try
+            if (reward != null && reward.ValidatePurchase)
             {
-                transactionID = (string)JObject.Parse(product.receipt)["TransactionID"];
-            }
-            catch (JsonException)
-            {
-                transactionID = null;
-            }
-
-            if (transactionID == null || transactionID != product.transactionID)
-            {
-                errorMessage = "The receipt does not belong to the purchase.";
-                return false;
+                if (errorMessage == null)
+                {
+                    reward.OnPurchaseValidated(product);
+                }
+                else
+                {
+                    reward.OnValidationFailed(product, errorMessage);
+                }
             }
 
-            errorMessage = null;
-            return true;
+            OnValidationResult.Invoke(product, errorMessage == null, errorMessage);
         }
     }
 }

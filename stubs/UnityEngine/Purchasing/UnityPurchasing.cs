@@ -1,8 +1,10 @@
 // Stand-in for Unity IAP's store (UnityEngine.Purchasing): it initializes with the products that it is
 // given and answers on the next frame, as a store answers after the call. Every purchase fails unpaid
-// (PaymentDeclined) unless a test sets StandInPays; a restore finds nothing to restore.
+// (PaymentDeclined) unless a test sets StandInPays; a paid one has a Google Play receipt (the signed
+// purchase data), which the store keeps so the server stand-in can check it. A restore finds nothing.
 using System;
 using System.Collections.Generic;
+using Newtonsoft.Json;
 
 namespace UnityEngine.Purchasing
 {
@@ -91,6 +93,11 @@ namespace UnityEngine.Purchasing
         public static bool StandInPays;
 
         /// <summary>
+        /// Stand-in only: the purchase data of each receipt that the store paid, with its signature.
+        /// </summary>
+        internal static readonly Dictionary<string, string> StandInPaid = new Dictionary<string, string>();
+
+        /// <summary>
         /// Answers OnInitialized with the given products, or OnInitializeFailed when there are none.
         /// </summary>
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
@@ -139,7 +146,10 @@ namespace UnityEngine.Purchasing
                     if (StandInPays)
                     {
                         product.transactionID = Guid.NewGuid().ToString("N");
-                        product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + product.transactionID + "\",\"Payload\":\"\"}";
+                        var json = JsonConvert.SerializeObject(new { orderId = product.transactionID, productId = product.definition.id });
+                        var signature = Guid.NewGuid().ToString("N");
+                        StandInPaid[json] = signature;
+                        product.receipt = JsonConvert.SerializeObject(new { Store = "GooglePlay", TransactionID = product.transactionID, Payload = JsonConvert.SerializeObject(new { json, signature }) });
                         Debug.LogFormat("[UnityPurchasing] Purchase {0} paid", product.definition.id);
                         _listener.ProcessPurchase(new PurchaseEventArgs(product));
                     }
