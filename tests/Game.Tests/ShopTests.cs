@@ -242,12 +242,19 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void APaidPiggyBankBreakIsValidatedByTheServerAndRestartsTheBankOnce()
+        public void APaidPiggyBankBreakIsValidatedByTheServerPaysTheBalanceAndRestartsTheBankOnce()
         {
             var scene = new ChestShopScene(1000);
             PiggyBankWindow();
             var store = Scenes.MakeStore();
             Assert.True(StandIn.RunUntil(() => store.Initialized, 5));
+            var claims = 0;
+            scene.Answer("ClaimPiggyBank", args =>
+            {
+                claims++;
+                PlayFabServer.AddCurrency(scene.PlayerId, "CN", Convert.ToInt32(args["Balance"]));
+                return new JsonObject { { "DataVersion", 1 }, { "Tier", 1 }, { "Balance", 2000 } };
+            });
             var piggy = PiggyBankManager.Instance;
             piggy.CurrentTier = 1;
             piggy.Balance = 6000;
@@ -262,10 +269,12 @@ namespace Game.Tests
 
             UnityPurchasing.StandInPays = true;
             Assert.True(Tap(window.BreakButtonPaid));
-            StandIn.RunFrames(3);
+            StandIn.RunFrames(6);
 
-            // The server took the receipt of the second tier's product; the window breaks the bank.
+            // The server took the receipt of the second tier's product and paid the balance; the window breaks the bank.
             Assert.Equal(new[] { true }, validations);
+            Assert.Equal(7000, PlayFabServer.GetCurrency(scene.PlayerId, "CN"));
+            Assert.Equal(1000 + 6000, scene.Coins);
             Assert.Single(PlayFabServer.GetInventory(scene.PlayerId), i => i.ItemId == "piggybank_tier2");
             Assert.False(window.BreakButtonPaid.gameObject.activeSelf);
             Assert.Equal("6000", window.ClaimAmountDisplay.TextField.text);
@@ -275,6 +284,8 @@ namespace Game.Tests
             Assert.Null(Opened<PiggyBankWindowController>(WindowID.PiggyBank));
             Assert.Equal(2000, piggy.Balance);
             Assert.Single(validations);
+            Assert.Equal(1, claims);
+            Assert.Equal(1000 + 6000, scene.Coins);
             Assert.Single(PlayFabServer.GetInventory(scene.PlayerId), i => i.ItemId == "piggybank_tier2");
             Assert.Empty(StandIn.Exceptions);
         }

@@ -184,6 +184,8 @@ namespace Assets.Scripts.Windows
 		{
 			if (successsful)
 			{
+				// The server pays the balance of the bank that was bought open, as for a free break.
+				PlayfabManager.Instance.ClaimPiggyBank(PiggyBankManager.Instance.Balance);
 				BreakPiggyBank();
 			}
 		}
