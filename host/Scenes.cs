@@ -3,20 +3,32 @@ using System.Reflection;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.IDs;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.MultiplayerSystem;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.UnlockRequirement;
+using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Core.View.Screen;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Achievements;
+using Assets.Scripts.Data.ConditionalReward;
+using Assets.Scripts.Data.Offers;
+using Assets.Scripts.Graphic.Buttons;
+using Assets.Scripts.Graphic.LeveledCards;
+using Assets.Scripts.Graphic.Player;
+using Assets.Scripts.HUD;
 using Assets.Scripts.Mobile;
 using Assets.Scripts.Objects;
+using Assets.Scripts.Objects.Chests;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Playfab;
 using Assets.Scripts.Playfab.Data;
 using Assets.Scripts.Screens.LevelScreen;
 using Assets.Scripts.Screens.MainScreen;
+using Assets.Scripts.Screens.MatchUI;
+using Assets.Scripts.SoccerMatchManager;
 using Assets.Scripts.Timers;
+using Assets.Scripts.UI;
 using Assets.Scripts.Windows.Extensions;
 using DorlaVia.Adverts.MockAds;
+using DorlaVia.EditorUtils;
 using DorlaVia.Loader;
 using DorlaVia.Notifications;
 using DorlaVia.Notifications.Push;
@@ -26,7 +38,9 @@ using DorlaVia.Server.Playfab;
 using DorlaVia.Timer;
 using DorlaVia.View.Screen;
 using DorlaVia.View.Window;
+using PathologicalGames;
 using PlayFab;
+using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -109,9 +123,11 @@ namespace Host
         /// <summary>
         /// The managers: the timers first (every timer links to them when it wakes), the server
         /// with the parts that wake with it (result checker, clans, quests, live ops, advertising
-        /// id and push token registration), the wallet before the login answers, the piggy bank
-        /// with the title data's tiers, the card presets, the leagues, the sound model, ads, the
-        /// store with the piggy bank's products, notifications, and Game with its managers.
+        /// id and push token registration), the wallet with its chests before the login answers,
+        /// the piggy bank with the title data's tiers, the offers with their timers, the main
+        /// campaigns manager that the title data's seasons fill, the card presets with the match
+        /// cards' pool, the leagues, the sound model, ads, the store with the piggy bank's
+        /// products, notifications, and Game with its managers.
         /// </summary>
         private static void MakeManagers()
         {
@@ -129,6 +145,8 @@ namespace Host
 
             MakeWallet();
             MakePiggyBank();
+            MakeOffers();
+            MakeCampaigns();
 
             // The presets hold the definitions of the cards that the start names, and the avatars
             // of every card of the server's title data.
@@ -160,13 +178,41 @@ namespace Host
             MakeGame();
         }
 
-        /// <summary>The main wallet; it builds its currencies once the server's have loaded.</summary>
+        /// <summary>
+        /// The main wallet with the chests that the after-match windows, the slots and the shop
+        /// name; it builds its currencies once the server's have loaded.
+        /// </summary>
         public static SoccerCurrency MakeWallet()
         {
             var currency = Inactive<SoccerCurrency>("Currency");
             currency.SetAsMainInstance = true;
+            currency.Chests = System.Array.ConvertAll(new[] { ChestID.Wooden, ChestID.Silver, ChestID.Gold, ChestID.Tutorial }, id =>
+            {
+                var chest = ScriptableObject.CreateInstance<Chest>();
+                chest.ChestID = id;
+                return chest;
+            });
             currency.gameObject.SetActive(true);
             return currency;
+        }
+
+        /// <summary>The offers with their special offer and period timers.</summary>
+        public static OfferManager MakeOffers()
+        {
+            var offers = Inactive<OfferManager>("OfferManager");
+            offers.SpecialOfferTimer = MakeTimer<SpecialOfferTimer>(offers, "SpecialOfferTimer");
+            offers.PeriodTimer = MakeTimer<TimerController>(offers, "PeriodTimer");
+            offers.gameObject.SetActive(true);
+            return offers;
+        }
+
+        /// <summary>The main campaigns manager; the title data's seasons fill it at the login.</summary>
+        public static SoccerCampaignsManager MakeCampaigns()
+        {
+            var campaigns = Inactive<SoccerCampaignsManager>("SoccerCampaignsManager");
+            campaigns.SetAsMainCampaignManager = true;
+            campaigns.gameObject.SetActive(true);
+            return campaigns;
         }
 
         /// <summary>The piggy bank with the title data's tiers.</summary>
@@ -180,7 +226,9 @@ namespace Host
 
         /// <summary>
         /// The card presets with the avatars of the given cards (the server's title data drops a
-        /// card without one) and the given card definitions, until the title data's replace them.
+        /// card without one), the given card definitions until the title data's replace them, and
+        /// the pool of match cards: the card prefab with its drag element and its stats and
+        /// effect popups.
         /// </summary>
         public static LeveledCardPresets MakeCardPresets(CardID[] avatarCards, CardDefinition[] definitions = null)
         {
@@ -194,11 +242,52 @@ namespace Host
             {
                 presets.AvatarsDefinition.AvatarsForPlayers.Add(new AvatarsAndID { CardId = cardID, AvatarDefinition = new PlayerAvatarDefinition { CardSprites = new Sprite[1] } });
             }
+
+            var view = Inactive<BaseCardView>("CardBase");
+            view.canvas = view.gameObject.AddComponent<Canvas>();
+            view.DragPrefab = new GameObject("Drag", typeof(RectTransform));
+            view.DragPrefab.AddComponent<CardDragElement>();
+            view.CardStatsPrefab = new GameObject("Stats", typeof(RectTransform));
+            var stats = view.CardStatsPrefab.AddComponent<CardStatsViewElement>();
+            stats.Health = StatDisplay("Health", stats);
+            stats.Attack = StatDisplay("Attack", stats);
+            stats.Initiative = StatDisplay("Initiative", stats);
+            view.EffectsPrefab = new GameObject("Effects", typeof(RectTransform));
+            var effect = view.EffectsPrefab.AddComponent<CardEffectsElement>().display = view.EffectsPrefab.AddComponent<CardEffectDisplay>();
+            effect.effects = view.EffectsPrefab.AddComponent<Animator>();
+            effect.Health = Popup("Heal", effect);
+            effect.Damage = Popup("Damage", effect);
+            effect.Poison = Popup("Poison", effect);
+            effect.PoisonCure = Popup("Cure", effect);
+            effect.IncreaseStat = Child<ValueDisplayWithSprite>(effect, "Increase");
+            effect.IncreaseStat.AmountText = Child<TextMeshProUGUI>(effect.IncreaseStat, "Text");
+            effect.DecreaseStat = Child<ValueDisplayWithSprite>(effect, "Decrease");
+            effect.DecreaseStat.AmountText = Child<TextMeshProUGUI>(effect.DecreaseStat, "Text");
+            effect.Stun = StatDisplay("Stun", effect);
+            presets.objectPool = new GameObject("CardsPool").AddComponent<SpawnPool>();
+            presets.objectPool._perPrefabPoolOptions.Add(new PrefabPool(view.transform));
             presets.gameObject.SetActive(true);
             return presets;
         }
 
-        /// <summary>A league of the leagues' manager with its first arena, open from the start or at the given crowns.</summary>
+        private static CardDetailInfoDisplay StatDisplay(string name, Component parent)
+        {
+            var display = Child<CardDetailInfoDisplay>(parent, name);
+            display.Text = display.gameObject.AddComponent<TextMeshProUGUI>();
+            return display;
+        }
+
+        private static ValueAnimDisplay Popup(string name, Component parent)
+        {
+            var popup = Child<ValueAnimDisplay>(parent, name);
+            popup.Damage = popup.gameObject.AddComponent<TextMeshProUGUI>();
+            return popup;
+        }
+
+        /// <summary>
+        /// A league of the leagues' manager with its first arena, open from the start or at the
+        /// given crowns; a win pays 60 coins and a silver chest.
+        /// </summary>
         public static MultiplayerLeague MakeLeague(MultiplayerLeaguesManager leagues, SeasonIDs.ID id, int crowns)
         {
             var league = Inactive<MultiplayerLeague>(id.ToString(), leagues);
@@ -213,6 +302,10 @@ namespace Host
                 CrownsRequirement = new CrownsRequirement { Enabled = crowns > 0, CrownsToUnlock = crowns }
             };
             Set(league, "Matches", new List<MultiplayerArena> { arena });
+            league.MatchReward = ScriptableObject.CreateInstance<MultiReward>();
+            league.MatchReward.ConditionalReward.RandomCurrencyAmount.CurrencyID = CurrencyID.Coins;
+            league.MatchReward.ConditionalReward.RandomCurrencyAmount.Amount = 60;
+            league.RandomChestDefinition.Chests = new[] { new ChestProbability { ChestID = ChestID.Silver, Weight = 1 } };
             league.gameObject.SetActive(true);
             leagues.Seasons.Add(league);
             return league;
@@ -231,16 +324,33 @@ namespace Host
             Screens.ScreenPreloadSetting.Add(new ScreenPreloadSettings { ID = ScreenIDs.MAIN_SCREEN, PreloadType = ScreenPreloadType.Preload });
             Screens.ScreenPreloadSetting.Add(new ScreenPreloadSettings { ID = ScreenIDs.LEVEL_SCREEN, PreloadType = ScreenPreloadType.Preload });
 
-            var dailyRewards = Child<DailyRewardsManager>(game, "DailyRewardsManager");
-            dailyRewards.DailyTimer = MakeTimer<TimerController>(dailyRewards, "DailyRewardTimer");
-            game.RegisterDailyRewardsManager(dailyRewards);
-
+            MakeDailyRewards(game);
             game.RegisterAchievementsManager(Child<PSZAchievementsManager>(game, "AchievementsManager"));
         }
 
         /// <summary>
+        /// The daily rewards (coins, ten more each day of a month) with their timer, which wakes
+        /// first so that the first reward waits for the first timer; registered with Game.
+        /// </summary>
+        public static DailyRewardsManager MakeDailyRewards(Assets.Scripts.Core.Game game)
+        {
+            var timer = MakeTimer<TimerController>(game, "DailyRewardTimer");
+            var dailyRewards = Inactive<DailyRewardsManager>("DailyRewardsManager", game);
+            dailyRewards.DailyTimer = timer;
+            dailyRewards.DailyRewards = new CurrencyAmount[30];
+            for (var day = 0; day < 30; day++)
+            {
+                dailyRewards.DailyRewards[day] = new CurrencyAmount(CurrencyID.Coins, 10 * (day + 1));
+            }
+            game.RegisterDailyRewardsManager(dailyRewards);
+            dailyRewards.gameObject.SetActive(true);
+            return dailyRewards;
+        }
+
+        /// <summary>
         /// The window manager with its three layers, the screen manager over it and the window
-        /// extensions, under Game and registered with it; returns the screen manager.
+        /// extensions with the piggy bank button's prefab, under Game and registered with it;
+        /// returns the screen manager.
         /// </summary>
         public static ScreenManager MakeWindows(Assets.Scripts.Core.Game game)
         {
@@ -254,7 +364,12 @@ namespace Host
             screens.WindowManager = windows;
             game.RegisterScreenManager(screens);
 
-            game.RegisterWindowExtensions(Child<WindowExtensions>(game, "WindowExtensions"));
+            var extensions = Child<WindowExtensions>(game, "WindowExtensions");
+            var piggyButton = Prefab<PiggyBankButton>("PiggyBankButton");
+            piggyButton.PigButton = Child<Button>(piggyButton, "Pig");
+            piggyButton.IndicatorFull = Child<RectTransform>(piggyButton, "Full").gameObject;
+            extensions.PiggyBankButtonPrefab = piggyButton.gameObject;
+            game.RegisterWindowExtensions(extensions);
             return screens;
         }
 
@@ -268,13 +383,89 @@ namespace Host
         }
 
         /// <summary>
-        /// The level screen: its controller with the autoplay button that its preparation reads.
-        /// The match itself (MatchManager and its teams) is the battle's part, after the start.
+        /// The level screen: its controller with the match that its preparation sets up, the
+        /// match's autoplay and pause buttons (pause opens the options), the potions button with
+        /// its alarm, and the match tutorials' prefabs where the match loads them.
         /// </summary>
         private static void MakeLevelScreen()
         {
             var screen = new GameObject("LevelScreen").AddComponent<LevelScreenController>();
-            screen.AutoplayButton = Child<Button>(screen, "AutoplayButton");
+            screen.MatchManager = MakeMatch(screen);
+            screen.AutoplayButton = screen.MatchManager.AIToggleButton.Button;
+            screen.OptionsButton = screen.MatchManager.PauseButton;
+            screen.Potions = Child<Button>(screen, "Potions");
+            screen.PotionAlarm = Child<RectTransform>(screen.Potions, "Alarm").gameObject;
+            screen.MatchManager.TutorialPrefabLocation = "Tutorials/Level";
+            screen.MatchManager.Tutorial2PrefabLocation = "Tutorials/Level2";
+            Resources.Register(screen.MatchManager.TutorialPrefabLocation, Prefab<TutorialLevelController>("TutorialLevel").gameObject);
+            Resources.Register(screen.MatchManager.Tutorial2PrefabLocation, Prefab<TutorialLevel2Controller>("TutorialLevel2").gameObject);
+        }
+
+        /// <summary>
+        /// The match of the level scene: MatchManager with its card view config, the two teams of
+        /// four active slots and one stack slot, the HUD (the turn control with the next turn
+        /// button, the switch control with its submit button, the swap buttons of the player's
+        /// team, pause, the autoplay toggle, the crowns, the fireworks), the battle deck that the
+        /// casts fly over, the cast effects, and the prototype flags that the match rules read.
+        /// </summary>
+        public static MatchManager MakeMatch(Component parent)
+        {
+            var prototypes = new GameObject("Prototypes").AddComponent<PrototypeManager>();
+            prototypes.SwitchPremisionPrototype = true;
+            prototypes.RacePrototype = true;
+
+            var match = Inactive<MatchManager>("Match", parent);
+            Child<RectTransform>(match, "BattleDeck");
+            var effects = Child<EffectManager>(match, "Effects");
+            var cast = Prefab<CastEffect>("CastEffect");
+            cast.gameObject.AddComponent<Canvas>();
+            cast.Image = cast.gameObject.AddComponent<Image>();
+            cast.Particle = cast.gameObject.AddComponent<ParticleSystem>();
+            effects.CastEffectPrefab = cast.gameObject;
+
+            match.Config = ScriptableObject.CreateInstance<CardViewConfig>();
+            match.Config.AllowDragging = true;
+            match.Config.AllowStats = true;
+            match.Config.AllowIngameEffects = true;
+            match.player1 = Team(match, "Player", -200f);
+            match.player2 = Team(match, "Opponent", 200f);
+            match.TurnControl = Child<RectTransform>(match, "TurnControl").gameObject;
+            match.NextTurn = Child<Button>(match.TurnControl.transform, "NextTurn");
+            match.SwitchControl = Child<RectTransform>(match, "SwitchControl").gameObject;
+            var swaps = Child<SwitchControlls>(match, "StrategyControl");
+            swaps.playerController = match.player1;
+            swaps.ControlSwitch = Child<Button>(match.SwitchControl.transform, "Submit");
+            swaps.AskSwitch = Child<Button>(swaps, "AskSwitch");
+            swaps.Switch12 = Child<Button>(swaps, "Switch12");
+            swaps.Switch23 = Child<Button>(swaps, "Switch23");
+            swaps.Switch34 = Child<Button>(swaps, "Switch34");
+            match.PauseButton = Child<Button>(match, "Pause");
+            match.AIToggleButton = Child<ToggleButton>(match, "Autoplay");
+            match.AIToggleButton.Button = match.AIToggleButton.gameObject.AddComponent<Button>();
+            match.CrownsPlayer = Inactive<CrownsDisplayPlayer>("CrownsPlayer", match).gameObject;
+            match.CrownsPlayer.GetComponent<CrownsDisplayPlayer>().CrownsText = match.CrownsPlayer.AddComponent<TextMeshProUGUI>();
+            match.CrownsOpponent = Inactive<CrownsDisplayOpponent>("CrownsOpponent", match).gameObject;
+            match.CrownsOpponent.GetComponent<CrownsDisplayOpponent>().CrownsText = match.CrownsOpponent.AddComponent<TextMeshProUGUI>();
+            match.Fireworks = Child<FireworksInstantiator>(match, "Fireworks");
+            match.gameObject.SetActive(true);
+            return match;
+        }
+
+        private static LevelTeamController Team(Component parent, string name, float y)
+        {
+            var team = Child<LevelTeamController>(parent, name);
+            team.ActiveCardsSlots = new LevelTeamSlot[4];
+            team.StackCardsSlots = new LevelTeamSlot[1];
+            for (var i = 0; i < 5; i++)
+            {
+                var slot = Child<LevelTeamSlot>(team, name + "Slot" + i);
+                slot.transform.localPosition = new Vector3(100f * i, y, 0f);
+                slot.Slot = Child<RectTransform>(slot, "Card");
+                slot.Slot.gameObject.AddComponent<Animator>();
+                if (i < 4) team.ActiveCardsSlots[i] = slot;
+                else (team.StackCardsSlots[0] = slot).InStack = true;
+            }
+            return team;
         }
 
         /// <summary>The main screen with its start-match button.</summary>
@@ -302,6 +493,17 @@ namespace Host
             go.SetActive(false);
             if (parent != null) go.transform.SetParent(parent.transform, false);
             return go.GetComponent<T>() ?? go.AddComponent<T>();
+        }
+
+        /// <summary>
+        /// The component on an object under an inactive holder: a prefab asset that the code
+        /// instantiates as a shown object.
+        /// </summary>
+        public static T Prefab<T>(string name) where T : Component
+        {
+            var holder = new GameObject("Prefabs");
+            holder.SetActive(false);
+            return Child<T>(holder.transform, name);
         }
 
         /// <summary>Sets a private serialized field, as the scene file does.</summary>

@@ -75,7 +75,7 @@ namespace Game.Tests
             GameWindows();
 
             var config = ScriptableObject.CreateInstance<CardViewConfig>();
-            var view = Prefab<BaseCardView>("CardBase");
+            var view = Scenes.Prefab<BaseCardView>("CardBase");
             view.canvas = view.gameObject.AddComponent<Canvas>();
             view.Button = Scenes.Child<Button>(view);
             var pool = new GameObject("CardsPool").AddComponent<SpawnPool>();

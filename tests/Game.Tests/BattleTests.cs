@@ -3,26 +3,21 @@ using System.Collections.Generic;
 using Assets.Scripts.Data;
 using Assets.Scripts.Graphic.LeveledCards;
 using Assets.Scripts.Graphic.Player;
-using Assets.Scripts.HUD;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Objects.SpecialAbility;
 using Assets.Scripts.Playfab.Data;
 using Assets.Scripts.Screens.LevelScreen;
-using Assets.Scripts.Screens.MatchUI;
 using Assets.Scripts.SoccerMatchManager;
 using Assets.Scripts.UI;
-using DorlaVia.EditorUtils;
 using DorlaVia.Server.Playfab;
 using DorlaVia.Utils;
 using DorlaVia.View.Window;
 using Host;
-using PathologicalGames;
 using PlayFab;
 using PlayFab.Json;
 using TMPro;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 using Random = UnityEngine.Random;
@@ -30,10 +25,9 @@ using Random = UnityEngine.Random;
 namespace Game.Tests
 {
     /// <summary>
-    /// The level scene as the battle reads it: the match manager with two teams of four active
-    /// slots and one stack slot, the autoplay toggle and the crowns, the card presets with their
-    /// pool and card prefab (stats and effect popups), the cast effects, the prototype flags, the
-    /// window manager with the after-match window, a logged-in player and the server's answers.
+    /// The level scene as the battle reads it: the host's match (teams, HUD, cast effects,
+    /// prototype flags), the card presets with the given cards and their pool, the window manager
+    /// with the after-match window, a logged-in player and the server's answers.
     /// </summary>
     internal sealed class BattleScene
     {
@@ -58,7 +52,7 @@ namespace Game.Tests
             return definition;
         }
 
-        public static BattleScene Build(CardDefinition[] cards, CardID[] playerTeam, CardID[] opponentTeam, bool race = false)
+        public static BattleScene Build(CardDefinition[] cards, CardID[] playerTeam, CardID[] opponentTeam)
         {
             // The title data's unlock table for a first match: every slot is open at level 1.
             _savedUnlock = _savedUnlock ?? CardUpgradeConstants.ActiveCardLevelUnlock;
@@ -75,71 +69,12 @@ namespace Game.Tests
             PlayFabServer.RegisterCloudScript("GetOpponentTeam", args => PlayFabSimpleJson.DeserializeObject(
                 "{\"opponentId\":\"NEXT\",\"opponentName\":\"Next\",\"opponentMPPoints\":40,\"opponentCountry\":\"CZ\",\"opponentXP\":100,\"team\":[]}"));
 
-            var prototypes = new GameObject("Prototypes").AddComponent<PrototypeManager>();
-            prototypes.SwitchPremisionPrototype = true;
-            prototypes.RacePrototype = race;
             new GameObject("Sound").AddComponent<SoundModel>();
-            new GameObject("BattleDeck", typeof(RectTransform));
-
-            var presets = Scenes.MakeCardPresets(new CardID[0], cards);
-            var view = Scenes.Inactive<BaseCardView>("CardBase");
-            view.canvas = view.gameObject.AddComponent<Canvas>();
-            view.DragPrefab = new GameObject("Drag", typeof(RectTransform));
-            view.DragPrefab.AddComponent<CardDragElement>();
-            view.CardStatsPrefab = new GameObject("Stats", typeof(RectTransform));
-            var stats = view.CardStatsPrefab.AddComponent<CardStatsViewElement>();
-            stats.Health = Display("Health", view.CardStatsPrefab.transform);
-            stats.Attack = Display("Attack", view.CardStatsPrefab.transform);
-            stats.Initiative = Display("Initiative", view.CardStatsPrefab.transform);
-            view.EffectsPrefab = new GameObject("Effects", typeof(RectTransform));
-            var effect = view.EffectsPrefab.AddComponent<CardEffectsElement>().display = view.EffectsPrefab.AddComponent<CardEffectDisplay>();
-            effect.effects = view.EffectsPrefab.AddComponent<Animator>();
-            effect.Health = Popup("Heal", effect.transform);
-            effect.Damage = Popup("Damage", effect.transform);
-            effect.Poison = Popup("Poison", effect.transform);
-            effect.PoisonCure = Popup("Cure", effect.transform);
-            effect.IncreaseStat = Scenes.Child<ValueDisplayWithSprite>(effect, "Increase");
-            effect.IncreaseStat.AmountText = Scenes.Child<TextMeshProUGUI>(effect.IncreaseStat, "Text");
-            effect.DecreaseStat = Scenes.Child<ValueDisplayWithSprite>(effect, "Decrease");
-            effect.DecreaseStat.AmountText = Scenes.Child<TextMeshProUGUI>(effect.DecreaseStat, "Text");
-            effect.Stun = Display("Stun", effect.transform);
-            presets.objectPool = new GameObject("CardsPool").AddComponent<SpawnPool>();
-            presets.objectPool._perPrefabPoolOptions.Add(new PrefabPool(view.transform));
-
-            var effects = new GameObject("Effects").AddComponent<EffectManager>();
-            effects.CastEffectPrefab = new GameObject("CastEffect", typeof(RectTransform));
-            effects.CastEffectPrefab.AddComponent<Canvas>();
-            var cast = effects.CastEffectPrefab.AddComponent<CastEffect>();
-            cast.Image = effects.CastEffectPrefab.AddComponent<Image>();
-            cast.Particle = effects.CastEffectPrefab.AddComponent<ParticleSystem>();
-
+            Scenes.MakeCardPresets(new CardID[0], cards);
             Scenes.MakeWindows(EngineTest.Make<Assets.Scripts.Core.Game>("Game"));
             EngineTest.ProbeWindow(WindowID.AfterLevel);
-
-            var matchObject = new GameObject("Match");
-            matchObject.SetActive(false);
-            var match = matchObject.AddComponent<MatchManager>();
-            match.Config = ScriptableObject.CreateInstance<CardViewConfig>();
-            match.Config.AllowDragging = true;
-            match.Config.AllowStats = true;
-            match.Config.AllowIngameEffects = true;
-            match.TurnControl = new GameObject("TurnControl");
-            match.SwitchControl = new GameObject("SwitchControl");
-            match.Fireworks = new GameObject("Fireworks").AddComponent<FireworksInstantiator>();
-            var autoplay = new GameObject("Autoplay");
-            autoplay.SetActive(false);
-            match.AIToggleButton = scene.Autoplay = autoplay.AddComponent<ToggleButton>();
-            scene.Autoplay.Button = autoplay.AddComponent<Button>();
-            autoplay.SetActive(true);
-            match.CrownsPlayer = new GameObject("CrownsPlayer");
-            match.CrownsPlayer.SetActive(false);
-            match.CrownsPlayer.AddComponent<CrownsDisplayPlayer>().CrownsText = match.CrownsPlayer.AddComponent<TextMeshProUGUI>();
-            match.CrownsOpponent = new GameObject("CrownsOpponent");
-            match.CrownsOpponent.SetActive(false);
-            match.CrownsOpponent.AddComponent<CrownsDisplayOpponent>().CrownsText = match.CrownsOpponent.AddComponent<TextMeshProUGUI>();
-            match.player1 = Team("Player", -200f);
-            match.player2 = Team("Opponent", 200f);
-            matchObject.SetActive(true);
+            var match = Scenes.MakeMatch(null);
+            scene.Autoplay = match.AIToggleButton;
             StandIn.RunFrame();
 
             var player = Array.ConvertAll(playerTeam, id => new LevelCardSetup { CardID = id, Level = 1 });
@@ -148,37 +83,6 @@ namespace Game.Tests
             match.ApplySettings(new MultiplayerLevelSettings { PlayerTeam = player, OpponentTeam = opponent });
             scene.Match = match;
             return scene;
-        }
-
-        private static LevelTeamController Team(string name, float y)
-        {
-            var team = new GameObject(name).AddComponent<LevelTeamController>();
-            team.ActiveCardsSlots = new LevelTeamSlot[4];
-            team.StackCardsSlots = new LevelTeamSlot[1];
-            for (var i = 0; i < 5; i++)
-            {
-                var slot = Scenes.Child<LevelTeamSlot>(team, name + "Slot" + i);
-                slot.transform.localPosition = new Vector3(100f * i, y, 0f);
-                slot.Slot = Scenes.Child<RectTransform>(slot, "Card");
-                slot.Slot.gameObject.AddComponent<Animator>();
-                if (i < 4) team.ActiveCardsSlots[i] = slot;
-                else (team.StackCardsSlots[0] = slot).InStack = true;
-            }
-            return team;
-        }
-
-        private static CardDetailInfoDisplay Display(string name, Transform parent)
-        {
-            var display = Scenes.Child<CardDetailInfoDisplay>(parent, name);
-            display.Text = display.gameObject.AddComponent<TextMeshProUGUI>();
-            return display;
-        }
-
-        private static ValueAnimDisplay Popup(string name, Transform parent)
-        {
-            var popup = Scenes.Child<ValueAnimDisplay>(parent, name);
-            popup.Damage = popup.gameObject.AddComponent<TextMeshProUGUI>();
-            return popup;
         }
 
         public static MatchCardController At(LevelTeamController team, int slot)
@@ -259,7 +163,7 @@ namespace Game.Tests
                 BattleScene.Card(CardID.Berserker_0, 25, 5, SpecialAbilityAction.Poison, "{\"V\":[3],\"C\":[2]}"),
                 BattleScene.Card(CardID.WolfRider_0, 15, 5),
             };
-            var scene = BattleScene.Build(cards, new[] { CardID.Troll_0, CardID.Shaman_0 }, new[] { CardID.Berserker_0, CardID.WolfRider_0 }, true);
+            var scene = BattleScene.Build(cards, new[] { CardID.Troll_0, CardID.Shaman_0 }, new[] { CardID.Berserker_0, CardID.WolfRider_0 });
             var match = scene.Match;
             int prepares = 0, turns = 0;
             match.OnStartPrepareState.AddListener(() => prepares++);
@@ -376,9 +280,15 @@ namespace Game.Tests
             var shaman = BattleScene.At(player, 1).MatchCard;
             var priest = BattleScene.At(player, 2).MatchCard;
 
-            player.SwitchActiveCards(0, 1);
-            player.SwitchActiveCards(0, 1);
-            player.SwitchActiveCards(2, 3);
+            // The player asks for a swap, then swaps through the switch controls (each slide
+            // takes a moment): a pair whose cards have spent their switches has no button left.
+            var swaps = scene.Match.GetComponentInChildren<SwitchControlls>();
+            Assert.True(ChestShopScene.Tap(swaps.AskSwitch));
+            Assert.True(ChestShopScene.Tap(swaps.Switch12));
+            StandIn.RunFor(0.5f);
+            Assert.False(ChestShopScene.Tap(swaps.Switch12));
+            Assert.True(ChestShopScene.Tap(swaps.Switch34));
+            StandIn.RunFor(0.5f);
 
             Assert.Same(shaman, BattleScene.At(player, 0).MatchCard);
             Assert.Same(troll, BattleScene.At(player, 1).MatchCard);

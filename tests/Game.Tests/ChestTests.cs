@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Core.Dough.View;
 using Assets.Scripts.Data;
-using Assets.Scripts.Data.Offers;
 using Assets.Scripts.Mobile;
 using Assets.Scripts.Graphic;
 using Assets.Scripts.Graphic.LeveledCards;
@@ -60,23 +59,8 @@ namespace Game.Tests
             // The server's, the wallet's and the windows' part of the scene, with this scene's chests.
             ServerScene.Build().Chests = chests;
 
-            var campaigns = Scenes.Inactive<Assets.Scripts.SoccerMatchManager.SoccerCampaignsManager>("Campaigns");
-            campaigns.SetAsMainCampaignManager = true;
-            campaigns.gameObject.SetActive(true);
-
-            // The offer and daily reward managers with the timers that their scene gives them.
-            var offers = Scenes.Inactive<OfferManager>("Offers");
-            offers.SpecialOfferTimer = Scenes.MakeTimer<SpecialOfferTimer>(offers, "SpecialOfferTimer");
-            offers.PeriodTimer = Scenes.MakeTimer<TimerController>(offers, "PeriodTimer");
-            offers.gameObject.SetActive(true);
-
-            DailyRewards = Scenes.Inactive<DailyRewardsManager>("DailyRewards");
-            DailyRewards.DailyTimer = Scenes.MakeTimer<TimerController>(null, "DailyRewardTimer");
-            DailyRewards.DailyRewards = new CurrencyAmount[30];
-            for (var day = 0; day < 30; day++)
-            {
-                DailyRewards.DailyRewards[day] = new CurrencyAmount(CurrencyID.Coins, 10 * (day + 1));
-            }
+            Scenes.MakeCampaigns();
+            Scenes.MakeOffers();
 
             var ads = new GameObject("Ads");
             ads.SetActive(false);
@@ -88,12 +72,9 @@ namespace Game.Tests
             Windows = Assets.Scripts.Core.Game.WindowMgr;
             WindowExt = Assets.Scripts.Core.Game.WindowExt;
             Assets.Scripts.Core.Game.ScreenMgr.UseTransitionManager = false;
-            Singleton<Assets.Scripts.Core.Game>.Instance.RegisterDailyRewardsManager(DailyRewards);
-            DailyRewards.gameObject.SetActive(true);
+            DailyRewards = Scenes.MakeDailyRewards(Singleton<Assets.Scripts.Core.Game>.Instance);
 
             // The start's loading step logs in; the player then holds these balances.
-            PlayFabServer.SetTitleData("MatchStars", "{\"mStars\":[{\"r1\":{\"rType\":3,\"rVal\":1},\"r2\":{\"rType\":3,\"rVal\":0}}]}");
-            PlayFabServer.SetTitleData("Campaign", "[{\"eq\":0,\"ts\":0,\"bg\":\"Default\",\"rMin\":30,\"rMax\":30,\"m\":[{\"n\":\"A\",\"o\":[\"Troll_0\",1]}]}]");
             PlayFabServer.RegisterCloudScript("GetTitleDataAB", args => null);
             ServerScene.MirrorWalletScripts();
             PlayFabServer.RegisterCloudScript("CheckAvailableOffers", args => new JsonArray());

@@ -230,7 +230,7 @@ namespace Game.Tests
             ReloadClan();
             Assert.Single(ClanPlayFab.Instance.Clan.Applications);
 
-            var entry = Prefab<ClanMemberRequestEntryDisplay>("Request");
+            var entry = Scenes.Prefab<ClanMemberRequestEntryDisplay>("Request");
             entry.Accept = Scenes.Child<Button>(entry);
             Window<MembershipRequestsWindowsContorller>(WindowID.ClanMemberRequest, w =>
             {
@@ -279,7 +279,7 @@ namespace Game.Tests
             var clanID = ClanWithRequest(manager, out requester);
             ReloadClan();
 
-            var entry = Prefab<ClanCardDonationEntryDisplay>("Donation");
+            var entry = Scenes.Prefab<ClanCardDonationEntryDisplay>("Donation");
             entry.Donate = Scenes.Child<Button>(entry);
             Window<ClanDonationsWindowController>(WindowID.ClanCardDonations, w =>
             {
@@ -344,7 +344,7 @@ namespace Game.Tests
             manager.SetUserName("Lion");
             var clanID = ClanServer.MakeClan("Lions", manager.PlayfabId);
             ReloadClan();
-            var entry = Prefab<ClanChatEntryDisplay>("Message");
+            var entry = Scenes.Prefab<ClanChatEntryDisplay>("Message");
             entry.TextPlayerName = Scenes.Child<TextMeshProUGUI>(entry);
             entry.Text = Scenes.Child<TextMeshProUGUI>(entry);
             Window<ClanChatWindowController>(WindowID.ClanChat, w =>

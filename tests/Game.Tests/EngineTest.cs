@@ -76,17 +76,6 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The component on an object under an inactive holder: a prefab asset that the code
-        /// instantiates as a shown object.
-        /// </summary>
-        public static T Prefab<T>(string name) where T : Component
-        {
-            var holder = new GameObject("Prefabs");
-            holder.SetActive(false);
-            return Scenes.Child<T>(holder.transform, name);
-        }
-
-        /// <summary>
         /// The game's static state as a new process has it: the tests share one process, so what
         /// an earlier run left (the saved data held in memory, the card caches, the opponent, the
         /// singletons that stay ended once their object is destroyed) is cleared here. The data

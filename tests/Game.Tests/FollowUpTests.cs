@@ -37,7 +37,7 @@ namespace Game.Tests
         /// <summary>The match history list with its row prefab, as the history window holds it.</summary>
         private static HistoryboardDisplayController HistoryList()
         {
-            var row = Prefab<HistoryboardEntryDisplay>("Row");
+            var row = Scenes.Prefab<HistoryboardEntryDisplay>("Row");
             row.FirstNameText = Scenes.Child<TextMeshProUGUI>(row, "First");
             row.SecondNameText = Scenes.Child<TextMeshProUGUI>(row, "Second");
             row.FirstFlagText = Scenes.Child<TextMeshProUGUI>(row, "FirstFlag");

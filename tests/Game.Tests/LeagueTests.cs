@@ -7,7 +7,6 @@ using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Core.Dough.View;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Achievements;
-using Assets.Scripts.Data.ConditionalReward;
 using Assets.Scripts.Graphic;
 using Assets.Scripts.Graphic.UI;
 using Assets.Scripts.Objects.Chests;
@@ -62,7 +61,6 @@ namespace Game.Tests
         /// </summary>
         protected void Boot(Action<string> seed = null, int xp = 1000)
         {
-            PlayFabServer.SetTitleData("MatchStars", "{\"mStars\":[{\"r1\":{\"rType\":3,\"rVal\":1},\"r2\":{\"rType\":3,\"rVal\":0}}]}");
             PlayFabServer.SetTitleData("Campaign", CampaignJson);
             PlayFabServer.RegisterCloudScript("GetOpponentTeam", a => new
             {
@@ -71,7 +69,6 @@ namespace Game.Tests
             });
 
             Wallet = Scenes.MakeWallet();
-            Wallet.Chests = new[] { Chest(ChestID.Wooden), Chest(ChestID.Tutorial), Chest(ChestID.Silver), Chest(ChestID.Gold) };
             Scenes.MakeCardPresets(ServerScene.AvatarCards);
 
             var game = Scenes.Inactive<Assets.Scripts.Core.Game>("Game");
@@ -83,15 +80,12 @@ namespace Game.Tests
             SceneManager.Register(Assets.Scripts.Core.View.Screen.ScreenIDs.LEVEL_SCREEN, () => new GameObject("Level").AddComponent<MatchLevelScreenProbe>());
 
             Make<SoundModel>();
-            var offers = Scenes.Inactive<Assets.Scripts.Data.Offers.OfferManager>("Offers");
-            offers.SpecialOfferTimer = offers.gameObject.AddComponent<Assets.Scripts.Timers.SpecialOfferTimer>();
-            offers.gameObject.SetActive(true);
-            Campaigns = Scenes.Inactive<SoccerCampaignsManager>("Campaigns");
-            Campaigns.gameObject.SetActive(true);
+            Scenes.MakeOffers();
+            Campaigns = Scenes.MakeCampaigns();
 
             Leagues = Scenes.Inactive<MultiplayerLeaguesManager>("Leagues");
-            League(SeasonIDs.ID.Season1, 0);
-            League(SeasonIDs.ID.Season2, 200);
+            Scenes.MakeLeague(Leagues, SeasonIDs.ID.Season1, 0);
+            Scenes.MakeLeague(Leagues, SeasonIDs.ID.Season2, 200);
             Leagues.gameObject.SetActive(true);
 
             GlobalData.CampaignGlobalData.SetPlayerTeamCardID(0, CardID.Troll_0);
@@ -105,23 +99,6 @@ namespace Game.Tests
             StandIn.ApplicationPause(true);
             StandIn.ApplicationPause(false);
             StandIn.RunFrames(3);
-        }
-
-        private static Chest Chest(ChestID id)
-        {
-            var chest = ScriptableObject.CreateInstance<Chest>();
-            chest.ChestID = id;
-            return chest;
-        }
-
-        /// <summary>A league of one arena that pays 60 coins a win and opens at the given crowns.</summary>
-        private void League(SeasonIDs.ID id, int crowns)
-        {
-            var league = Scenes.MakeLeague(Leagues, id, crowns);
-            league.MatchReward = ScriptableObject.CreateInstance<MultiReward>();
-            league.MatchReward.ConditionalReward.RandomCurrencyAmount.CurrencyID = CurrencyID.Coins;
-            league.MatchReward.ConditionalReward.RandomCurrencyAmount.Amount = 60;
-            league.RandomChestDefinition.Chests = new[] { new ChestProbability { ChestID = ChestID.Silver, Weight = 1 } };
         }
 
         /// <summary>
@@ -178,7 +155,7 @@ namespace Game.Tests
         private readonly List<JsonObject> _resultsSent = new List<JsonObject>();
 
         /// <summary>The league's after-match window prefab, as its WindowDefinition loads it.</summary>
-        private void AfterLevelWindow()
+        internal static void AfterLevelWindow()
         {
             Window<AfterLevelController>(WindowID.AfterLevel, ctl =>
             {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Cards;
-using Assets.Scripts.Objects.Chests;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Playfab;
@@ -52,9 +51,6 @@ namespace Game.Tests
             {
                 currency.Definitions.List.Add(new CurrencyDefinition { ID = id });
             }
-            var silver = ScriptableObject.CreateInstance<Chest>();
-            silver.ChestID = ChestID.Silver;
-            currency.Chests = new[] { silver };
 
             Scenes.MakePiggyBank();
             EngineTest.GameWindows();

@@ -5,8 +5,11 @@ using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Screens.LevelScreen;
 using Assets.Scripts.SoccerMatchManager;
+using Assets.Scripts.Windows;
 using DorlaVia.Server.Playfab;
+using DorlaVia.View.Window;
 using Host;
+using PlayFab;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -15,7 +18,8 @@ namespace Game.Tests
 {
     /// <summary>
     /// The game's start (J1) as the host plays it: GameLoader with the host's scenes, a player on
-    /// the server stand-in, the local saves in the test's data folder.
+    /// the server stand-in, the local saves in the test's data folder; then the first league
+    /// match (J15) on the host's level scene.
     /// </summary>
     public class StartTests : EngineTest
     {
@@ -82,6 +86,37 @@ namespace Game.Tests
             Assert.Equal(3, SavedCard(CardID.Troll_0).NumOfCards);
             Assert.Equal(CardID.MechGolem_3, GlobalData.CampaignGlobalData.CurrentLeveledCardID);
             Assert.True(GlobalData.HintsData.AlbumTutorial4Played);
+        }
+
+        [Fact]
+        public void TheFirstLeagueMatchIsPlayedToItsEndOnTheLevelScreenAndItsResultHandedOn()
+        {
+            StartGame();
+            // The transition that the screens took while the loader scene was active outlives it.
+            Assert.True(Scenes.Screens.TransitionManager);
+            var won = false;
+            PlayFabServer.RegisterCloudScript("TmpMatchResult", a =>
+            {
+                won = (bool)a["Won"];
+                return new { Won = a["Won"], MPPoints = 30, OrigOwnPts = 0, OrigOppPts = 0, DiffPts = 30, WinnerP = 30, LoserP = 0 };
+            });
+            LeagueTests.AfterLevelWindow();
+            var match = ((LevelScreenController)Scenes.Screens.ActiveSceneController).MatchManager;
+
+            // The deal clip ends on both teams; the player then ends each turn until a team is out.
+            match.player1.DealedAllCards();
+            match.player2.DealedAllCards();
+            Assert.True(BattleScene.RunUntil(() =>
+            {
+                if (!match.player1.ReadyForNextTurn) ChestShopScene.Tap(match.NextTurn);
+                return Opened<AfterLevelController>(WindowID.AfterLevel) != null;
+            }));
+
+            Assert.Equal(MatchManager.Result.Victory, match.BattleResult);
+            Assert.True(won);
+            Assert.Equal(1, GlobalData.StatsData.MatchesWonMultiplayer);
+            Assert.Equal("Rival", Opened<AfterLevelController>(WindowID.AfterLevel).OpponentNameText.text);
+            Assert.Empty(StandIn.Exceptions);
         }
     }
 }

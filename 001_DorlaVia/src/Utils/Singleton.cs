@@ -4,8 +4,8 @@ namespace DorlaVia.Utils
 {
     /// <summary>
     /// A MonoBehaviour that the game holds once. Instance finds it among the loaded objects or makes
-    /// its object on demand; it is null once the application quits. Initialize runs once, from the
-    /// first instance's Awake.
+    /// its object on demand, kept across scene loads; it is null once the application quits.
+    /// Initialize runs once, from the first instance's Awake.
     /// </summary>
     public class Singleton<T> : MonoBehaviour where T : MonoBehaviour
     {
@@ -29,6 +29,7 @@ namespace DorlaVia.Utils
                     {
                         var singleton = new GameObject(typeof(T).Name);
                         _instance = singleton.AddComponent<T>();
+                        DontDestroyOnLoad(singleton);
                     }
                 }
 
