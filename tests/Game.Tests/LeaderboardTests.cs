@@ -113,7 +113,7 @@ namespace Game.Tests
         {
             var manager = SocialScene.LogIn();
             GameWindows();
-            var entry = Prefab<DailyQuestEntryDisplay>("Quest");
+            var entry = Scenes.Prefab<DailyQuestEntryDisplay>("Quest");
             entry.ClaimButton = Scenes.Child<Button>(entry, "Claim");
             Window<DailyQuestsWindowController>(WindowID.DailyQuests, w =>
             {
