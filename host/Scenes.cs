@@ -415,7 +415,7 @@ namespace Host
         /// match's autoplay and pause buttons (pause opens the options), the potions button with
         /// its alarm, and the match tutorials' prefabs where the match loads them.
         /// </summary>
-        private static void MakeLevelScreen()
+        public static void MakeLevelScreen()
         {
             var screen = new GameObject("LevelScreen").AddComponent<LevelScreenController>();
             screen.MatchManager = MakeMatch(screen);

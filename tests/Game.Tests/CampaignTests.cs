@@ -2,18 +2,24 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.ExternalAssets.DorlaVia.CampaignSystem.SoccerSystem;
 using Assets.Scripts.Core.Dough;
+using Assets.Scripts.Core.Dough.View;
+using Assets.Scripts.Core.View.Screen;
 using Assets.Scripts.Grahic.LeveledCards;
 using Assets.Scripts.Graphic.Rewards;
 using Assets.Scripts.Objects.Chests;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Screens.CampaignScreen;
+using Assets.Scripts.Screens.LevelScreen;
 using Assets.Scripts.SoccerMatchManager;
 using Assets.Scripts.Windows;
 using DorlaVia.View.Window;
 using Host;
+using I2.Loc;
 using PlayFab;
 using PlayFab.Json;
+using TMPro;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
 
@@ -174,6 +180,84 @@ namespace Game.Tests
             StandIn.RunFrames(5);
             Assert.Single(claims);
             Assert.Equal(1, season.LastRewardClaimed);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        /// <summary>
+        /// The potions window prefab with its three potion views, and the potions' names as the
+        /// game's language asset holds them (a potion without its name is not offered).
+        /// </summary>
+        private static void PotionsWindow()
+        {
+            var source = new LanguageSourceData();
+            source.AddLanguage("English", "en");
+            foreach (var term in new[] { "HealPotion", "StrengthPotion", "WeaknessPotion" })
+            {
+                source.AddTerm("Offers/" + term).SetTranslation(0, term);
+            }
+            LocalizationManager.AddSource(source);
+            Window<OfferPotionsWindowController>(WindowID.OfferPotions, ctl =>
+            {
+                ctl.CloseBtn = Scenes.Child<Button>(ctl, "Close");
+                ctl.Icons = new OfferPotionsWindowController.IconPotion[0];
+                ctl.PotionsView = Enumerable.Range(0, 3).Select(i =>
+                {
+                    var label = Scenes.Child<TextMeshProUGUI>(ctl, "Potion" + i);
+                    var price = Scenes.Child<CurrencyDisplay>(label, "Price");
+                    price.TextField = price.gameObject.AddComponent<TextMeshProUGUI>();
+                    return new OfferPotionsWindowController.PotionView
+                    {
+                        Icon = Scenes.Child<Image>(label, "Icon"), Price = price, Label = label.gameObject.AddComponent<Localize>(),
+                        ParamLabel = label.gameObject.AddComponent<LocalizationParamsManager>(), Buy = Scenes.Child<Button>(label, "Buy")
+                    };
+                }).ToArray();
+            });
+        }
+
+        [Fact]
+        public void APotionBoughtInACampaignMatchIsPaidOnTheServerAndStrengthensThePlayersCards()
+        {
+            BootCampaign();
+            PotionsWindow();
+            var payments = new List<JsonObject>();
+            PlayFabServer.RegisterCloudScript("PayFromPriceTable", a =>
+            {
+                // The server's script pays each price of the title data's Prices (the potions' are
+                // in diamonds).
+                payments.Add(a);
+                foreach (string name in (JsonArray)a["Prices"])
+                {
+                    var price = Currency.GetPrice((PriceNames)System.Enum.Parse(typeof(PriceNames), name));
+                    PlayFabServer.AddCurrency(PlayFabServer.CurrentPlayFabId, "DM", -(int)price.Value);
+                }
+                return null;
+            });
+            SceneManager.Register(ScreenIDs.LEVEL_SCREEN, Scenes.MakeLevelScreen);
+            SelectMatch("_season1", "_cmat1").StartMatch();
+            Assert.True(StandIn.RunUntil(() => Screens.ActiveSceneController is LevelScreenController, 100));
+            var screen = (LevelScreenController)Screens.ActiveSceneController;
+            var match = screen.MatchManager;
+            var diamonds = Wallet.GetCurrency(CurrencyID.Diamonds);
+
+            // The deal clip ends on both teams; the potions button shows with the turn control.
+            match.player1.DealedAllCards();
+            match.player2.DealedAllCards();
+            Assert.True(BattleScene.RunUntil(() => screen.Potions.isActiveAndEnabled, 600));
+            var troll = BattleScene.At(match.player1, 0).MatchCard;
+            var attack = troll.Attack;
+            Assert.True(ChestShopScene.Tap(screen.Potions));
+            StandIn.RunFrames(2);
+            var window = Opened<OfferPotionsWindowController>(WindowID.OfferPotions);
+            var strength = System.Array.FindIndex(window.PotionsView, v => v.Label.Term == "Offers/StrengthPotion");
+            Assert.True(ChestShopScene.Tap(window.PotionsView[strength].Buy));
+            Assert.False(window.PotionsView[strength].Buy.gameObject.activeSelf);
+            Assert.Equal(diamonds - 10, Wallet.GetCurrency(CurrencyID.Diamonds));
+            Assert.True(ChestShopScene.Tap(window.CloseBtn));
+            StandIn.RunFrames(5);
+
+            Assert.Equal("BigPotion", (string)((JsonArray)Assert.Single(payments)["Prices"]).Single());
+            Assert.Equal(diamonds - 10, PlayFabServer.GetCurrency(PlayFabServer.CurrentPlayFabId, "DM"));
+            Assert.Equal(attack + 5, troll.Attack);
             Assert.Empty(StandIn.Exceptions);
         }
     }
