@@ -37,6 +37,8 @@ using DorlaVia.Server;
 using DorlaVia.Server.Playfab;
 using DorlaVia.Timer;
 using DorlaVia.View.Screen;
+using DorlaVia.View.Screen.ScreenTransition;
+using DorlaVia.View.Screen.ScreenTransition.transitions;
 using DorlaVia.View.Window;
 using PathologicalGames;
 using PlayFab;
@@ -81,11 +83,12 @@ namespace Host
         }
 
         /// <summary>
-        /// The start has ended once the loader has unloaded itself and the first screen is open.
+        /// The start has ended once the loader has unloaded itself and the first screen is open,
+        /// its transition over.
         /// </summary>
         public static bool StartEnded()
         {
-            return Screens != null && !SceneManager.GetSceneByName(Boot).isLoaded && Screens.CurrentScreenID != null;
+            return Screens != null && !SceneManager.GetSceneByName(Boot).isLoaded && Screens.CurrentScreenID != null && !Screens.TransitionManager.Active;
         }
 
         /// <summary>
@@ -147,7 +150,7 @@ namespace Host
         /// the piggy bank with the title data's tiers, the offers with their timers, the main
         /// campaigns manager that the title data's seasons fill, the card presets with the match
         /// cards' pool, the leagues, the sound model, ads, the store with the piggy bank's
-        /// products, notifications, and Game with its managers.
+        /// products, notifications, the screens' transitions, and Game with its managers.
         /// </summary>
         private static void MakeManagers()
         {
@@ -190,6 +193,7 @@ namespace Host
 
             MakeStore();
             new GameObject("NotificationsManager").AddComponent<NotificationsManager>();
+            MakeTransitions();
 
             MakeGame();
         }
@@ -337,6 +341,18 @@ namespace Host
             league.gameObject.SetActive(true);
             leagues.Seasons.Add(league);
             return league;
+        }
+
+        /// <summary>
+        /// The transition manager that the screen manager takes when it wakes, with its default
+        /// transition: a slide that fades the old screen's snapshot out along a straight curve.
+        /// </summary>
+        public static void MakeTransitions()
+        {
+            var transitions = Child<TransitionManager>(null);
+            var slide = Child<SlideTransition>(transitions);
+            slide.AnimationCurveY = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
+            transitions.DefaultTransition = slide;
         }
 
         /// <summary>

@@ -72,6 +72,7 @@ namespace Game.Tests
             });
             _manager.ResyncData();
             StandIn.RunFrames(2);
+            Scenes.MakeTransitions();
             GameWindows();
 
             var config = ScriptableObject.CreateInstance<CardViewConfig>();
@@ -119,7 +120,6 @@ namespace Game.Tests
                 stack.gameObject.SetActive(true);
             });
             var screens = Assets.Scripts.Core.Game.ScreenMgr;
-            screens.UseTransitionManager = false;
             Assert.True(screens.ChangeScreen(ScreenIDs.ALBUM_SCREEN));
             Assert.True(StandIn.RunUntil(() => screens.CurrentScreenID == ScreenIDs.ALBUM_SCREEN, 200));
             StandIn.RunFrames(5);

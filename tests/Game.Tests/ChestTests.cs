@@ -56,6 +56,7 @@ namespace Game.Tests
         public ChestShopScene(int coins = 1000, int diamonds = 0, bool videos = false, params Chest[] chests)
         {
             new GameObject("Timers").AddComponent<PSLTimerManager>();
+            Scenes.MakeTransitions();
             // The server's, the wallet's and the windows' part of the scene, with this scene's chests.
             ServerScene.Build().Chests = chests;
 
@@ -71,7 +72,6 @@ namespace Game.Tests
 
             Windows = Assets.Scripts.Core.Game.WindowMgr;
             WindowExt = Assets.Scripts.Core.Game.WindowExt;
-            Assets.Scripts.Core.Game.ScreenMgr.UseTransitionManager = false;
             DailyRewards = Scenes.MakeDailyRewards(Singleton<Assets.Scripts.Core.Game>.Instance);
 
             // The start's loading step logs in; the player then holds these balances.

@@ -61,7 +61,7 @@ namespace Game.Tests
                 "{\"Matches\":[{\"ID\":7,\"OID\":\"" + avenger + "\",\"Oname\":\"Avenger\",\"Country\":\"CZ\",\"Yscore\":1,\"Oscore\":3,\"Crowns\":-12,\"Initiator\":true,\"Revenge\":false}]}", true);
             SceneManager.Register(ScreenIDs.MAIN_SCREEN, () => new GameObject("Main").AddComponent<MainScreenController>());
             Screens.ChangeScreen(ScreenIDs.MAIN_SCREEN);
-            Assert.True(StandIn.RunUntil(() => Screens.CurrentScreenID == ScreenIDs.MAIN_SCREEN, 100));
+            Assert.True(StandIn.RunUntil(() => Screens.CurrentScreenID == ScreenIDs.MAIN_SCREEN && !Screens.TransitionManager.Active, 100));
             var list = HistoryList();
             PlayfabManager.Instance.GetHistoryboard();
             StandIn.RunFrames(3);

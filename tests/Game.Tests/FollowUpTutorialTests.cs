@@ -68,8 +68,9 @@ namespace Game.Tests
 
         public void ShowMainScreen()
         {
+            // The screen's transition, then its tutorial window.
             Singleton<ScreenManager>.Instance.ChangeScreen(ScreenIDs.MAIN_SCREEN);
-            StandIn.RunFrames(10);
+            StandIn.RunFrames(30);
         }
 
         /// <summary>The term of the tutorial step shown, or null.</summary>

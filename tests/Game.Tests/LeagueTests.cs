@@ -74,7 +74,7 @@ namespace Game.Tests
             var game = Scenes.Inactive<Assets.Scripts.Core.Game>("Game");
             Screens = Scenes.MakeWindows(game);
             Windows = Screens.WindowManager;
-            Screens.UseTransitionManager = false;
+            Scenes.MakeTransitions();
             game.gameObject.SetActive(true);
             game.RegisterAchievementsManager(game.gameObject.AddComponent<PSZAchievementsManager>());
             SceneManager.Register(Assets.Scripts.Core.View.Screen.ScreenIDs.LEVEL_SCREEN, () => new GameObject("Level").AddComponent<MatchLevelScreenProbe>());

@@ -110,8 +110,8 @@ namespace Game.Tests
         public void TheFirstLeagueMatchIsPlayedToItsEndOnTheLevelScreenAndItsResultHandedOn()
         {
             StartGame();
-            // The transition that the screens took while the loader scene was active outlives it.
-            Assert.True(Scenes.Screens.TransitionManager);
+            var transitions = 0;
+            Scenes.Screens.TransitionManager.DefaultTransition.OnTransitionComplete.AddListener(() => transitions++);
             var won = false;
             PlayFabServer.RegisterCloudScript("TmpMatchResult", a =>
             {
@@ -133,7 +133,15 @@ namespace Game.Tests
             Assert.Equal(MatchManager.Result.Victory, match.BattleResult);
             Assert.True(won);
             Assert.Equal(1, GlobalData.StatsData.MatchesWonMultiplayer);
-            Assert.Equal("Rival", Opened<AfterLevelController>(WindowID.AfterLevel).OpponentNameText.text);
+            var window = Opened<AfterLevelController>(WindowID.AfterLevel);
+            Assert.Equal("Rival", window.OpponentNameText.text);
+
+            // The chest shows the rewards, then Next changes to the main screen through the
+            // managers' transition, which ends hidden.
+            Assert.True(ChestShopScene.Tap(window.RewardsDisplay.ChestButton));
+            Assert.True(StandIn.RunUntil(() => ChestShopScene.Tap(window.NextButton), 300));
+            Assert.True(StandIn.RunUntil(() => Scenes.Screens.CurrentScreenID == ScreenIDs.MAIN_SCREEN && !Scenes.Screens.TransitionManager.Active, 300));
+            Assert.Equal(1, transitions);
             Assert.Empty(StandIn.Exceptions);
         }
     }
