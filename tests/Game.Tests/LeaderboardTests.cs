@@ -34,6 +34,26 @@ namespace Game.Tests
             return EngineTest.LogIn(null, typeof(QuestboardPlayfab), typeof(ClanPlayFab));
         }
 
+        /// <summary>
+        /// The main screen's quests button with its badge, and the daily quests window's prefab
+        /// that it opens, with its entries' claim buttons.
+        /// </summary>
+        public static QuestboardButton QuestsButton()
+        {
+            var entry = Scenes.Prefab<DailyQuestEntryDisplay>("Quest");
+            entry.ClaimButton = Scenes.Child<Button>(entry, "Claim");
+            EngineTest.Window<DailyQuestsWindowController>(WindowID.DailyQuests, w =>
+            {
+                w.EntryPrefab = entry;
+                w.ListParent = Scenes.Child<RectTransform>(w, "List");
+            });
+            var button = Scenes.Inactive<QuestboardButton>("Quests");
+            button.alert = new GameObject("Badge");
+            button.Button = Scenes.Child<Button>(button);
+            button.gameObject.SetActive(true);
+            return button;
+        }
+
         /// <summary>Drops the saved data held in memory, so the next read loads what was saved.</summary>
         public static void ReloadSaves()
         {
@@ -113,20 +133,8 @@ namespace Game.Tests
         {
             var manager = SocialScene.LogIn();
             GameWindows();
-            var entry = Scenes.Prefab<DailyQuestEntryDisplay>("Quest");
-            entry.ClaimButton = Scenes.Child<Button>(entry, "Claim");
-            Window<DailyQuestsWindowController>(WindowID.DailyQuests, w =>
-            {
-                w.EntryPrefab = entry;
-                w.ListParent = Scenes.Child<RectTransform>(w, "List");
-            });
-            var badge = new GameObject("Badge");
-            var buttonObject = new GameObject("Quests");
-            buttonObject.SetActive(false);
-            var button = buttonObject.AddComponent<QuestboardButton>();
-            button.alert = badge;
-            button.Button = Scenes.Child<Button>(button);
-            buttonObject.SetActive(true);
+            var button = SocialScene.QuestsButton();
+            var badge = button.alert;
             PlayFabServer.SetUserData(manager.PlayfabId, "DQuests",
                 "{\"QuestsData\":[{\"id\":\"Win3\",\"value\":3,\"threshold_value\":3,\"reward\":40,\"claimed\":false}," +
                 "{\"id\":\"Play5\",\"value\":1,\"threshold_value\":5,\"reward\":20,\"claimed\":false}]}", true);

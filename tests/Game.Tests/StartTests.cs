@@ -9,6 +9,7 @@ using Assets.Scripts.Playfab;
 using Assets.Scripts.Screens.LevelScreen;
 using Assets.Scripts.SoccerMatchManager;
 using Assets.Scripts.Windows;
+using Assets.Scripts.Windows.DailyQuests;
 using DorlaVia.Server.Playfab;
 using DorlaVia.View.Window;
 using Host;
@@ -106,6 +107,26 @@ namespace Game.Tests
             Assert.True(GlobalData.HintsData.AlbumTutorial4Played);
         }
 
+        /// <summary>
+        /// Plays the first league match that the start prepared to its end: the deal clip ends on
+        /// both teams, the player then ends each turn until a team is out. Returns the after-match
+        /// window.
+        /// </summary>
+        private static AfterLevelController PlayFirstMatch()
+        {
+            LeagueTests.AfterLevelWindow();
+            var match = ((LevelScreenController)Scenes.Screens.ActiveSceneController).MatchManager;
+            match.player1.DealedAllCards();
+            match.player2.DealedAllCards();
+            Assert.True(BattleScene.RunUntil(() =>
+            {
+                if (!match.player1.ReadyForNextTurn) ChestShopScene.Tap(match.NextTurn);
+                return Opened<AfterLevelController>(WindowID.AfterLevel) != null;
+            }));
+            Assert.Equal(MatchManager.Result.Victory, match.BattleResult);
+            return Opened<AfterLevelController>(WindowID.AfterLevel);
+        }
+
         [Fact]
         public void TheFirstLeagueMatchIsPlayedToItsEndOnTheLevelScreenAndItsResultHandedOn()
         {
@@ -118,22 +139,10 @@ namespace Game.Tests
                 won = (bool)a["Won"];
                 return new { Won = a["Won"], MPPoints = 30, OrigOwnPts = 0, OrigOppPts = 0, DiffPts = 30, WinnerP = 30, LoserP = 0 };
             });
-            LeagueTests.AfterLevelWindow();
-            var match = ((LevelScreenController)Scenes.Screens.ActiveSceneController).MatchManager;
 
-            // The deal clip ends on both teams; the player then ends each turn until a team is out.
-            match.player1.DealedAllCards();
-            match.player2.DealedAllCards();
-            Assert.True(BattleScene.RunUntil(() =>
-            {
-                if (!match.player1.ReadyForNextTurn) ChestShopScene.Tap(match.NextTurn);
-                return Opened<AfterLevelController>(WindowID.AfterLevel) != null;
-            }));
-
-            Assert.Equal(MatchManager.Result.Victory, match.BattleResult);
+            var window = PlayFirstMatch();
             Assert.True(won);
             Assert.Equal(1, GlobalData.StatsData.MatchesWonMultiplayer);
-            var window = Opened<AfterLevelController>(WindowID.AfterLevel);
             Assert.Equal("Rival", window.OpponentNameText.text);
 
             // The chest shows the rewards, then Next changes to the main screen through the
@@ -142,6 +151,40 @@ namespace Game.Tests
             Assert.True(StandIn.RunUntil(() => ChestShopScene.Tap(window.NextButton), 300));
             Assert.True(StandIn.RunUntil(() => Scenes.Screens.CurrentScreenID == ScreenIDs.MAIN_SCREEN && !Scenes.Screens.TransitionManager.Active, 300));
             Assert.Equal(1, transitions);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void AWonMatchsQuestProgressReachesTheQuestsBadgeAndTheOpenQuestsWindow()
+        {
+            StartGame();
+            var player = PlayfabManager.Instance.PlayfabId;
+            const string board = "{{\"QuestsData\":[{{\"id\":\"Win3\",\"value\":{0},\"threshold_value\":3,\"reward\":40,\"claimed\":false}}," +
+                "{{\"id\":\"Play5\",\"value\":{1},\"threshold_value\":5,\"reward\":20,\"claimed\":false}}]}}";
+            PlayFabServer.SetUserData(player, "DQuests", string.Format(board, 2, 1), true);
+            // The server counts a won match on its board.
+            PlayFabServer.RegisterCloudScript("AfterMatchDailyQuestUpdate", a =>
+            {
+                PlayFabServer.SetUserData(player, "DQuests", string.Format(board, 3, 2), true);
+                return null;
+            });
+            var button = SocialScene.QuestsButton();
+            PlayfabManager.Instance.GetQuestboard();
+            StandIn.RunFrames(2);
+            Assert.False(button.alert.activeSelf);
+
+            // Next sends the win to the server; the quests window is opened before its answer.
+            var window = PlayFirstMatch();
+            Assert.True(ChestShopScene.Tap(window.RewardsDisplay.ChestButton));
+            Assert.True(StandIn.RunUntil(() => ChestShopScene.Tap(window.NextButton), 300));
+            button.Button.onClick.Invoke();
+            var quests = Opened<DailyQuestsWindowController>(WindowID.DailyQuests);
+            Assert.False(quests.ListParent.GetComponentInChildren<DailyQuestEntryDisplay>().ClaimButton.gameObject.activeSelf);
+            StandIn.RunFrames(30);
+
+            Assert.True(button.alert.activeSelf);
+            var win3 = quests.ListParent.GetComponentsInChildren<DailyQuestEntryDisplay>()[0];
+            Assert.True(win3.ClaimButton.gameObject.activeSelf);
             Assert.Empty(StandIn.Exceptions);
         }
     }

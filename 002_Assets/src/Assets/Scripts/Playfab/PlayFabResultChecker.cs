@@ -901,6 +901,7 @@ namespace Assets.Scripts.Playfab
 
 		public void AfterMatchDailyQuestUpdate(object result)
 		{
+			Singleton<PlayfabManager>.Instance.GetQuestboard();
 		}
 
 		public void EvolveCard(object result)
