@@ -151,7 +151,7 @@ namespace Host
         /// </summary>
         private static void MakeManagers()
         {
-            new GameObject("TimerManager").AddComponent<PSLTimerManager>();
+            MakeTimers();
 
             var server = new GameObject("PlayfabManager");
             server.AddComponent<PlayfabManager>();
@@ -194,20 +194,36 @@ namespace Host
             MakeGame();
         }
 
+        /// <summary>The timer manager with the server special offers' two timers.</summary>
+        public static PSLTimerManager MakeTimers()
+        {
+            var timers = new GameObject("TimerManager").AddComponent<PSLTimerManager>();
+            var offerTimers = timers.ServerSpecialOfferTimers = Child<ServerSpecialOfferTimers>(timers, "ServerSpecialOfferTimers");
+            offerTimers.Timer1 = MakeTimer<TimerController>(offerTimers, "ServerOffer1");
+            offerTimers.Timer2 = MakeTimer<TimerController>(offerTimers, "ServerOffer2");
+            return timers;
+        }
+
         /// <summary>
-        /// The main wallet with the chests that the after-match windows, the slots and the shop
-        /// name; it builds its currencies once the server's have loaded.
+        /// The main wallet with the chests that the after-match windows, the slots, the shop and
+        /// the free chest name, and a definition (blank icon, default 0) of each of its
+        /// currencies; it builds its currencies once the server's have loaded.
         /// </summary>
         public static SoccerCurrency MakeWallet()
         {
             var currency = Inactive<SoccerCurrency>("Currency");
             currency.SetAsMainInstance = true;
-            currency.Chests = System.Array.ConvertAll(new[] { ChestID.Wooden, ChestID.Silver, ChestID.Gold, ChestID.Tutorial }, id =>
+            currency.Chests = System.Array.ConvertAll(new[] { ChestID.Wooden, ChestID.Silver, ChestID.Gold, ChestID.Tutorial, ChestID.Free }, id =>
             {
                 var chest = ScriptableObject.CreateInstance<Chest>();
                 chest.ChestID = id;
                 return chest;
             });
+            currency.Definitions = ScriptableObject.CreateInstance<CurrencyDefinitions>();
+            foreach (var id in new[] { CurrencyID.Coins, CurrencyID.Diamonds, CurrencyID.Brick, CurrencyID.Shields, CurrencyID.Energy })
+            {
+                currency.Definitions.List.Add(new CurrencyDefinition { ID = id, NormalSprite = Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero) });
+            }
             currency.gameObject.SetActive(true);
             return currency;
         }

@@ -55,9 +55,10 @@ namespace Game.Tests
         /// <param name="videos">Whether the ad provider (the project's mock one) has rewarded videos.</param>
         public ChestShopScene(int coins = 1000, int diamonds = 0, bool videos = false, params Chest[] chests)
         {
-            new GameObject("Timers").AddComponent<PSLTimerManager>();
-            // The server's, the wallet's and the windows' part of the scene, with this scene's chests.
-            ServerScene.Build().Chests = chests;
+            Scenes.MakeTimers();
+            // The server's, the wallet's and the windows' part of the scene, with this scene's chests if any.
+            var wallet = ServerScene.Build();
+            if (chests.Length > 0) wallet.Chests = chests;
 
             Scenes.MakeCampaigns();
             Scenes.MakeOffers();
@@ -267,6 +268,46 @@ namespace Game.Tests
             Assert.Equal(3, Card.GetCachedCard(CardIDUtils.ToEnum("Troll_0")).Data.NumOfCardsOwned);
             Assert.Equal(ChestID.Undefined, GlobalData.TruhlyData.Truhla1.ChestID);
             Assert.Null(Singleton<ChestManager>.Instance.GetSlotReward(ChestSlotID.Slot1));
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void TheMainScreensFreeChestOnceReadyPaysWhatTheServerPaid()
+        {
+            var scene = new ChestShopScene(1000);
+            ChestShopScene.ClaimWindow();
+            scene.Answer("ResetPeriodData", args => new JsonObject { { "FreeChest", true }, { "TimeRemaining", 86400 } });
+            scene.Answer("AddChestToPlayer", args =>
+            {
+                PlayFabServer.AddCurrency(scene.PlayerId, "CN", 25);
+                PlayFabServer.GrantItem(scene.PlayerId, "Troll_0");
+                return new JsonObject { { "Data", "{\"ChestId\":" + (int)ChestID.Free + ",\"Cards\":[{\"ID\":\"Troll_0\",\"Amount\":1}],\"Currs\":[{\"ID\":\"CN\",\"Amount\":25}]}" } };
+            });
+            var chest = Scenes.Inactive<FreeChestTimer>("FreeChest");
+            chest.ChestID = ChestID.Free;
+            chest.OpenButton = Scenes.Child<Button>(chest, "Open");
+            chest.TimerText = Scenes.Child<TextMeshProUGUI>(chest, "Time");
+            chest.TimerDisplay = Part(chest, "Timer");
+            chest.OpenChestObj = Part(chest, "Chest");
+            chest.LoadingChestObj = Part(chest, "Loading");
+            chest.Backgrnd = Scenes.Child<Image>(chest, "Background");
+            chest.Chest1Image = Scenes.Child<Image>(chest, "Image");
+            chest.gameObject.SetActive(true);
+            var cards = Card.GetCachedCard(CardID.Troll_0).Data.NumOfCardsOwned;
+            Assert.False(ChestShopScene.Tap(chest.OpenButton));
+            Singleton<PlayfabManager>.Instance.ResetPlayerPeriodData();
+            StandIn.RunFrames(2);
+
+            Assert.True(ChestShopScene.Tap(chest.OpenButton));
+            StandIn.RunFrames(3);
+            var display = Opened<ClaimChestController>(WindowID.ClaimChest).ChestRewardsDisplay;
+            Assert.True(ChestShopScene.Tap(display.ChestButton));
+            display.ChestAnimationControll.ChestOpened();
+            while (ChestShopScene.Tap(display.ChestButton)) StandIn.RunFrames(30);
+
+            Assert.Equal(1025, scene.Coins);
+            Assert.Equal(1025, PlayFabServer.GetCurrency(scene.PlayerId, "CN"));
+            Assert.Equal(cards + 1, Card.GetCachedCard(CardID.Troll_0).Data.NumOfCardsOwned);
             Assert.Empty(StandIn.Exceptions);
         }
 

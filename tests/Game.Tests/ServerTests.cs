@@ -46,12 +46,6 @@ namespace Game.Tests
             Scenes.MakeCardPresets(AvatarCards, definitions);
 
             var currency = Scenes.MakeWallet();
-            currency.Definitions = ScriptableObject.CreateInstance<CurrencyDefinitions>();
-            foreach (CurrencyID id in new[] { CurrencyID.Coins, CurrencyID.Diamonds, CurrencyID.Brick, CurrencyID.Shields, CurrencyID.Energy })
-            {
-                currency.Definitions.List.Add(new CurrencyDefinition { ID = id });
-            }
-
             Scenes.MakePiggyBank();
             EngineTest.GameWindows();
             Scenes.RegisterServerAnswers();

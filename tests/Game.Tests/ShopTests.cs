@@ -439,10 +439,6 @@ namespace Game.Tests
         public void ServerCoinMultiplierOfferIsBoughtThroughTheServerAndItsCountdownEndsTheNext()
         {
             var scene = new ChestShopScene(1000, 50);
-            var offerTimers = Make<ServerSpecialOfferTimers>();
-            offerTimers.Timer1 = Scenes.MakeTimer<TimerController>(offerTimers, "ServerOffer1");
-            offerTimers.Timer2 = Scenes.MakeTimer<TimerController>(offerTimers, "ServerOffer2");
-            ((PSLTimerManager)Singleton<TimerManager>.Instance).ServerSpecialOfferTimers = offerTimers;
             Window<SpecialOfferWindowController>(WindowID.ServerOffer, w =>
             {
                 w.CoinsIncomeOfferDisplay = Scenes.Child<CoinsIncomeOfferDisplay>(w, "Coins");
@@ -470,6 +466,8 @@ namespace Game.Tests
             button.gameObject.SetActive(true);
             StandIn.RunFrames(2);
 
+            // The button counts down the first offer, which the host's offer timers run.
+            Assert.Equal("1h 0m", button.TimeRemainingText.text);
             Assert.True(Tap(button.SpecialOfferButton));
             StandIn.RunFrames(2);
             var window = Opened<SpecialOfferWindowController>(WindowID.ServerOffer);

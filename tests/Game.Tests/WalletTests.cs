@@ -12,6 +12,7 @@ using Assets.Scripts.Objects.LeveledCards.Reward;
 using Assets.Scripts.Windows.Extensions;
 using DorlaVia.Server.Playfab;
 using DorlaVia.Utils;
+using Host;
 using PlayFab;
 using PlayFab.Json;
 using TMPro;
@@ -35,6 +36,7 @@ namespace Game.Tests
             overlayItem.CurrencyController = item.AddComponent<CurrencyController>();
             overlayItem.CurrencyController.Display = item.AddComponent<CurrencyDisplay>();
             overlayItem.CurrencyController.Display.TextField = item.AddComponent<TextMeshProUGUI>();
+            overlayItem.CurrencyController.Display.CurrencyImage = Scenes.Child<Image>(item.transform, "Icon");
             var overlay = new GameObject("CurrencyOverlay", typeof(RectTransform)).AddComponent<CurrencyOverlay>();
             overlay.CurrecnyItemPrefab = item;
             StandIn.RunFrame();
@@ -63,6 +65,7 @@ namespace Game.Tests
             Assert.Equal(20600, wallet.Coins);
             Assert.Equal(20600, PlayFabServer.GetCurrency(PlayFabServer.CurrentPlayFabId, "CN"));
             Assert.Equal("20.6K", coins.TextField.text);
+            Assert.Same(wallet.GetCurrencyDefinition(CurrencyID.Coins).NormalSprite, coins.CurrencyImage.sprite);
             Assert.Empty(StandIn.Exceptions);
         }
 
