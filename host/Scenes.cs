@@ -65,7 +65,7 @@ namespace Host
         /// <summary>The screen manager of the managers' scene, once it is loaded.</summary>
         public static ScreenManager Screens { get; private set; }
 
-        /// <summary>Registers every scene of the start with the engine stand-in.</summary>
+        /// <summary>Registers every scene of the start, and the game's language source, with the engine stand-in.</summary>
         public static void Register()
         {
             Display = null;
@@ -78,6 +78,7 @@ namespace Host
             SceneManager.Register(ScreenIDs.LEVEL_SCREEN, MakeLevelScreen);
             SceneManager.Register(ScreenIDs.MAIN_SCREEN, MakeMainScreen);
             RegisterServerAnswers();
+            RegisterLanguages();
         }
 
         /// <summary>
@@ -119,6 +120,20 @@ namespace Host
                     opponentMPPoints = 0, opponentCountry = "CZ", opponentXP = 0, team
                 };
             });
+        }
+
+        /// <summary>
+        /// The game's language source (I2Languages.json, shipped with the host) in Resources, where
+        /// the localization loads it from when it starts.
+        /// </summary>
+        public static void RegisterLanguages()
+        {
+            var asset = ScriptableObject.CreateInstance<I2.Loc.LanguageSourceAsset>();
+            using (var reader = new System.IO.StreamReader(typeof(Scenes).Assembly.GetManifestResourceStream("I2Languages.json")))
+            {
+                asset.mSource = JsonUtility.FromJson<I2.Loc.LanguageSourceData>(reader.ReadToEnd());
+            }
+            Resources.Register("I2Languages", asset);
         }
 
         private static void MakeBoot()
@@ -177,7 +192,7 @@ namespace Host
                 definitions[i] = ScriptableObject.CreateInstance<CardDefinition>();
                 definitions[i].ID = cardIDs[i];
             }
-            MakeCardPresets(new[] { CardID.Troll_0, CardID.Priest_0, CardID.MechGolem_3 }, definitions);
+            MakeCardPresets(new[] { CardID.Troll_0, CardID.Priest_0, CardID.Priest_1, CardID.MechGolem_3 }, definitions);
 
             MakeLeague(new GameObject("MultiplayerLeaguesManager").AddComponent<MultiplayerLeaguesManager>(), SeasonIDs.ID.Season1, 0);
             new GameObject("SoundModel").AddComponent<SoundModel>();

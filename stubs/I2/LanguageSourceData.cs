@@ -1,5 +1,6 @@
-// Stand-in for I2 Localization's term store (I2.Loc.LanguageSourceData, LanguageData, TermData): a
-// source holds the languages and terms that a caller adds, each term one translation per language.
+// Stand-in for I2 Localization's term store (I2.Loc.LanguageSourceData, LanguageData, TermData,
+// LanguageSourceAsset): a source holds the languages and terms that a caller adds, each term one
+// translation per language; an asset holds a source as Resources give it.
 using System;
 using System.Collections.Generic;
 
@@ -37,6 +38,14 @@ namespace I2.Loc
             }
             Languages[idx] = translation;
         }
+    }
+
+    /// <summary>
+    /// The asset that holds a source, as the game's resources hold I2Languages.
+    /// </summary>
+    public class LanguageSourceAsset : UnityEngine.ScriptableObject
+    {
+        public LanguageSourceData mSource = new LanguageSourceData();
     }
 
     /// <summary>

@@ -1,7 +1,8 @@
 // Stand-in for I2 Localization's LocalizationManager (I2.Loc): the current language (kept in
 // PlayerPrefs under I2's key), translations looked up in the sources in that language, parameters
 // {[NAME]} filled from the parameters managers, and every Localize re-localized on a language change.
-// It starts with no source: a caller (the host, a test) adds one with AddSource.
+// It starts with the source that Resources give under I2Languages (what the host registered), if
+// any; a caller (a test) may add one with AddSource.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -215,12 +216,21 @@ namespace I2.Loc
         }
 
         /// <summary>
-        /// Picks the start language once a source exists: the saved one, else the device's, else the
-        /// first language of the first source.
+        /// Adds the global source from Resources, then picks the start language once a source exists:
+        /// the saved one, else the device's, else the first language of the first source.
         /// </summary>
         private static void InitializeIfNeeded()
         {
-            if (!string.IsNullOrEmpty(_currentLanguage) || Sources.Count == 0)
+            if (!string.IsNullOrEmpty(_currentLanguage))
+            {
+                return;
+            }
+            var asset = Resources.Load<LanguageSourceAsset>("I2Languages");
+            if (asset != null && !Sources.Contains(asset.mSource))
+            {
+                Sources.Add(asset.mSource);
+            }
+            if (Sources.Count == 0)
             {
                 return;
             }

@@ -32,7 +32,7 @@ namespace Game.Tests
         private JsonObject _upgradeCall;
 
         /// <summary>
-        /// A logged-in player at level 5 (one team slot open) who owns Troll_0 (in the team),
+        /// A logged-in player at level 2 (one team slot open) who owns Troll_0 (in the team),
         /// Priest_0 (with the given copies) and Knight_0; the card pool, the album scene and the upgrade
         /// windows as the game holds them, and the server's deck and upgrade functions.
         /// </summary>
@@ -52,7 +52,7 @@ namespace Game.Tests
                 PlayFabServer.GrantItem(me, "Priest_0");
             }
             ClanServer.GiveCards(me, "Knight_0", 0);
-            PlayFabServer.SetStatistic(me, "XP", 1000);
+            PlayFabServer.SetStatistic(me, "XP", 100);
             PlayFabServer.SetUserData(me, "MainDeck", "[\"Troll_0\"]", true);
             PlayFabServer.RegisterCloudScript("UpdatePlayerTeam", args =>
             {
@@ -265,6 +265,8 @@ namespace Game.Tests
         public void CardAtItsEvolveLevelEvolvesForItsCopies()
         {
             Boot();
+            // Evolving opens at level 5.
+            PlayFabServer.SetStatistic(_manager.PlayfabId, "XP", 1000);
             PlayFabServer.GrantItem(_manager.PlayfabId, "Priest_1");
             var copies = CardUpgradeConstants.CommonEvolvePriceCards;
             for (var i = 0; i < copies; i++)

@@ -35,8 +35,6 @@ namespace Game.Tests
         public ToggleButton Autoplay;
         public readonly List<JsonObject> Reports = new List<JsonObject>();
 
-        private static int[] _savedUnlock;
-
         public static CardDefinition Card(CardID id, int health, int damage, SpecialAbilityAction action = SpecialAbilityAction.None, string data = null)
         {
             var definition = ScriptableObject.CreateInstance<CardDefinition>();
@@ -54,12 +52,12 @@ namespace Game.Tests
 
         public static BattleScene Build(CardDefinition[] cards, CardID[] playerTeam, CardID[] opponentTeam)
         {
-            // The title data's unlock table for a first match: every slot is open at level 1.
-            _savedUnlock = _savedUnlock ?? CardUpgradeConstants.ActiveCardLevelUnlock;
-            CardUpgradeConstants.ActiveCardLevelUnlock = new[] { 1, 1, 1, 1, 1, 1 };
-
+            // A player at the title data's top level, where every team slot is open; the scene's
+            // cards come after the login (the title data's, without avatars here, are dropped).
             var scene = new BattleScene();
-            PlayFabServer.LoginAs(PlayFabServer.CreatePlayer("Me"));
+            var presets = Scenes.MakeCardPresets(new CardID[0], new CardDefinition[0]);
+            EngineTest.LogIn(id => PlayFabServer.SetStatistic(id, "XP", 99999));
+            presets.SetNewCardsDefinitions(cards);
             PlayFabServer.RegisterCloudScript("TmpMatchResult", args =>
             {
                 scene.Reports.Add(args);
@@ -70,7 +68,6 @@ namespace Game.Tests
                 "{\"opponentId\":\"NEXT\",\"opponentName\":\"Next\",\"opponentMPPoints\":40,\"opponentCountry\":\"CZ\",\"opponentXP\":100,\"team\":[]}"));
 
             new GameObject("Sound").AddComponent<SoundModel>();
-            Scenes.MakeCardPresets(new CardID[0], cards);
             Scenes.MakeWindows(EngineTest.Make<Assets.Scripts.Core.Game>("Game"));
             EngineTest.ProbeWindow(WindowID.AfterLevel);
             var match = Scenes.MakeMatch(null);
@@ -129,25 +126,10 @@ namespace Game.Tests
             }
             return condition();
         }
-
-        public static void Restore()
-        {
-            if (_savedUnlock != null)
-            {
-                CardUpgradeConstants.ActiveCardLevelUnlock = _savedUnlock;
-                _savedUnlock = null;
-            }
-        }
     }
 
     public class BattleTests : EngineTest
     {
-        public override void Dispose()
-        {
-            BattleScene.Restore();
-            base.Dispose();
-        }
-
         [Fact]
         public void TwoSmallTeamsPlayedByTheAIOnBothSidesEndWithTheResultHandedOn()
         {

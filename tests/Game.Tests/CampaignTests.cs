@@ -184,18 +184,12 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// The potions window prefab with its three potion views, and the potions' names as the
-        /// game's language asset holds them (a potion without its name is not offered).
+        /// The potions window prefab with its three potion views, and the game's language source
+        /// with the potions' names (a potion without its name is not offered).
         /// </summary>
         private static void PotionsWindow()
         {
-            var source = new LanguageSourceData();
-            source.AddLanguage("English", "en");
-            foreach (var term in new[] { "HealPotion", "StrengthPotion", "WeaknessPotion" })
-            {
-                source.AddTerm("Offers/" + term).SetTranslation(0, term);
-            }
-            LocalizationManager.AddSource(source);
+            Scenes.RegisterLanguages();
             Window<OfferPotionsWindowController>(WindowID.OfferPotions, ctl =>
             {
                 ctl.CloseBtn = Scenes.Child<Button>(ctl, "Close");

@@ -51,17 +51,12 @@ namespace Game.Tests
         protected WindowManager Windows;
         protected ScreenManager Screens;
 
-        protected const string CampaignJson =
-            "[{\"eq\":0,\"ts\":0,\"bg\":\"Default\",\"rMin\":30,\"rMax\":30,\"m\":[{\"n\":\"A\",\"o\":[\"Troll_0\",1]},{\"n\":\"B\",\"o\":[\"Troll_0\",1]},{\"n\":\"C\",\"o\":[\"Troll_0\",1]},{\"n\":\"D\",\"o\":[\"Troll_0\",1]},{\"n\":\"E\",\"o\":[\"Troll_0\",1]}]}," +
-            "{\"eq\":0,\"ts\":6,\"bg\":\"Default\",\"rMin\":30,\"rMax\":30,\"m\":[{\"n\":\"F\",\"o\":[\"Priest_0\",1]},{\"n\":\"G\",\"o\":[\"Priest_0\",1]},{\"n\":\"H\",\"o\":[\"Priest_0\",1]},{\"n\":\"I\",\"o\":[\"Priest_0\",1]},{\"n\":\"J\",\"o\":[\"Priest_0\",1]}]}]";
-
         /// <summary>
         /// Builds the scene and logs in (the server answers the opponent); seed then puts on the
         /// server what the player has earned before, and the game reloads it when resumed.
         /// </summary>
         protected void Boot(Action<string> seed = null, int xp = 1000)
         {
-            PlayFabServer.SetTitleData("Campaign", CampaignJson);
             PlayFabServer.RegisterCloudScript("GetOpponentTeam", a => new
             {
                 opponentId = "opp1", opponentName = "Rival", opponentMPPoints = 120, opponentCountry = "CZ", opponentXP = 1000,

@@ -17,23 +17,11 @@ namespace Game.Tests
 {
     public class LocalizationTests : EngineTest
     {
-        /// <summary>The game's language source, as the language asset would give it.</summary>
-        private static void AddLanguageSource()
-        {
-            var source = new LanguageSourceData();
-            source.AddLanguage("English", "en");
-            source.AddLanguage("German", "de");
-            var play = source.AddTerm("Menu/Play");
-            play.SetTranslation(0, "Play");
-            play.SetTranslation(1, "Spielen");
-            LocalizationManager.AddSource(source);
-        }
-
         private static TextMeshProUGUI MessageText(MessageDisplay display, string key)
         {
             var text = new GameObject("Message", typeof(RectTransform)).AddComponent<TextMeshProUGUI>();
             display.MessageText = text.gameObject.AddComponent<Localize>();
-            display.Messages = new List<MessageData> { new MessageData { Key = key, Term = new I2TermSelector { Term = "Menu/Play" } } };
+            display.Messages = new List<MessageData> { new MessageData { Key = key, Term = new I2TermSelector { Term = "Offers/HealPotion" } } };
             display.SetUpMessage(key);
             return text;
         }
@@ -74,11 +62,11 @@ namespace Game.Tests
         [Fact]
         public void LanguageWindowSwitchesEveryTextAndTheChoiceSurvivesARestart()
         {
-            AddLanguageSource();
+            Scenes.RegisterLanguages();
             var title = MessageText(Make<MessageDisplay>(), "play");
             var button = MessageText(Make<MessageDisplay>(), "play");
             Assert.Equal("English", LocalizationManager.CurrentLanguage);
-            Assert.Equal("Play", title.text);
+            Assert.Equal("Heal Potion", title.text);
 
             var window = OpenLanguageWindow();
             var german = window.LanguageButtonGameObjects[1];
@@ -87,29 +75,29 @@ namespace Game.Tests
 
             Assert.Equal("German", LocalizationManager.CurrentLanguage);
             Assert.Equal("de", LocalizationManager.CurrentLanguageCode);
-            Assert.Equal("Spielen", title.text);
-            Assert.Equal("Spielen", button.text);
+            Assert.Equal("Heiltrank", title.text);
+            Assert.Equal("Heiltrank", button.text);
             Assert.Equal(german.transform.position, window.Selection.position);
             Assert.Empty(StandIn.Exceptions);
 
             // A new start on the same device: the saved language is taken again.
             StandIn.Reset(Application.persistentDataPath);
-            AddLanguageSource();
+            Scenes.RegisterLanguages();
             title = MessageText(Make<MessageDisplay>(), "play");
             Assert.Equal("German", LocalizationManager.CurrentLanguage);
-            Assert.Equal("Spielen", title.text);
+            Assert.Equal("Heiltrank", title.text);
         }
 
         [Fact]
         public void AMissingTermLeavesTheTextAndFallsBackWhereTheCallerSaysSo()
         {
-            AddLanguageSource();
+            Scenes.RegisterLanguages();
             var card = ScriptableObject.CreateInstance<CardDefinition>();
             card.ID = CardID.Troll_0;
             card.NameTerm = new I2TermSelector { Term = "Cards/Missing" };
             Assert.Equal("Troll_0", card.GetLocalizedName());
-            card.NameTerm.Term = "Menu/Play";
-            Assert.Equal("Play", card.GetLocalizedName());
+            card.NameTerm.Term = "Offers/HealPotion";
+            Assert.Equal("Heal Potion", card.GetLocalizedName());
         }
     }
 }
