@@ -424,8 +424,8 @@ namespace Host
 
         /// <summary>
         /// The window manager with its three layers, the screen manager over it and the window
-        /// extensions with the piggy bank button's prefab, under Game and registered with it;
-        /// returns the screen manager.
+        /// extensions with the piggy bank button's prefab (its pig, full indicator and balance),
+        /// under Game and registered with it; returns the screen manager.
         /// </summary>
         public static ScreenManager MakeWindows(Assets.Scripts.Core.Game game)
         {
@@ -443,6 +443,8 @@ namespace Host
             var piggyButton = Prefab<PiggyBankButton>("PiggyBankButton");
             piggyButton.PigButton = Child<Button>(piggyButton, "Pig");
             piggyButton.IndicatorFull = Child<RectTransform>(piggyButton, "Full").gameObject;
+            piggyButton.BalanceDisplay = Child<Assets.Scripts.Core.Dough.View.CurrencyDisplay>(piggyButton, "Balance");
+            piggyButton.BalanceDisplay.TextField = Child<TextMeshProUGUI>(piggyButton.BalanceDisplay, "Text");
             extensions.PiggyBankButtonPrefab = piggyButton.gameObject;
             game.RegisterWindowExtensions(extensions);
             return screens;

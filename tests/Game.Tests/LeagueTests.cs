@@ -64,6 +64,7 @@ namespace Game.Tests
             });
 
             Wallet = Scenes.MakeWallet();
+            Scenes.MakePiggyBank();
             Scenes.MakeCardPresets(ServerScene.AvatarCards);
 
             var game = Scenes.Inactive<Assets.Scripts.Core.Game>("Game");

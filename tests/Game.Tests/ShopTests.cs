@@ -38,9 +38,9 @@ namespace Game.Tests
         }
 
         /// <summary>The shop window: its scroller, the four sections, the free coin offer and the first card offer.</summary>
-        private static void ShopWindow()
+        internal static NewShopWindowController ShopWindow()
         {
-            Window<NewShopWindowController>(WindowID.Shop, w =>
+            return Window<NewShopWindowController>(WindowID.Shop, w =>
             {
                 w.Scroller = Scenes.Child<ScrollRect>(w, "Scroller");
                 w.ContentPanel = Scenes.Child<RectTransform>(w.Scroller, "Content");
@@ -171,7 +171,7 @@ namespace Game.Tests
             Assert.Empty(StandIn.Exceptions);
         }
 
-        private static void PiggyBankWindow()
+        internal static void PiggyBankWindow()
         {
             Window<PiggyBankWindowController>(WindowID.PiggyBank, w =>
             {

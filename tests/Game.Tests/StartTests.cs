@@ -3,6 +3,7 @@ using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Core.View.Screen;
 using Assets.Scripts.Data;
 using Assets.Scripts.Data.Cards;
+using Assets.Scripts.Objects;
 using Assets.Scripts.Objects.LeveledCards;
 using Assets.Scripts.Objects.LeveledCards.Presets;
 using Assets.Scripts.Playfab;
@@ -185,6 +186,30 @@ namespace Game.Tests
             Assert.True(button.alert.activeSelf);
             var win3 = quests.ListParent.GetComponentsInChildren<DailyQuestEntryDisplay>()[0];
             Assert.True(win3.ClaimButton.gameObject.activeSelf);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void TheShopOpenedFromTheMainScreenShowsThePigWithTheBanksBalanceAndItsTapOpensThePiggyBank()
+        {
+            GlobalData.StatsData.MatchesWonMultiplayer = 1;
+            GlobalData.StatsDS.Save();
+            StartGame();
+            ShopTests.ShopWindow().ShowPiggy = true;
+            ShopTests.PiggyBankWindow();
+            PiggyBankManager.Instance.Balance = 1199;
+
+            var extensions = Assets.Scripts.Core.Game.WindowExt;
+            extensions.ShowShop();
+            StandIn.RunFrames(2);
+            var pig = extensions.PiggyBankButton;
+            Assert.True(pig.isActiveAndEnabled);
+            Assert.Equal("1199", pig.BalanceDisplay.TextField.text);
+            Assert.False(pig.IndicatorFull.activeSelf);
+
+            Assert.True(ChestShopScene.Tap(pig.PigButton));
+            StandIn.RunFrames(2);
+            Assert.NotNull(Opened<PiggyBankWindowController>(WindowID.PiggyBank));
             Assert.Empty(StandIn.Exceptions);
         }
     }

@@ -35,7 +35,7 @@ namespace DorlaVia.View.Behaviour
         /// <summary>
         /// Immediate links to the nearest parent view, this object included. Root links to the
         /// nearest root parent, or to the topmost parent view when there is none. Returns false
-        /// and logs a warning when no parent view is found.
+        /// and logs a warning when no parent view is found; the behaviour is then shown on its own.
         /// </summary>
         internal bool FindAndLinkToParentView()
         {
@@ -43,6 +43,7 @@ namespace DorlaVia.View.Behaviour
             if (parents.Length == 0)
             {
                 Debug.LogWarningFormat("[AViewBehaviour] '{0}' has no parent view behaviour to link to.", name);
+                OnShowView(null);
                 return false;
             }
 
