@@ -70,7 +70,10 @@ namespace DorlaVia.Adverts.UnityMonetizationAds
             // Hide(true) destroys the banner only once reloadTime has passed since it was first
             // shown. With 30 s, a banner first shown at 10 s and hidden at 45 s is destroyed; if
             // hidden at 35 s it is only hidden.
-            Advertisement.Banner.Hide(IsResetTime());
+            bool destroy = IsResetTime();
+            Advertisement.Banner.Hide(destroy);
+            if (destroy)
+                LoadBanner();
         }
 
         public bool IsLoaded(BannerPosition position) =>  Advertisement.Banner.isLoaded;
