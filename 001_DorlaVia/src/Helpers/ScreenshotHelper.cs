@@ -47,14 +47,15 @@ namespace DorlaVia.Helpers
                 Texture2D finalTexture = new Texture2D(width, height, TextureFormat.RGB24, false);
 
                 // Cameras render in allCameras order onto one target, so later cameras draw over
-                // earlier ones. Each camera's targetTexture is cleared afterwards so it renders to
-                // the screen again.
+                // earlier ones. Each camera's targetTexture is restored afterwards so it renders to
+                // its original target again.
                 for (int i = 0; i < Camera.allCameras.Length; i++)
                 {
                     Camera _cam = Camera.allCameras[i];
+                    RenderTexture originalTarget = _cam.targetTexture;
                     _cam.targetTexture = rt;
                     _cam.Render();
-                    _cam.targetTexture = null;
+                    _cam.targetTexture = originalTarget;
                 }
 
                 // ReadPixels reads from RenderTexture.active, so the target must be bound before

@@ -242,6 +242,7 @@ namespace DorlaVia.View.Screen.ScreenTransition
             // destroyed here.
             RenderTexture rt = new RenderTexture(resWidth, resHeight, 24);
 
+            RenderTexture originalTarget = screenCamera.targetTexture;
             screenCamera.targetTexture = rt;
             screenCamera.Render();
             RenderTexture.active = rt;
@@ -250,7 +251,7 @@ namespace DorlaVia.View.Screen.ScreenTransition
             tex.Apply();
             // Restores the camera and the active target, or the screen camera would keep drawing
             // into the destroyed texture.
-            screenCamera.targetTexture = null;
+            screenCamera.targetTexture = originalTarget;
             RenderTexture.active = null;
             Destroy(rt);
             return tex;
