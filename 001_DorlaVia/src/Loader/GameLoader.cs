@@ -226,16 +226,17 @@ namespace DorlaVia.Loader
             yield return null;
 
             StartLoadOperationAdditive(sceneName);
+            var operation = _operation;
 
             float lastProgress = 0f;
-            while (_operation.isDone == false)
+            while (operation.isDone == false)
             {
                 yield return null;
                 // For example, at 0.5 with share 0.25 and progress 0.4: 0.5 + 0.4 × 0.25 = 0.6.
-                var weightedProgress = _currentPercentage + (_operation.progress * (_currentWeight / _totalWeight));
+                var weightedProgress = _currentPercentage + (operation.progress * (_currentWeight / _totalWeight));
                 if (!Mathf.Approximately(weightedProgress, lastProgress))
                 {
-                    OnProgressChange(weightedProgress, _operation.isDone);
+                    OnProgressChange(weightedProgress, operation.isDone);
                     lastProgress = weightedProgress;
                 }
             }
@@ -256,14 +257,15 @@ namespace DorlaVia.Loader
             yield return null;
 
             StartUnloadOperation(sceneName);
+            var operation = _operation;
 
             float lastProgress = 0f;
-            while (_operation.isDone == false)
+            while (operation.isDone == false)
             {
                 yield return null;
-                if (!Mathf.Approximately(_operation.progress, lastProgress))
+                if (!Mathf.Approximately(operation.progress, lastProgress))
                 {
-                    lastProgress = _operation.progress;
+                    lastProgress = operation.progress;
                 }
             }
 
