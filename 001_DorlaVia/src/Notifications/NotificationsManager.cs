@@ -33,7 +33,6 @@ namespace DorlaVia.Notifications
                 var manager = Manager.Instance;
                 manager.OnNotificationClicked += OnNotificationClicked;
                 manager.OnNotificationsReceived += OnReceivedNotifications;
-                manager.OnSendRegistrationId += OnRegistrationIdReceived;
                 manager.OnInitialized += OnInitialized;
 
                 if (RegisterForPush)
@@ -96,7 +95,7 @@ namespace DorlaVia.Notifications
             for (var i = 0; i < NotificationPresets.Length; i++)
             {
                 var preset = NotificationPresets[i];
-                if (preset.UniqueID == uniqueID)
+                if (preset != null && preset.UniqueID == uniqueID)
                 {
                     return preset;
                 }
@@ -342,7 +341,7 @@ namespace DorlaVia.Notifications
                 for (var i = 0; i < NotificationPresets.Length; i++)
                 {
                     var preset = NotificationPresets[i];
-                    if (preset.ScheduleMode == mode)
+                    if (preset != null && preset.ScheduleMode == mode)
                     {
                         Manager.Instance.CancelNotification(preset.UniqueID);
                     }
