@@ -57,10 +57,12 @@ namespace DorlaVia.Saving{
 
 		protected override bool ParseData(string data, bool overrideExisting=true)
 		{
+			bool replaced = false;
 			if (!overrideExisting && _saveObject!=null)
 			{
 				_saveObject.RemoveSaveListener(OnSaveEvent);
 				_saveObject = null;
+				replaced = true;
 			}
 			
 			if (_saveObject == null)
@@ -69,6 +71,11 @@ namespace DorlaVia.Saving{
 			}
 
 			JsonUtility.FromJsonOverwrite(data, _saveObject);
+			if (replaced)
+			{
+				_saveObject.AddSaveListener(OnSaveEvent);
+				_saveObject.OnInitialized();
+			}
 			return true;
 		}
 
