@@ -56,6 +56,7 @@ namespace DorlaVia.Social.Screenshots
             {
                 Debug.LogErrorFormat("[ScreenshotSharingManager] Failed to capture screenshot. " + e);
                 SignalLeavingPhotoMode.Dispatch();
+                _isProcessing = false;
                 callbackOnFinished?.Invoke();
                 yield break;
             }
