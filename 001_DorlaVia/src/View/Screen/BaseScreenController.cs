@@ -106,9 +106,9 @@ namespace DorlaVia.View.Screen
 
             if (active)
             {
-                // An occluded screen is marked active without being shown. It appears later, when
-                // SetOccluded(false) runs.
-                if (!_isActive && !_isOccluded)
+                // A screen occluded in Hide mode is marked active without being shown. It appears
+                // later, when SetOccluded(false) runs.
+                if (!_isActive && (!_isOccluded || OcclusionMode != ScreenOcclusionMode.Hide))
                 {
                     ShowScreenInternal();
                 }
