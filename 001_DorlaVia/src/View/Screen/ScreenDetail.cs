@@ -343,6 +343,17 @@ namespace DorlaVia.View.Screen
             // Additive mode keeps the current screen loaded. The old scene is unloaded separately
             // once the new screen is active.
             this._loadOperation = UnityEngine.SceneManagement.SceneManager.LoadSceneAsync(this.ScreenName, LoadSceneMode.Additive);
+            if (this._loadOperation == null)
+            {
+                Debug.LogErrorFormat("[ScreenDetail] Couldn't load scene '{0}' because scene doesn't exist in build settings.", this.ScreenName);
+                this._isLoading = false;
+                this._isLoaded = false;
+                this._loadError = true;
+                this.LoadedScene = null;
+                this._loadingCoroutine = null;
+                yield return null;
+                yield break;
+            }
             while (!this._loadOperation.isDone)
             {
                 yield return null;
@@ -364,6 +375,7 @@ namespace DorlaVia.View.Screen
                 // _isLoading is reset here because SetupScreen, which normally clears it, never
                 // runs on this path.
                 this._isLoading = false;
+                this._loadError = true;
                 this._isLoaded = false;
                 this.LoadedScene = null;
                 this._loadingCoroutine = null;
