@@ -386,9 +386,9 @@ namespace DorlaVia.View.Screen
             // cannot fire it a second time.
             if (this.UnloadTasksToComplete == 0 && this.UnloadTasksCallback != null)
             {
+                this._screenDetails = new List<ScreenDetail>();
                 this.UnloadTasksCallback.Invoke();
                 this.UnloadTasksCallback = null;
-                this._screenDetails = null;
             }
         }
 
@@ -613,7 +613,7 @@ namespace DorlaVia.View.Screen
                 
                     // Wait for given number of updates, to allow scene to initialize every needed thing, since sometimes
                     // the given screen needs to prepare something
-                    if (loadDelay > 0)
+                    while (loadDelay > 0)
                     {
                         loadDelay--;
                         yield return null;
