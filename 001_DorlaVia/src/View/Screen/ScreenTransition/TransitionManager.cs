@@ -225,12 +225,20 @@ namespace DorlaVia.View.Screen.ScreenTransition
         {
             // Waits for the end of the frame so the camera renders a fully updated scene.
             yield return new WaitForEndOfFrame();
+            if (Texture1 != null)
+            {
+                Destroy(Texture1);
+            }
             Texture1 = getScreenshotTexture(screenCamera);
         }
 
         IEnumerator GetTexture2(Camera screenCamera)
         {
             yield return new WaitForEndOfFrame();
+            if (Texture2 != null)
+            {
+                Destroy(Texture2);
+            }
             Texture2 = getScreenshotTexture(screenCamera);
         }
 
