@@ -70,7 +70,7 @@ namespace DorlaVia.View.Screen.ScreenTransition.transitions
             // Each half takes half of duration; the texture is swapped at the fully faded
             // midpoint.
             yield return _manager.StartCoroutine(tickProgressPropertyInMaterial(duration / 2));
-            _meshRenderer.material.SetTexture("mainTexture", tex2);
+            _meshRenderer.material.mainTexture = tex2;
             yield return _manager.StartCoroutine(tickProgressPropertyInMaterial(duration / 2, true));
         }
 
