@@ -323,8 +323,11 @@ namespace DorlaVia.View.Window.Animation.DOTween
 				Debug.LogWarning( "[WindowAnimationPresetsController] AnimationPreset is null!" );
 
 				// The callback is invoked straight away so the caller still goes on as if the
-				// window had opened; a null callback throws here.
-				openFinishedCallback();
+				// window had opened; a null callback is skipped.
+				if ( openFinishedCallback != null )
+				{
+					openFinishedCallback();
+				}
 
 				return false;
 			}
@@ -378,9 +381,12 @@ namespace DorlaVia.View.Window.Animation.DOTween
 			{
 				Debug.LogWarning( "[WindowAnimationPresetsController] AnimationPreset is null!" );
 
-				// Invoked at once so the caller's close flow still goes on; a null callback throws
-				// here.
-				closeFinishedCallback();
+				// Invoked at once so the caller's close flow still goes on; a null callback is
+				// skipped.
+				if ( closeFinishedCallback != null )
+				{
+					closeFinishedCallback();
+				}
 
 				return false;
 			}
