@@ -177,11 +177,11 @@ namespace DorlaVia.View.Window.Animation
 					for ( int i = 0; i < AnimationSegments.Length; i++ )
 					{
 						AWindowAnimationSegment segment = AnimationSegments[i];
-						if ( segment != null )
+						// A segment that refuses to start because it is already opened or
+						// animating sends no signal, so its count is taken here.
+						if ( segment != null && !segment.StartOpenAnimation() )
 						{
-							// A segment that refuses to start because it is already opened or
-							// animating sends no signal, and the counter then stays above 0.
-							segment.StartOpenAnimation();
+							OnWindowOpenAnimationFinished();
 						}
 					}
 				}
@@ -223,9 +223,10 @@ namespace DorlaVia.View.Window.Animation
 				for ( int i = 0; i < AnimationSegments.Length; i++ )
 				{
 					AWindowAnimationSegment segment = AnimationSegments[i];
-					if ( segment != null )
+					// A segment that refuses to close sends no signal, so its count is taken here.
+					if ( segment != null && !segment.StartCloseAnimation() )
 					{
-						segment.StartCloseAnimation();
+						OnWindowCloseAnimationFinished();
 					}
 				}
 			}
@@ -271,9 +272,9 @@ namespace DorlaVia.View.Window.Animation
 			for ( int i = 0; i < AnimationSegments.Length; i++ )
 			{
 				AWindowAnimationSegment segment = AnimationSegments[i];
-				if ( segment != null )
+				if ( segment != null && !segment.StartOpenAnimation() )
 				{
-					segment.StartOpenAnimation();
+					OnWindowOpenAnimationFinished();
 				}
 			}
 		}
