@@ -52,6 +52,8 @@ namespace DorlaVia.View.Window
         private const string Prefix = "DorlaVia_Window_";
         private const string PreloadTurnedOnName = "PreloadTurnedOn";
 
+        private bool _windowsPreloadInProgress;
+
         private Canvas _bottomCanvas;
 
         private Signal<WindowEventType, WindowDetail> _windowEventSignal = new Signal<WindowEventType, WindowDetail>();
@@ -771,9 +773,20 @@ namespace DorlaVia.View.Window
 
             if (WindowsPreloadDone)
             {
+                onFinishedCallback?.Invoke();
                 return;
             }
-                            
+
+            if (_windowsPreloadInProgress)
+            {
+                if (onFinishedCallback != null)
+                {
+                    OnWindowsPreloadedSignal.AddOnce(onFinishedCallback);
+                }
+                return;
+            }
+
+            _windowsPreloadInProgress = true;
             StartCoroutine(PreloadWindowsAsyncInternal(onFinishedCallback, onProgressCallback));
         }
 
@@ -819,6 +832,7 @@ namespace DorlaVia.View.Window
                 }
             }
             WindowsPreloadDone = true;
+            _windowsPreloadInProgress = false;
             OnWindowsPreloadedSignal.Dispatch();
 
             onFinishedCallback?.Invoke();
@@ -1012,8 +1026,8 @@ namespace DorlaVia.View.Window
         
         /// <summary>
         /// Root windows become the last sibling of MainUI, so they draw above every other window. A
-        /// child window is placed directly above its parent: with the parent at index 2 it goes to
-        /// 3, and the window previously at 3 shifts to 4. A child can therefore sit below windows
+        /// child window is placed directly above the last window descending from its parent, so it
+        /// draws above its parent and earlier children. A child can therefore sit below windows
         /// opened later on the root.
         /// </summary>
         private void AddWindowToParentView(WindowDetail windowDetail, WindowDetail parent)
@@ -1025,17 +1039,22 @@ namespace DorlaVia.View.Window
             }
             else // is a child of some other window!
             {
-                // event propagation child-parent
-                parent.WindowController.AddChildBehaviour(windowDetail.WindowController);
-
                 BaseWindowController lastBehaviour = parent.WindowController;
                 BaseWindowController nextBehaviours;
                 while ((nextBehaviours = lastBehaviour.GetLastChildBehaviourOfType<BaseWindowController>()) !=null)
                 {
                     lastBehaviour = nextBehaviours;
                 }
-                // order right after its parent
-                windowDetail.RootRectTransform.SetSiblingIndex(parent.RootRectTransform.GetSiblingIndex() + 1);
+                // event propagation child-parent
+                parent.WindowController.AddChildBehaviour(windowDetail.WindowController);
+
+                // order right after the parent's last descendant window
+                int targetIndex = lastBehaviour.transform.GetSiblingIndex();
+                if (windowDetail.RootRectTransform.GetSiblingIndex() > targetIndex)
+                {
+                    targetIndex++;
+                }
+                windowDetail.RootRectTransform.SetSiblingIndex(targetIndex);
             }
         }
 
