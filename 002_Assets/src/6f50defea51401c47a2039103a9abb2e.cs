@@ -207,7 +207,7 @@ get {
   
   }
   }
-  if(index > 0 && index < 5) 
+  if(index > 0 && index < 4) 
   {
   // Levels 1 to 3 take a window of ActiveSlots+1 ranks. Skipping one random offset in
   // 0..ActiveSlots leaves exactly ActiveSlots cards.
