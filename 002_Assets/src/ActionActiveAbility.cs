@@ -149,29 +149,29 @@ public abstract class ActionActiveAbility : AAction
     }
 
     /// <summary>
-    /// Both arrays must be present and non-empty, because the clamp and index would fail otherwise.
+    /// A missing or empty array falls back to the current value or full cooldown.
     /// </summary>
     public override DescParamText GetDescParam(int level, bool isLevelUp)
     {
-        int i = Mathf.Clamp(_abilityLevel, 0, _levelsCooldown.Length - 1);
-        int k = Mathf.Clamp(_abilityLevel, 0, _levelsValue.Length - 1);
+        int i = (_levelsCooldown != null && _levelsCooldown.Length > 0) ? Mathf.Clamp(_abilityLevel, 0, _levelsCooldown.Length - 1) : -1;
+        int k = (_levelsValue != null && _levelsValue.Length > 0) ? Mathf.Clamp(_abilityLevel, 0, _levelsValue.Length - 1) : -1;
         // Forcing this off keeps the unclamped indexes below from ever being negative.
         if (_abilityLevel < 0)
             isLevelUp = false;
-        string text_param1 = _levelsValue[k].ToString();
-        string text_cooldown = _levelsCooldown[i].ToString();
+        string text_param1 = k >= 0 ? _levelsValue[k].ToString() : _ActualValue.ToString();
+        string text_cooldown = i >= 0 ? _levelsCooldown[i].ToString() : _fullCooldown.ToString();
 
         if (isLevelUp)
         {
             // This guard also keeps _abilityLevel+1 in range. Example: C=[3,2] at level 0 shows "3
             // -1". The sign is written by hand and the magnitude uses Abs.
-            if (_levelsCooldown.Length > (_abilityLevel + 1))
+            if (i >= 0 && _levelsCooldown.Length > (_abilityLevel + 1))
             {
                 int diff = (_levelsCooldown[(_abilityLevel + 1)] - _levelsCooldown[_abilityLevel]);
                 if (diff > 0) text_cooldown = string.Format("{0} <color=#bada55>+{1}</color>", text_cooldown, diff);
                 if (diff < 0) text_cooldown = string.Format("{0} <color=#bada55>-{1}</color>", text_cooldown, Mathf.Abs(diff));
             }
-            if (_levelsValue.Length > (_abilityLevel + 1))
+            if (k >= 0 && _levelsValue.Length > (_abilityLevel + 1))
             {
                 int diff = (_levelsValue[(_abilityLevel + 1)] - _levelsValue[_abilityLevel]);
                 if (diff > 0) text_param1 = string.Format("{0} <color=#bada55>+{1}</color>", text_param1, diff);

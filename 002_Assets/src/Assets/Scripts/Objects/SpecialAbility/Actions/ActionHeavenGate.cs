@@ -102,6 +102,8 @@ namespace Assets.Scripts.Objects.SpecialAbility.Actions
 
         public override DescParamText GetDescParam(int level, bool isLevelUp)
         {
+            if (_levelsValue == null || _levelsValue.Length == 0)
+                return new DescParamText(_ActualValue.ToString(), string.Empty, string.Empty, string.Empty, string.Empty);
             int actualLevelIndex = UnityEngine.Mathf.Clamp(_abilityLevel, 0, _levelsValue.Length - 1);
 
             // Below the availability level no level-up difference is shown.
