@@ -123,7 +123,7 @@ namespace Assets.ExternalAssets.DorlaVia.CampaignSystem.MultiplayerSystem
             {
                 // Both branches return false. This check only gives the empty-opponent case its
                 // own log message.
-                if (MultiplayerData.CurrentOpponent.Cards.Count < 1)
+                if (MultiplayerData.CurrentOpponent != null && MultiplayerData.CurrentOpponent.Cards.Count < 1)
                 {
                     Debug.LogError("Loaded opponent with no cards!");
                     return false;
