@@ -58,9 +58,10 @@ namespace Assets.External_Assets.Utils
 			WWW www = new WWW (URL);
 			yield return www;
 
-			if (string.IsNullOrEmpty(www.error) && www.texture != null)
+			Texture2D texture = string.IsNullOrEmpty(www.error) ? www.texture : null;
+			if (texture != null)
 			{
-				Sprite sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0.5f, 0.5f), pixelToUnits);
+				Sprite sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f), pixelToUnits);
 			
 				_CachedSprites[this.URL] = sprite;
 				m_Loaded = true;

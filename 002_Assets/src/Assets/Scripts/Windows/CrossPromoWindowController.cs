@@ -152,7 +152,7 @@ namespace Assets.Scripts.Windows
             WWW www = new WWW(url);
             yield return www;
 
-            Texture2D texture = new Texture2D(www.texture.width, www.texture.height, format, false);
+            Texture2D texture = new Texture2D(2, 2, format, false);
             www.LoadImageIntoTexture(texture);
             Rect rec = new Rect(0, 0, texture.width, texture.height);
             // Pivot at the centre, 100 pixels per unit.
