@@ -118,7 +118,7 @@ namespace Assets.Main.src.app.components
             {
                 // IsAlive() includes child systems, so the object goes only when none of them has
                 // live particles. A looping system that keeps playing never reaches this.
-                if (!m_ParticleSystem.IsAlive())
+                if (Application.isPlaying && !m_ParticleSystem.IsAlive())
                 {
                     Destroy(gameObject);
                 }
