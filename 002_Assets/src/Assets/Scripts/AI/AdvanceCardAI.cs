@@ -18,10 +18,10 @@ namespace Assets.Scripts.AI
     public AdvanceCardAI(Assets.Scripts.Screens.LevelScreen.LevelTeamController levelTeamController) : base(levelTeamController)
     {
       Team = levelTeamController;
-      // The opponent is whichever of the manager's two players this team is not.
-      _opponnet = (Team.Manager.player1 == Team) ? Team.Manager.player2 : Team.Manager.player1;
       if (Team.Manager != null)
       {
+        // The opponent is whichever of the manager's two players this team is not.
+        _opponnet = (Team.Manager.player1 == Team) ? Team.Manager.player2 : Team.Manager.player1;
         Team.Manager.OnStartPrepareState.AddListener(PreparetStateStart);
         Team.Manager.OnStartSwitchState.AddListener(SwitchStateStart);
       }
@@ -31,8 +31,8 @@ namespace Assets.Scripts.AI
     {
       if (Team.Manager != null)
       {
-        Team.Manager.OnStartPrepareState.AddListener(PreparetStateStart);
-        Team.Manager.OnStartSwitchState.AddListener(SwitchStateStart);
+        Team.Manager.OnStartPrepareState.RemoveListener(PreparetStateStart);
+        Team.Manager.OnStartSwitchState.RemoveListener(SwitchStateStart);
       }
     }
 
@@ -41,6 +41,7 @@ namespace Assets.Scripts.AI
       // Swaps run only when the switch phase ends and SwitchDecision has flagged a wanted switch.
       if (!start && _wantSwitch)
       {
+        _wantSwitch = false;
         Team.StartCoroutine(Switch());
       }
     }
