@@ -96,6 +96,7 @@ namespace Assets.Scripts.Data
             {   // if it was using the cards from a deck with lower index 
                 // The inherited team is copied under this mission's key and saved, so later edits
                 // do not change the lower mission's team.
+                team = (CardID[])team.Clone();
                 SetPlayerTeam(team, keyMission);
             }
 
