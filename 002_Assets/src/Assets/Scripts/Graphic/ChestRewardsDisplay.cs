@@ -651,7 +651,7 @@ namespace Assets.Scripts.Graphic
         }
 
         /// <summary>
-        /// Counts rewards from the first inactive one to the end. The loop stops at the first
+        /// Counts rewards from the first inactive, unsummarized one to the end. The loop stops at the first
         /// hidden reward, so any that were hidden earlier but come after it still count. Throws if
         /// SetRewards has not run yet.
         /// </summary>
@@ -662,7 +662,7 @@ namespace Assets.Scripts.Graphic
             {
                 GameObject cardToDisplay = _rewardsToDisplay[i];
 
-                if ( !cardToDisplay.activeSelf )
+                if ( !cardToDisplay.activeSelf && !_rewardsToSummarize.Contains(cardToDisplay) )
                 {
                     break;
                 }
@@ -704,6 +704,8 @@ namespace Assets.Scripts.Graphic
             reward.transform.SetParent(RewardContainerTransform, false);
             reward.SetActive(false);
             _rewardsToSummarize.Add(reward);
+            ChestInteractable = false;
+            ignoreVideoSpawnedSignal = true;
             SummarizeCards();
         }
         
