@@ -28,7 +28,7 @@ namespace Assets.Scripts.Graphic.Hints {
         /// Gets called when this game object gets disabled.
         /// </summary>
         private void OnDisable() {
-            HintsData.OnHintDissapearSignal.RemoveListenerAll();
+            HintsData.OnHintDissapearSignal.RemoveListener(DeactivateHint);
         }
 
         // Deactivate hint.
