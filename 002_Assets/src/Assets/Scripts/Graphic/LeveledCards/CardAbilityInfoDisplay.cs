@@ -235,8 +235,9 @@ namespace Assets.Scripts.Graphic.LeveledCards
             
             sprite = Singleton<LeveledCardPresets>.Instance.GetCooldownBar(rarity);
             
-            // Frame is used without a null check here, unlike the other images.
-            Frame.sprite = sprite;
+            // Frame is optional here, like the other images.
+            if(Frame)
+                Frame.sprite = sprite;
 
             if (this.Ready != null)
                 Ready.SetActive(false);
