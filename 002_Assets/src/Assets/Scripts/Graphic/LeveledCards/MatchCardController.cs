@@ -70,6 +70,7 @@ namespace Assets.Scripts.Graphic.LeveledCards
             {
                 var btn = View.GetAbilityButton();
                 if (btn == null) return;
+                btn.onClick.RemoveListener(SwitchAbility);
                 btn.onClick.AddListener(SwitchAbility);
             }
         }
@@ -118,6 +119,15 @@ namespace Assets.Scripts.Graphic.LeveledCards
         protected override void OnEnable()
         {
             base.OnEnable();
+            if (View)
+            {
+                var btn = View.GetAbilityButton();
+                if (btn != null)
+                {
+                    btn.onClick.RemoveListener(SwitchAbility);
+                    btn.onClick.AddListener(SwitchAbility);
+                }
+            }
         }
 
         protected override void OnDisable()
@@ -598,7 +608,7 @@ namespace Assets.Scripts.Graphic.LeveledCards
                     MatchCard.IgnoreTaunt = value > 0 ? true : false;
                     break;             
                 case StatsType.StealthHunter:
-                    MatchCard.IgnoreTaunt = value > 0 ? true : false;
+                    MatchCard.StealthHunter = value > 0 ? true : false;
                     break;
                 case StatsType.Stun:
                     // Stun does not stack; the larger value wins. Stun 2 given 1 stays 2.
