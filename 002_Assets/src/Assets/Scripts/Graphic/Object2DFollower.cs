@@ -30,9 +30,9 @@ namespace Assets.Scripts.Graphic
             {
                 if (Target != null)
                 {
-                    // newPos starts at zero, so a disabled axis and Z are written as 0, not kept
+                    // newPos starts at the current position, so a disabled axis and Z are kept
                     // from the current position.
-                    Vector3 newPos = new Vector3();
+                    Vector3 newPos = _transform.position;
                     Vector3 pos = _transform.position;
 
                     if (UpdateX)
