@@ -142,11 +142,17 @@ namespace Assets.Scripts.Graphic.Offers
                     if(!PSLTimerManager.ServerSpecialOfferTimersRef.TimerRunning && OfferManager.SpecialOfferTimerRef.State != TimerController.TimerState.Running)
                         gameObject.SetActive(false);
 
-                    else if(PSLTimerManager.ServerSpecialOfferTimersRef.TimerRunning)
+                    else
                     {
                         // Old listeners are removed first so reassigning never adds them twice.
                         RemoveServerOfferTimerListeners();
-                        AssignServerOfferTimer();
+                        if (OfferManager.SpecialOfferTimerRef)
+                        {
+                            OfferManager.SpecialOfferTimerRef.SignalOnTimeChange.RemoveListener(UpdateTime);
+                            OfferManager.SpecialOfferTimerRef.SignalOnTimeChange.AddListener(UpdateTime);
+                        }
+                        if (PSLTimerManager.ServerSpecialOfferTimersRef.TimerRunning)
+                            AssignServerOfferTimer();
                     }
                     break;
                 }
