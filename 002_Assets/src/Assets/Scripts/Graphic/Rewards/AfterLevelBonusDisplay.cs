@@ -92,6 +92,8 @@ namespace Assets.Scripts.Graphic.Rewards
             {
                 CurrencyDisplayMultiplied.SetCurrency(CurrencyID.Coins, _sum);
             }
+
+            _ready = true;
         }
 
         public void OnAnimationFinished()
