@@ -123,6 +123,7 @@ namespace Assets.Scripts.Mobile.Facebook
             // activation is logged.
             if (FB.IsInitialized)
             {
+                SetState(FB.IsLoggedIn ? FacebookState.LoggedIn : FacebookState.Initialized);
                 FB.ActivateApp();
             }
             else
@@ -316,7 +317,7 @@ namespace Assets.Scripts.Mobile.Facebook
 
         private void OnFacebookLoggedIn(ILoginResult result)
         {
-            if (result == null || string.IsNullOrEmpty(result.Error))
+            if (result != null && string.IsNullOrEmpty(result.Error) && !result.Cancelled)
             {
                 // The success signal fires before the state becomes LoggedIn, so its listeners
                 // still read LoggingIn.
