@@ -508,11 +508,12 @@ namespace Assets.Scripts.Objects.LeveledCards
         }
 
         /// <summary>
-        /// No clamp here: a level below 2 or above 30 indexes outside the table and throws.
+        /// A level below 2 indexes outside the table and throws; a level past its end gives the
+        /// last entry.
         /// </summary>
         public static int GetXPFromUpgrade(PlayerRarityTag rarity, int level)
         {
-            return LevelsXPGaine[rarity][level - 2];
+            return LevelsXPGaine[rarity][Mathf.Min(level - 2, LevelsXPGaine[rarity].Length - 1)];
         }
         
         /// <summary>
@@ -603,7 +604,7 @@ namespace Assets.Scripts.Objects.LeveledCards
                 level = MinBaseCoinLevel;
             }
             int[] arr = LevelsCoinPrice[card.Definition.Rarity.ToString()];
-            return arr[level - 2];
+            return arr[Mathf.Min(level - 2, arr.Length - 1)];
         }
 
         public static int GetUpgradeCoinPrice(CardID cardId)
