@@ -53,8 +53,9 @@ namespace Assets.Scripts.Objects
                 {
                     SignalOnPiggyBankTierChanged.Dispatch(value);
                     PiggyBankTierDefinition currentTierDef = CurrentTierDefinition;
-                    if (Balance > currentTierDef.Capacity)
-                        Balance = currentTierDef.Capacity;
+                    int capacity = currentTierDef != null ? currentTierDef.Capacity : Capacity;
+                    if (Balance > capacity)
+                        Balance = capacity;
                 }
             }
         }
