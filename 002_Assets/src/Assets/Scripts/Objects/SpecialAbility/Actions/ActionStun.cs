@@ -18,8 +18,6 @@ namespace Assets.Scripts.Objects.SpecialAbility.Actions
 
         public override bool Apply()
         {
-            base.Apply();
-
             if (parentAbility == null)
                 return false;
 
