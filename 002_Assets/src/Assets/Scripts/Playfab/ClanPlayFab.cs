@@ -987,7 +987,7 @@ namespace Assets.Scripts.Playfab
                     else if (data.TryGetValue("Fail", out response))
                     {
 
-                        OnTryClanCreated.Dispatch(-1);
+                        OnMemberAddToClan.Dispatch(-1);
                     }
                 }
             }
@@ -1284,14 +1284,22 @@ namespace Assets.Scripts.Playfab
             _pendingFilesData = respons;
             if (_pendingFilesData.Metadata.ContainsKey(_pendingFileName))
             {
-                if (_pendingFilesData.Metadata[_pendingFileName].Checksum == _pendingFileMetaData.Checksum
+                if (_pendingFileMetaData != null
+                    && _pendingFilesData.Metadata[_pendingFileName].Checksum == _pendingFileMetaData.Checksum
                     && _pendingFilesData.Metadata[_pendingFileName].Size == _pendingFileMetaData.Size)
                 {
                     string result = ClanChatWindowController.AddLineToChatFile(_entityFileJson[_pendingFileName].Data, _pendingMessage);
                     _pendingFileMetaData = _pendingFilesData.Metadata[_pendingFileName];
                     UploadFile(_pendingFileName, result, true);
                 }
-                else { RefreshFile(_pendingFileName); }
+                else
+                {
+                    if (!_entityFileJson.ContainsKey(_pendingFileName))
+                    {
+                        _entityFileJson.Add(_pendingFileName, new FileData(_pendingFilesData.Metadata[_pendingFileName]));
+                    }
+                    RefreshFile(_pendingFileName);
+                }
             }
             else
             {
@@ -1401,7 +1409,11 @@ namespace Assets.Scripts.Playfab
             var bytes = Encoding.UTF8.GetBytes(localAssetFileData.Data);
 
             GlobalFileLock.AddLock("InitFileUpload");
-            PlayFabHttp.SimplePutCall(response.UploadDetails[0].UploadUrl, bytes, FinalizeUpload, (error) => { });
+            PlayFabHttp.SimplePutCall(response.UploadDetails[0].UploadUrl, bytes, FinalizeUpload, (error) =>
+            {
+                GlobalFileLock.RemoveLock("UploadError");
+                Debug.LogError(error);
+            });
             GlobalFileLock.RemoveLock("FinishInitiateUploads");
         }
 
