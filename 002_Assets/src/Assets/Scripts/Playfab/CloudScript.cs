@@ -73,6 +73,7 @@ namespace Assets.Scripts.Playfab
 
         private int _retriesLeft;
         private Coroutine _timeoutCoroutine;
+        private bool _finished;
 
         public CloudScriptInternalExecutionHandler(string functionName, object functionArgs,
             Action<ReturnType> callbackOnSuccess,
@@ -113,6 +114,7 @@ namespace Assets.Scripts.Playfab
         private void OnSuccessResponse(ExecuteCloudScriptResult result)
         {
             PlayfabManager.Instance.StopCoroutine(_timeoutCoroutine);
+            if (_finished) return;
 
             // A script error inside the function still arrives through the success path, so it is
             // reported as a failure here with an empty PlayFabError.
@@ -145,6 +147,7 @@ namespace Assets.Scripts.Playfab
         private void OnApiError(PlayFabError error)
         {
             PlayfabManager.Instance.StopCoroutine(_timeoutCoroutine);
+            if (_finished) return;
 
             Debug.LogError("API call error: " + error.ToString() + Environment.NewLine + error.GenerateErrorReport());
 
@@ -238,11 +241,13 @@ namespace Assets.Scripts.Playfab
                 case PlayFabErrorCode.EventNotFound:
                 case PlayFabErrorCode.InvalidEventField:
                 case PlayFabErrorCode.InvalidEventName:
-                    // For these codes, and for any code not listed, neither callback runs and the
-                    // handler stays in CloudScript's running list.
+                    // These codes, and any code not listed, are reported through the fail callback
+                    // with no pop-up.
+                    InvokeCallbackOnFail(error);
                     break;
 
                 default:
+                    InvokeCallbackOnFail(error);
                     break;
             }
         }
@@ -270,17 +275,23 @@ namespace Assets.Scripts.Playfab
                 if (typeof(ReturnType) != typeof(object))
                 {
                     string serializedString = PlayFab.Json.JsonWrapper.SerializeObject(functionResult);
+                    ReturnType deserializedResult;
                     try
                     {
-                        ReturnType deserializedResult = PlayFab.Json.JsonWrapper.DeserializeObject<ReturnType>(serializedString);
-                        _callbackOnSuccess(deserializedResult);
+                        deserializedResult = PlayFab.Json.JsonWrapper.DeserializeObject<ReturnType>(serializedString);
                     }
                     catch (Exception)
                     {
                         Debug.LogError("Could not deserialize object as " + typeof(ReturnType));
-                        // Fallback cast; it throws if functionResult is not already a ReturnType.
-                        _callbackOnSuccess((ReturnType)functionResult);
+                        // Fallback cast; if functionResult is not already a ReturnType the call fails.
+                        if (!(functionResult is ReturnType))
+                        {
+                            InvokeCallbackOnFail(new PlayFabError { ErrorMessage = "Could not deserialize result" });
+                            return;
+                        }
+                        deserializedResult = (ReturnType)functionResult;
                     }
+                    _callbackOnSuccess(deserializedResult);
 
                     InvokeInternalCallbackOnFinished();
                     return;
@@ -332,6 +343,7 @@ namespace Assets.Scripts.Playfab
                 throw new Exception("Callback on finished may not be null!");
             }
 
+            _finished = true;
             _internalCallbackOnFinished.Invoke(this);
         }
 
