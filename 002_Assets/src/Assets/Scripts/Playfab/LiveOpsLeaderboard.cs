@@ -46,7 +46,11 @@ namespace Assets.Scripts.Playfab
                 // ignored.
                 OnSeasonLeaderboardReceived((GetLeaderboardResult)result.FunctionResult);
             },
-            (error) => { },
+            (error) =>
+            {
+                IsLoading = false;
+                Debug.LogWarning(error.GenerateErrorReport());
+            },
             null);
         }
 

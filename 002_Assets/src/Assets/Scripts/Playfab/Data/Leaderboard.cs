@@ -86,7 +86,7 @@ namespace Assets.Scripts.Playfab.Data
 
 
         /// <summary>
-        /// Only the success handlers in this class clear IsLoading.
+        /// The success handlers in this class clear IsLoading, and so does a failed request.
         /// </summary>
         public virtual void UpdateFromServer()
         {
@@ -180,7 +180,7 @@ namespace Assets.Scripts.Playfab.Data
                 MaxResultsCount = MaxEntries,
                 ProfileConstraints = ProfileConstraints
             };
-            PlayFabClientAPI.GetLeaderboard(request, OnGetLeaderboardSuccess, Singleton<PlayfabManager>.Instance.OnApiError);
+            PlayFabClientAPI.GetLeaderboard(request, OnGetLeaderboardSuccess, error => { IsLoading = false; Singleton<PlayfabManager>.Instance.OnApiError(error); });
         }
 
         protected void OnGetLeaderboardSuccess(GetLeaderboardResult result)
@@ -196,7 +196,7 @@ namespace Assets.Scripts.Playfab.Data
                 MaxResultsCount = MaxEntries,
                 ProfileConstraints = ProfileConstraints
             };
-            PlayFabClientAPI.GetLeaderboardAroundPlayer(request, OnGetLeaderboardAroundPlayerSuccess, Singleton<PlayfabManager>.Instance.OnApiError);
+            PlayFabClientAPI.GetLeaderboardAroundPlayer(request, OnGetLeaderboardAroundPlayerSuccess, error => { IsLoading = false; Singleton<PlayfabManager>.Instance.OnApiError(error); });
         }
 
         private void OnGetLeaderboardAroundPlayerSuccess(GetLeaderboardAroundPlayerResult result)
@@ -217,7 +217,7 @@ namespace Assets.Scripts.Playfab.Data
                 GeneratePlayStreamEvent = true
             };
 
-            PlayFabClientAPI.ExecuteCloudScript(request, OnGetCountryLeaderboardSuccess, Singleton<PlayfabManager>.Instance.OnApiError);
+            PlayFabClientAPI.ExecuteCloudScript(request, OnGetCountryLeaderboardSuccess, error => { IsLoading = false; Singleton<PlayfabManager>.Instance.OnApiError(error); });
         }
 
         private void OnGetCountryLeaderboardSuccess(ExecuteCloudScriptResult result)
