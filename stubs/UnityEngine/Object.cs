@@ -49,6 +49,12 @@ namespace UnityEngine
             StandIn.QueueDestroy(obj);
         }
 
+        public static void DestroyImmediate(Object obj)
+        {
+            if (ReferenceEquals(obj, null) || obj.IsDestroyed) return;
+            StandIn.DestroyNow(obj);
+        }
+
         public static void DontDestroyOnLoad(Object target)
         {
             var go = target as GameObject ?? (target as Component)?.gameObject;

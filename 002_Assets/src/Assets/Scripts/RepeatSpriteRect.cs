@@ -32,7 +32,10 @@ namespace Assets.Scripts
 
         private void OnDisable()
         {
-            Clear();
+            if (ResetTilesOnEnable)
+            {
+                Clear();
+            }
             // Cached references are dropped so the next ResetTiles reads the renderer and its
             // sprite again.
             _spriteRenderer = null;
@@ -117,7 +120,10 @@ namespace Assets.Scripts
             }
 
             go.SetActive(false);
-            Destroy(go);
+            if (Application.isPlaying)
+                Destroy(go);
+            else
+                DestroyImmediate(go);
 
             // The source renderer is hidden so only the tiles draw.
             _spriteRenderer.enabled = false;
@@ -130,7 +136,12 @@ namespace Assets.Scripts
             if (_tiles != null)
             {
                 for (int i = 0; i < _tiles.Length; i++)
-                    Destroy(_tiles[i]);
+                {
+                    if (Application.isPlaying)
+                        Destroy(_tiles[i]);
+                    else
+                        DestroyImmediate(_tiles[i]);
+                }
             }
 
             //Clear the array
