@@ -87,6 +87,25 @@ namespace Assets.Scripts.Screens.AlbumScreen
         protected override void HideScreen()
         {
             base.HideScreen();
+            BaseCardController.SignalOnCardClick.RemoveListener(OnCardClick);
+            BaseCardController.SignalOnCardAction.RemoveListener(OnCardAction);
+            TeamController.SignalOnTeamChanged.RemoveListener(OnTeamCardChanged);
+            CardData.SignalNotifyChange.RemoveListener(RefreshScreen);
+
+            if (GetMoreCardsButton != null)
+            {
+                GetMoreCardsButton.onClick.RemoveListener(OnGetMoreCardsClick);
+            }
+
+            if (InfoButton)
+            {
+                InfoButton.onClick.RemoveListener(OnInfoClick);
+            }
+
+            if (ShareDeckButton)
+            {
+                ShareDeckButton.onClick.RemoveListener(OnShareClicked);
+            }
         }
 
         public override void HandleBackKeyPress()
