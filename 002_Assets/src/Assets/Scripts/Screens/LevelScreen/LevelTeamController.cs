@@ -147,8 +147,8 @@ namespace Assets.Scripts.Screens.LevelScreen {
 
 					// In draw mode the active slots start empty and the stack is dealt from the
 					// front of the pile. _lastCardOnPile then points at the next undealt card.
-					if(isPlayer && cardUnlockLevels[ind] > Level) {
-						StackCardsSlots[i].SetLocked(cardUnlockLevels[ind]);
+					if(isPlayer && cardUnlockLevels[ActiveCardsSlots.Length + ind] > Level) {
+						StackCardsSlots[i].SetLocked(cardUnlockLevels[ActiveCardsSlots.Length + ind]);
 					}
 					else {
 						StackCardsSlots[i].Lock(false);
