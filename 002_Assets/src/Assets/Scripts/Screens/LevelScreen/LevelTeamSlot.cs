@@ -144,7 +144,7 @@ namespace Assets.Scripts.Screens.LevelScreen
 
             // Cards in a level slot are shown at twice their pooled size; the pool path resets
             // this to 1.
-            AttachedCard.transform.localScale = new Vector3(2, 2);
+            AttachedCard.transform.localScale = new Vector3(2, 2, 1);
 
             AttachedCard.MatchCard = statsCard;
             statsCard.Controller = AttachedCard as MatchCardController;
