@@ -10,9 +10,9 @@ namespace Assets.Scripts.SoccerMatchManager
         public event TriggerAction OnTriggered;
 
         /// <summary>
-        /// Fires on every physics step while any collider overlaps, not just once on entry.
+        /// Fires once when a collider starts overlapping, not on every physics step while it stays.
         /// </summary>
-        void OnTriggerStay2D(Collider2D other)
+        void OnTriggerEnter2D(Collider2D other)
         {
             if(OnTriggered != null)
                 OnTriggered();
