@@ -152,7 +152,13 @@ namespace Assets.Scripts.SoccerMatchManager
             }
 
             // Shuffle
-            opponentCards.Sort((a, b) => Random.Range(-1, 2));
+            for (int i = opponentCards.Count - 1; i > 0; i--)
+            {
+                int j = Random.Range(0, i + 1);
+                LevelCardSetup tmp = opponentCards[i];
+                opponentCards[i] = opponentCards[j];
+                opponentCards[j] = tmp;
+            }
 
             _settings.OpponentName = match.OpponentName;
             _settings.OpponentTeam = opponentCards.ToArray();
