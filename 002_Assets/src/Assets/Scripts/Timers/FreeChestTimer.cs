@@ -98,6 +98,7 @@ namespace Assets.Scripts.Timers
         private void OnDisable()
         {
             _timer.SignalOnTimerStateChange.RemoveListener(OnTimer1Changed);
+            _timer.SignalOnTimeChange.RemoveListener(UpdateTime);
             OpenButton.onClick.RemoveListener(OnOpenClicked);
             Singleton<PlayfabManager>.Instance.OnFreeChestLoaded.RemoveListener(OnLoaded);
             if(InfoButton) InfoButton.onClick.RemoveListener(OnInfoClick);
