@@ -68,6 +68,11 @@ namespace Assets.Scripts.Timers
             // Removing before adding keeps a single registration across repeated enables.
             Timer.SignalOnTimerStateChange.RemoveListener(OnTimerChanged);
             Timer.SignalOnTimerStateChange.AddListener(OnTimerChanged);
+            if (Leaderboard == null)
+            {
+                DisableTimerDisplay();
+                return;
+            }
             Leaderboard.SignalOnLoaded.AddListener(RefreshTimer);
             RefreshTimer();
         }
@@ -75,7 +80,10 @@ namespace Assets.Scripts.Timers
         private void OnDisable()
         {
             Timer.SignalOnTimerStateChange.RemoveListener(OnTimerChanged);
-            Leaderboard.SignalOnLoaded.RemoveListener(RefreshTimer);
+            if (Leaderboard != null)
+            {
+                Leaderboard.SignalOnLoaded.RemoveListener(RefreshTimer);
+            }
         }
 
         private void OnTimerChanged(TimerController.TimerState state)
