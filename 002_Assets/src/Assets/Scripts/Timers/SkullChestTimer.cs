@@ -202,7 +202,10 @@ namespace Assets.Scripts.Timers
             }
             else
             {
-                SkullAdded.gameObject.SetActive(false);
+                if (SkullAdded)
+                {
+                    SkullAdded.gameObject.SetActive(false);
+                }
                 _runningAnimation = false;
             }
             
