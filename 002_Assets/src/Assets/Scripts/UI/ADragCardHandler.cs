@@ -80,6 +80,15 @@ namespace Assets.Scripts.UI
 
         public override void OnEndDrag(PointerEventData eventData)
         {
+            if (ctrlItemBeingDragged == null)
+            {
+                Image idleImage = this.gameObject.GetComponent<Image>();
+                if (idleImage)
+                {
+                    idleImage.raycastTarget = true;
+                }
+                return;
+            }
             LevelTeamSlot parentSlot = null;
             // Only the first active slot under the pointer is considered; it is accepted when
             // empty or holding an unlinked card.
