@@ -197,11 +197,17 @@ namespace Assets.Scripts.UI
 				else
 				{
 					Object.Destroy(obj.gameObject);
+					_xpAnimationRunning = true;
+					_levelBeforeAnim = Singleton<PlayfabManager>.Instance.Player.Level;
+					Singleton<PlayfabManager>.Instance.Player.XP += amount;
 					FinishedAnimationXP();
 				}
 			}
 			else
 			{
+				_xpAnimationRunning = true;
+				_levelBeforeAnim = Singleton<PlayfabManager>.Instance.Player.Level;
+				Singleton<PlayfabManager>.Instance.Player.XP += amount;
 				FinishedAnimationXP();
 			}
 		}
