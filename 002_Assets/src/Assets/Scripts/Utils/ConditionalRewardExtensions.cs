@@ -167,7 +167,7 @@ namespace Assets.Scripts.Utils
                     for (int i = 0; i < reward.GetNumOfRewards(); i++)
                     {
                         AConditionalReward subreward = reward.GetRewardsAt(i) as AConditionalReward;
-                        amounts = Amounts.Aggregate(amounts, subreward.CountRewards());
+                        amounts = i == 0 ? subreward.CountRewards() : Amounts.Aggregate(amounts, subreward.CountRewards());
                     }
                     break;
 
