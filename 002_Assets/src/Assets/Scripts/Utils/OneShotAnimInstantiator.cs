@@ -13,8 +13,8 @@ namespace Assets.Scripts.Utils
         public bool DestroyAfterAnim;
 
         /// <summary>
-        /// Holds only the latest instance. A pending LateSetActive acts on whatever this holds when
-        /// it resumes.
+        /// Holds only the latest instance. Each LateSetActive acts on the instance this held when
+        /// it started.
         /// </summary>
         private GameObject _anim;
 
@@ -41,11 +41,12 @@ namespace Assets.Scripts.Utils
 
 		private IEnumerator LateSetActive(float len)
 		{
+			GameObject anim = _anim;
 			yield return new WaitForSecondsRealtime(len);
             if(DestroyAfterAnim)
-                Destroy(_anim);
+                Destroy(anim);
             else
-                _anim.SetActive(false);
+                anim.SetActive(false);
 		}
 	}
 }
