@@ -234,7 +234,10 @@ namespace Assets.Scripts.Windows
             _windowAnimating = false;
             // Replays the current timer state, so a timer that expired before the window opened
             // closes it at once.
-            OnTimerStateChange(TimerController.State);
+            if (!_bOpenedFromShop)
+            {
+                OnTimerStateChange(TimerController.State);
+            }
             ChestController.InitializeTutorial(this);
             Assets.Scripts.Utils.Firebase.FirebaseManager.LogNewScreen(WindowID.ChestSpeedup.ToString(), Assets.Scripts.Utils.Firebase.FirebaseManager.PuppetScreenClass.Menu);
         }
@@ -428,7 +431,7 @@ namespace Assets.Scripts.Windows
 
                     // The chest is not being unlocked, so the price covers its full unlock time
                     // from the slot reward.
-                    price = GetPrice(slotReward.UT);
+                    price = GetPrice(slotReward != null ? slotReward.UT : chestInstance.UnlockSeconds);
                 }
             }
             
@@ -499,7 +502,7 @@ namespace Assets.Scripts.Windows
             //Get remaining time
             string chestSlot = "Slot" + _chestSlotSetup.SlotIndex.ToString();
             ChestSlotReward slotReward = ChestManager.Instance.GetSlotReward( ChestIDUtils.ChestSlotStringToID(chestSlot) );
-            int time = slotReward.UT;
+            int time = slotReward != null ? slotReward.UT : chestInstance.UnlockSeconds;
             
             // The slot's unique ID becomes the timer parameter, which is what
             // IsCurrentlyBeingOpened compares against.
