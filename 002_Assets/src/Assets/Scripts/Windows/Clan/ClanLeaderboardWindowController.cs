@@ -147,6 +147,7 @@ namespace Assets.Scripts.Windows.Clan
 		private void LoadedClans(ExecuteCloudScriptResult result)
 		{
 			this._clanOwners.Clear();
+			this._clans = new List<ClanSimpleData>();
 			if (result.FunctionResult is JsonObject owners && owners.Count >= 1)
 			{
 				foreach (var pair in owners)
@@ -169,9 +170,8 @@ namespace Assets.Scripts.Windows.Clan
 			}
 			else
 			{
-				// An empty or non-object result asks for joinable clans again with this same
-				// handler.
-				ClanPlayFab.Instance.GetJoinableClans(LoadedClans);
+				// An empty or non-object result leaves the list empty.
+				this.HideLoadingPopup();
 				return;
 			}
 		}
