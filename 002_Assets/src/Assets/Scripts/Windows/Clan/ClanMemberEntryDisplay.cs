@@ -113,8 +113,8 @@ namespace Assets.Scripts.Windows.Clan
 		}
 
 		/// <summary>
-		/// Indexes Locations[0] without the count check that SetData makes, so a member with no
-		/// location throws here.
+		/// Makes the same count check on Locations as SetData, so a member with no location opens
+		/// with an empty country.
 		/// </summary>
 		public void ShowProfile()
 		{
@@ -130,7 +130,7 @@ namespace Assets.Scripts.Windows.Clan
 				},
 				{
 					"Country",
-					_player.Locations[0].CountryCode.ToString()
+					_player.Locations.Count >= 1 ? _player.Locations[0].CountryCode.ToString() : string.Empty
 				},
 				{
 					"ShowType",
