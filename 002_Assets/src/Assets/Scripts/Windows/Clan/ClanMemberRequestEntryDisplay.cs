@@ -191,7 +191,7 @@ namespace Assets.Scripts.Windows.Clan
 				},
 				{
 					"Country",
-					_user.Locations[0].CountryCode.ToString()
+					_user.Locations.Count >= 1 ? _user.Locations[0].CountryCode.ToString() : string.Empty
 				},
 				{
 					"ShowType",
