@@ -77,8 +77,14 @@ namespace Assets.Scripts.Windows.Clan
 			{
 				LoadingPopUp.SetActive(false);
 			}
-			// Rows are instantiated each time and never cleared here, so redisplaying a page adds
-			// new rows on top of the existing ones.
+			// Existing request rows are removed before the current page's rows are instantiated.
+			foreach (Transform child in base.transform)
+			{
+				if (child.GetComponent<ClanMemberRequestEntryDisplay>())
+				{
+					Destroy(child.gameObject);
+				}
+			}
 			for (int i = _showStartIndex; i < Mathf.Min(_showStartIndex + ShowApllications, _clan.Applications.Count); i++)
 			{
 				GameObject newEntry = Instantiate(RequestEntryPrefab, base.transform);
