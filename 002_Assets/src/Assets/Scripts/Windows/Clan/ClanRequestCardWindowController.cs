@@ -49,6 +49,8 @@ namespace Assets.Scripts.Windows.Clan
 
 		public override void PrepareToOpenWindow(object context)
 		{
+			_selected = null;
+			requested = false;
 			RedrawContent();
 		}
 
@@ -240,8 +242,8 @@ namespace Assets.Scripts.Windows.Clan
 		private bool requested;
 		private void OnRequestClick()
 		{
-			// Guards against repeated clicks; the flag is never reset, so only one request is
-			// allowed per window instance.
+			// Guards against repeated clicks; the flag is reset on open, so only one request is
+			// allowed per opening of the window.
 			if(requested)
 				return;
 			requested = true;
