@@ -24,7 +24,7 @@ namespace Assets.Scripts.Windows.Extensions
         public List<CurrencyOverlayItem> CurrencyItems;
         public CurrencyID[] WindowCurrencies = new CurrencyID[0];
 
-        private List<CurrencyFlyInAnimator> _activeFlyInAnimators;
+        private List<CurrencyFlyInAnimator> _activeFlyInAnimators = new List<CurrencyFlyInAnimator>();
 
         /// <summary>
         /// Replaces any list set in the inspector and starts with one pooled item.
@@ -33,7 +33,7 @@ namespace Assets.Scripts.Windows.Extensions
         {
             CurrencyItems = new List<CurrencyOverlayItem>();
             AddCurrencyOverlayItem();
-            _activeFlyInAnimators = new List<CurrencyFlyInAnimator>();
+            _activeFlyInAnimators = _activeFlyInAnimators ?? new List<CurrencyFlyInAnimator>();
         }
 
         private void OnEnable()
