@@ -323,13 +323,8 @@ namespace Assets.Scripts.Windows.Leaderboard
             // server. The rows then come from OnLeaderboardLoaded.
             InitializeFromLeaderboard(Leaderboards.Instance.GetLeaderboard(_shownLeaderboard));
 
-            // The position is read when the coroutine starts. Rows built later in setData change
-            // it only for the next call.
-            if (ShownLeaderboard == LeaderboardType.YourPos)
-			{
-                StartCoroutine(setScrollPosition(_posInScrollInLeaderboard));
-            }
-            else
+            // On YourPos, setData scrolls to the own row once all rows are built.
+            if (ShownLeaderboard != LeaderboardType.YourPos)
 			{
                 StartCoroutine(setScrollPosition(1f));
 			}
@@ -446,6 +441,10 @@ namespace Assets.Scripts.Windows.Leaderboard
             if (!leaderboard.IsLoadedAndRecent)
             {
                 // Data not loaded in cache, request update from server
+                if (handler != null)
+                {
+                    StopCoroutine(handler);
+                }
                 leaderboard.UpdateFromServer();
                 return;
             }
@@ -486,6 +485,7 @@ namespace Assets.Scripts.Windows.Leaderboard
         /// </summary>
         IEnumerator setData(Assets.Scripts.Playfab.Data.Leaderboard leaderboard)
         {
+            _posInScrollInLeaderboard = -1.0f;
             for (int i = 0; i < leaderboard.Entries.Count; i++)
             {
                 var entry = leaderboard.Entries[i];
@@ -541,6 +541,11 @@ namespace Assets.Scripts.Windows.Leaderboard
                 {
                     yield return null;
                 }
+            }
+
+            if (_shownLeaderboard == LeaderboardType.YourPos)
+            {
+                StartCoroutine(setScrollPosition(_posInScrollInLeaderboard >= 0f ? _posInScrollInLeaderboard : 1f));
             }
         }
 
