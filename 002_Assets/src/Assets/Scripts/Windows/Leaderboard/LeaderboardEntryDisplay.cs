@@ -65,9 +65,12 @@ namespace Assets.Scripts.Windows.Leaderboard
             }
             else
             {
-                // Needs at least one location with a country code; Locations[0] and Value throw
-                // otherwise.
-                countryCode = entry.Profile.Locations[0].CountryCode.Value.ToString();
+                // Uses the country code of the first location; without one the code stays empty.
+                var locations = entry.Profile.Locations;
+                if (locations != null && locations.Count > 0 && locations[0].CountryCode.HasValue)
+                {
+                    countryCode = locations[0].CountryCode.Value.ToString();
+                }
                 name = entry.DisplayName;
             }
             if (entry != null)
