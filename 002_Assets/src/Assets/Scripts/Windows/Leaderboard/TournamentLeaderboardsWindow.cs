@@ -179,14 +179,12 @@ namespace Assets.Scripts.Windows.Leaderboard
 
 		
 		/// <summary>
-		/// Fills one display per entry, so the result needs at least as many rows as there are
-		/// displays; with ten displays and fewer than ten returned rows the index runs past the
-		/// list.
+		/// Fills one display per returned row, up to the number of displays.
 		/// </summary>
 		void SetLeaderboardEntries
 		(List<LeaderboardEntryDisplay> entries, GetLeaderboardResult result)
 		{
-			for (Int32 i=0; i<entries.Count; i++)
+			for (Int32 i=0; i<entries.Count && i<result.Leaderboard.Count; i++)
 			{
 				entries[i].Initialize(result.Leaderboard[i]);
 			}
