@@ -83,6 +83,7 @@ namespace Assets.Scripts.Windows
 
 		private Tab _onOpenedScrollToTab;
 		private bool _scrollingToTab;
+		private Coroutine _scrollCoroutine;
 
         public float ScrollSpeed = 100f;
 
@@ -475,7 +476,11 @@ namespace Assets.Scripts.Windows
 				(Vector2)Scroller.transform.InverseTransformPoint(ContentPanel.position)
 				- (Vector2)Scroller.transform.InverseTransformPoint(selectedObject.position);
 
-			StartCoroutine(ScrollTowardsTheCard(ContentPanel.anchoredPosition.WithY(pos.y)));
+			if (_scrollCoroutine != null)
+			{
+				StopCoroutine(_scrollCoroutine);
+			}
+			_scrollCoroutine = StartCoroutine(ScrollTowardsTheCard(ContentPanel.anchoredPosition.WithY(pos.y)));
 		}
 
 		/// <summary>
