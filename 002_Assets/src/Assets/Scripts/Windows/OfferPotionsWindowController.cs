@@ -280,7 +280,7 @@ namespace Assets.Scripts.Windows
                 card.MatchCard.MaxHealth += heal;
                 card.TakeHeal(heal);
             }
-            else if (potion.Stats != StatsType.Attack)
+            else
             {
                 int value = 0;
                 if (potion.Multiplikator != 0)

@@ -30,7 +30,7 @@ namespace Assets.Scripts.Graphic.LeveledCards
         Poison,
         Stun,
         Health,
-        Attack
+        Attack = Damage
     }
 
 }
