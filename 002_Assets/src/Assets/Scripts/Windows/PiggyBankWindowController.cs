@@ -155,8 +155,8 @@ namespace Assets.Scripts.Windows
 		public void OnVideoButtonClicked()
 		{
 			SoundManager.PlaySFX(SoundModel.Instance.ButtonClick);
-			// The button stays hidden until a completed piggyfeed result arrives. If no video is
-			// ready, nothing brings it back here.
+			// The button stays hidden until a piggyfeed result arrives. If no video is
+			// ready, it shows again at once.
 			ShowVideoButton(false);
 			_showingVideo = true;
 
@@ -165,19 +165,26 @@ namespace Assets.Scripts.Windows
 				PlayfabManager.Instance.PreventNextResyncOnUnpause();
 				AAdsManager.Instance.ShowRewardedVideoIfReady(PiggyFeedVideoID);
 			}
+			else
+			{
+				ShowVideoButton(true);
+			}
 		}
 
 		void OnVideoCompleted(string locationID, bool completed)
 		{
 			// The rewarded video signal is shared with other locations. Only a completed piggyfeed
-			// result feeds the bank and shows the button again.
-			if (locationID == PiggyFeedVideoID &&
-				completed)
+			// result feeds the bank; any piggyfeed result shows the button again.
+			if (locationID == PiggyFeedVideoID)
 			{
-				PiggyBankManager.Instance.FeedWithVideo();
 				ShowVideoButton(true);
 
-				PlayfabManager.Instance.LogUseVideoReward();
+				if (completed)
+				{
+					PiggyBankManager.Instance.FeedWithVideo();
+
+					PlayfabManager.Instance.LogUseVideoReward();
+				}
 			}
 		}
 		public void OnPurchaseVerified(Product product, bool successsful, string failureReason)
