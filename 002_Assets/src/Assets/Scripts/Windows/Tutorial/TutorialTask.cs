@@ -115,6 +115,7 @@ namespace Assets.Scripts.Windows.Tutorial
         /// </summary>
         public void Initialize(TutorialMainWindow windowRef, object activeWindowRef, bool react, bool shadow, Action<int> nexStepAction)
         {
+            OnDisable();
             WindowRef = windowRef;
             ActiveWindowRef = activeWindowRef;
             _tutorialArrow = windowRef.TutorialArrow;
@@ -147,11 +148,11 @@ namespace Assets.Scripts.Windows.Tutorial
                 _continueButton.onClick.AddListener(GetNextPart);            
             }
 
-            if (_currentPart.TextOnly)
+            if (_currentPart.TextOnly && _continueButton != null)
             {
                 _continueButton.gameObject.SetActive(true);
             }
-            else
+            else if (_continueButton != null)
             {
                 _continueButton.gameObject.SetActive(false);
             }
@@ -285,7 +286,7 @@ namespace Assets.Scripts.Windows.Tutorial
                 {
                     _continueButton.gameObject.SetActive(true);
                 }
-                else
+                else if (_continueButton != null)
                 {
                     _continueButton.gameObject.SetActive(false);
                 }
