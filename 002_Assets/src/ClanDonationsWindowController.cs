@@ -77,10 +77,11 @@ public class ClanDonationsWindowController : WindowControllerExtended
 				List<ClanCardDonation> donations = GlobalData.ClanDefinition.donationsCached.Donations;
 				if (this._donations.Count > donations.Count)
 				{
-					for (int j = donations.Count - 1; j < this._donations.Count; j++)
+					for (int j = donations.Count; j < this._donations.Count; j++)
 					{
-						UnityEngine.Object.Destroy(this._donations[j]);
+						UnityEngine.Object.Destroy(this._donations[j].gameObject);
 					}
+					this._donations.RemoveRange(donations.Count, this._donations.Count - donations.Count);
 				}
 				this._donations.RemoveAll((ClanCardDonationEntryDisplay x) => x == null);
 				for (int k = 0; k < donations.Count; k++)
@@ -98,6 +99,7 @@ public class ClanDonationsWindowController : WindowControllerExtended
 						if (this._donations.Count > k)
 						{
 							this._donations[k].SetData(donations[k], profile, this);
+							this._donationsData.Add(donations[k]);
 						}
 						else
 						{
@@ -144,6 +146,10 @@ public class ClanDonationsWindowController : WindowControllerExtended
 
 	private void Update()
 	{
+		if (this._clan == null)
+		{
+			return;
+		}
 		// The countdown runs only while the player's own request is not yet filled and has not
 		// expired.
 		if (this._clan.LocalDonation != null && this._clan.LocalDonation.Donated < this._clan.LocalDonation.Requested && this._clan.LocalDonation.Expire > TimerUtils.GetTimeStampUTCForNow())
@@ -343,6 +349,7 @@ public class ClanDonationsWindowController : WindowControllerExtended
 		}
 		UnityEngine.Object.Destroy(this._donations[num].gameObject);
 		this._donations.RemoveAt(num);
+		this._donationsData.RemoveAt(num);
 	}
 
 	internal void Donate(string userID, int count)
