@@ -83,6 +83,7 @@ public class ClanScreenController : Assets.Scripts.Screens.PuppetBaseScreenContr
         if (JoinBtn)
         {
             JoinBtn.onClick.RemoveListener(JoinClan);
+            JoinBtn.interactable = true;
         }
         ClanPlayFab.Instance.OnClanSettingChange.RemoveListener(ClanSettingsChangeResponse);
     }
