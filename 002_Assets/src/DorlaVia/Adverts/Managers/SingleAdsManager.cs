@@ -136,9 +136,14 @@ namespace DorlaVia.Adverts.Managers
             if (Adverts != null && Adverts.RewardedVideo != null)
             {
                 // Playing is reported before the show call and cleared in
-                // OnRewardedVideoWatchResult; mock playback reports neither.
+                // OnRewardedVideoWatchResult, or at once if the show fails; mock playback reports neither.
                 OnRewardedVideoPlayingChange(true);
-                return Adverts.RewardedVideo.ShowIfReady(locationID);
+                var shown = Adverts.RewardedVideo.ShowIfReady(locationID);
+                if (!shown)
+                {
+                    OnRewardedVideoPlayingChange(false);
+                }
+                return shown;
             }
             return false;
         }
