@@ -8,6 +8,8 @@ public class ErrorShow : MonoBehaviour
 
 	public int DefaultSeconds = 5;
 
+	private Coroutine _showRoutine;
+
 	/// <summary>
 	/// -1 means use DefaultSeconds, and 0 keeps the message shown with no timeout.
 	/// </summary>
@@ -21,6 +23,11 @@ public class ErrorShow : MonoBehaviour
 		{
 			seconds = DefaultSeconds;
 		}
+		if (_showRoutine != null)
+		{
+			StopCoroutine(_showRoutine);
+			_showRoutine = null;
+		}
 		Log.text = message;
 		if (seconds == 0)
 		{
@@ -28,7 +35,7 @@ public class ErrorShow : MonoBehaviour
 		}
 		else
 		{
-			StartCoroutine(ShowCorutine(seconds));
+			_showRoutine = StartCoroutine(ShowCorutine(seconds));
 		}
 	}
 
