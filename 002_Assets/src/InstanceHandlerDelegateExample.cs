@@ -17,6 +17,11 @@ public class InstanceHandlerDelegateExample : MonoBehaviour {
 		InstanceHandler.DestroyDelegates += DestroyDelegate;
 	}
 
+	void OnDestroy(){
+		InstanceHandler.InstantiateDelegates -= InstantiateDelegate;
+		InstanceHandler.DestroyDelegates -= DestroyDelegate;
+	}
+
 	/// <summary>
 	/// Start runs after every Awake, so the "Shapes" pool must already be registered when the
 	/// indexer looks it up.
