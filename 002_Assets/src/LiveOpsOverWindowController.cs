@@ -111,6 +111,8 @@ public class LiveOpsOverWindowController : WindowControllerExtended
 
     void SetupRewards(List<LiveOpsReward> rewards, bool winner) 
     {
+        _currencyRewards.Clear();
+        _chest = default;
         if (rewards != null)
         {
             foreach (var reward in rewards)
@@ -143,9 +145,9 @@ public class LiveOpsOverWindowController : WindowControllerExtended
         Trophy.SetActive(winner);
 
         var chest = SoccerCurrency.SoccerInstance.GetChest(_chest);
+        Chest.SetActive(chest != null);
         if (chest != null)
         {
-            Chest.SetActive(true);
             ChestSprite.sprite = chest.ChestClosedIcon;
         }
 

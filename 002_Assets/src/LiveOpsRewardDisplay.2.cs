@@ -34,6 +34,7 @@ public partial class LiveOpsRewardDisplay : MonoBehaviour
     {
         // Cleared first so a pooled instance reused for another tier does not keep old amounts.
         _currencyRewards.Clear();
+        _chest = default;
 
         if (rewards != null)
         {
