@@ -154,12 +154,12 @@ public class LiveOpsPlayfab : PlayfabController
       this._titleData = data["LiveOpsRewards"];
     }
     /// <summary>
-    /// Does nothing without a current event. Title data that starts with '[' is a list of reward
+    /// Does nothing without a current event or title data. Title data that starts with '[' is a list of reward
     /// sets chosen by tier. Anything else is parsed as a single set.
     /// </summary>
     private void ParseLiveOpsRews()
     {
-      if(Singleton<LiveOpsManager>.Instance.LiveOpsUserData?.CurrentEvent == null)
+      if(Singleton<LiveOpsManager>.Instance.LiveOpsUserData?.CurrentEvent == null || this._titleData == null)
         return;
       if(this._titleData.StartsWith("["))
       {
