@@ -217,7 +217,8 @@ public class MatchPlayerSlotController : MonoBehaviour {
    
    public void InitializeFromMatchPlayer( MatchPlayer player ) {
       // The player is bound before the null check, so an empty slot drops any earlier player
-      // reference; handlers on that player are not removed here.
+      // reference; handlers on that player are removed first.
+      Unsubscribe();
       _associatedPlayer = player;
 
       if ( player == null || player.CardID == CardID.Undefined ) {
