@@ -197,11 +197,17 @@ using UnityEngine.UI;
                 else
                 {
                     Destroy(fly.gameObject);
+                    _xpAnimationRunning = true;
+                    _levelBeforeAnim = PlayfabManager.Instance.Player.Level;
+                    PlayfabManager.Instance.Player.XP += amount; // this will increase levels
                     FinishedAnimationXP();
                 }
             }
             else
             {
+                _xpAnimationRunning = true;
+                _levelBeforeAnim = PlayfabManager.Instance.Player.Level;
+                PlayfabManager.Instance.Player.XP += amount; // this will increase levels
                 FinishedAnimationXP();
             }
 
