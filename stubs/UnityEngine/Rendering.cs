@@ -21,6 +21,9 @@ namespace UnityEngine
 
         /// <summary>The render target that ReadPixels reads (null: the screen).</summary>
         public static RenderTexture active { get; set; }
+
+        /// <summary>Frees the texture's memory; a blank texture holds none.</summary>
+        public void Release() { }
     }
 
     /// <summary>Saves screenshots: a black PNG of the screen's size where asked.</summary>

@@ -27,9 +27,25 @@ namespace Social.Sharing
         public int TextureWidth = 1000;
         public int TextureHeight = 1280;
 
+        private RenderTexture _renderTexture;
+
         private void Start()
         {
             Initialize();
+        }
+
+        private void OnDestroy()
+        {
+            if (_renderTexture != null)
+            {
+                if (RenderCamera != null && RenderCamera.targetTexture == _renderTexture)
+                {
+                    RenderCamera.targetTexture = null;
+                }
+                _renderTexture.Release();
+                Destroy(_renderTexture);
+                _renderTexture = null;
+            }
         }
 
         public Texture2D RenderCurrentState()
@@ -45,8 +61,8 @@ namespace Social.Sharing
             // Size comes from the inspector fields, 1000 by 1280 by default, and 32 is the depth
             // buffer bit count. RenderCurrentState needs this target texture, so it must run after
             // Start.
-            var renderTexture = new RenderTexture(TextureWidth, TextureHeight, 32);
-            RenderCamera.targetTexture = renderTexture;
+            _renderTexture = new RenderTexture(TextureWidth, TextureHeight, 32);
+            RenderCamera.targetTexture = _renderTexture;
 
             // Assumes a clan is loaded, since Faction and CrownLimit are read from it directly.
             ClanData clanData = ClanPlayFab.Instance.Clan;

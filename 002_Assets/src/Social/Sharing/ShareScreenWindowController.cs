@@ -20,6 +20,11 @@ namespace Social.Sharing
 			CardScreenshotRenderer.Initialize();
 		}
 
+		void OnDestroy()
+		{
+			Destroy(CardScreenshotRenderer.RenderCamera.targetTexture);
+		}
+
 		public void PrerenderAllCards()
 		{
 			if(CardsPrerenderer == null)
