@@ -37,6 +37,8 @@ namespace Social.Sharing
 		public int TextureWidth = 1200;
 		public int TextureHeight = 1060;
 
+		RenderTexture renderTexture;
+
 		void Start()
 		{
 			Initialize();
@@ -87,8 +89,22 @@ namespace Social.Sharing
 
 		void Initialize()
 		{
-			RenderTexture renderTexture = new RenderTexture(TextureWidth, TextureHeight, 32);
+			renderTexture = new RenderTexture(TextureWidth, TextureHeight, 32);
 			RenderCamera.targetTexture = renderTexture;
+		}
+
+		void OnDestroy()
+		{
+			if (renderTexture != null)
+			{
+				if (RenderCamera != null && RenderCamera.targetTexture == renderTexture)
+				{
+					RenderCamera.targetTexture = null;
+				}
+				renderTexture.Release();
+				Destroy(renderTexture);
+				renderTexture = null;
+			}
 		}
 
 
