@@ -97,6 +97,26 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AnEmptyPresetSlotDoesNotStopTheCancellingOfBackgroundNotificationsOnResume()
+        {
+            Scenes.MakeWallet();
+            var go = new GameObject("Notifications");
+            go.SetActive(false);
+            go.AddComponent<NotificationsManager>().NotificationPresets = new LocalNotificationPreset[]
+            {
+                null, Preset<FoodIsFullNotificationPreset>(5, ScheduleModes.OnSwitchToBackground)
+            };
+            go.SetActive(true);
+            StandIn.RunFrame();
+
+            StandIn.ApplicationPause(true);
+            Assert.Contains(5, Scheduled().Keys);
+            StandIn.ApplicationPause(false);
+            Assert.Empty(Scheduled());
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
         public void AfterTheLoginThePushTokenAndTheAdvertisingIdReachTheServer()
         {
             var server = new GameObject("PlayfabManager");

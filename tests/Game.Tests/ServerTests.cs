@@ -213,6 +213,22 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void CloudScriptReportsAnUnlistedErrorOnceThroughTheFailCallback()
+        {
+            ServerScene.Build();
+            ServerScene.LogIn();
+            PlayFabServer.RegisterCloudScript("Ping", args => "pong");
+            var failures = new List<PlayFabError>();
+
+            PlayFabServer.FailNext("ExecuteCloudScript", PlayFabErrorCode.ConnectionError);
+            CloudScript.Execute<string>("Ping", result => { }, failures.Add);
+            StandIn.RunFor(CloudScript.TimeoutDuration + 1);
+
+            Assert.Equal(PlayFabErrorCode.ConnectionError, Assert.Single(failures).Error);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
         public void TheResultCheckerHandsAResultToTheMethodOfItsFunctionsName()
         {
             ServerScene.Build();

@@ -165,6 +165,19 @@ namespace Game.Tests
             Assert.Empty(StandIn.Exceptions);
         }
 
+        [Fact]
+        public void ChangingToAScreenMissingFromTheBuildAbortsTheChangeAndLaterChangesStillWork()
+        {
+            Boot(false);
+            ChangeTo("Home");
+
+            Assert.True(_screens.ChangeScreen("Missing"));
+            StandIn.RunFrames(10);
+            Assert.Equal("Home", _screens.CurrentScreenID);
+            ChangeTo("Shop");
+            Assert.Empty(StandIn.Exceptions);
+        }
+
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
