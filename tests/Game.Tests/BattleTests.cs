@@ -209,6 +209,19 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AStealthHunterBuffMakesTheCardAStealthHunterAndNotATauntIgnorer()
+        {
+            var cards = new[] { BattleScene.Card(CardID.Troll_0, 30, 1), BattleScene.Card(CardID.WolfRider_0, 30, 1) };
+            var scene = BattleScene.Build(cards, new[] { CardID.Troll_0 }, new[] { CardID.WolfRider_0 });
+            var troll = BattleScene.At(scene.Match.player1, 0);
+
+            troll.AddStats(StatsType.StealthHunter, 1, false);
+            Assert.True(troll.MatchCard.StealthHunter);
+            Assert.False(troll.MatchCard.IgnoreTaunt);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
         public void AbilitiesHealPoisonOverTurnsStunForOneTurnAndShootThroughShields()
         {
             var shielded = BattleScene.Card(CardID.WolfRider_0, 40, 2);
@@ -250,6 +263,15 @@ namespace Game.Tests
             BattleScene.PlayTurn(BattleScene.At(player, 3), opponent);
             Assert.Equal(23, enemy.MatchCard.Health);
             Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void AnActiveAbilityWhoseDataHasNoValuesDescribesItsCooldown()
+        {
+            var info = new SpecialAbilityInfo { Action = SpecialAbilityAction.Antidote, Data = "{\"C\":[3]}" };
+            var text = new SpecialAbility(BattleScene.Card(CardID.Priest_0, 30, 1), 1, info).GetParamsAction(1, true);
+            Assert.Equal("0", text.Param1);
+            Assert.Equal("3", text.Cooldown);
         }
 
         [Fact]

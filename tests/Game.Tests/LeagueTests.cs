@@ -228,6 +228,16 @@ namespace Game.Tests
             Assert.Empty(StandIn.Exceptions);
         }
 
+        [Fact]
+        public void StartingALeagueMatchBeforeAnyOpponentHasArrivedFails()
+        {
+            Boot();
+            StandIn.RunFrames(2);
+            MultiplayerData.NextOpponent = null;
+            Assert.False(Leagues.StartMatch());
+            Assert.Empty(StandIn.Exceptions);
+        }
+
         private AfterLevelController WinAndOpenChest(MultiplayerLevelSettings settings)
         {
             FinishMatch(settings, true);
@@ -311,6 +321,23 @@ namespace Game.Tests
             Assert.Equal(coins + 300 + 350, PlayFabServer.GetCurrency(id, "CN"));
             Assert.Equal(diamonds + 9 + 10, PlayFabServer.GetCurrency(id, "DM"));
             Assert.Equal(walletCoins + 650, Wallet.Coins);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
+        public void XPAddedOnAProfileWithoutAFlyAnimationRaisesTheLevelAndOpensTheLevelUp()
+        {
+            Boot(xp: 1450);
+            ProbeWindow(WindowID.PlayerLevelUp);
+            var profile = Scenes.Inactive<ProfileDisplay>("Profile");
+            profile.LevelNumber = Part(profile, "Level").AddComponent<TextMeshProUGUI>();
+            profile.ProgressFill = Scenes.Child<Image>(profile, "Fill");
+            profile.gameObject.SetActive(true);
+
+            profile.AddXP(700, Vector3.zero);
+            Assert.Equal(7, PlayfabManager.Instance.Player.Level);
+            StandIn.RunFor(3f);
+            Assert.Equal(6, OpenedWith(WindowID.PlayerLevelUp));
             Assert.Empty(StandIn.Exceptions);
         }
     }

@@ -44,6 +44,18 @@ namespace Game.Tests
             Assert.Empty(StandIn.Exceptions);
         }
 
+        [Fact]
+        public void APlayerInAnEventStillLogsInWhenTheTitleDataHasNoEventRewards()
+        {
+            PlayFabServer.SetTitleData("LiveOpsRewards", null);
+
+            LogInToEvent();
+
+            Assert.Equal("Tier1", LiveOpsManager.Instance.LiveOpsUserData.CurrentEvent.EventTier);
+            Assert.Empty(LiveOpsManager.Instance.LiveOpsRewards.ProgressRewards);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
         private static LiveOpsProgressDisplay ProgressDisplay()
         {
             var display = Make<LiveOpsProgressDisplay>("Progress");
