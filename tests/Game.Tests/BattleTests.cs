@@ -347,5 +347,27 @@ namespace Game.Tests
             Assert.Equal(1, GlobalData.StatsData.MatchesLostMultiplayer);
             Assert.Empty(StandIn.Exceptions);
         }
+
+        [Fact]
+        public void DraggingAStackCardAfterThePlayerEndedTheTurnLeavesItOnTheStack()
+        {
+            var cards = new[]
+            {
+                BattleScene.Card(CardID.Troll_0, 10, 3), BattleScene.Card(CardID.Shaman_0, 10, 3), BattleScene.Card(CardID.Priest_0, 10, 3),
+                BattleScene.Card(CardID.MechGolem_3, 10, 3), BattleScene.Card(CardID.WolfRider_0, 10, 3), BattleScene.Card(CardID.Berserker_0, 10, 3),
+            };
+            var scene = BattleScene.Build(cards, new[] { CardID.Troll_0, CardID.Shaman_0, CardID.Priest_0, CardID.MechGolem_3, CardID.WolfRider_0 }, new[] { CardID.Berserker_0 });
+            var player = scene.Match.player1;
+            scene.Match.NextTurn.onClick.Invoke();
+            Assert.True(player.ReadyForNextTurn);
+
+            var stackCard = Object.FindObjectOfType<ADragCardHandler>();
+            var pointer = new UnityEngine.EventSystems.PointerEventData();
+            stackCard.OnBeginDrag(pointer);
+            stackCard.OnEndDrag(pointer);
+
+            Assert.Equal(1, player.NumStackCards());
+            Assert.Empty(StandIn.Exceptions);
+        }
     }
 }

@@ -219,6 +219,25 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void JoinListWithNoJoinableClansAsksTheServerOnceAndHidesTheLoadingPopup()
+        {
+            LogIn();
+            var calls = 0;
+            PlayFabServer.RegisterCloudScript("GetClansToJoin", args => { calls++; return new JsonObject(); });
+            Window<ClanLeaderboardWindowController>(WindowID.ClanLeaderboard, w =>
+            {
+                w.ClansDisplayController = Scenes.Child<ClanLeaderboardDisplayController>(w);
+                w.LoadingPopup = Part(w, "Loading");
+            });
+            var window = (ClanLeaderboardWindowController)WindowManager.Instance.OpenWindowOnRoot(WindowID.ClanLeaderboard, "join").WindowController;
+            StandIn.RunFrames(10);
+
+            Assert.Equal(1, calls);
+            Assert.False(window.LoadingPopup.activeSelf);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
+        [Fact]
         public void OwnerAcceptsAnApplicationAndTheApplicantJoins()
         {
             var manager = LogIn();
@@ -298,6 +317,41 @@ namespace Game.Tests
             Assert.Equal(3, PlayFabServer.GetInventory(manager.PlayfabId).First(i => i.ItemId == "Troll_0").RemainingUses);
             Assert.Empty(StandIn.Exceptions);
         }
+
+        [Fact]
+        public void MemberReopensTheDonationsWindowWhileItIsCachedAndDonates()
+        {
+            var manager = LogIn();
+            ClanServer.GiveCards(manager.PlayfabId, "Troll_0", 3);
+            manager.ResyncData();
+            string requester;
+            var clanID = ClanWithRequest(manager, out requester);
+            ReloadClan();
+
+            var entry = Scenes.Prefab<ClanCardDonationEntryDisplay>("Donation");
+            entry.Donate = Scenes.Child<Button>(entry);
+            Window<ClanDonationsWindowController>(WindowID.ClanCardDonations, w =>
+            {
+                w.DonationEntryPrefab = entry.gameObject;
+                w.ListParent = Scenes.Child<RectTransform>(w);
+            });
+            WindowManager.Instance.WindowDefinitions.Last().PreloadSetting = WindowPreloadSetting.LoadAndStore;
+            var window = (ClanDonationsWindowController)WindowManager.Instance.OpenWindowOnRoot(WindowID.ClanCardDonations).WindowController;
+            StandIn.RunFor(5f);
+            window.CloseWindow();
+            StandIn.RunFrames(2);
+            Assert.Same(window, WindowManager.Instance.OpenWindowOnRoot(WindowID.ClanCardDonations).WindowController);
+            StandIn.RunFrames(2);
+
+            var row = Assert.Single(window.ListParent.GetComponentsInChildren<ClanCardDonationEntryDisplay>());
+            row.Donate.onClick.Invoke();
+            StandIn.RunFor(2f);
+
+            Assert.Equal(1, Convert.ToInt32(ClanServer.Request(requester, clanID)["Donated"]));
+            Assert.Equal(2, Card.GetCachedCard(CardID.Troll_0).Data.NumOfCardsOwned);
+            Assert.Empty(StandIn.Exceptions);
+        }
+
         [Fact]
         public void RequesterClaimsTheDonatedCards()
         {
@@ -335,6 +389,7 @@ namespace Game.Tests
             Assert.Equal(owned + 1, Card.GetCachedCard(CardID.Troll_0).Data.NumOfCardsOwned);
             Assert.Empty(StandIn.Exceptions);
         }
+
         [Fact]
         public void ChatPostsToTheClansFileAndShowsTheMessages()
         {
