@@ -225,12 +225,20 @@ namespace DorlaVia.View.Screen.ScreenTransition
         {
             // Waits for the end of the frame so the camera renders a fully updated scene.
             yield return new WaitForEndOfFrame();
+            if (Texture1 != null)
+            {
+                Destroy(Texture1);
+            }
             Texture1 = getScreenshotTexture(screenCamera);
         }
 
         IEnumerator GetTexture2(Camera screenCamera)
         {
             yield return new WaitForEndOfFrame();
+            if (Texture2 != null)
+            {
+                Destroy(Texture2);
+            }
             Texture2 = getScreenshotTexture(screenCamera);
         }
 
@@ -242,6 +250,7 @@ namespace DorlaVia.View.Screen.ScreenTransition
             // destroyed here.
             RenderTexture rt = new RenderTexture(resWidth, resHeight, 24);
 
+            RenderTexture originalTarget = screenCamera.targetTexture;
             screenCamera.targetTexture = rt;
             screenCamera.Render();
             RenderTexture.active = rt;
@@ -250,7 +259,7 @@ namespace DorlaVia.View.Screen.ScreenTransition
             tex.Apply();
             // Restores the camera and the active target, or the screen camera would keep drawing
             // into the destroyed texture.
-            screenCamera.targetTexture = null;
+            screenCamera.targetTexture = originalTarget;
             RenderTexture.active = null;
             Destroy(rt);
             return tex;
