@@ -8,7 +8,7 @@ using UnityEngine;
 
 /// <summary>
 /// The first part of the rank prize panel: the currency amounts of the shown rewards and the
-/// older coin and diamond displays. SetupRewards and the display are in LiveOpsRewardDisplay.2.cs.
+/// older coin and diamond displays. SetupRewards and the display are in LiveOpsRewardDisplay.RewardSetup.cs.
 /// </summary>
 public partial class LiveOpsRewardDisplay: MonoBehaviour
 {
