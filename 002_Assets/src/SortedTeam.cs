@@ -256,8 +256,8 @@ get {
  public Assets.Scripts.Screens.LevelScreen.LevelCardSetup[] GetTeamByRandom()
  {
   // Shuffles the whole pool and takes the first ActiveSlots; a smaller pool is returned in full.
-  System.Collections.Generic.List<Assets.Scripts.Screens.LevelScreen.LevelCardSetup> coz = Enumerable.ToList(Enumerable.OrderBy(this.Cards, (Assets.Scripts.Screens.LevelScreen.LevelCardSetup a) => UnityEngine.Random.Range(0f,1f)));
-  return Enumerable.ToArray<Assets.Scripts.Screens.LevelScreen.LevelCardSetup>(Enumerable.Take(coz , this.ActiveSlots)); 
+  System.Collections.Generic.List<Assets.Scripts.Screens.LevelScreen.LevelCardSetup> shuffled = Enumerable.ToList(Enumerable.OrderBy(this.Cards, (Assets.Scripts.Screens.LevelScreen.LevelCardSetup a) => UnityEngine.Random.Range(0f,1f)));
+  return Enumerable.ToArray<Assets.Scripts.Screens.LevelScreen.LevelCardSetup>(Enumerable.Take(shuffled , this.ActiveSlots)); 
  }
 }
 public struct MatrixAndLowestPoint
