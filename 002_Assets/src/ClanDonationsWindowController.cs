@@ -162,9 +162,9 @@ public class ClanDonationsWindowController : WindowControllerExtended
 			{
 				// Seconds left until Expire. Listeners of OnTimerChanged get this same value every
 				// frame.
-				int num = this._clan.LocalDonation.Expire - TimerUtils.GetTimeStampUTCForNow();
-				this.OnTimerChanged.Dispatch(num);
-				this.TimerText.text = DateTimeHelper.TimeToStringHighest2(Convert.ToDouble(num));
+				int secondsLeft = this._clan.LocalDonation.Expire - TimerUtils.GetTimeStampUTCForNow();
+				this.OnTimerChanged.Dispatch(secondsLeft);
+				this.TimerText.text = DateTimeHelper.TimeToStringHighest2(Convert.ToDouble(secondsLeft));
 				return;
 			}
 		}
@@ -202,15 +202,15 @@ public class ClanDonationsWindowController : WindowControllerExtended
 		{
 			int donationLimitByClanLevel = clanDefinition.GetDonationLimitByClanLevel(clanLevel);
 			int[] convertUnit = clanDefinition.ConvertUnit;
-			int[] array = new int[convertUnit.Length];
+			int[] limitsInUnits = new int[convertUnit.Length];
 			for (int i = 0; i < convertUnit.Length; i++)
 			{
 				// The remaining donation allowance is expressed in each conversion unit, using
 				// integer division. For example, a limit of 100 with 40 donated and units {1, 10}
 				// gives {60, 6}.
-				array[i] = (donationLimitByClanLevel - clanDefinition.Donated) / convertUnit[i];
+				limitsInUnits[i] = (donationLimitByClanLevel - clanDefinition.Donated) / convertUnit[i];
 			}
-			this.DonationLimits.Initialize(array);
+			this.DonationLimits.Initialize(limitsInUnits);
 		}
 		if (this.Message)
 		{
@@ -230,10 +230,10 @@ public class ClanDonationsWindowController : WindowControllerExtended
 			bool LoadInfo = true;
 			if (this._clan.MembersInfo != null)
 			{
-				int num = this._clan.MembersInfo.FindIndex((PlayerProfileModel x) => x.PlayerId == Members[i]);
+				int memberIndex = this._clan.MembersInfo.FindIndex((PlayerProfileModel x) => x.PlayerId == Members[i]);
 				// The profile is requested only for members with no entry in MembersInfo yet.
 				// Known members fetch just their donation.
-				LoadInfo = (num == -1);
+				LoadInfo = (memberIndex == -1);
 			}
 			ClanPlayFab.Instance.GetMemberDonationAndInfo(Members[i], this._clan.GetTitleEntityKey(Members[i]), LoadInfo, new Action<ExecuteCloudScriptResult>(this.LoadedObjects));
 			yield return new WaitForSecondsRealtime(0.2f);
@@ -269,8 +269,8 @@ public class ClanDonationsWindowController : WindowControllerExtended
 
 	private void UpdateDonation(ClanCardDonation donation)
 	{
-		int num = this._donations.FindIndex((ClanCardDonationEntryDisplay x) => x.Data.UserID == donation.UserID);
-		if (num == -1)
+		int index = this._donations.FindIndex((ClanCardDonationEntryDisplay x) => x.Data.UserID == donation.UserID);
+		if (index == -1)
 		{
 			return;
 		}
@@ -278,13 +278,13 @@ public class ClanDonationsWindowController : WindowControllerExtended
 		// removed together, keeping both lists aligned.
 		if (donation.Donated < donation.Requested)
 		{
-			this._donations[num].UpdateDonation(donation);
-			this._donationsData[num] = donation;
+			this._donations[index].UpdateDonation(donation);
+			this._donationsData[index] = donation;
 			return;
 		}
-		UnityEngine.Object.Destroy(this._donations[num].gameObject);
-		this._donations.RemoveAt(num);
-		this._donationsData.RemoveAt(num);
+		UnityEngine.Object.Destroy(this._donations[index].gameObject);
+		this._donations.RemoveAt(index);
+		this._donationsData.RemoveAt(index);
 	}
 
 	private void LoadedObjects(ExecuteCloudScriptResult obj)
@@ -319,14 +319,14 @@ public class ClanDonationsWindowController : WindowControllerExtended
 				}
 				else
 				{
-					int num = this._clan.MembersInfo.FindIndex((PlayerProfileModel x) => x.PlayerId == playerProfileModel.PlayerId);
-					if (num == -1)
+					int memberIndex = this._clan.MembersInfo.FindIndex((PlayerProfileModel x) => x.PlayerId == playerProfileModel.PlayerId);
+					if (memberIndex == -1)
 					{
 						this._clan.MembersInfo.Add(playerProfileModel);
 					}
 					else
 					{
-						this._clan.MembersInfo[num] = playerProfileModel;
+						this._clan.MembersInfo[memberIndex] = playerProfileModel;
 					}
 				}
 			}
@@ -342,25 +342,24 @@ public class ClanDonationsWindowController : WindowControllerExtended
 
 	private void RemoveEntryByUserID(string ID)
 	{
-		int num = this._donations.FindIndex((ClanCardDonationEntryDisplay x) => x.Data.UserID == ID);
-		if (num == -1)
+		int index = this._donations.FindIndex((ClanCardDonationEntryDisplay x) => x.Data.UserID == ID);
+		if (index == -1)
 		{
 			return;
 		}
-		UnityEngine.Object.Destroy(this._donations[num].gameObject);
-		this._donations.RemoveAt(num);
-		this._donationsData.RemoveAt(num);
+		UnityEngine.Object.Destroy(this._donations[index].gameObject);
+		this._donations.RemoveAt(index);
+		this._donationsData.RemoveAt(index);
 	}
 
 	internal void Donate(string userID, int count)
 	{
 		PlayFab.EntityModels.EntityKey titleEntityKey = this._clan.GetTitleEntityKey(userID);
 		string clanID = this._clan.ClanID;
-		int count2 = count;
 		// Remembered so an error reply can find which entry it belongs to.
 		this._donateTarget = userID;
 		this.time = Time.time;
-		ClanPlayFab.Instance.ClanDonateCard(clanID, titleEntityKey, count2, new Action<ExecuteCloudScriptResult>(this.DonateCallBack));
+		ClanPlayFab.Instance.ClanDonateCard(clanID, titleEntityKey, count, new Action<ExecuteCloudScriptResult>(this.DonateCallBack));
 		if (this.LoadingPopUp)
 		{
 			this.LoadingPopUp.SetActive(true);
@@ -371,13 +370,13 @@ public class ClanDonationsWindowController : WindowControllerExtended
 	{
 		// Holds the result until at least _waitTime (1.5 s) has passed since Donate, so the
 		// loading popup never just flashes. A reply after 0.4 s is applied 1.1 s later.
-		float num = Time.time - this.time;
-		if (num >= this._waitTime)
+		float elapsed = Time.time - this.time;
+		if (elapsed >= this._waitTime)
 		{
 			this.DonateResult(obj);
 			return;
 		}
-		base.StartCoroutine(this.DelayDonateResult(obj, this._waitTime - num));
+		base.StartCoroutine(this.DelayDonateResult(obj, this._waitTime - elapsed));
 	}
 
 	private IEnumerator DelayDonateResult(ExecuteCloudScriptResult result, float delay)
