@@ -149,11 +149,11 @@ namespace Assets.Scripts.Windows
             // Cost of buying every copy from the first, where copy k costs k times the base price:
             // the sum 1..maxCards is maxCards + maxCards*(maxCards-1)/2. With maxCards 5 and price
             // 10 that is (5 + 10) * 10 = 150.
-            float num = (maxCards + 0.5f * maxCards * (maxCards - 1)) * _price.Value;
+            float allCopiesPrice = (maxCards + 0.5f * maxCards * (maxCards - 1)) * _price.Value;
             // Cost of the copies already bought, by the same sum. Subtracting it leaves the price
             // of the remaining copies; with 2 bought, 150 - 30 = 120, which is 30 + 40 + 50.
-            float num2 = (_offer.numBought + 0.5f * _offer.numBought * (_offer.numBought - 1)) * _price.Value;
-            BuyAllBtnCurrency.SetCurrency(new CurrencyAmount(_price.ID, (long) (num - num2)));
+            float boughtCopiesPrice = (_offer.numBought + 0.5f * _offer.numBought * (_offer.numBought - 1)) * _price.Value;
+            BuyAllBtnCurrency.SetCurrency(new CurrencyAmount(_price.ID, (long) (allCopiesPrice - boughtCopiesPrice)));
 
             if (_cardLeft > 0) {
                 BuyBtn.gameObject.SetActive(true);
@@ -329,28 +329,28 @@ namespace Assets.Scripts.Windows
 
         private void BuyAll() {
             int maxCards = limits.MaxCards;
-            float num = (maxCards + 0.5f * maxCards * (maxCards - 1)) * _price.Value;
-            float num2 = (_offer.numBought + 0.5f * _offer.numBought * (_offer.numBought - 1)) * _price.Value;
+            float allCopiesPrice = (maxCards + 0.5f * maxCards * (maxCards - 1)) * _price.Value;
+            float boughtCopiesPrice = (_offer.numBought + 0.5f * _offer.numBought * (_offer.numBought - 1)) * _price.Value;
             // Must match the Buy All total shown by UpdateDisplay, or the player is charged a
             // different amount than the button displays.
-            long num3 = (long) (num - num2);
+            long remainingPrice = (long) (allCopiesPrice - boughtCopiesPrice);
             // Strictly greater, so a balance exactly equal to the total falls through and closes
             // the window instead of buying.
-            if (Currency.Instance.GetCurrency(_price.ID) > num3) {
-                FirebaseManager.LogVirtualCurrencySpend(FirebaseManager.CurrencySpendContext.ShopCard, "card_all_" + _offer.cardID, _price.ID, num3);
-                FirebaseManager.LogCardPurchase("all_"+_offer.cardID, (int)num3);
+            if (Currency.Instance.GetCurrency(_price.ID) > remainingPrice) {
+                FirebaseManager.LogVirtualCurrencySpend(FirebaseManager.CurrencySpendContext.ShopCard, "card_all_" + _offer.cardID, _price.ID, remainingPrice);
+                FirebaseManager.LogCardPurchase("all_"+_offer.cardID, (int)remainingPrice);
                 // Copies granted in one go. Only these are added to the session count, so the
                 // close-time server call covers them once.
-                int num4 = maxCards - _offer.numBought;
+                int copiesLeft = maxCards - _offer.numBought;
                 _offer.numBought = maxCards;
-                _nowBought += num4;
+                _nowBought += copiesLeft;
                 OfferManager.Instance.cardOffers[_index] = _offer;
 
-                Assets.Scripts.Objects.LeveledCards.CardAmount amount = new Assets.Scripts.Objects.LeveledCards.CardAmount(_card.ID, num4);
+                Assets.Scripts.Objects.LeveledCards.CardAmount amount = new Assets.Scripts.Objects.LeveledCards.CardAmount(_card.ID, copiesLeft);
                 CardUtils.UnlockAndAddCards(new List<Assets.Scripts.Objects.LeveledCards.CardAmount>{amount}, true);
                 Singleton<PiggyBankManager>.Instance.IsSupressedSemaphor = true;
-                Currency.Instance.SpendCurrencyLocal(_price.ID, num3);
-                _pricePaidLocal += Convert.ToInt32(num3);
+                Currency.Instance.SpendCurrencyLocal(_price.ID, remainingPrice);
+                _pricePaidLocal += Convert.ToInt32(remainingPrice);
                 Singleton<PiggyBankManager>.Instance.IsSupressedSemaphor = false;
                 
                 UpdateDisplay();
