@@ -153,15 +153,15 @@ public static class MultiplayerData
 	{
 		// Ordering by a random key shuffles the team, then it is cut to the slot count for the
 		// player's level, e.g. 7 cards with 5 slots leaves 5 random cards.
-		List<CardID> list = (from c in GetFullPlayerTeam()
+		List<CardID> team = (from c in GetFullPlayerTeam()
 			orderby UnityEngine.Random.Range(0f, 1f)
 			select c).ToList();
-		int num = CardUpgradeConstants.ActivePlayersSlots(Singleton<PlayfabManager>.Instance.Player.Level);
-		if (list.Count > num)
+		int slots = CardUpgradeConstants.ActivePlayersSlots(Singleton<PlayfabManager>.Instance.Player.Level);
+		if (team.Count > slots)
 		{
-			list.RemoveRange(num, list.Count - num);
+			team.RemoveRange(slots, team.Count - slots);
 		}
-		return list;
+		return team;
 	}
 
 	public static void EqualTeams()
@@ -252,32 +252,32 @@ public static class MultiplayerData
 	/// </summary>
 	public static SortedTeam SortTeam(LevelCardSetup[] cards, int xp)
 	{
-		List<int> list = new List<int>();
-		List<float> list2 = new List<float>();
+		List<int> sortedIndex = new List<int>();
+		List<float> sortedQuality = new List<float>();
 		for (int i = 0; i < cards.Length; i++)
 		{
-			bool flag = false;
+			bool inserted = false;
 			CardID cardID = cards[i].CardID;
 			int level = cards[i].Level;
 			float qualityScore = Singleton<LeveledCardPresets>.Instance.GetQualityScore(cardID, level);
-			for (int j = 0; j < list.Count; j++)
+			for (int j = 0; j < sortedIndex.Count; j++)
 			{
-				if (qualityScore < list2[j])
+				if (qualityScore < sortedQuality[j])
 				{
-					list.Insert(j, i);
-					list2.Insert(j, qualityScore);
-					flag = true;
+					sortedIndex.Insert(j, i);
+					sortedQuality.Insert(j, qualityScore);
+					inserted = true;
 					break;
 				}
 			}
-			if (!flag)
+			if (!inserted)
 			{
-				list.Add(i);
-				list2.Add(qualityScore);
+				sortedIndex.Add(i);
+				sortedQuality.Add(qualityScore);
 			}
 		}
 		int levelByXP = PlayerProfile.GetLevelByXP(xp);
-		int num2 = CardUpgradeConstants.ActivePlayersSlots(levelByXP);
-		return new SortedTeam(list, list2, cards, num2);
+		int activeSlots = CardUpgradeConstants.ActivePlayersSlots(levelByXP);
+		return new SortedTeam(sortedIndex, sortedQuality, cards, activeSlots);
 	}
 }
