@@ -60,15 +60,15 @@ namespace Assets.Scripts.Data
 		/// </summary>
 		public int GetNumCardsInPlayerTeam()
 		{
-			int num = 0;
+			int count = 0;
 			for (int i = 0; i < this._playerTeamEnumIds.Length; i++)
 			{
 				if (this._playerTeamEnumIds[i] != CardID.Undefined)
 				{
-					num++;
+					count++;
 				}
 			}
-			return num;
+			return count;
 		}
 
 		public CardID[] GetPlayerTeam()

@@ -87,19 +87,19 @@ namespace Assets.Scripts.Timers
 
 		public int GetRemainingTimeFirstExpired()
 		{
-			double num = -1.0;
+			double remaining = -1.0;
 			if (Timer1 != null && Timer1.State == TimerController.TimerState.Running)
 			{
-				num = Timer1.GetRemainingTimeInSeconds();
+				remaining = Timer1.GetRemainingTimeInSeconds();
 			}
 			if (Timer2 != null && Timer2.State == TimerController.TimerState.Running)
 			{
 				// A value of zero or less means slot 1 gave nothing, so slot 2's time is taken
 				// alone; otherwise the smaller of the two.
-				num = ((!(num > 0.0)) ? Timer2.GetRemainingTimeInSeconds() : Math.Min(Timer2.GetRemainingTimeInSeconds(), num));
+				remaining = ((!(remaining > 0.0)) ? Timer2.GetRemainingTimeInSeconds() : Math.Min(Timer2.GetRemainingTimeInSeconds(), remaining));
 			}
 			// Returns 0 when no timer is running.
-			return (!(num > 0.0)) ? 0 : Convert.ToInt32(num);
+			return (!(remaining > 0.0)) ? 0 : Convert.ToInt32(remaining);
 		}
 
 		private void OnTimer1StateChange(TimerController.TimerState newState)

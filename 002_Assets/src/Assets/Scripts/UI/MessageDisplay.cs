@@ -25,10 +25,10 @@ namespace Assets.Scripts.UI
 				MessageText.gameObject.SetActive(false);
 				return;
 			}
-			int num = Messages.FindIndex((MessageData x) => x.Key == key);
-			if (num != -1)
+			int index = Messages.FindIndex((MessageData x) => x.Key == key);
+			if (index != -1)
 			{
-				MessageText.SetTerm(Messages[num].Term.Term);
+				MessageText.SetTerm(Messages[index].Term.Term);
 			}
 			else
 			{

@@ -146,10 +146,10 @@ namespace Assets.Scripts.UI
 		{
 			// -1 means there is no level to announce; otherwise a level-up window opens and the
 			// animation waits until it is closed.
-			int num = Singleton<PlayfabManager>.Instance.Player.FirstUnsubscribeLevel();
-			if (num != -1)
+			int levelToAnnounce = Singleton<PlayfabManager>.Instance.Player.FirstUnsubscribeLevel();
+			if (levelToAnnounce != -1)
 			{
-				Singleton<WindowManager>.Instance.OpenWindowOnRoot(WindowID.PlayerLevelUp, num, OnCloseLevelUp);
+				Singleton<WindowManager>.Instance.OpenWindowOnRoot(WindowID.PlayerLevelUp, levelToAnnounce, OnCloseLevelUp);
 				_openedLevelUp = true;
 			}
 		}

@@ -559,10 +559,10 @@ namespace Assets.Scripts.Windows
                     return manager.BattleResult == MatchManager.Result.Victory;
                 case StarRequirement.Requirement.MaxPlayersEliminated:
                     {
-                        int num = manager.player1.NumLostCards();
+                        int lostCards = manager.player1.NumLostCards();
                         // The limit is inclusive: with a value of 2, losing 0, 1 or 2 cards meets
                         // it.
-                        return num <= requirement.RequirementValue;
+                        return lostCards <= requirement.RequirementValue;
                     }
                 default:
                     throw new ArgumentOutOfRangeException();

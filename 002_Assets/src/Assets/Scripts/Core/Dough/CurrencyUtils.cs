@@ -84,12 +84,12 @@ namespace Assets.Scripts.Core.Dough
             {
                 _stringToEnumDictionary = new Dictionary<string, CurrencyID>();
                 string[] enumToStringArray = GetEnumToStringArray();
-                int[] array = Enum.GetValues(typeof(CurrencyID)).Cast<int>().Distinct().ToArray();
-                foreach (int num in array)
+                int[] codes = Enum.GetValues(typeof(CurrencyID)).Cast<int>().Distinct().ToArray();
+                foreach (int code in codes)
                 {
                     // Add throws on duplicates, so two members must never share a code. Every code
                     // written to saves must stay unchanged, or old saves resolve to Undefined.
-                    _stringToEnumDictionary.Add(enumToStringArray[num], (CurrencyID)num);
+                    _stringToEnumDictionary.Add(enumToStringArray[code], (CurrencyID)code);
                 }
             }
             return _stringToEnumDictionary;

@@ -61,17 +61,16 @@ namespace Assets.Scripts.Data.AppData
 		/// </summary>
 		public LevelCardSetup[] GetCards()
 		{
-			LevelCardSetup[] array = new LevelCardSetup[this.Cards.Length];
+			LevelCardSetup[] setups = new LevelCardSetup[this.Cards.Length];
 			for (int i = 0; i < this.Cards.Length; i++)
 			{
-				LevelCardSetup levelCardSetup = new LevelCardSetup
+				setups[i] = new LevelCardSetup
 				{
 					CardID = CardIDUtils.ToEnum(this.Cards[i].ID),
 					Level = this.Cards[i].Level
 				};
-				array[i] = levelCardSetup;
 			}
-			return array;
+			return setups;
 		}
 
 		public string Name = "Undefined";

@@ -93,7 +93,7 @@ namespace Assets.Scripts.Data.LiveOps
           return "Loading";
 
         int sum = 0;
-        int num = 0;
+        int counted = 0;
         foreach (var enemyCard in EnemyTeam)
         {
           // Slots with no id or the "Undefine" id are left out of both the sum and the count.
@@ -107,7 +107,7 @@ namespace Assets.Scripts.Data.LiveOps
             {
               level = LeveledCardPresets.BaseLevelRarity(LeveledCardPresets.
                 Instance.GetCardDefinition(cardId).Rarity) + enemyCard.lvl;
-              ++num;
+              ++counted;
               sum += level;
             }
             catch (Exception e)
@@ -120,7 +120,7 @@ namespace Assets.Scripts.Data.LiveOps
         // This is right-aligned in 12 characters with two decimals. If no card was counted, 0/0
         // gives NaN.
         return string.Format(" {0,12:0.00}",
-          ((float) sum)/((float) num));
+          ((float) sum)/counted);
       }
     }
 

@@ -59,12 +59,12 @@ namespace Assets.Scripts.Graphic.UI
 		public void UpdateValues()
 		{
 			MatchResults lastMatchResults = Singleton<PlayfabManager>.Instance.LastMatchResults;
-			TextMeshProUGUI[] array = new TextMeshProUGUI[4] { CrownsLeft, CrownsRight, CrownsDiffLeft, CrownsDiffRight };
-			for (int i = 0; i < array.Length; i++)
+			TextMeshProUGUI[] crownTexts = new TextMeshProUGUI[4] { CrownsLeft, CrownsRight, CrownsDiffLeft, CrownsDiffRight };
+			for (int i = 0; i < crownTexts.Length; i++)
 			{
-				if (array[i] != null)
+				if (crownTexts[i] != null)
 				{
-					array[i].gameObject.SetActive(lastMatchResults != null);
+					crownTexts[i].gameObject.SetActive(lastMatchResults != null);
 				}
 			}
 			if (lastMatchResults == null)
