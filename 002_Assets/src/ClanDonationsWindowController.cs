@@ -331,11 +331,11 @@ public class ClanDonationsWindowController : WindowControllerExtended
 				}
 			}
 		}
-		JsonObject jsonObject2 = jsonObject["Donation"] as JsonObject;
+		JsonObject donationsByClan = jsonObject["Donation"] as JsonObject;
 		// The donation record is keyed by clan id. Records held under any other clan are ignored.
-		if (jsonObject2.ContainsKey(this._clan.ClanID))
+		if (donationsByClan.ContainsKey(this._clan.ClanID))
 		{
-			ClanCardDonation donation = JsonWrapper.DeserializeObject<ClanCardDonation>(jsonObject2[this._clan.ClanID].ToString());
+			ClanCardDonation donation = JsonWrapper.DeserializeObject<ClanCardDonation>(donationsByClan[this._clan.ClanID].ToString());
 			this.AddDonation(donation, playerProfileModel);
 		}
 	}
@@ -430,18 +430,18 @@ public class ClanDonationsWindowController : WindowControllerExtended
 			{
 				if (jsonObject.ContainsKey("data") && jsonObject["data"] != null && jsonObject["data"] is JsonObject)
 				{
-					JsonObject jsonObject2 = (JsonObject)jsonObject["data"];
-					if (jsonObject2.ContainsKey("NumDonated"))
+					JsonObject data = (JsonObject)jsonObject["data"];
+					if (data.ContainsKey("NumDonated"))
 					{
 						// NumDonated is negated, which removes the donated cards from the player's
 						// local count.
-						CardUtils.AddCards(CardIDUtils.ToEnum(clanCardDonation.CardID), -1 * Convert.ToInt32(jsonObject2["NumDonated"]), true);
+						CardUtils.AddCards(CardIDUtils.ToEnum(clanCardDonation.CardID), -1 * Convert.ToInt32(data["NumDonated"]), true);
 					}
-					if (jsonObject2.ContainsKey("NewPeriodDonated"))
+					if (data.ContainsKey("NewPeriodDonated"))
 					{
 						// The server's period total replaces the local one, and UpdateLimits below
 						// recomputes the displayed allowance from it.
-						GlobalData.ClanDefinition.Donated = Convert.ToInt32(jsonObject2["NewPeriodDonated"]);
+						GlobalData.ClanDefinition.Donated = Convert.ToInt32(data["NewPeriodDonated"]);
 					}
 				}
 				// Applies the server's version of the request, which removes the entry once it is
@@ -479,10 +479,10 @@ public class ClanDonationsWindowController : WindowControllerExtended
 			// display catches up.
 			if (jsonObject.ContainsKey("data") && jsonObject["data"] != null && jsonObject["data"] is JsonObject)
 			{
-				JsonObject jsonObject3 = (JsonObject)jsonObject["data"];
-				if (jsonObject3.ContainsKey("NewPeriodDonated"))
+				JsonObject data = (JsonObject)jsonObject["data"];
+				if (data.ContainsKey("NewPeriodDonated"))
 				{
-					GlobalData.ClanDefinition.Donated = Convert.ToInt32(jsonObject3["NewPeriodDonated"]);
+					GlobalData.ClanDefinition.Donated = Convert.ToInt32(data["NewPeriodDonated"]);
 				}
 			}
 			break;
