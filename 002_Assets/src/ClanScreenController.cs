@@ -267,10 +267,10 @@ public class ClanScreenController : Assets.Scripts.Screens.PuppetBaseScreenContr
                     CardID cardID = claimedJO["ID"].ToString().ToEnum();
                     // The claimed cards are added locally and then shown in a window; Num comes
                     // from the server as is.
-                    int num = Convert.ToInt32(claimedJO["Num"]);
-                    CardUtils.AddCards(cardID, num, true);
+                    int count = Convert.ToInt32(claimedJO["Num"]);
+                    CardUtils.AddCards(cardID, count, true);
                     WindowManager.Instance.OpenWindowOnRoot(WindowID.ClanClaimDonatedCards,
-                        new ClaimDonatedCardsWindowController.ClaimDonatedCardsContext(cardID, num));
+                        new ClaimDonatedCardsWindowController.ClaimDonatedCardsContext(cardID, count));
                     
                 }
             }

@@ -18,21 +18,21 @@ public class FilterManager : MonoBehaviour
       FilteredData.Clear();
       foreach(BaseCardController datum in Data)
       {
-        bool flag = false;
+        bool passes = false;
         // The clicked filter always counts as a pass. The first other filter that rejects the card
         // ends the loop, and the card is dropped.
         foreach(FilterBase filter in Filters)
         {
           if(filter != clickedfilter)
           {
-            flag = filter.CanShowCard(datum.LinkedCardID);
-            if(!flag)
+            passes = filter.CanShowCard(datum.LinkedCardID);
+            if(!passes)
               break;
           }
           else
-            flag = true;
+            passes = true;
         }
-        if(flag)
+        if(passes)
           FilteredData.Add(datum.LinkedCardID);
       }
     }

@@ -54,9 +54,9 @@ public class LiveOpsRequirementDisplay : MonoBehaviour
     private Sequence AlertSequence(int numStarted)
     {
       Vector3 localScale = this.transform.localScale;
-      float num = 0.2f;
+      float stepDuration = 0.2f;
       // Scales to 110% and back at 0.2 s per step, looped 5 times, for about 2 s. Each loop ends
       // at the starting scale. OnComplete clears the field so the next alert can run.
-      return DOTween.Sequence().Append(this.transform.DOScale(1.1f * localScale, num).SetEase(Ease.InOutSine)).Append(this.transform.DOScale(localScale, num).SetEase(Ease.InOutSine)).SetLoops(5).OnComplete(() => this._runningSeq = null);
+      return DOTween.Sequence().Append(this.transform.DOScale(1.1f * localScale, stepDuration).SetEase(Ease.InOutSine)).Append(this.transform.DOScale(localScale, stepDuration).SetEase(Ease.InOutSine)).SetLoops(5).OnComplete(() => this._runningSeq = null);
     }
 }
