@@ -304,15 +304,21 @@ namespace Game.Tests
             Assert.Empty(StandIn.Exceptions);
         }
 
-        [Fact]
-        public void TheAIRefillsADeadCardsSlotFromTheStack()
+        /// <summary>A battle whose player fields four cards and holds WolfRider_0 on the stack.</summary>
+        private static BattleScene StackBattle()
         {
             var cards = new[]
             {
                 BattleScene.Card(CardID.Troll_0, 10, 3), BattleScene.Card(CardID.Shaman_0, 10, 3), BattleScene.Card(CardID.Priest_0, 10, 3),
                 BattleScene.Card(CardID.MechGolem_3, 10, 3), BattleScene.Card(CardID.WolfRider_0, 10, 3), BattleScene.Card(CardID.Berserker_0, 10, 3),
             };
-            var scene = BattleScene.Build(cards, new[] { CardID.Troll_0, CardID.Shaman_0, CardID.Priest_0, CardID.MechGolem_3, CardID.WolfRider_0 }, new[] { CardID.Berserker_0 });
+            return BattleScene.Build(cards, new[] { CardID.Troll_0, CardID.Shaman_0, CardID.Priest_0, CardID.MechGolem_3, CardID.WolfRider_0 }, new[] { CardID.Berserker_0 });
+        }
+
+        [Fact]
+        public void TheAIRefillsADeadCardsSlotFromTheStack()
+        {
+            var scene = StackBattle();
             var player = scene.Match.player1;
 
             BattleScene.At(player, 1).TakeDamage(10, null, true);
@@ -351,12 +357,7 @@ namespace Game.Tests
         [Fact]
         public void DraggingAStackCardAfterThePlayerEndedTheTurnLeavesItOnTheStack()
         {
-            var cards = new[]
-            {
-                BattleScene.Card(CardID.Troll_0, 10, 3), BattleScene.Card(CardID.Shaman_0, 10, 3), BattleScene.Card(CardID.Priest_0, 10, 3),
-                BattleScene.Card(CardID.MechGolem_3, 10, 3), BattleScene.Card(CardID.WolfRider_0, 10, 3), BattleScene.Card(CardID.Berserker_0, 10, 3),
-            };
-            var scene = BattleScene.Build(cards, new[] { CardID.Troll_0, CardID.Shaman_0, CardID.Priest_0, CardID.MechGolem_3, CardID.WolfRider_0 }, new[] { CardID.Berserker_0 });
+            var scene = StackBattle();
             var player = scene.Match.player1;
             scene.Match.NextTurn.onClick.Invoke();
             Assert.True(player.ReadyForNextTurn);

@@ -286,13 +286,15 @@ namespace Game.Tests
             return clanID;
         }
 
-        [Fact]
-        public void MemberDonatesACardFromTheirCopies()
+        /// <summary>
+        /// A member with three Troll_0 copies in a clan whose other member asks for two, and the
+        /// card donations window as a loadable prefab.
+        /// </summary>
+        private static string DonationsWindow(out PlayfabManager manager, out string requester)
         {
-            var manager = LogIn();
+            manager = LogIn();
             ClanServer.GiveCards(manager.PlayfabId, "Troll_0", 3);
             manager.ResyncData();
-            string requester;
             var clanID = ClanWithRequest(manager, out requester);
             ReloadClan();
 
@@ -303,6 +305,15 @@ namespace Game.Tests
                 w.DonationEntryPrefab = entry.gameObject;
                 w.ListParent = Scenes.Child<RectTransform>(w);
             });
+            return clanID;
+        }
+
+        [Fact]
+        public void MemberDonatesACardFromTheirCopies()
+        {
+            PlayfabManager manager;
+            string requester;
+            var clanID = DonationsWindow(out manager, out requester);
             var window = (ClanDonationsWindowController)WindowManager.Instance.OpenWindowOnRoot(WindowID.ClanCardDonations).WindowController;
             StandIn.RunFor(5f);
             var coins = Currency.Instance.Coins;
@@ -321,20 +332,9 @@ namespace Game.Tests
         [Fact]
         public void MemberReopensTheDonationsWindowWhileItIsCachedAndDonates()
         {
-            var manager = LogIn();
-            ClanServer.GiveCards(manager.PlayfabId, "Troll_0", 3);
-            manager.ResyncData();
+            PlayfabManager manager;
             string requester;
-            var clanID = ClanWithRequest(manager, out requester);
-            ReloadClan();
-
-            var entry = Scenes.Prefab<ClanCardDonationEntryDisplay>("Donation");
-            entry.Donate = Scenes.Child<Button>(entry);
-            Window<ClanDonationsWindowController>(WindowID.ClanCardDonations, w =>
-            {
-                w.DonationEntryPrefab = entry.gameObject;
-                w.ListParent = Scenes.Child<RectTransform>(w);
-            });
+            var clanID = DonationsWindow(out manager, out requester);
             WindowManager.Instance.WindowDefinitions.Last().PreloadSetting = WindowPreloadSetting.LoadAndStore;
             var window = (ClanDonationsWindowController)WindowManager.Instance.OpenWindowOnRoot(WindowID.ClanCardDonations).WindowController;
             StandIn.RunFor(5f);

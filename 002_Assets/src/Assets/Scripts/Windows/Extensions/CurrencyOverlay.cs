@@ -33,7 +33,6 @@ namespace Assets.Scripts.Windows.Extensions
         {
             CurrencyItems = new List<CurrencyOverlayItem>();
             AddCurrencyOverlayItem();
-            _activeFlyInAnimators = _activeFlyInAnimators ?? new List<CurrencyFlyInAnimator>();
         }
 
         private void OnEnable()
