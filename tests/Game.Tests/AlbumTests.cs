@@ -262,6 +262,13 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ACardKeptUnderItsOldNameIsReadAsTheFirstLevelOfThatCardOrAsNone()
+        {
+            Assert.Equal(CardID.Priest_0, CardIDUtils.ToEnum("Priest"));
+            Assert.Equal(CardID.Undefined, CardIDUtils.ToEnum("Monk"));
+        }
+
+        [Fact]
         public void CardAtItsEvolveLevelEvolvesForItsCopies()
         {
             Boot();

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Core.Dough;
 using Assets.Scripts.Data.Multiplayer.Clan;
@@ -12,6 +13,7 @@ using I2.Loc;
 using DorlaVia.Server.Playfab;
 using DorlaVia.View.Window;
 using PlayFab;
+using PlayFab.EntityModels;
 using PlayFab.Json;
 using TMPro;
 using UnityEngine;
@@ -370,6 +372,10 @@ namespace Game.Tests
             }, null, null);
             PlayFabServer.LoginAs(manager.PlayfabId);
             var owned = Card.GetCachedCard(CardID.Troll_0).Data.NumOfCardsOwned;
+            // The request's policy as an older version left it, open to anyone.
+            var donationObject = "pfrn:data--title_player_account!" + manager.EntityKey.Id + "/Profile/Objects/CardsDonation";
+            PlayFabEntityAPI.SetProfilePolicy(new SetEntityProfilePolicyRequest { Entity = manager.EntityKey, Statements = new List<EntityPermissionStatement>
+                { new EntityPermissionStatement { Action = "*", Effect = EffectType.Allow, Resource = donationObject, Principal = "*" } } }, null, null);
 
             Window<ClaimDonatedCardsWindowController>(WindowID.ClanClaimDonatedCards);
             var screen = new GameObject("ClanScreen").AddComponent<ClanScreenController>();
@@ -387,6 +393,14 @@ namespace Game.Tests
             screen.UpdateVisual();
             StandIn.RunFrames(3);
             Assert.Equal(owned + 1, Card.GetCachedCard(CardID.Troll_0).Data.NumOfCardsOwned);
+
+            // The clan load leaves the request writable by the clan's members alone.
+            List<EntityPermissionStatement> policy = null;
+            PlayFabEntityAPI.GetProfile(new GetEntityProfileRequest { Entity = manager.EntityKey }, r => policy = r.Profile.Permissions, null);
+            StandIn.RunFrames(2);
+            var statement = Assert.Single(policy, p => p.Resource == donationObject);
+            Assert.Equal(clanID, ((JsonObject)((JsonObject)statement.Principal)["MemberOf"])["MemberOf"]);
+            Assert.Equal("Write", statement.Action);
             Assert.Empty(StandIn.Exceptions);
         }
 

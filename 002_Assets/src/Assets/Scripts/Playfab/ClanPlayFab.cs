@@ -885,18 +885,21 @@ namespace Assets.Scripts.Playfab
         {
             bool changed = false;
             string Donations = "pfrn:data--title_player_account!"+PlayfabManager.Instance.EntityKey.Id + "/Profile/Objects/CardsDonation";
+            var members = new JsonObject { { "MemberOf", new JsonObject { { "MemberOf", Clan.ClanID }, { "RoleId", "members" } } } };
             int index = oldData.FindIndex(x => x.Resource == (Donations));
-            if (index == -1)
+            // A statement for another clan, or the older one open to anyone, is replaced.
+            if (index == -1 || JsonWrapper.SerializeObject(oldData[index].Principal) != JsonWrapper.SerializeObject(members))
             {
                 var statement = new EntityPermissionStatement
                 {
-                    Action = "*",
+                    Action = "Write",
                     Effect = EffectType.Allow,
                     Resource = Donations,
-                    Principal = "*",//Anyone can apply request
+                    Principal = members,//Members of the clan can apply request
                     Comment = "Donation available",
                     Condition = null
                 };
+                if (index != -1) oldData.RemoveAt(index);
                 oldData.Add(statement);
                 changed = true;
             }

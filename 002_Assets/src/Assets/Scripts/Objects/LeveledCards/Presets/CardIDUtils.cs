@@ -17,8 +17,8 @@ namespace Assets.Scripts.Objects.LeveledCards.Presets
 
 		/// <summary>
 		/// Tries current names first, then the CardIDOld names. An old name is converted by its
-		/// numeric value, so CardIDOld values must line up with CardID. Returns Undefined if
-		/// neither parses.
+		/// name to the first level of that card (Priest to Priest_0). Returns Undefined if neither
+		/// parses, or if the old card has no current one.
 		/// </summary>
 		public static CardID ToEnum(this string playerStringID)
 		{
@@ -34,7 +34,7 @@ namespace Assets.Scripts.Objects.LeveledCards.Presets
 			{
 				CardIDOld temp = (CardIDOld)Enum.Parse(typeof(CardIDOld), playerStringID);
 				Debug.LogError("Use convert from old ID " + playerStringID, null);
-				return (CardID)temp;
+				return (CardID)Enum.Parse(typeof(CardID), temp + "_0");
 			}
 			catch (ArgumentException)
 			{
